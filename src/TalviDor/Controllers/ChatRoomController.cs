@@ -1,0 +1,30 @@
+using Microsoft.AspNet.SignalR;
+using SSCMobile;
+using SSCMobile.Controllers;
+using ssc.system;
+using System.Web;
+using System.Web.Mvc;
+using ClsDatabase;
+
+namespace TalviDor.Controllers
+{
+    public class ChatRoomController : CaiController
+    {
+        public class Model
+        {
+            public string Name { get; set; }
+            public string NickName { get; set; }
+            public string Message { get; set; }
+        }
+        public ActionResult SendImage(Model model)
+        {
+            if (!this.CheckLogin())
+            {
+                return RedirectToAction("Relogin", "home");
+            }
+            Broadcaster broadcaster = new Broadcaster();
+            broadcaster.SendImage(model.Name, model.NickName, model.Message);
+            return null;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using System.Web;
+using System.Web.Mvc;
+using ClsDatabase;
+using paul.SLApi;
+using SSCMobile;
+using Utity.Common;
+using Utity.Helpper;
+using Utity.Models;
+
+namespace TalviDor.Controllers
+{
+    public class LotteryController : Controller
+    {
+        public ActionResult GetGameBonus(int game_id, int game_type_id)
+        {
+            
+            return Content("");
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace TalviDor.Models
+{
+	/// <summary>
+	/// One service line entry; img defaults to an empty string rather than null.
+	/// </summary>
+	public class MServicesIP
+	{
+		public string line;
+
+		public string name;
+
+		public string img = "";
+	}
+}
