@@ -5,7 +5,6 @@ using Microsoft.AspNet.SignalR;
 using System.Reflection;
 using Utity;
 using System.Web.Mvc;
-using Microsoft.AspNet.SignalR.Infrastructure;
 using System.Security.Cryptography;
 using SSCMobile.Models;
 using SSC.Redis.Service;

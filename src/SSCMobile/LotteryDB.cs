@@ -1,5 +1,5 @@
 using log4net;
-using mibelio.user;
+using paul.user;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;

@@ -1,7 +1,7 @@
 using log4net;
 using Microsoft.AspNet.SignalR;
 using Newtonsoft.Json;
-using mibelio.user;
+using paul.user;
 using SSC.Redis.Service;
 using SSCMobile.Models;
 using System;

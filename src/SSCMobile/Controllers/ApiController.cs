@@ -2,7 +2,7 @@ using System.Web;
 using System.Web.Mvc;
 using TalviDor.Attribute;
 using Newtonsoft.Json;
-using mibelio;
+using paul;
 using ssc.system;
 
 namespace SSCMobile.Controllers

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Data;
 
-using mibelio;
+using paul;
 
 using ssc.system;
 using SSCMobile.Models;

@@ -10,13 +10,11 @@ using Utity;
 using paul.validator;
 using SSCMobile.Models;
 using TalviDor.Models;
-using TalviDor.Models.Entity;
 
 using System.Collections;
 using System.Data;
 using System.Data.SqlClient;
 using System.Web.Security;
-using cls_util;
 using SSCMobile;
 
 namespace SSCMobile.Controllers

@@ -5,7 +5,7 @@ using System.Web.Mvc;
 using System.IO.Compression;
 using System.Text;
 using SSCMobile.Models;
-using mibelio;
+using paul;
 using System.Web.UI;
 using System.Web.Script.Serialization;
 using System.Web.Script.Services;

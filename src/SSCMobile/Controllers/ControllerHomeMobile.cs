@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Mvc;
 using log4net;
-using ssc.redis;
 
-using mibelio.json;
-using mibelio.services;
-using mibelio.user;
+using paul.json;
+using paul.services;
+using paul.user;
 using Utity.Common;
 using TalviDor.Models;
 using TalviDor.Controllers;
@@ -16,8 +15,7 @@ using System.Data;
 using System.Runtime.Serialization.Json;
 using System.Web;
 using Newtonsoft.Json;
-using mibelio;
-using ssc.pt;
+using paul;
 using System.Data.SqlClient;
 using ClsDatabase;
 using SSCMobile.Models;
@@ -70,7 +68,7 @@ namespace SSCMobile.Controllers
                     return View("login");
                 }
 
-                mibelio.user.userClass user = server.GetUser();
+                paul.user.userClass user = server.GetUser();
                 usermodel userModel = new usermodel();
                 userModel.user_id = user.user_id;
                 userModel.user_type = user.user_type;

@@ -8,16 +8,10 @@ using System.Web;
 using System.Web.Mvc;
 using System.Data;
 using Utity;
-using ssc.config;
-using paul.unionPayForm;
-using paul.bean;
-using ssc.util;
 using log4net;
 using SSCMobile.Models;
 
-using BraveNo.Service;
 using BraveNo.Entity;
-using pay;
 namespace SSCMobile.Controllers
 {
     public class DefaultController : CaiController

@@ -1,9 +1,7 @@
 using ClsDatabase;
 using paul;
-using paul.pt;
 using paul.services;
 using paul.user;
-using SSCMobile.App_Code;
 using SSCMobile.Models;
 using ssc.system;
 using System;

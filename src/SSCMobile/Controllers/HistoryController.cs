@@ -1,18 +1,12 @@
 using ClsDatabase;
 using log4net;
 using Newtonsoft.Json;
-using mibelio;
-using mibelio.SLApi;
-using mibelio.SysConfigEasy;
-using mibelio.user;
-using mibelio.Util;
-using Publibrary.SRedis;
-using Redis.Framework;
+using paul;
+using paul.SLApi;
+using paul.user;
+using paul.Util;
 using ssc;
-using SSC.Protocol;
 using ssc.system;
-using ssc.user;
-using SSCMobile.DBCenter;
 using SSCMobile.Models;
 using System;
 using System.Collections.Generic;
@@ -20,7 +14,6 @@ using System.Data;
 using System.Reflection;
 using System.Web.Mvc;
 using BraveNo.Entity;
-using BraveNo.Enum;
 
 namespace SSCMobile.Controllers
 {
@@ -164,7 +157,7 @@ namespace SSCMobile.Controllers
                     toserial.total = recordCount;
                 }
             }
-            str = mibelio.json.JsonHelper.JsonSerializer<HistoryPage>(toserial);
+            str = paul.json.JsonHelper.JsonSerializer<HistoryPage>(toserial);
             this.Response.Write(str);
         }
     }

@@ -1,15 +1,12 @@
 using PagedList;
-using mibelio;
-using mibelio.user;
-using mibelio.game;
-using mibelio.services;
+using paul;
+using paul.user;
+using paul.services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ClsDatabase.User;
-using SSCMobile.Models.ViewModel;
 using Newtonsoft.Json;
 using ClsDatabase;
 using System.Data;
@@ -19,12 +16,8 @@ using TalviDor;
 using TalviDor.Attribute;
 using TalviDor.Controllers;
 using System.Net.Sockets;
-using ssc.game;
-using ssc.httpRequest;
-using ssc.code;
 using Utity.Common;
 using TalviDor.Models.ViewModel;
-using mibelio.xml;
 
 namespace SSCMobile.Controllers
 {
@@ -68,7 +61,7 @@ namespace SSCMobile.Controllers
              // 23:59:59 makes the inclusive BETWEEN cover all of today.
              string endDate = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd 23:59:59");
 
-             mibelio.user.userClass user = new userClass(token, true);
+             paul.user.userClass user = new userClass(token, true);
 
              manageDB mydb = new manageDB();
              // The parameters set here are reused by the second query below. Both queries need

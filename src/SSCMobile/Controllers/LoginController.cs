@@ -1,4 +1,3 @@
-using paul.ue;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,8 +8,6 @@ using System.Data.SqlClient;
 using System.Xml;
 using paul.validator;
 using paul.services;
-using paul.core;
-using Utity.Config;
 using Utity.Common;
 using paul.json;
 using SSCMobile.Models;

@@ -3,34 +3,33 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web;
 using System.Web.Mvc;
-using ssc.model;
 using System.Data;
 using ssc.lottery;
 using System.Xml;
-using mibelio;
+using paul;
 using SSCMobile.Models;
 using System.Reflection;
 using System.Web.Security;
-using mibelio.services;
+using paul.services;
 using ssc.system;
 using System.Text;
 using log4net;
-using mibelio.Util;
+using paul.Util;
 using System.Dynamic;
-using mibelio.json;
-using mibelio.user;
+using paul.json;
+using paul.user;
 using Newtonsoft.Json;
 using System.Collections;
 using BraveNo.Entity;
 using Utity.Entity;
 using ClsDatabase;
 using Utity.Common;
-using mibelio.system;
+using paul.system;
 using Utity.Models;
-using mibelio.SLApi;
+using paul.SLApi;
 using config;
-using mibelio.Plan;
-using mibelio.Services.db;
+using paul.Plan;
+using paul.Services.db;
 
 namespace SSCMobile.Controllers
 {
@@ -225,7 +224,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
         //获取彩票大厅游戏
         List<TalviDor.Models.LotteryType> GetLotteryTypes()
         {
-            List<Lottery_Type_Model> lst_all_lottery = mibelio.system.Lottery_type_Cache.getAll();
+            List<Lottery_Type_Model> lst_all_lottery = paul.system.Lottery_type_Cache.getAll();
             List<TalviDor.Models.LotteryType> lt = new List<TalviDor.Models.LotteryType>();
             foreach (Lottery_Type_Model m in lst_all_lottery)
             {
@@ -547,7 +546,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
             deposit_setting = deposit_setting + "?id=" + user_number + "&token=" + token;
             ViewData["depositUrl"] = deposit_setting; //充值链接
             
-            Lottery_Type_Model dm = mibelio.system.Lottery_type_Cache.getById(id);
+            Lottery_Type_Model dm = paul.system.Lottery_type_Cache.getById(id);
             if (dm == null)
             {
                 return View("LotteryNotFound");

@@ -9,8 +9,8 @@ using SSCMobile.Models;
 
 
 using Utity;
-using mibelio;
-using mibelio.services;
+using paul;
+using paul.services;
 
 using TalviDor;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Web;
 using System.Web.Mvc;
 using System.Data;
-using mibelio.json;
+using paul.json;
 using ClsDatabase;
 using BraveNo.Entity;
 using TalviDor;
@@ -116,7 +116,7 @@ namespace SSCMobile.Controllers
                 return View("profit");
             }
 
-            mibelio.services.serverUser us = new mibelio.services.serverUser(token);
+            paul.services.serverUser us = new paul.services.serverUser(token);
 
             string loginUserId = us.GetUser().user_id;
 
@@ -173,7 +173,7 @@ namespace SSCMobile.Controllers
                 var err = new { page = 1, total = 0, rows = new List<Money_order_model>(), records = 0 };
                 return Json(err, JsonRequestBehavior.AllowGet);
             }
-            mibelio.user.userClass us = new mibelio.user.userClass(token, true);
+            paul.user.userClass us = new paul.user.userClass(token, true);
             if (string.IsNullOrEmpty(us.user_id))
             {
                 var err = new { page = 1, total = 0, rows = new List<Money_order_model>(), records = 0 };
@@ -236,7 +236,7 @@ namespace SSCMobile.Controllers
                 var err = new { page = 1, total = 1, rows = new List<MAgentReport>(), records = 1 };
                 return Json(err, JsonRequestBehavior.AllowGet);
             }
-            mibelio.user.userClass us = new mibelio.user.userClass(token, true);
+            paul.user.userClass us = new paul.user.userClass(token, true);
             if (string.IsNullOrEmpty(us.user_id))
             {
                 return null;
@@ -274,7 +274,7 @@ namespace SSCMobile.Controllers
             string _user_id = "";
             if (string.IsNullOrWhiteSpace(user_id))
             {
-                mibelio.user.userClass us = new mibelio.user.userClass(token, true);
+                paul.user.userClass us = new paul.user.userClass(token, true);
                 if (!us.isExist)
                 {
                     var noravlid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
@@ -284,8 +284,8 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                mibelio.services.serverUser parentUser = new mibelio.services.serverUser(user_id, false);
-                mibelio.user.userClass currentUser = new mibelio.user.userClass(token, true);
+                paul.services.serverUser parentUser = new paul.services.serverUser(user_id, false);
+                paul.user.userClass currentUser = new paul.user.userClass(token, true);
                 if (currentUser.user_id != user_id && currentUser.user_id != parentUser.GetUser().user_up)
                 {
                     var noravlid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
@@ -321,7 +321,7 @@ namespace SSCMobile.Controllers
             string _user_id = "";
             if (string.IsNullOrWhiteSpace(user_id))
             {
-                mibelio.user.userClass us = new mibelio.user.userClass(token, true);
+                paul.user.userClass us = new paul.user.userClass(token, true);
                 if (!us.isExist)
                 {
                     rp.footer = new List<Utity.Models.ReportView>();
@@ -333,8 +333,8 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                mibelio.services.serverUser parentUser = new mibelio.services.serverUser(user_id, false);
-                mibelio.user.userClass currentUser = new mibelio.user.userClass(token, true);
+                paul.services.serverUser parentUser = new paul.services.serverUser(user_id, false);
+                paul.user.userClass currentUser = new paul.user.userClass(token, true);
                 if (currentUser.user_id != user_id && currentUser.user_id != parentUser.GetUser().user_up)
                 {
                     rp.footer = new List<Utity.Models.ReportView>();
@@ -368,7 +368,7 @@ namespace SSCMobile.Controllers
         public ActionResult AgentReport()
         {
             string token = CSession.GetToken(this);
-            mibelio.user.userClass us = new mibelio.user.userClass(token, true);
+            paul.user.userClass us = new paul.user.userClass(token, true);
             if (string.IsNullOrEmpty(us.user_id))
             {
                 return null;
@@ -425,7 +425,7 @@ namespace SSCMobile.Controllers
                 {
                     string user_type = dv.Table.Rows[0]["user_up"].ToString();
 
-                    mibelio.user.userClass u = new mibelio.user.userClass(token, true);
+                    paul.user.userClass u = new paul.user.userClass(token, true);
 
                     if (!u.user_id.Equals(user_type))
                     {
@@ -452,7 +452,7 @@ namespace SSCMobile.Controllers
             foot.Add(((UserProfitLossSummary)ViewData["myUserProfitLossSummary_total"]));
             model.footer = foot;
 
-            String json = mibelio.json.JsonHelper.JsonSerializer<TDReportPage>(model);
+            String json = paul.json.JsonHelper.JsonSerializer<TDReportPage>(model);
 
             Response.Write(json);
 
@@ -480,7 +480,7 @@ namespace SSCMobile.Controllers
                 });
             }
 
-            mibelio.services.serverUser m = new mibelio.services.serverUser(token);
+            paul.services.serverUser m = new paul.services.serverUser(token);
             string user_id = m.GetUser().user_id;
             if (string.IsNullOrEmpty(user_id))
             {
@@ -598,12 +598,12 @@ namespace SSCMobile.Controllers
 
         public class PTUserReportPage
         {
-            public List<mibelio.PTApi.PTUserReportData> rows
+            public List<paul.PTApi.PTUserReportData> rows
             {
                 get;
                 set;
             }
-            public List<mibelio.PTApi.PTUserReportData> footer
+            public List<paul.PTApi.PTUserReportData> footer
             {
                 get;
                 set;
@@ -710,15 +710,15 @@ namespace SSCMobile.Controllers
 
                 if (!string.IsNullOrEmpty(searchPTId))
                 {
-                    mibelio.PTApi.PTUserReoprtEntry uReport = new mibelio.PTApi.PTClient().getPTUserReport(SENDPTAPISIGN, "specify",
+                    paul.PTApi.PTUserReoprtEntry uReport = new paul.PTApi.PTClient().getPTUserReport(SENDPTAPISIGN, "specify",
                         startTime.ToString("yyyy-MM-dd"), endTime.ToString("yyyy-MM-dd"),
                         searchPTId, page + "", pageSize + "");
 
-                    List<mibelio.PTApi.PTUserReportData> userReportList = uReport.result;
+                    List<paul.PTApi.PTUserReportData> userReportList = uReport.result;
 
                     if (userReportList != null && userReportList.Count > 0)
                     {
-                        mibelio.PTApi.Pagination pageinfo = uReport.pagination;
+                        paul.PTApi.Pagination pageinfo = uReport.pagination;
 
                         PTUserReportPage model = new PTUserReportPage();
                         model.rows = userReportList;
@@ -726,24 +726,24 @@ namespace SSCMobile.Controllers
                         double BETS = 0d;
                         double WINS = 0d;
                         double NETLOSS = 0d;
-                        foreach (mibelio.PTApi.PTUserReportData data in userReportList)
+                        foreach (paul.PTApi.PTUserReportData data in userReportList)
                         {
                             BETS += Double.Parse(data.BETS);
                             WINS += Double.Parse(data.WINS);
                             NETLOSS += Double.Parse(data.NETLOSS);
                         }
-                        mibelio.PTApi.PTUserReportData footData = new mibelio.PTApi.PTUserReportData();
+                        paul.PTApi.PTUserReportData footData = new paul.PTApi.PTUserReportData();
                         footData.BETS = BETS + "";
                         footData.WINS = WINS + "";
                         footData.NETLOSS = NETLOSS + "";
                         footData.STATSDATE = "合计";
-                        List<mibelio.PTApi.PTUserReportData> foo = new List<mibelio.PTApi.PTUserReportData>();
+                        List<paul.PTApi.PTUserReportData> foo = new List<paul.PTApi.PTUserReportData>();
                         foo.Add(footData);
 
                         model.footer = foo;
                         model.total = (int)pageinfo.totalCount;
 
-                        String json = mibelio.json.JsonHelper.JsonSerializer<PTUserReportPage>(model);
+                        String json = paul.json.JsonHelper.JsonSerializer<PTUserReportPage>(model);
 
                         Response.Write(json);
                         return;
@@ -798,15 +798,15 @@ namespace SSCMobile.Controllers
 
             string memberType = "";
 
-            mibelio.user.userClass u = null;
+            paul.user.userClass u = null;
             
             if (string.IsNullOrEmpty(userId))  // 用户id为空，查询自己下级
             {
-                u = new mibelio.user.userClass(token, true);
+                u = new paul.user.userClass(token, true);
             }
             else
             {
-                mibelio.user.userClass current = new mibelio.user.userClass(token, true);
+                paul.user.userClass current = new paul.user.userClass(token, true);
                 if (string.IsNullOrEmpty(current.user_id))
                 {
                     return;
@@ -816,7 +816,7 @@ namespace SSCMobile.Controllers
                     Response.Write("<script>alert('找不到用户.');</script>");
                     return;
                 }
-                u = new mibelio.user.userClass(userId);
+                u = new paul.user.userClass(userId);
             }
 
             if (!u.isExist)
@@ -828,7 +828,7 @@ namespace SSCMobile.Controllers
             userId = u.user_id;
             memberType = u.user_type + "";
 
-            string jsonStr = new mibelio.ag.agSoapClient().loadProxyReport(mibelio.AGApi.AGClient.AG_REQUEST_KEY, agCode, userId,
+            string jsonStr = new paul.ag.agSoapClient().loadProxyReport(paul.AGApi.AGClient.AG_REQUEST_KEY, agCode, userId,
                 memberType, startTime, endTime, isShowDetail, page, rows);
 
             Response.Write(jsonStr);
@@ -849,7 +849,7 @@ namespace SSCMobile.Controllers
 
             string transferType = Request["transferType"];
 
-            string userId = new mibelio.user.userClass(token, true).user_id;
+            string userId = new paul.user.userClass(token, true).user_id;
 
             if (string.IsNullOrEmpty(userId))
             {
@@ -882,7 +882,7 @@ namespace SSCMobile.Controllers
                 endTime = endTime + " 23:59:59";
             }
 
-            string rs = new mibelio.ag.agSoapClient().loadAGFundsRecords(mibelio.AGApi.AGClient.AG_REQUEST_KEY, userId, "", agCode, 
+            string rs = new paul.ag.agSoapClient().loadAGFundsRecords(paul.AGApi.AGClient.AG_REQUEST_KEY, userId, "", agCode, 
                 transferType, startTime, endTime, page, rows);
 
             Response.Write(rs);

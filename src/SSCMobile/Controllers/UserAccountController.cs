@@ -1,5 +1,5 @@
 using ClsDatabase;
-using mibelio;
+using paul;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,13 +7,13 @@ using System.Web;
 using System.Web.Mvc;
 using System.Data;
 using SSCMobile.Models;
-using mibelio.BBINAPI;
-using mibelio.json;
+using paul.BBINAPI;
+using paul.json;
 using Utity.Common;
-using mibelio.services;
-using mibelio.SLApi;
-using mibelio.user;
-using mibelio.validator;
+using paul.services;
+using paul.SLApi;
+using paul.user;
+using paul.validator;
 namespace SSCMobile.Controllers
 {
     public class UserAccountController : CaiController
@@ -265,14 +265,14 @@ namespace SSCMobile.Controllers
                     {
                         bbin_user_id = bbin_user_id.Substring(0, 20);
                     }
-                    string stmpPWD = mibelio.validator.md5.getMd5(Guid.NewGuid().ToString()).Substring(0, 12);
+                    string stmpPWD = paul.validator.md5.getMd5(Guid.NewGuid().ToString()).Substring(0, 12);
                     if (!string.IsNullOrEmpty(is_xuxian) && is_xuxian != "是")
                     {
                         string RootProxy = sysconfig.GetInfo("uppername");
-                        string bbin_proxy = new mibelio.user.userClass(user_id).getUserInfo("user_up");
+                        string bbin_proxy = new paul.user.userClass(user_id).getUserInfo("user_up");
                         if (string.IsNullOrEmpty(bbin_proxy))
                         {
-                            string _bbin_proxy = new mibelio.user.userClass(bbin_proxy).getUserInfo("bbin_uppername");
+                            string _bbin_proxy = new paul.user.userClass(bbin_proxy).getUserInfo("bbin_uppername");
                             if (string.IsNullOrEmpty(_bbin_proxy))
                             {
                                 ViewData["message"] = "NG代理号设置错误！请稍后重试或联系客服专员!";
@@ -290,9 +290,9 @@ namespace SSCMobile.Controllers
                         {
                             string AGCode = ssc.system.CSettting.getSetting("AG_CODE");
 
-                            mibelio.ag.agSoapClient ag = new mibelio.ag.agSoapClient();
+                            paul.ag.agSoapClient ag = new paul.ag.agSoapClient();
 
-                            ag.initProxyUser(mibelio.AGApi.AGClient.AG_REQUEST_KEY, AGCode, user_id, user_type, user_up, bbin_user_id, "");
+                            ag.initProxyUser(paul.AGApi.AGClient.AG_REQUEST_KEY, AGCode, user_id, user_type, user_up, bbin_user_id, "");
                         }
                     }
                     catch (Exception ex)
@@ -1250,7 +1250,7 @@ namespace SSCMobile.Controllers
             {
                 string url = ClsAppSetting.SHORT_URL_SERVER + "api.php?do=create";
                 string postStr = "token=YOUR_SHORT_URL_TOKEN&short_url=" + longUrl;
-                Newtonsoft.Json.Linq.JObject jo = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(mibelio.Util.HttpUtil.Post(url, postStr));
+                Newtonsoft.Json.Linq.JObject jo = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(paul.Util.HttpUtil.Post(url, postStr));
                 if (jo.Value<bool>("status"))
                 {
                     string surl = jo.Value<string>("message");
@@ -1315,7 +1315,7 @@ namespace SSCMobile.Controllers
         {
             if (string.IsNullOrEmpty(CSession.GetToken(this))) return null;
 
-            var ltm = mibelio.system.Lottery_type_Cache.getAll();
+            var ltm = paul.system.Lottery_type_Cache.getAll();
             List<TalviDor.Models.LotteryType> ltList = new List<TalviDor.Models.LotteryType>();
             foreach (var lt in ltm)
             {

@@ -5,10 +5,8 @@ using System.Web.UI;
 using System.Web.Mvc;
 using System.Web.Script.Serialization;
 
-using TalviDor.Common;
-using TalviDor.Utility;
-using mibelio;
-using mibelio.user;
+using paul;
+using paul.user;
 
 namespace SSCMobile.Controllers
 {
@@ -118,9 +116,9 @@ namespace SSCMobile.Controllers
 
                 return Content(performString, "application/x-javascript", System.Text.Encoding.UTF8);
             }
-            mibelio.services.serverLottery s = new mibelio.services.serverLottery();
+            paul.services.serverLottery s = new paul.services.serverLottery();
             bool flag = false;
-            ((mibelio.services.servermain)s).Login(token, out flag);
+            ((paul.services.servermain)s).Login(token, out flag);
             if (!flag)
             {
                 performString = string.Format(performString, new object[] { "", "", "", "", "" });
@@ -129,7 +127,7 @@ namespace SSCMobile.Controllers
             }
 
             // Past this point the token has logged in successfully.
-            userClass user = ((mibelio.services.servermain)s).GetUser();
+            userClass user = ((paul.services.servermain)s).GetUser();
 
             string user_id = user.user_id;
             string encrypt_user_id = ssc.system.SafeClass.Encrypt(user.user_id, ssc.system.SafeClass.default_key);

@@ -1,7 +1,6 @@
 using log4net;
-using mibelio;
+using paul;
 using ssc.system;
-using ssc.user;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -153,7 +152,7 @@ namespace SSCMobile.Controllers
                 noticeEntity.date = row["date_time"].ToString();
                 toserial.Add(noticeEntity);
             }
-            this.Response.Write(mibelio.json.JsonHelper.JsonSerializer<List<NoticeEntity>>(toserial));
+            this.Response.Write(paul.json.JsonHelper.JsonSerializer<List<NoticeEntity>>(toserial));
         }
 
         public ActionResult AboutJoinUs()

@@ -2,12 +2,12 @@ using ClsDatabase;
 using TalviDor;
 using TalviDor.ViewModels;
 using CymeVex.Views.Home;
-using mibelio;
-using mibelio.json;
-using mibelio.services;
-using mibelio.user;
-using mibelio.Util;
-using mibelio.validator;
+using paul;
+using paul.json;
+using paul.services;
+using paul.user;
+using paul.Util;
+using paul.validator;
 using SSCMobile.Models;
 using ssc.system;
 using System;
@@ -373,7 +373,7 @@ namespace SSCMobile.Controllers
             SubmitRegiestResult result = new SubmitRegiestResult();
             try
             {
-                mibelio.services.serverUser_sub server = new mibelio.services.serverUser_sub(uid);
+                paul.services.serverUser_sub server = new paul.services.serverUser_sub(uid);
                 if (!server.isExist)
                 {
                     return Content("\"intrfail\"");

@@ -42,9 +42,9 @@ namespace SSCMobile.Controllers
                     return null;
                 }
                 mlotteryid = Request["lotteryId"];
-                if (TalviDor.MobileCommonFuc.CMobileUtil.IsNumber(mlotteryid))
+                if (CMobileUtil.IsNumber(mlotteryid))
                 {
-                    lotteryid = TalviDor.MobileCommonFuc.CMobileUtil.GetLotteryId(mlotteryid);
+                    lotteryid = CMobileUtil.GetLotteryId(mlotteryid);
                 }
                 else
                 {
@@ -53,7 +53,7 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                lotteryid = TalviDor.MobileCommonFuc.CMobileUtil.GetLotteryId(id);
+                lotteryid = CMobileUtil.GetLotteryId(id);
             }
             int mlottery_type = ssc.system.settingClass.toLotteryClass(lotteryid);
 
@@ -137,7 +137,7 @@ namespace SSCMobile.Controllers
                         }
                     }
 
-                    int bet_id = TalviDor.MobileCommonFuc.CMobileUtil.GetHomeRuleId(mlottery_type, item.ruleId);
+                    int bet_id = CMobileUtil.GetHomeRuleId(mlottery_type, item.ruleId);
                     double unitprice = double.Parse(item.unitPrice);
                     double betCount = double.Parse(item.totalBetting);
                     if (!IsPositiveAmount(unitprice) || !IsPositiveAmount(betCount))
@@ -158,14 +158,14 @@ namespace SSCMobile.Controllers
                                 if (bet_id == 133 || bet_id == 134)
                                 {
                                     sb_bet_record
-                                            .Append(TalviDor.MobileCommonFuc.CMobileUtil
+                                            .Append(CMobileUtil
                                             .bet_record_format3(item1))
                                             .Append("-");
 
                                     continue;
                                 }
                             }
-                            sb_bet_record.Append(TalviDor.MobileCommonFuc.CMobileUtil
+                            sb_bet_record.Append(CMobileUtil
                                     .bet_record_format2(item1)).Append("-");
                         }
                         str_bets = sb_bet_record.ToString().Trim("-".ToCharArray());
@@ -178,7 +178,7 @@ namespace SSCMobile.Controllers
                             if (bet_id == 79)
                             {
                                 sb_bet_record.Append(",,,,")
-                                        .Append(TalviDor.MobileCommonFuc.CMobileUtil
+                                        .Append(CMobileUtil
                                         .bet_record_format(mlottery_type, item1)).Append("-");
                             }
                             else if (bet_id == 80 || bet_id == 81)
@@ -187,7 +187,7 @@ namespace SSCMobile.Controllers
                             }
                             else
                             {
-                                sb_bet_record.Append(TalviDor.MobileCommonFuc.CMobileUtil
+                                sb_bet_record.Append(CMobileUtil
                                         .bet_record_format(mlottery_type, item1)).Append("-");
                             }
                         }
@@ -289,12 +289,12 @@ namespace SSCMobile.Controllers
                             string stopIssue = traceList[traceList.Count - 1].issueNumber;
                             Guid gu = Guid.NewGuid();
                             string taskId = gu.ToString();
-                            foreach (traceItem item in traceList)
+                            foreach (traceItem trace in traceList)
                             {
                                 //投多少倍的钱
                                 string str_doc = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryid, bet_id, new_bonus, 0,
-                                        unitprice * item.times, amount * item.times, str_bets);
-                                string betinfo = serv.saveBet(item.issueNumber, str_doc, "1",
+                                        unitprice * trace.times, amount * trace.times, str_bets);
+                                string betinfo = serv.saveBet(trace.issueNumber, str_doc, "1",
                                         taskId);
                                 xmldoc.LoadXml(betinfo);
                                 // 投注时有错误消息返回
@@ -379,7 +379,7 @@ namespace SSCMobile.Controllers
             );
             ViewData["lottery_class_id"] = mlottery_type;
             ViewData["lotteryid"] = id;
-            ViewData["LotteryName"] = TalviDor.MobileCommonFuc.CMobileUtil.GetLotteryName(lotteryid);
+            ViewData["LotteryName"] = CMobileUtil.GetLotteryName(lotteryid);
 
             //是否接收投注提醒
             ViewBag.isBetAlert = string.IsNullOrWhiteSpace(user.is_bet_alert) ? "0" : user.is_bet_alert;

@@ -11,17 +11,13 @@ using TalviDor.Models.ViewModel;
 using log4net;
 using Utity.Common;
 using ClsDatabase;
-using Utity.Common.CaptchaImage;
 using Newtonsoft.Json;
 using TalviDor;
-using paul.LotteryJS;
 using paul.services;
 using TalviDor.Attribute;
 using Utity.Models;
 using System.Collections.Concurrent;
-using super_soccer_card_util.BS;
 using SSC.Redis;
-using TalviDor.Models.json;
 
 namespace SSCMobile.Controllers
 {

@@ -1,6 +1,6 @@
 using ClsDatabase;
-using mibelio.services;
-using mibelio.user;
+using paul.services;
+using paul.user;
 using PagedList;
 using System;
 using System.Collections.Generic;

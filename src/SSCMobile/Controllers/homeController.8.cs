@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.Mvc;
 using System.Xml;
 using TalviDor.Attribute;
-using TalviDor.Models.ViewModel.VM_Recomment;
+using static TalviDor.Models.ViewModel.VM_Recomment;
 using paul;
 using paul.json;
 using paul.services;
@@ -16,7 +16,6 @@ using BraveNo.Entity;
 using ssc.system;
 using System.Data;
 using ClsDatabase;
-using BraveNo.Enumeration;
 using SSCMobile.Models;
 
 namespace SSCMobile.Controllers

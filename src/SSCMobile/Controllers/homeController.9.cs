@@ -7,7 +7,6 @@ using paul.SLApi;
 using paul.user;
 using paul.validator;
 using PagedList;
-using SSC.Entity;
 using SSC.Redis;
 using ssc.system;
 using SSCMobile.Models;

@@ -4,16 +4,16 @@ using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using SSCMobile.Models;
-using mibelio.user;
-using mibelio.services;
+using paul.user;
+using paul.services;
 using System.Data;
 using ssc.system;
 using Utity.Common;
 using ClsDatabase;
 using System.Configuration;
 using BraveNo.Entity;
-using mibelio.SLApi;
-using mibelio.Util;
+using paul.SLApi;
+using paul.Util;
 
 namespace SSCMobile.Controllers
 {

@@ -9,7 +9,7 @@ namespace SSCMobile.Controllers
     /// Loads and saves a player's profile and settings for the user resolved by one of the
     /// constructors. isExist mirrors whether that user was found.
     /// </summary>
-    public class serverUser : mibelio.services.dbserverUser
+    public class serverUser : paul.services.dbserverUser
     {
         /// <summary>
         /// The parameterless constructor leaves user unset, so the data methods need one of the
@@ -18,7 +18,7 @@ namespace SSCMobile.Controllers
         public serverUser() { }
         public serverUser(string token)
         {
-            user = new mibelio.user.userClass(token, true);
+            user = new paul.user.userClass(token, true);
             isExist = user.isExist;
         }
 
@@ -27,13 +27,13 @@ namespace SSCMobile.Controllers
         /// </summary>
         public serverUser(string userId, bool isToken = false)
         {
-            user = new mibelio.user.userClass(userId);
+            user = new paul.user.userClass(userId);
             isExist = user.isExist;
         }
 
         public serverUser(int user_number)
         {
-            user = new mibelio.user.userClass(user_number, true);
+            user = new paul.user.userClass(user_number, true);
             isExist = user.isExist;
         }
 
@@ -177,10 +177,10 @@ namespace SSCMobile.Controllers
                 // value.
                 switch (this.user.user_type)
                 {
-                    case mibelio.user.userClass.UserType.Admin: user.UserType = "管理员"; break;
-                    case mibelio.user.userClass.UserType.ZongDaiLi: user.UserType = "总代理"; break;
-                    case mibelio.user.userClass.UserType.DaiLi: user.UserType = "代理商"; break;
-                    case mibelio.user.userClass.UserType.NormalMember:
+                    case paul.user.userClass.UserType.Admin: user.UserType = "管理员"; break;
+                    case paul.user.userClass.UserType.ZongDaiLi: user.UserType = "总代理"; break;
+                    case paul.user.userClass.UserType.DaiLi: user.UserType = "代理商"; break;
+                    case paul.user.userClass.UserType.NormalMember:
                         user.UserType = "会员"; break;
                 };
                 // A user with no matching level row gets the text of a null level_value here. The
@@ -212,8 +212,8 @@ namespace SSCMobile.Controllers
                 if (!string.IsNullOrEmpty(accName))
                 {
                     user.BankInfo.Id = 0;
-                    user.BankInfo.AccName = mibelio.user.CStaticUtitl.FormatBank_Name(accName);
-                    user.BankInfo.AccNo = mibelio.user.CStaticUtitl.FormatBank_Name(r["bank_number"].ToString());
+                    user.BankInfo.AccName = paul.user.CStaticUtitl.FormatBank_Name(accName);
+                    user.BankInfo.AccNo = paul.user.CStaticUtitl.FormatBank_Name(r["bank_number"].ToString());
                     var typeStr = r["bank_name"].ToString();
                     
                     // Matching is exact on the stored bank name. A name missing from this list

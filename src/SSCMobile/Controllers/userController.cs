@@ -1,16 +1,15 @@
 using ClsDatabase;
-using ClsDatabase.tools;
 using TalviDor.Attribute;
 using log4net;
 using Microsoft.CSharp.RuntimeBinder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using mibelio;
-using mibelio.json;
-using mibelio.services;
-using mibelio.user;
-using mibelio.Util;
-using mibelio.validator;
+using paul;
+using paul.json;
+using paul.services;
+using paul.user;
+using paul.Util;
+using paul.validator;
 using SSCMobile.Models;
 using System;
 using System.Collections.Generic;
@@ -210,7 +209,7 @@ namespace SSCMobile.Controllers
             {
                 if (data.flag == "update")
                 {
-                    mibelio.user.userClass user = server.GetUser();
+                    paul.user.userClass user = server.GetUser();
                     CDBUser userInfo = new ClsDatabase.CDBUser();
                     string realUserName = data.user_name;
                     userInfo.UpdateUser_name(user.user_id, realUserName);
@@ -235,7 +234,7 @@ namespace SSCMobile.Controllers
             serverUser server = new serverUser(CSession.GetToken(this));
 
             ViewBag.ActionName = "团队推广设定";
-            mibelio.user.userClass e = server.GetUser();
+            paul.user.userClass e = server.GetUser();
             ViewBag.UserType = e.user_type;
             if (e.user_type == 3)
             {
@@ -421,7 +420,7 @@ namespace SSCMobile.Controllers
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(xmlString);
             string message = "";
-            JSONObject jsonObj = new mibelio.json.JSONObject();
+            JSONObject jsonObj = new paul.json.JSONObject();
             if (doc.GetElementsByTagName("result").Item(0).InnerText == "no")
             {
                 if (doc.GetElementsByTagName("message").Item(0).InnerText != "")
@@ -674,7 +673,7 @@ namespace SSCMobile.Controllers
             {
                 endDate += " 23:59:59";
             }
-            mibelio.user.userClass user = new mibelio.user.userClass(token, true);
+            paul.user.userClass user = new paul.user.userClass(token, true);
 
             decimal myMoney = CUtil.string2decimal(user.getUserInfo("user_money").ToString());
 
@@ -742,7 +741,7 @@ namespace SSCMobile.Controllers
             {
                 endDate += " 23:59:59";
             }
-            mibelio.user.userClass user = new mibelio.user.userClass(token, true);
+            paul.user.userClass user = new paul.user.userClass(token, true);
 
             decimal myMoney = CUtil.string2decimal(user.getUserInfo("user_money").ToString());
 
@@ -790,7 +789,7 @@ namespace SSCMobile.Controllers
         {
             List<Message_Model> list = new List<Message_Model>();
             string paultoken = CSession.GetToken(this);
-            mibelio.services.serverUser_sub s = new mibelio.services.serverUser_sub();
+            paul.services.serverUser_sub s = new paul.services.serverUser_sub();
             bool sessionOk = false;
             s.Login(paultoken, out sessionOk);
             if (!sessionOk)
@@ -798,7 +797,7 @@ namespace SSCMobile.Controllers
                 return Json(new { page = 1, page_cnt = 0, data = list, rowCount = 0 }, JsonRequestBehavior.AllowGet);
             }
 
-            mibelio.user.userClass user = s.GetUser();
+            paul.user.userClass user = s.GetUser();
             CDBMessage message = new CDBMessage();
             DataTable dt = message.getUserMessages(user.user_id, pageSize, page);
             if (dt != null && dt.Rows.Count > 0)
@@ -846,7 +845,7 @@ namespace SSCMobile.Controllers
             pager.PageIndex = pageIndex;
             pager.PageSize = pageSize;
 
-            mibelio.services.serverLottery server = new mibelio.services.serverLottery();
+            paul.services.serverLottery server = new paul.services.serverLottery();
 
             bool sessionOk = false;
             server.Login(token, out sessionOk);
@@ -919,7 +918,7 @@ namespace SSCMobile.Controllers
             pager.PageIndex = PageIndex;
             pager.PageSize = PageSize;
 
-            mibelio.services.serverLottery server = new mibelio.services.serverLottery();
+            paul.services.serverLottery server = new paul.services.serverLottery();
 
             bool sessionOk = false;
             server.Login(token, out sessionOk);

@@ -6,7 +6,6 @@ using System.Data;
 using System.Timers;
 using System.Web.Caching;
 using Utity.Common;
-using Utity.Helpper;
 using Utity.Models;
 using paul.SLApi;
 using SSCMobile.Controllers;

@@ -6,7 +6,6 @@ using System.Web;
 using System.Web.Caching;
 using System.Web.Mvc;
 using Utity.Common;
-using Utity.Helpper;
 using Utity.Models;
 namespace TalviDor.Controllers
 {

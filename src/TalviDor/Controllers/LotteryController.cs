@@ -4,7 +4,6 @@ using ClsDatabase;
 using paul.SLApi;
 using SSCMobile;
 using Utity.Common;
-using Utity.Helpper;
 using Utity.Models;
 
 namespace TalviDor.Controllers

@@ -19,7 +19,6 @@ using Utity.Models;
 using paul.SLApi;
 using System.Reflection.Emit;
 using System.Linq.Expressions;
-using Utity.Helpper;
 using SSCMobile.Models;
 namespace TalviDor.Controllers
 {
@@ -60,7 +59,7 @@ namespace TalviDor.Controllers
         /// <param name="num">数值</param>
         ///  <param name="TotalNum">基数  奇数的最大数比如分分彩是4  偶数的最大数是比如3</param>
         ///  <param name="Index">索引</param>
-        public BaseInfo GetNumstatus(int num, int TotalNum,string Index)
+        public BaseInfo GetNumstatus(int num, int TotalNum,string Index = null)
         {
             BaseInfo result = new BaseInfo();
             #region 大小属性

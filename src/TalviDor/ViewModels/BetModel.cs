@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SSC.Entity;
 using BraveNo.Entity;
 
 namespace TalviDor.ViewModels

@@ -1,6 +1,5 @@
 using System.Web;
 using PagedList;
-using SSC.Entity;
 using SSCMobile.Controllers;
 namespace TalviDor.Models.ViewModel
 {
