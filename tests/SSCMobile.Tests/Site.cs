@@ -1,0 +1,34 @@
+using System;
+using System.Net;
+using System.Net.Http;
+
+namespace SSCMobile.Tests
+{
+    /// <summary>
+    /// A browser of the site that ./start serves: its own cookies, redirects not followed.
+    /// </summary>
+    public class Site
+    {
+        public static readonly Uri Root = new Uri(Environment.GetEnvironmentVariable("SITE_URL") ?? "http://127.0.0.1:8080/");
+        public readonly CookieContainer Cookies = new CookieContainer();
+        private readonly HttpClient http;
+
+        public Site()
+        {
+            http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false }) { BaseAddress = Root, Timeout = TimeSpan.FromMinutes(3) };
+        }
+
+        public HttpResponseMessage Get(string path)
+        {
+            return http.GetAsync(path).Result;
+        }
+
+        public string GetText(string path)
+        {
+            HttpResponseMessage r = Get(path);
+            string body = r.Content.ReadAsStringAsync().Result;
+            if (!r.IsSuccessStatusCode) throw new Exception(path + ": " + (int)r.StatusCode + "\n" + body);
+            return body;
+        }
+    }
+}
