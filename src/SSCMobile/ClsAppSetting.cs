@@ -410,6 +410,37 @@ namespace SSCMobile
             }
         }
 
+        /// <summary>
+        /// AG电子游戏平台ID
+        /// </summary>
+        public static string AGPID
+        {
+            get
+            {
+                return new CDBSystem_config().GetInfo("AGPID");
+            }
+        }
+        /// <summary>
+        /// AG电子游戏登录账号
+        /// </summary>
+        public static string USER
+        {
+            get
+            {
+                return new CDBSystem_config().GetInfo("USER");
+            }
+        }
+        /// <summary>
+        /// AG电子游戏登录密钥
+        /// </summary>
+        public static string AGSETTING
+        {
+            get
+            {
+                return new CDBSystem_config().GetInfo("AGSETTING");
+            }
+        }
+
         public static string SHORT_URL_SERVER
         {
             get

@@ -11,6 +11,7 @@ namespace SSCMobile
     {
         public static void RegisterGlobalFilters(GlobalFilterCollection filters)
         {
+            filters.Add(new TalviDor.Attribute.CustomExceptionAttribute());
         }
 
         public static void RegisterRoutes(RouteCollection routes)

@@ -1,0 +1,25 @@
+using System;
+
+namespace Utity.Common
+{
+    public static class Function
+    {
+        /// <summary>
+        /// 用户类型名称：1 总代理，2 代理，3 会员
+        /// </summary>
+        public static string GetUserTypeString(string userType)
+        {
+            switch (userType)
+            {
+                case "1":
+                    return "总代理";
+                case "2":
+                    return "代理";
+                case "3":
+                    return "会员";
+                default:
+                    return "";
+            }
+        }
+    }
+}
