@@ -1,3 +1,4 @@
+using Microsoft.AspNet.SignalR;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -17,6 +18,7 @@ namespace SSCMobile
         public static void RegisterRoutes(RouteCollection routes)
         {
             routes.IgnoreRoute("{resource}.axd/{*pathInfo}");
+            routes.MapHubs();
             routes.MapRoute(
                 "Default",
                 "{controller}/{action}/{id}",
