@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Net;
 using System.Net.Http;
 
@@ -21,6 +22,19 @@ namespace SSCMobile.Tests
         public HttpResponseMessage Get(string path)
         {
             return http.GetAsync(path).Result;
+        }
+
+        public HttpResponseMessage Post(string path, Dictionary<string, string> form)
+        {
+            return http.PostAsync(path, new FormUrlEncodedContent(form)).Result;
+        }
+
+        public string PostText(string path, Dictionary<string, string> form)
+        {
+            HttpResponseMessage r = Post(path, form);
+            string body = r.Content.ReadAsStringAsync().Result;
+            if (!r.IsSuccessStatusCode) throw new Exception(path + ": " + (int)r.StatusCode + "\n" + body);
+            return body;
         }
 
         public string GetText(string path)
