@@ -12,7 +12,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_DEPO
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'STATIC_FILES_URL', N'http://127.0.0.1:8080/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SignalrServerUrl', N'http://127.0.0.1:8080/signalr')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHORT_URL_SERVER', N'http://127.0.0.1:8090/')
-INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'DNS_SUGUEST_URL', N'http://127.0.0.1:8080/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'DNS_SUGUEST_URL', N'http://127.0.0.1:8080/Default')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'tuiguang_url', N'http://127.0.0.1:8080/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'ANDROID_MOBILE_DOWNLOAD_URL', N'http://127.0.0.1:8080/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'ANDROID_MOBILE_H5_DOWNLOAD_URL', N'http://127.0.0.1:8080/')
@@ -29,7 +29,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_AG', N
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_LIVING', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_MG', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_PT', N'true')
-INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_NAVICATE_PAGE', N'false')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_NAVICATE_PAGE', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_RUKUANFORM', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_TOPIC_RANK', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SUPPORTALIPAY', N'true')
@@ -43,4 +43,15 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_CUST
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_CUSTOMERTEL', N'400-000-0000')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_ZHAOSHANGQQ', N'10001')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_ZHAOSHANGTEL', N'400-000-0001')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'contactUs', N'http://127.0.0.1:8080/Default/About?code=contactUs')
+GO
+
+-- landing and static pages
+INSERT INTO [system_about] ([code], [title], [content]) VALUES (N'aboutUs', N'关于我们', N'本站提供各类彩票的购彩服务。')
+INSERT INTO [system_about] ([code], [title], [content]) VALUES (N'contactUs', N'联系我们', N'客服邮箱：service@example.com')
+INSERT INTO [lucky_activity] ([title_image_url], [content_image_url], [forward_url]) VALUES (N'/images/activity1_title.jpg', N'/images/activity1.jpg', N'/Default/Register')
+INSERT INTO [pt_menu] ([pt_menu_code], [pt_menu_name]) VALUES (N'slots', N'老虎机')
+INSERT INTO [pt_menu] ([pt_menu_code], [pt_menu_name]) VALUES (N'table', N'桌面游戏')
+INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'ashfta', N'/images/pt/ashfta.jpg', N'Fairest of Them All', N'zh', N'slots', N'ashfta', N'白雪公主', N'1', N'1', N'是', 1, 0)
+INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'bj', N'/images/pt/bj.jpg', N'Blackjack', N'zh', N'table', N'bj', N'二十一点', N'0', N'0', N'是', 2, 0)
 GO

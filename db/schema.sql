@@ -273,3 +273,44 @@ CREATE TABLE [dbo].[system_config] (
     [config_value] NVARCHAR(MAX) NULL
 )
 GO
+
+-- landing and static pages
+CREATE TABLE [dbo].[system_about] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [code] NVARCHAR(50) NOT NULL,
+    [title] NVARCHAR(200) NULL,
+    [content] NVARCHAR(MAX) NULL
+)
+GO
+
+CREATE TABLE [dbo].[lucky_activity] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [title_image_url] NVARCHAR(300) NULL,
+    [content_image_url] NVARCHAR(300) NULL,
+    [forward_url] NVARCHAR(300) NULL
+)
+GO
+
+CREATE TABLE [dbo].[pt_menu] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [pt_menu_code] NVARCHAR(50) NOT NULL,
+    [pt_menu_name] NVARCHAR(100) NULL
+)
+GO
+
+CREATE TABLE [dbo].[pt_setting] (
+    [pt_id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [pt_code] NVARCHAR(50) NULL,
+    [pt_url] NVARCHAR(300) NULL,
+    [pt_name] NVARCHAR(100) NULL,
+    [pt_language] NVARCHAR(20) NULL,
+    [pt_menu_code] NVARCHAR(50) NULL,
+    [play_code] NVARCHAR(50) NULL,
+    [play_name] NVARCHAR(100) NULL,
+    [is_new] NVARCHAR(10) NULL,
+    [is_hot] NVARCHAR(10) NULL,
+    [status] NVARCHAR(10) NULL,
+    [pt_sort] INT NULL,
+    [click_count] INT NULL
+)
+GO

@@ -14,9 +14,12 @@ namespace SSCMobile.Tests
         public readonly CookieContainer Cookies = new CookieContainer();
         private readonly HttpClient http;
 
-        public Site()
+        public Site(bool mobile = false)
         {
             http = new HttpClient(new HttpClientHandler { CookieContainer = Cookies, AllowAutoRedirect = false }) { BaseAddress = Root, Timeout = TimeSpan.FromMinutes(3) };
+            http.DefaultRequestHeaders.TryAddWithoutValidation("User-Agent", mobile
+                ? "Mozilla/5.0 (Linux; Android 12) AppleWebKit/537.36 Chrome/120.0 Mobile Safari/537.36"
+                : "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0");
         }
 
         public HttpResponseMessage Get(string path)

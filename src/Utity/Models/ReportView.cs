@@ -1,0 +1,9 @@
+namespace Utity.Models
+{
+    /// <summary>
+    /// 报表的一行
+    /// </summary>
+    public class ReportView
+    {
+    }
+}
