@@ -44,3 +44,28 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_CUST
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_ZHAOSHANGQQ', N'10001')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_ZHAOSHANGTEL', N'400-000-0001')
 GO
+
+-- user/account: 用户等级（level_id 越大返点越高，0.035 起每级 0.001）
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (0, 0.035)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (1, 0.036)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (2, 0.037)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (3, 0.038)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (4, 0.039)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (5, 0.040)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (6, 0.041)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (7, 0.042)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (8, 0.043)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (9, 0.044)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (10, 0.045)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (11, 0.046)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (12, 0.047)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (13, 0.048)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (14, 0.049)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (15, 0.050)
+GO
+
+-- user/account: 注册默认的上级（邀请码 10214），总代理，密码 MD5('a123456')；VIP 客服
+INSERT INTO [user] ([user_id], [user_type], [user_up], [user_level], [user_number], [user_pwd], [user_pwd_money], [lottery_pan], [server_zone], [bank_ceng], [online], [lock], [is_xuxian], [date_time], [update_time], [onlineLastTime]) VALUES (N'topagent', 1, N'', 15, N'10214', N'dc483e80a7a0bd9ef71d8cf973673924', N'dc483e80a7a0bd9ef71d8cf973673924', N'A', N'', N'A', N'否', N'否', N'否', GETDATE(), GETDATE(), GETDATE())
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'VIP_KEFU', N'kefu01,kefu02')
+GO
+

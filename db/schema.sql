@@ -37,7 +37,13 @@ CREATE TABLE [dbo].[user] (
     [bbin_uppername] NVARCHAR(50) NULL,
     [uppername] NVARCHAR(50) NULL,
     [pt_user_id] NVARCHAR(50) NULL,
-    [pt_pwd] NVARCHAR(50) NULL
+    [pt_pwd] NVARCHAR(50) NULL,
+    [user_pwd] NVARCHAR(50) NULL,
+    [user_pwd_money] NVARCHAR(50) NULL,
+    [user_name] NVARCHAR(50) NULL,
+    [is_show_betconfirm] NVARCHAR(10) NULL,
+    [poker_user_id] NVARCHAR(50) NULL,
+    [vip_level] INT NOT NULL DEFAULT 0
 )
 GO
 
@@ -271,5 +277,19 @@ CREATE TABLE [dbo].[system_config] (
     [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [config_key] NVARCHAR(100) NOT NULL UNIQUE,
     [config_value] NVARCHAR(MAX) NULL
+)
+GO
+
+-- user/account: 收货地址登记（CDBRegister_record），每个用户一行
+CREATE TABLE [dbo].[register_record] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [user_id] NVARCHAR(50) NOT NULL,
+    [name] NVARCHAR(50) NULL,
+    [phone] NVARCHAR(50) NULL,
+    [address] NVARCHAR(500) NULL,
+    [qq] NVARCHAR(50) NULL,
+    [email] NVARCHAR(100) NULL,
+    [remark] NVARCHAR(500) NULL,
+    [date_time] DATETIME NOT NULL DEFAULT GETDATE()
 )
 GO

@@ -37,6 +37,39 @@ namespace SSCMobile.Tests
             return body;
         }
 
+        /// <summary>
+        /// 测试会员的登录密码（资金密码为 MemberFundPassword）
+        /// </summary>
+        public const string MemberPassword = "abc123";
+        public const string MemberFundPassword = "fund123";
+
+        /// <summary>
+        /// A browser logged in as a fresh member under the default top agent (registered through
+        /// Login/ajaxRegisterXB, logged in through Login/Login, so the token cookie is set);
+        /// money &gt; 0 becomes its balance.
+        /// </summary>
+        public static Site Member(out string userName, decimal money = 0)
+        {
+            userName = "m" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Site site = new Site();
+            string reg = site.PostText("Login/ajaxRegisterXB", new Dictionary<string, string> {
+                { "userId", userName }, { "password", MemberPassword }, { "password_confirm", MemberPassword },
+                { "out_password", MemberFundPassword }, { "email", userName + "@example.com" }, { "agree", "1" } });
+            if (!reg.Contains("\"Key\":\"ok\"")) throw new Exception("register " + userName + ": " + reg);
+            string login = site.PostText("Login/Login", new Dictionary<string, string> { { "username", userName }, { "password", MemberPassword } });
+            if (login != "suc") throw new Exception("login " + userName + ": " + login);
+            if (money > 0) Db.Execute("UPDATE [user] SET user_money=@m WHERE user_id=@u", "@m", money, "@u", userName);
+            return site;
+        }
+
+        /// <summary>
+        /// The value of this browser's token cookie, or null
+        /// </summary>
+        public string Token
+        {
+            get { Cookie c = Cookies.GetCookies(Root)["token"]; return c == null || c.Value == "" ? null : c.Value; }
+        }
+
         public string GetText(string path)
         {
             HttpResponseMessage r = Get(path);

@@ -391,19 +391,6 @@ namespace SSCMobile.Controllers
         public int times;
     }
 
-    public class Key_Json
-    {
-        public string Key;
-        public string Value;
-    }
-
-    public class Key_Json_EX
-    {
-        public string Code;
-        public string Key;
-        public string Value;
-    }
-
     /// <summary>
     /// Generic code/name/value carrier; LoadLucky28Rates fills only the first three properties and
     /// leaves webValue2 and webValue3 null.
@@ -474,37 +461,6 @@ namespace SSCMobile.Controllers
         /// 冻结分数
         /// </summary>
         public decimal FreezePoint;
-    }
-
-    /// <summary>
-    /// 中奖榜
-    /// </summary>
-    public class BetWinnerData_Json
-    {
-        // 用户名
-        public string UserName;
-        //订单号
-        public string OrderID;
-        //游戏名称
-        public string LotteryType;
-        //玩法名称
-        public string BetContent;
-        //期数
-        public string ExpectNumber;
-        //日期
-        public string date_time;
-        //投注时间
-        public string BetTime;
-        //内容
-        public string Content;
-        //投注注数
-        public string BetCount;
-        //投注金额
-        public string BetMoney;
-        //中奖金额
-        public decimal WinningMoney;
-        //中奖状态
-        public string WinStatus;
     }
 
     /// <summary>
