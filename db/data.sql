@@ -55,3 +55,28 @@ INSERT INTO [pt_menu] ([pt_menu_code], [pt_menu_name]) VALUES (N'table', N'桌�
 INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'ashfta', N'/images/pt/ashfta.jpg', N'Fairest of Them All', N'zh', N'slots', N'ashfta', N'白雪公主', N'1', N'1', N'是', 1, 0)
 INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'bj', N'/images/pt/bj.jpg', N'Blackjack', N'zh', N'table', N'bj', N'二十一点', N'0', N'0', N'是', 2, 0)
 GO
+
+-- user/account: 用户等级（level_id 越大返点越高，0.035 起每级 0.001）
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (0, 0.035)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (1, 0.036)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (2, 0.037)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (3, 0.038)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (4, 0.039)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (5, 0.040)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (6, 0.041)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (7, 0.042)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (8, 0.043)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (9, 0.044)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (10, 0.045)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (11, 0.046)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (12, 0.047)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (13, 0.048)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (14, 0.049)
+INSERT INTO [user_level] ([level_id], [level_value]) VALUES (15, 0.050)
+GO
+
+-- user/account: 注册默认的上级（邀请码 10214），总代理，密码 MD5('a123456')；VIP 客服
+INSERT INTO [user] ([user_id], [user_type], [user_up], [user_level], [user_number], [user_pwd], [user_pwd_money], [lottery_pan], [server_zone], [bank_ceng], [online], [lock], [is_xuxian], [date_time], [update_time], [onlineLastTime]) VALUES (N'topagent', 1, N'', 15, N'10214', N'dc483e80a7a0bd9ef71d8cf973673924', N'dc483e80a7a0bd9ef71d8cf973673924', N'A', N'', N'A', N'否', N'否', N'否', GETDATE(), GETDATE(), GETDATE())
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'VIP_KEFU', N'kefu01,kefu02')
+GO
+

@@ -33,7 +33,18 @@ namespace Microsoft.AspNet.SignalR
             int workers, ports;
             ThreadPool.GetMinThreads(out workers, out ports);
             ThreadPool.SetMinThreads(Math.Max(workers, 200), ports);
-            routes.Add("signalr", new Route("signalr/{*path}", new HubEndpoint()));
+            routes.Add("signalr", new HubRoute());
+        }
+    }
+
+    /// <summary>The endpoint's route: it takes requests under signalr/ but never makes the links of actions.</summary>
+    internal class HubRoute : Route
+    {
+        public HubRoute() : base("signalr/{*path}", new HubEndpoint()) { }
+
+        public override VirtualPathData GetVirtualPath(RequestContext requestContext, RouteValueDictionary values)
+        {
+            return null;
         }
     }
 
