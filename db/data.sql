@@ -55,3 +55,31 @@ INSERT INTO [pt_menu] ([pt_menu_code], [pt_menu_name]) VALUES (N'table', N'桌�
 INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'ashfta', N'/images/pt/ashfta.jpg', N'Fairest of Them All', N'zh', N'slots', N'ashfta', N'白雪公主', N'1', N'1', N'是', 1, 0)
 INSERT INTO [pt_setting] ([pt_code], [pt_url], [pt_name], [pt_language], [pt_menu_code], [play_code], [play_name], [is_new], [is_hot], [status], [pt_sort], [click_count]) VALUES (N'bj', N'/images/pt/bj.jpg', N'Blackjack', N'zh', N'table', N'bj', N'二十一点', N'0', N'0', N'是', 2, 0)
 GO
+
+-- third-party game platforms: the clients' addresses (stubs/Platforms stands in for the platforms on port 8090) and keys
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AG_CODE', N'ssc')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AG_REQUEST_KEY', N'ag-ssc-request-key')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AG_SOAP_URL', N'http://127.0.0.1:8090/ag/soap')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AG_API_URL', N'http://127.0.0.1:8090/ag/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AG_EGAME_URL', N'http://127.0.0.1:8090/egame')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'PT_API_URL', N'http://127.0.0.1:8090/pt/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'PT_PLAY_URL', N'http://127.0.0.1:8090/pt/PTPlayLogin.aspx')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'PT_EXPAND_ENTITY', N'ssc')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'MG_API_URL', N'http://127.0.0.1:8090/mg/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'MG_EXPAND_ENTITY', N'ssc')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_API_URL', N'http://127.0.0.1:8090/bbin/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_WEBSITE', N'ssc')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_KEYB', N'bbin-ssc-keyb')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'POKER_API_URL', N'http://127.0.0.1:8090/poker/')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'POKER_AGENT', N'70001')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'POKER_KEY', N'ky-ssc-key')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'POKER_LINE_CODE', N'ssc1')
+UPDATE [system_config] SET [config_value]=N'sscagent' WHERE [config_key]=N'uppername'
+GO
+
+INSERT INTO [mg_menu] ([mg_menu_code], [mg_menu_name]) VALUES (N'slots', N'老虎机')
+INSERT INTO [mg_menu] ([mg_menu_code], [mg_menu_name]) VALUES (N'table', N'桌面游戏')
+INSERT INTO [mg_setting] ([mg_type], [item_id], [app_id], [mg_name], [mg_url], [mg_menu_code], [is_new], [is_hot], [status], [mg_sort], [click_count]) VALUES (N'Flash', 1001, 1001, N'Thunderstruck', N'/images/mg/1001.jpg', N'slots', N'1', N'1', N'是', 1, 0)
+INSERT INTO [mg_setting] ([mg_type], [item_id], [app_id], [mg_name], [mg_url], [mg_menu_code], [is_new], [is_hot], [status], [mg_sort], [click_count]) VALUES (N'Flash', 1002, 1001, N'Blackjack', N'/images/mg/1002.jpg', N'table', N'0', N'0', N'是', 2, 0)
+INSERT INTO [mg_setting] ([mg_type], [item_id], [app_id], [mg_name], [mg_url], [mg_menu_code], [is_new], [is_hot], [status], [mg_sort], [click_count]) VALUES (N'html5', 1001, 1002, N'Thunderstruck', N'/images/mg/1001.jpg', N'slots', N'1', N'1', N'是', 1, 0)
+GO

@@ -314,3 +314,27 @@ CREATE TABLE [dbo].[pt_setting] (
     [click_count] INT NULL
 )
 GO
+
+-- third-party game platforms
+CREATE TABLE [dbo].[mg_menu] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [mg_menu_code] NVARCHAR(50) NOT NULL,
+    [mg_menu_name] NVARCHAR(100) NULL
+)
+GO
+
+CREATE TABLE [dbo].[mg_setting] (
+    [mg_id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [mg_type] NVARCHAR(20) NOT NULL,
+    [item_id] INT NOT NULL,
+    [app_id] INT NOT NULL,
+    [mg_name] NVARCHAR(100) NULL,
+    [mg_url] NVARCHAR(300) NULL,
+    [mg_menu_code] NVARCHAR(50) NULL,
+    [is_new] NVARCHAR(10) NULL,
+    [is_hot] NVARCHAR(10) NULL,
+    [status] NVARCHAR(10) NULL,
+    [mg_sort] INT NULL,
+    [click_count] INT NULL
+)
+GO
