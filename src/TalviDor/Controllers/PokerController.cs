@@ -10,7 +10,7 @@ namespace TalviDor.Controllers
         //登录
         public ActionResult LoginPoker(string typeId)
         {
-            Utity.Models.Key_Json key_json = new Utity.Models.Key_Json();
+            Key_Json key_json = new Key_Json();
             string token = CSession.GetToken(this);
             if (string.IsNullOrEmpty(token))
             {
@@ -30,7 +30,7 @@ namespace TalviDor.Controllers
         //手机跳转开游戏
         public ActionResult RedirectKYUrl()
         {
-            Utity.Models.Key_Json key_json = new Utity.Models.Key_Json();
+            Key_Json key_json = new Key_Json();
             string token = this.Request["token"];
             if (string.IsNullOrEmpty(token))
             {
