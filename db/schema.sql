@@ -135,6 +135,7 @@ CREATE TABLE [dbo].[lottery_setting_sub] (
     [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
     [lottery_type] INT NOT NULL,
     [bet_id] INT NOT NULL,
+    [bet_group] NVARCHAR(100) NULL,
     [bet_name] NVARCHAR(100) NULL,
     [orgin_bonus] DECIMAL(18,4) NOT NULL DEFAULT 0,
     [begin_bonus] DECIMAL(18,4) NOT NULL DEFAULT 0,

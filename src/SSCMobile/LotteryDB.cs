@@ -1,5 +1,4 @@
 using log4net;
-using paul.user;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;

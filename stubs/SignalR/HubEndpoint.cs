@@ -33,7 +33,8 @@ namespace Microsoft.AspNet.SignalR
             int workers, ports;
             ThreadPool.GetMinThreads(out workers, out ports);
             ThreadPool.SetMinThreads(Math.Max(workers, 200), ports);
-            routes.Add("signalr", new Route("signalr/{*path}", new HubEndpoint()));
+            // the empty-controller constraint keeps the route out of URL generation (RedirectToAction, Url.Action)
+            routes.Add("signalr", new Route("signalr/{*path}", null, new RouteValueDictionary { { "controller", "^$" } }, new HubEndpoint()));
         }
     }
 

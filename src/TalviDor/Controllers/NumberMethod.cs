@@ -7,7 +7,6 @@ using System.Web.Security;
 using System.Security.Principal;
 using ClsDatabase;
 using Newtonsoft.Json;
-using paul.user;
 using log4net;
 using System.Web.Mvc;
 using System.Timers;
@@ -15,8 +14,6 @@ using System.Web.Caching;
 
 
 using Utity.Common;
-using Utity.Models;
-using paul.SLApi;
 using System.Reflection.Emit;
 using System.Linq.Expressions;
 using SSCMobile.Models;

@@ -1,0 +1,39 @@
+using System;
+using System.Collections.Generic;
+
+namespace BraveNo.Entity
+{
+    /// <summary>
+    /// 分页结果：页码、每页行数、总行数，以及各页面的列表（各自只用其中一个）
+    /// </summary>
+    public class RecordPager
+    {
+        /// <summary>页码（从1开始）</summary>
+        public int PageIndex { get; set; }
+
+        /// <summary>每页行数</summary>
+        public int PageSize { get; set; }
+
+        /// <summary>总行数</summary>
+        public int TotalRecords { get; set; }
+
+        /// <summary>总页数（由 TotalRecords 与 PageSize 计算）</summary>
+        public int TotalPages
+        {
+            get
+            {
+                if (PageSize <= 0)
+                {
+                    return 0;
+                }
+                return (TotalRecords + PageSize - 1) / PageSize;
+            }
+        }
+
+        /// <summary>用户层级（&amp;用户&amp;）</summary>
+        public string UserHierarchy { get; set; }
+
+        /// <summary>开奖记录（走势页）</summary>
+        public List<LotteryHistory> LotteryHistorys { get; set; }
+    }
+}
