@@ -23,7 +23,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_TAG', 
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'uppername', N'')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'DEFAULT_DOWN_USER_LEVEL', N'1')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'LOTTERYOFF', N'false')
-INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'MONEY_CHONGZHI', N'10|50000')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'MONEY_CHONGZHI', N'10|100|50000|3')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'REGISTERATLOGINPAGE', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_AG', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_LIVING', N'true')
@@ -80,3 +80,15 @@ INSERT INTO [user] ([user_id], [user_type], [user_up], [user_level], [user_numbe
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'VIP_KEFU', N'kefu01,kefu02')
 GO
 
+-- money: MONEY_CHONGZHI（与 money_chongzhi 同一键）= 最低充值|最低提款|最高提款|每日提款次数；智付微信扫码充值开关
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'OPEN_ZHIFU_CHAT', N'true')
+-- money: 收款账户，按银行层级 bank_ceng（注册时继承上级，默认 A）；智付微信的商户号/密钥交给充值服务
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ICBC', N'中国工商银行', N'6222020000000000001', N'张收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ABC', N'中国农业银行', N'6228480000000000002', N'李收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'CCB', N'中国建设银行', N'6227000000000000003', N'王收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ALIPAY', N'支付宝', N'pay@example.com', N'赵收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'TENPAY', N'财付通', N'10000000', N'钱收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'WECHAT', N'微信红包', N'wx_shoukuan', N'孙收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ONLINE', N'在线充值', N'', N'', N'http://127.0.0.1:8080/emaildeposit/zhifuChat', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ZHIFU', N'智付微信', N'', N'', N'', N'M10001', N'k3y10001', N'A', N'是')
+GO

@@ -187,6 +187,7 @@ CREATE TABLE [dbo].[bank] (
     [pay_url] NVARCHAR(500) NULL,
     [Mer_code] NVARCHAR(100) NULL,
     [Mer_key] NVARCHAR(200) NULL,
+    [bank_ceng] NVARCHAR(100) NULL,
     [status] NVARCHAR(10) NOT NULL DEFAULT N'是'
 )
 GO
@@ -267,6 +268,7 @@ CREATE TABLE [dbo].[money_order] (
     [user_money] DECIMAL(18,4) NOT NULL DEFAULT 0,
     [money_from] NVARCHAR(50) NULL,
     [order_bz] NVARCHAR(500) NULL,
+    [is_xuxian] NVARCHAR(10) NULL,
     [status] NVARCHAR(10) NOT NULL DEFAULT N'是',
     [date_time] DATETIME NOT NULL DEFAULT GETDATE()
 )
@@ -331,6 +333,44 @@ CREATE TABLE [dbo].[register_record] (
     [qq] NVARCHAR(50) NULL,
     [email] NVARCHAR(100) NULL,
     [remark] NVARCHAR(500) NULL,
+    [date_time] DATETIME NOT NULL DEFAULT GETDATE()
+)
+GO
+
+-- money: 用户提交的转账入款申请（CDBMoney_receive），待人工核对入款
+CREATE TABLE [dbo].[money_receive] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [user_id] NVARCHAR(50) NOT NULL,
+    [bank_type] NVARCHAR(100) NULL,
+    [acc_name] NVARCHAR(100) NULL,
+    [acc_no] NVARCHAR(100) NULL,
+    [amount] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [trade_from] NVARCHAR(100) NULL,
+    [status] NVARCHAR(10) NOT NULL DEFAULT N'否',
+    [date_time] DATETIME NOT NULL DEFAULT GETDATE()
+)
+GO
+
+-- money: 智付微信扫码充值的订单（CDBPayYolly），字段同充值服务的应答；PAYMENTNAME 为用户名，RSPSTATUS 1 未付 2 已入账
+CREATE TABLE [dbo].[pay_yolly] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [guid] NVARCHAR(50) NOT NULL,
+    [YOLLYID] NVARCHAR(100) NULL,
+    [YOLLYCODE] NVARCHAR(200) NULL,
+    [YOLLYFLOW] NVARCHAR(100) NULL,
+    [YOLLYTIME] NVARCHAR(50) NULL,
+    [RSPCODE] NVARCHAR(20) NULL,
+    [RSPDESC] NVARCHAR(200) NULL,
+    [RSPFLOWNUMBER] NVARCHAR(100) NOT NULL,
+    [PRETRADECODE] NVARCHAR(500) NULL,
+    [PAYMENTNAME] NVARCHAR(50) NULL,
+    [PAYMENTAMOUNT] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [PAYPRODUCTTYPECODE] NVARCHAR(50) NULL,
+    [RSPSTATUS] NVARCHAR(10) NULL,
+    [REMARK] NVARCHAR(200) NULL,
+    [PEYMENTDATETIME] NVARCHAR(50) NULL,
+    [REFUNDAMOUNT] NVARCHAR(50) NULL,
+    [REFUNDDATETIME] NVARCHAR(50) NULL,
     [date_time] DATETIME NOT NULL DEFAULT GETDATE()
 )
 GO

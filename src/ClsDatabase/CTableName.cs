@@ -19,11 +19,13 @@ namespace ClsDatabase
         }
 
         /// <summary>
-        /// 当月资金明细表
+        /// 当月资金明细表（不存在时建立）
         /// </summary>
         public static string money_order()
         {
-            return "money_order_" + DateTime.Now.ToString("yyyyMM");
+            string name = "money_order_" + DateTime.Now.ToString("yyyyMM");
+            CDBMoney_order.CheckTable(name);
+            return name;
         }
     }
 }

@@ -244,7 +244,7 @@ namespace SSCMobile.Controllers
             {
                 log.Error(exception);
                 base.ViewData["message"] = "内部错误!";
-                return base.View("Error");
+                return base.View("error");
             }
 
             paul.user.userClass class2 = new paul.user.userClass(token, true);

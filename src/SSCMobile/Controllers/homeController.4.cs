@@ -15,6 +15,7 @@ using Utity.Models;
 using BraveNo.Entity;
 using System.Web.Routing;
 using Newtonsoft.Json;
+using Money_order_model = SSCMobile.Models.Money_order_model;
 
 namespace SSCMobile.Controllers
 {
