@@ -22,7 +22,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_PLAY_U
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'BBIN_TAG', N'')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'uppername', N'')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'DEFAULT_DOWN_USER_LEVEL', N'1')
-INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'LOTTERYOFF', N'false')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'LOTTERYOFF', N'1111111111111111111111111111111111111111')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'MONEY_CHONGZHI', N'10|50000')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'REGISTERATLOGINPAGE', N'true')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHOW_AG', N'true')
@@ -519,3 +519,13 @@ INSERT INTO [lottery_method] ([lottery_type]) VALUES (6)
 INSERT INTO [lottery_method] ([lottery_type]) VALUES (10)
 GO
 
+
+-- lobby, messages, news, promotions: 公告（news_type 2 是首页滚动公告；status 否 是未发布的）与优惠活动
+INSERT INTO [news] ([news_type], [news_title], [news_content], [status], [date_time]) VALUES (1, N'欢迎光临', N'欢迎来到本站，祝您游戏愉快。', N'是', '2024-01-01 09:00:00')
+INSERT INTO [news] ([news_type], [news_title], [news_content], [status], [date_time]) VALUES (2, N'充值通道维护公告', N'网银充值通道将于每日凌晨3点维护10分钟。', N'是', '2024-01-02 09:00:00')
+INSERT INTO [news] ([news_type], [news_title], [news_content], [status], [date_time]) VALUES (2, N'新彩种上线', N'幸运28、北京赛车已上线，欢迎体验。', N'是', '2024-01-03 09:00:00')
+INSERT INTO [news] ([news_type], [news_title], [news_content], [status], [date_time]) VALUES (1, N'春节活动预告（草稿）', N'春节活动内容待定。', N'否', '2024-01-04 09:00:00')
+INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time], [active_object], [profile], [detail], [jump_url], [status], [sort_id]) VALUES (N'首充送彩金', N'//127.0.0.1:8080/images/promotion1_s.jpg', N'//127.0.0.1:8080/images/promotion1.jpg', N'长期有效', N'所有会员', N'首次充值100元以上送10%彩金。', N'首次充值100元以上，联系客服申请，彩金最高888元。', N'/Mobile/TopUp', N'是', 1)
+INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time], [active_object], [profile], [detail], [jump_url], [status], [sort_id]) VALUES (N'每日签到', N'//127.0.0.1:8080/images/promotion2_s.jpg', N'//127.0.0.1:8080/images/promotion2.jpg', N'每日', N'所有会员', N'每日投注满100元可领取签到奖励。', N'每日投注满100元，次日自动发放签到奖励8元。', N'/Mobile/Hall', N'是', 2)
+INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time], [active_object], [profile], [detail], [jump_url], [status], [sort_id]) VALUES (N'已结束的活动', N'//127.0.0.1:8080/images/promotion3_s.jpg', N'//127.0.0.1:8080/images/promotion3.jpg', N'2023年', N'所有会员', N'活动已结束。', N'活动已结束。', N'/', N'否', 3)
+GO

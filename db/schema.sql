@@ -359,3 +359,19 @@ CREATE TABLE [dbo].[mg_setting] (
     [click_count] INT NULL
 )
 GO
+
+-- lobby, messages, news, promotions: 优惠活动（CDBPromotion；status 是/否 上线与否，sort_id 小的在前）
+CREATE TABLE [dbo].[promotion] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [title] NVARCHAR(200) NULL,
+    [small_pic_url] NVARCHAR(300) NULL,
+    [big_pic_url] NVARCHAR(300) NULL,
+    [active_time] NVARCHAR(100) NULL,
+    [active_object] NVARCHAR(100) NULL,
+    [profile] NVARCHAR(500) NULL,
+    [detail] NVARCHAR(MAX) NULL,
+    [jump_url] NVARCHAR(300) NULL,
+    [status] NVARCHAR(10) NOT NULL DEFAULT N'是',
+    [sort_id] INT NOT NULL DEFAULT 0
+)
+GO

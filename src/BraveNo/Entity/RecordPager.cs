@@ -35,5 +35,8 @@ namespace BraveNo.Entity
 
         /// <summary>开奖记录（走势页）</summary>
         public List<LotteryHistory> LotteryHistorys { get; set; }
+
+        /// <summary>公告（公告列表页）</summary>
+        public List<SiteNew> SiteNews { get; set; }
     }
 }

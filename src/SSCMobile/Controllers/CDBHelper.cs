@@ -64,7 +64,7 @@ namespace SSCMobile.Controllers
         {
             manageDB db = new manageDB();
 
-            string sql = "SELECT TOP 1 [news_content] FROM [news] ORDER BY id DESC";
+            string sql = "SELECT TOP 1 [news_content] FROM [news] WHERE [status]='是' ORDER BY id DESC";
             object obj = db.GetScalar(sql);
             if (obj != null)
             {

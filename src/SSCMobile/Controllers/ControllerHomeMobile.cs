@@ -681,27 +681,5 @@ namespace SSCMobile.Controllers
         public string money;
     }
 
-    public class NoticeEntity
-    {
-        public string title { get; set; }
-        public string content { get; set; }
-        public string date { get; set; }
-    }
-
-    public class LuckyActivity
-    {
-        public string titleImageUrl { get; set; }
-        public string contentImageUrl { get; set; }
-        public string forwardUrl { get; set; }
-    }
-
-    public class SystemAbout
-    {
-        public string id { get; set; }
-        public string code { get; set; }
-        public string title { get; set; }
-        public string content { get; set; }
-    }
-
     #endregion
 }

@@ -1384,7 +1384,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
         //公告详情
         public ActionResult NoticeDetail(int id = 1)
         {
-            string strsql = "SELECT [id],[news_title],[news_content],[date_time] FROM [news] where [id]=@id";
+            string strsql = "SELECT [id],[news_title],[news_content],[date_time] FROM [news] where [id]=@id and [status]='是'";
             manageDB m = new manageDB();
             m.comm.Parameters.Clear();
             m.comm.Parameters.AddWithValue("@id", id);

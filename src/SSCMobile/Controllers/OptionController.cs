@@ -86,7 +86,7 @@ namespace SSCMobile.Controllers
       ,[news_content]
       ,[status]
       ,[date_time]
-  FROM  [news] order by id desc";
+  FROM  [news] where [status]='是' order by id desc";
 
             DataTable dt = new ssc.system.manageDB().getDataTable(sqlCommand);
 
