@@ -1,4 +1,6 @@
 using Microsoft.AspNet.SignalR;
+using System;
+using System.Threading;
 using System.Web;
 using System.Web.Mvc;
 using System.Web.Routing;
@@ -6,10 +8,18 @@ using System.Web.Routing;
 namespace SSCMobile
 {
     /// <summary>
-    /// The start of the site: log4net, the global filters and the routes.
+    /// The start of the site: log4net, the global filters, the routes and the timer that pushes
+    /// each online user's newest message.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
+        /// <summary>
+        /// 推送个人消息的间隔
+        /// </summary>
+        public static readonly TimeSpan MessagePushInterval = TimeSpan.FromSeconds(3);
+        private static Timer messageTimer;
+        private static int messagePushing;
+
         public static void RegisterGlobalFilters(GlobalFilterCollection filters)
         {
             filters.Add(new TalviDor.Attribute.CustomExceptionAttribute());
@@ -30,6 +40,23 @@ namespace SSCMobile
             log4net.Config.XmlConfigurator.Configure();
             RegisterGlobalFilters(GlobalFilters.Filters);
             RegisterRoutes(RouteTable.Routes);
+            messageTimer = new Timer(PushUserMessages, null, MessagePushInterval, MessagePushInterval);
+        }
+
+        /// <summary>
+        /// 定时推送在线用户的最新消息（上一次还未推完时跳过这一次）
+        /// </summary>
+        private static void PushUserMessages(object state)
+        {
+            if (Interlocked.Exchange(ref messagePushing, 1) == 1) return;
+            try
+            {
+                new Broadcaster().RefreshUserMessage();
+            }
+            finally
+            {
+                Interlocked.Exchange(ref messagePushing, 0);
+            }
         }
     }
 }

@@ -136,7 +136,8 @@ namespace SSCMobile
                 {
                     lock (locker)
                     {
-                        if (OnlineUsers.ContainsKey(userName))
+                        //只有登记的仍是本连接时才下线（被新连接取代的旧连接断开时不影响新连接）
+                        if (OnlineUsers.ContainsKey(userName) && (OnlineUsers[userName] as SignalRUser).ConnectionId == Context.ConnectionId)
                         {
                             OnlineUsers.Remove(userName);
                             new userClass(userName).Disconnect();
