@@ -531,3 +531,12 @@ INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ONLINE', N'在线充值', N'', N'', N'http://127.0.0.1:8080/emaildeposit/zhifuChat', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ZHIFU', N'智付微信', N'', N'', N'', N'M10001', N'k3y10001', N'A', N'是')
 GO
+
+-- third-party game platforms (transfers): the AG e-game channel's product id and its login account/setting (Login/ajaxAGLogin, egame/Index)
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AGPID', N'SSC')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'USER', N'ssc-egame')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AGSETTING', N'ssc-egame-setting')
+GO
+-- the top agent's BBIN agent account, under which its members' BBIN accounts are made (Living/AjaxBBinLogin)
+UPDATE [user] SET [bbin_uppername]=N'sscagent' WHERE [user_id]=N'topagent'
+GO

@@ -13,6 +13,9 @@
 // AG's login verification: GET /egame?pid=..&st=SESSION_TOKEN[&gametype=..&flashid=..] posts the XML request
 // that AG sends to the operator to SITE/AG/client_NoticeTranferVerf and sends the player on to the url answered.
 //
+// The short-URL service (system_config SHORT_URL_SERVER): POST /api.php?do=create with token=..&short_url=LONG_URL answers
+// {"status":true,"message":"<here>/s/CODE"}; GET /s/CODE redirects to the long address.
+//
 // Usage: dotnet Platforms.dll [--port 8090] [--site http://127.0.0.1:8080/]
 using System;
 using System.Collections.Generic;
@@ -165,7 +168,7 @@ namespace PlatformsStub
 
         static Resp Route(Req q)
         {
-            string p = q.Path;
+            string p = "/" + q.Path.TrimStart('/');
             if (p == "/") return Html("Game platforms stand-in", "<p>AG, PT, MG, BBIN and KY poker, for the site at " + E(Site) + "</p>");
             if (p == "/play") return Play(q);
             if (p == "/egame") return AgEgame(q);
@@ -175,6 +178,8 @@ namespace PlatformsStub
             if (p.StartsWith("/bbin/")) return Bbin(q, p.Substring(6));
             if (p.StartsWith("/cl/") || p == "/cl") return GamePage("BBIN", q["username"], "hall " + q["method"]);
             if (p.StartsWith("/poker/")) return Poker(q, p.Substring(7));
+            if (p == "/api.php") return ShortUrl(q);
+            if (p.StartsWith("/s/")) return ShortUrlOpen(p.Substring(3));
             return new Resp { Status = 404, Type = "text/plain", Body = "not found: " + p };
         }
 
@@ -765,6 +770,39 @@ namespace PlatformsStub
                     return GamePage("BBIN", name, q["page_site"] == "" ? "hall" : q["page_site"]);
             }
             return new Resp { Status = 404, Type = "text/plain", Body = "no BBIN call " + op };
+        }
+
+        // ---------------------------------------------------------------- short-URL service
+
+        static readonly Dictionary<string, string> ShortUrls = new Dictionary<string, string>();
+        static readonly Dictionary<string, string> ShortCodes = new Dictionary<string, string>();
+
+        // POST /api.php?do=create with token and short_url (the long address): {"status":true,"message":SHORT_URL};
+        // the same long address gets the same short one
+        static Resp ShortUrl(Req q)
+        {
+            if (q["do"] != "create") return Json(new { status = false, message = "unknown do: " + q["do"] });
+            string longUrl = q["short_url"];
+            if (q["token"] == "") return Json(new { status = false, message = "token is required" });
+            if (!longUrl.StartsWith("http://") && !longUrl.StartsWith("https://")) return Json(new { status = false, message = "short_url must be an http address" });
+            string code;
+            lock (Lock)
+            {
+                if (!ShortCodes.TryGetValue(longUrl, out code))
+                {
+                    code = NewSecret(4);
+                    ShortCodes[longUrl] = code;
+                    ShortUrls[code] = longUrl;
+                }
+            }
+            return Json(new { status = true, message = Base + "s/" + code });
+        }
+
+        static Resp ShortUrlOpen(string code)
+        {
+            string longUrl;
+            lock (Lock) if (!ShortUrls.TryGetValue(code, out longUrl)) return new Resp { Status = 404, Type = "text/plain", Body = "no short address " + code };
+            return new Resp { Status = 302, Type = "text/html; charset=utf-8", Location = longUrl, Body = "<a href=\"" + E(longUrl) + "\">" + E(longUrl) + "</a>" };
         }
 
         // ---------------------------------------------------------------- KY poker

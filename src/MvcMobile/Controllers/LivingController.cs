@@ -338,6 +338,7 @@ namespace MvcMobile.Controllers
                 return null;
             }
 
+            string mainUrl = new ClsDatabase.CDBSystem_config().GetInfo("BBIN_PLAY_URL");
             DateTime amesTime = Utity.Common.AMESTime.BeijingTimeToAMESTime(DateTime.Now);
             amesTime=amesTime.AddHours(1);
 
@@ -350,7 +351,7 @@ namespace MvcMobile.Controllers
                 {
                     if (Request.Cookies["bbinlogin"] != null)
                     {
-                        Response.Redirect("http://games.example/cl/?module=System&method=" + page);
+                        Response.Redirect(mainUrl + "/cl/?module=System&method=" + page);
                         return null;
                     }
 
@@ -438,14 +439,14 @@ namespace MvcMobile.Controllers
                             {
                                 if (!JsonHelper.JsonDeserialize<paul.BBINAPI.LoginModel>(loginInfo).result)
                                 {
-                                    Response.Write("<script>window.location.href='http://games.example/';</script>");
+                                    Response.Write("<script>window.location.href='" + mainUrl + "';</script>");
                                     return null;
                                 }
                             }
                             
                             if (loginInfo.IndexOf("网站维护通知") > 0)
                             {
-                                Response.Write("<script>window.location.href='http://games.example/';</script>");
+                                Response.Write("<script>window.location.href='" + mainUrl + "';</script>");
                                 return null;
                             }
                             else
@@ -483,14 +484,14 @@ namespace MvcMobile.Controllers
                         {
                             if (!JsonHelper.JsonDeserialize<paul.BBINAPI.LoginModel>(loginInfo).result)
                             {
-                                Response.Write("<script>window.location.href='http://games.example/';</script>");
+                                Response.Write("<script>window.location.href='" + mainUrl + "';</script>");
                                 return null;
                             }
                         }
                         
                         if (loginInfo.IndexOf("网站维护通知") > 0)
                         {
-                            Response.Write("<script>window.location.href='http://games.example/';</script>");
+                            Response.Write("<script>window.location.href='" + mainUrl + "';</script>");
                             return null;
                         }
                         else

@@ -570,7 +570,7 @@ namespace SSCMobile.Controllers
                 paul.Util.DES des = new paul.Util.DES();
                 v.Key = "ok";
                 //EG通道
-                v.Value = "http://203.0.113.10/egame?pid=" + ClsAppSetting.AGPID + "&u=" + des.DESEnCode(ClsAppSetting.USER) + "&k=" + des.DESEnCode(ClsAppSetting.AGSETTING) + "&cur=CNY&lang=zh&st=" + sessionId + "&custom=" + "&_t=" + System.DateTime.Now.Ticks;
+                v.Value = ssc.system.CSettting.getSetting("AG_EGAME_URL") + "?pid=" + ClsAppSetting.AGPID + "&u=" + des.DESEnCode(ClsAppSetting.USER) + "&k=" + des.DESEnCode(ClsAppSetting.AGSETTING) + "&cur=CNY&lang=zh&st=" + sessionId + "&custom=" + "&_t=" + System.DateTime.Now.Ticks;
                 Response.Write(paul.json.JsonHelper.JsonSerializer(v));
                 return;
             }

@@ -118,7 +118,7 @@ namespace TalviDor.Controllers
                     }
                     pt_user_id = StringUtil.encrypt(pt_user_id,vCode);
 
-                    string url = "http://pt.example/PTPlayLogin.aspx?ptUserId=" + pt_user_id + "&ptUserPwd=" + pt_pwd +"&sign=" + sign +"&ptPlayCode=" + playCode;
+                    string url = ssc.system.CSettting.getSetting("PT_PLAY_URL") + "?ptUserId=" + pt_user_id + "&ptUserPwd=" + pt_pwd +"&sign=" + sign +"&ptPlayCode=" + playCode;
                     return Redirect(url);
                 }
                 else

@@ -121,5 +121,35 @@ namespace paul.PTApi
             }
             return report;
         }
+
+        /// <summary>
+        /// 转入（deposit）或转出（withdraw）玩家钱包，externalTranId 为转账单号；成功返回 null 并给出余额，失败返回错误信息
+        /// </summary>
+        public string transfer(string apiUser, string playerName, bool deposit, decimal amount, string externalTranId, out decimal balance)
+        {
+            balance = 0;
+            JObject r = Call(deposit ? "deposit" : "withdraw", "apiuser", apiUser, "playername", playerName,
+                "amount", amount.ToString(System.Globalization.CultureInfo.InvariantCulture), "externaltranid", externalTranId);
+            if (r["result"] is JObject)
+            {
+                balance = r["result"].Value<decimal>("balance");
+                return null;
+            }
+            log.Error("PT转账失败:" + playerName + "," + r.Value<string>("error"));
+            return r.Value<string>("error") ?? "转账失败";
+        }
+
+        /// <summary>
+        /// 玩家钱包余额；查询失败时抛出异常
+        /// </summary>
+        public decimal getBalance(string apiUser, string playerName)
+        {
+            JObject r = Call("balance", "apiuser", apiUser, "playername", playerName);
+            if (r["result"] is JObject)
+            {
+                return r["result"].Value<decimal>("balance");
+            }
+            throw new Exception("PT余额查询失败:" + r.Value<string>("error"));
+        }
     }
 }

@@ -52,5 +52,53 @@ namespace paul.PokerApi
             }
             return key_json;
         }
+
+        /// <summary>
+        /// 调用接口 channelHandle 的操作 s（带代理号、时间戳和签名），返回应答的 d
+        /// </summary>
+        private static JToken Call(string s, params string[] nameValues)
+        {
+            ClsDatabase.CDBSystem_config config = new ClsDatabase.CDBSystem_config();
+            string url = config.GetInfo("POKER_API_URL");
+            if (!url.EndsWith("/")) url += "/";
+            string agent = config.GetInfo("POKER_AGENT");
+            string timestamp = ((long)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalMilliseconds).ToString();
+            url = HttpUtil.Url(url + "channelHandle", "agent", agent, "timestamp", timestamp, "s", s);
+            url = HttpUtil.Url(url, nameValues);
+            url = HttpUtil.Url(url, "key", paul.validator.md5.getMd5(agent + timestamp + config.GetInfo("POKER_KEY")).ToLower());
+            JToken d = JObject.Parse(HttpUtil.Get(url))["d"];
+            if (d == null) throw new Exception("棋牌接口无应答数据:" + s);
+            return d;
+        }
+
+        /// <summary>
+        /// 上分（s=2，转入棋牌）或下分（s=3，转出），orderId 为转账单号；成功返回 null 并给出余额，失败返回错误信息
+        /// </summary>
+        public string Transfer(string account, string orderId, bool into, decimal money, out decimal balance)
+        {
+            balance = 0;
+            JToken d = Call(into ? "2" : "3", "account", account, "orderid", orderId,
+                "money", money.ToString(System.Globalization.CultureInfo.InvariantCulture));
+            if (d.Value<int?>("code") == 0)
+            {
+                balance = d.Value<decimal>("money");
+                return null;
+            }
+            log.Error("棋牌转账失败:" + account + "," + d.Value<string>("msg"));
+            return d.Value<string>("msg") ?? "转账失败";
+        }
+
+        /// <summary>
+        /// 可下分余额（s=1）；查询失败时抛出异常
+        /// </summary>
+        public decimal GetBalance(string account)
+        {
+            JToken d = Call("1", "account", account);
+            if (d.Value<int?>("code") == 0)
+            {
+                return d.Value<decimal>("freeMoney");
+            }
+            throw new Exception("棋牌余额查询失败:" + d.Value<string>("msg"));
+        }
     }
 }
