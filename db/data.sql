@@ -540,3 +540,12 @@ INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time],
 INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time], [active_object], [profile], [detail], [jump_url], [status], [sort_id]) VALUES (N'每日签到', N'//127.0.0.1:8080/images/promotion2_s.jpg', N'//127.0.0.1:8080/images/promotion2.jpg', N'每日', N'所有会员', N'每日投注满100元可领取签到奖励。', N'每日投注满100元，次日自动发放签到奖励8元。', N'/Mobile/Hall', N'是', 2)
 INSERT INTO [promotion] ([title], [small_pic_url], [big_pic_url], [active_time], [active_object], [profile], [detail], [jump_url], [status], [sort_id]) VALUES (N'已结束的活动', N'//127.0.0.1:8080/images/promotion3_s.jpg', N'//127.0.0.1:8080/images/promotion3.jpg', N'2023年', N'所有会员', N'活动已结束。', N'活动已结束。', N'/', N'否', 3)
 GO
+
+-- third-party game platforms (transfers): the AG e-game channel's product id and its login account/setting (Login/ajaxAGLogin, egame/Index)
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AGPID', N'SSC')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'USER', N'ssc-egame')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'AGSETTING', N'ssc-egame-setting')
+GO
+-- the top agent's BBIN agent account, under which its members' BBIN accounts are made (Living/AjaxBBinLogin)
+UPDATE [user] SET [bbin_uppername]=N'sscagent' WHERE [user_id]=N'topagent'
+GO
