@@ -233,29 +233,8 @@ CREATE TABLE [dbo].[report] (
 )
 GO
 
--- the current bet table (CTableName.GetlotteryBetTableName()); monthly copies are lottery_bet_yyyyMM
-CREATE TABLE [dbo].[lottery_bet] (
-    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
-    [order_id] NVARCHAR(50) NOT NULL,
-    [user_id] NVARCHAR(50) NOT NULL,
-    [lottery_type] INT NOT NULL,
-    [lottery_pan] NVARCHAR(10) NULL,
-    [expect_number] NVARCHAR(50) NOT NULL,
-    [bet_id] INT NULL,
-    [bet_mode] INT NOT NULL DEFAULT 1,
-    [bet_money] DECIMAL(18,4) NOT NULL DEFAULT 0,
-    [reward] DECIMAL(18,4) NULL,
-    [account] DECIMAL(18,4) NULL,
-    [return_point] DECIMAL(18,4) NULL,
-    [bet_content] NVARCHAR(MAX) NULL,
-    [bet_record] NVARCHAR(MAX) NULL,
-    [bet_record_bz] NVARCHAR(MAX) NULL,
-    [bet_record_number] NVARCHAR(50) NULL,
-    [open_number] NVARCHAR(100) NULL,
-    [status] NVARCHAR(10) NOT NULL DEFAULT N'否',
-    [date_time] DATETIME NOT NULL DEFAULT GETDATE()
-)
-GO
+-- bets: one table a month, lottery_bet_yyyyMM (CTableName.GetlotteryBetTableName() creates the current month's
+-- table in each bet database the first time it is named; its columns are in CTableName.LOTTERY_BET_COLUMNS)
 
 -- the current money-order table (CTableName.money_order()); monthly copies are money_order_yyyyMM
 CREATE TABLE [dbo].[money_order] (
@@ -357,5 +336,41 @@ CREATE TABLE [dbo].[mg_setting] (
     [status] NVARCHAR(10) NULL,
     [mg_sort] INT NULL,
     [click_count] INT NULL
+)
+GO
+
+-- betting: chase tasks (追号) and their issues; each issue is also a bet row (order_id) in lottery_bet_yyyyMM
+CREATE TABLE [dbo].[lottery_chase_task] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [task_id] NVARCHAR(50) NOT NULL,
+    [user_id] NVARCHAR(50) NOT NULL,
+    [lottery_type] INT NOT NULL,
+    [lottery_play] INT NOT NULL,
+    [lottery_content] NVARCHAR(MAX) NULL,
+    [lottery_num] INT NOT NULL DEFAULT 0,
+    [lottery_start_number] NVARCHAR(50) NULL,
+    [lottery_stop_number] NVARCHAR(50) NULL,
+    [lottery_total] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [lottery_bet_money] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [lottery_cancel_money] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [is_continue] NVARCHAR(10) NOT NULL DEFAULT N'0',
+    [is_xuxian] NVARCHAR(10) NULL,
+    [task_status] NVARCHAR(10) NOT NULL DEFAULT N'否',
+    [task_time] DATETIME NOT NULL DEFAULT GETDATE()
+)
+GO
+
+CREATE TABLE [dbo].[lottery_chase] (
+    [id] INT IDENTITY(1,1) NOT NULL PRIMARY KEY,
+    [order_id] NVARCHAR(50) NOT NULL,
+    [task_id] NVARCHAR(50) NOT NULL,
+    [user_id] NVARCHAR(50) NOT NULL,
+    [lottery_type] INT NOT NULL,
+    [expect_number] NVARCHAR(50) NOT NULL,
+    [bet_money] DECIMAL(18,4) NOT NULL DEFAULT 0,
+    [bet_record] NVARCHAR(MAX) NULL,
+    [bet_content] NVARCHAR(MAX) NULL,
+    [status] NVARCHAR(10) NOT NULL DEFAULT N'否',
+    [date_time] DATETIME NOT NULL DEFAULT GETDATE()
 )
 GO

@@ -16,7 +16,7 @@ namespace SSCMobile.Tests
     /// </summary>
     public class LotteryTests
     {
-        const string NeedsMobile = "needs MobileController.cs in the build (user layer: userClass, serverLottery, CUser_lottery_pan, CDBlottery_bet)";
+        const string NeedsMobile = "needs MobileController.cs in the build (CDBNews, CDBPromotion, CDBMessage: messages/news layer)";
         static readonly Random Rnd = new Random();
 
         // a lottery of the given template with its own issues of today: (issueorder, start, end)
@@ -124,7 +124,7 @@ namespace SSCMobile.Tests
             Assert.Equal(today.AddDays(1).ToString("yyyyMMdd") + "-001", (string)Schedule(id)["issue_number"]);
         }
 
-        [Fact(Skip = "needs HistoryController.cs in the build (user layer: userClass, CGameReport, CUser_lottery_pan, CDBlottery_bet)")]
+        [Fact(Skip = "needs HistoryController.cs in the build (CGameReport: money and reports layers)")]
         public void MarkSixPageShowsZodiacAndColourOfEachNumber()
         {
             string issue = "9" + Rnd.Next(100000, 999999);

@@ -35,5 +35,8 @@ namespace BraveNo.Entity
 
         /// <summary>开奖记录（走势页）</summary>
         public List<LotteryHistory> LotteryHistorys { get; set; }
+
+        /// <summary>彩票注单（游戏记录）</summary>
+        public List<UserOrderSummary> UserOrderSummarys { get; set; }
     }
 }
