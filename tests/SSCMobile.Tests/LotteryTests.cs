@@ -16,14 +16,15 @@ namespace SSCMobile.Tests
     /// </summary>
     public class LotteryTests
     {
-        const string NeedsMobile = "needs MobileController.cs in the build (user layer: userClass, serverLottery, CUser_lottery_pan, CDBlottery_bet)";
+        const string NeedsMobile = null;
         static readonly Random Rnd = new Random();
 
-        // a lottery of the given template with its own issues of today: (issueorder, start, end)
+        // a lottery of the given template with its own issues of today: (issueorder, start, end);
+        // its id stays within the LOTTERYOFF switches (one a lottery id) that the lobby reads
         static int NewLottery(string template, params (string, DateTime, DateTime)[] issues)
         {
             int id;
-            do { id = Rnd.Next(500, 1000); } while (Db.Scalar("SELECT COUNT(*) FROM lottery_type WHERE lottery_id=@id", "@id", id).ToString() != "0");
+            do { id = Rnd.Next(27, 41); } while (Db.Scalar("SELECT COUNT(*) FROM lottery_type WHERE lottery_id=@id", "@id", id).ToString() != "0");
             Db.Execute("INSERT INTO lottery_type (lottery_id, lottery_code, lottery_name, template, SortId, is_open, IS_StopBet) VALUES (@id, @code, @code, @t, 99, '否', '否')",
                 "@id", id, "@code", "T" + id, "@t", template);
             foreach (var (order, start, end) in issues)
@@ -124,7 +125,7 @@ namespace SSCMobile.Tests
             Assert.Equal(today.AddDays(1).ToString("yyyyMMdd") + "-001", (string)Schedule(id)["issue_number"]);
         }
 
-        [Fact(Skip = "needs HistoryController.cs in the build (user layer: userClass, CGameReport, CUser_lottery_pan, CDBlottery_bet)")]
+        [Fact(Skip = "needs HistoryController.cs in the build (CGameReport: money and reports layers)")]
         public void MarkSixPageShowsZodiacAndColourOfEachNumber()
         {
             string issue = "9" + Rnd.Next(100000, 999999);

@@ -13,7 +13,8 @@ namespace SSCMobile.Tests
     {
         // the lead removes the Skip once paul.services.serverLottery (betting) and the controller
         // files named are in the build
-        const string NeedsServerLottery = "needs serverLottery";
+        const string NeedsServerLottery = null;
+        const string NeedsUserController = "needs userController.cs in the build (reports layer)";
 
         static int News(string title, string content, string status)
         {
@@ -89,7 +90,7 @@ namespace SSCMobile.Tests
             Assert.Contains("<span id=\"Msg_count\">2</span>", page);
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact(Skip = NeedsUserController)]
         public void MemberListsAndDeletesHisMessages()
         {
             string user;
@@ -104,7 +105,7 @@ namespace SSCMobile.Tests
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [message] WHERE [user_id]=@u", "@u", user)));
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact(Skip = NeedsUserController)]
         public void MemberCannotDeleteAnotherMembersMessage()
         {
             string user, other;

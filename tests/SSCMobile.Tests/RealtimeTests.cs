@@ -13,7 +13,7 @@ namespace SSCMobile.Tests
         /// bundles/GetUserConfig (the encrypted user id a hub connection names its user by) needs
         /// paul.services.serverLottery; set this to null when it is in
         /// </summary>
-        private const string NeedsServerLottery = "needs paul.services.serverLottery (bundles/GetUserConfig)";
+        private const string NeedsServerLottery = null;
 
         /// <summary>
         /// A client of the site's SignalR endpoint (/signalr/) connected to MainHub

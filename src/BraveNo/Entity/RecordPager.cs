@@ -38,5 +38,8 @@ namespace BraveNo.Entity
 
         /// <summary>公告（公告列表页）</summary>
         public List<SiteNew> SiteNews { get; set; }
+
+        /// <summary>彩票注单（游戏记录）</summary>
+        public List<UserOrderSummary> UserOrderSummarys { get; set; }
     }
 }
