@@ -38,5 +38,20 @@ namespace BraveNo.Entity
 
         /// <summary>公告（公告列表页）</summary>
         public List<SiteNew> SiteNews { get; set; }
+
+        /// <summary>下级用户（会员管理）</summary>
+        public List<User> Users { get; set; }
+
+        /// <summary>盈亏报表</summary>
+        public List<UserProfitLossSummary> UserProfitLossSummarys { get; set; }
+
+        /// <summary>统计报表（投注与盈亏）</summary>
+        public List<UserLotterySummary> UserLotterySummarys { get; set; }
+
+        /// <summary>团队账变记录</summary>
+        public List<SSCMobile.Models.Money_order_model> GroupMoneyOrder { get; set; }
+
+        /// <summary>账变明细</summary>
+        public List<UserProfitLossDetail> UserProfitLossDetails { get; set; }
     }
 }

@@ -116,7 +116,7 @@ namespace SSCMobile.Controllers
                 return View("profit");
             }
 
-            paul.services.serverUser us = new paul.services.serverUser(token);
+            serverUser us = new serverUser(token);
 
             string loginUserId = us.GetUser().user_id;
 
@@ -284,7 +284,7 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                paul.services.serverUser parentUser = new paul.services.serverUser(user_id, false);
+                serverUser parentUser = new serverUser(user_id, false);
                 paul.user.userClass currentUser = new paul.user.userClass(token, true);
                 if (currentUser.user_id != user_id && currentUser.user_id != parentUser.GetUser().user_up)
                 {
@@ -333,7 +333,7 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                paul.services.serverUser parentUser = new paul.services.serverUser(user_id, false);
+                serverUser parentUser = new serverUser(user_id, false);
                 paul.user.userClass currentUser = new paul.user.userClass(token, true);
                 if (currentUser.user_id != user_id && currentUser.user_id != parentUser.GetUser().user_up)
                 {
@@ -480,7 +480,7 @@ namespace SSCMobile.Controllers
                 });
             }
 
-            paul.services.serverUser m = new paul.services.serverUser(token);
+            serverUser m = new serverUser(token);
             string user_id = m.GetUser().user_id;
             if (string.IsNullOrEmpty(user_id))
             {

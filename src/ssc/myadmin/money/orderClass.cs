@@ -51,7 +51,7 @@ namespace ssc.myadmin.money
         }
 
         /// <summary>
-        /// 把金额加到用户当天报表行的某一列（chongzhi 充值，tixian 提现）；当天没有行时新建
+        /// 把金额加到用户当天报表行的某一列（chongzhi 充值，tixian 提现），并加到本人和各级上级的团队列（见 CDBReport.addReport）
         /// </summary>
         public static void addReport(string user_id, string column, double money)
         {
@@ -59,14 +59,7 @@ namespace ssc.myadmin.money
             {
                 throw new ArgumentException("报表列无效: " + column);
             }
-            ssc.system.manageDB db = new ssc.system.manageDB();
-            db.comm.Parameters.Add("@user_id", SqlDbType.NVarChar, 50).Value = user_id ?? "";
-            db.comm.Parameters.Add("@day", SqlDbType.DateTime).Value = DateTime.Today;
-            db.comm.Parameters.Add("@money", SqlDbType.Decimal).Value = Convert.ToDecimal(money);
-            if (db.excuteSQL("UPDATE [report] SET [" + column + "]=[" + column + "]+@money WHERE [user_id]=@user_id AND date_time=@day") == 0)
-            {
-                db.excuteSQL("INSERT INTO [report] ([user_id],[date_time],[" + column + "]) VALUES (@user_id,@day,@money)");
-            }
+            CDBReport.addReport(user_id, column, money);
         }
     }
 }
