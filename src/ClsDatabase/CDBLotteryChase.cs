@@ -78,6 +78,7 @@ namespace ClsDatabase
             if (new CDBlottery_bet(paul.SLApi.CUser_lottery_pan.GetConnectionString(user.server_zone)).cancelBet(order_id, row["bet_content"].ToString()))
             {
                 paul.services.serverLottery.unfreeze(user.user_id, money);
+                CDBReport.addReport(user.user_id, "bet", -(double)money);
             }
             new CDBLotteryChaseTask().moveCancelMoney(row["task_id"].ToString(), money);
         }
@@ -104,6 +105,7 @@ namespace ClsDatabase
                 paul.services.serverLottery.unfreeze(user.user_id, money);
                 return;
             }
+            CDBReport.addReport(user.user_id, "bet", (double)money);
             new CDBLotteryChaseTask().moveCancelMoney(row["task_id"].ToString(), -money);
         }
 

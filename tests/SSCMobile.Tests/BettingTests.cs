@@ -14,10 +14,6 @@ namespace SSCMobile.Tests
     public class BettingTests
     {
         // the betting layer is written; these controller files wait for other layers (money in wt-money, messages/news in wt-news, reports)
-        const string NeedsMobile = null;
-        const string NeedsHome = null;
-        const string NeedsCancel = "needs homeController.11.cs in the build (UserProfitLossDetail: reports layer)";
-        const string NeedsRecords = "needs MobileController.cs, UserAccountController.cs, homeController.9.cs in the build (messages/news layer; serverMoney.moneyGet, CDBBank: money layer; UserProfitLossDetail: reports)";
 
         static readonly string BetTable = "lottery_bet_" + DateTime.Now.ToString("yyyyMM");
 
@@ -55,7 +51,7 @@ namespace SSCMobile.Tests
                     "@t", lotteryId, "@o", "9" + new Random().Next(10, 99), "@s", now.AddMinutes(-1), "@e", now.AddMinutes(10), "@h", now.AddMinutes(10).ToString("HH:mm:ss"));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void ABetOnTheOpenIssueMakesAnOrderAndFreezesItsMoney()
         {
             Site site = Site.Member(out string user, 100);
@@ -74,7 +70,7 @@ namespace SSCMobile.Tests
             Assert.Equal(100m, Convert.ToDecimal(Db.Scalar("SELECT user_money FROM [user] WHERE user_id=@u", "@u", user)));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void ABetOfMoreThanTheAvailableBalanceIsRefused()
         {
             Site site = Site.Member(out string user, 5);
@@ -85,7 +81,7 @@ namespace SSCMobile.Tests
             Assert.Equal(0m, Frozen(user));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void ASecondBetWithin3SecondsIsRefused()
         {
             Site site = Site.Member(out string user, 100);
@@ -95,7 +91,7 @@ namespace SSCMobile.Tests
             Assert.Equal(1, Bets(user).Rows.Count);
         }
 
-        [Fact(Skip = NeedsHome)]
+        [Fact]
         public void AChaseOver3IssuesMakesATaskAnd3OrdersAndClosingOneGivesItsMoneyBack()
         {
             Site site = Site.Member(out string user, 100);
@@ -126,7 +122,7 @@ namespace SSCMobile.Tests
             Assert.Equal(12m, Frozen(user));
         }
 
-        [Fact(Skip = NeedsCancel)]
+        [Fact]
         public void CancellingAnUnsettledOrderReturnsItsMoneyOnce()
         {
             Site site = Site.Member(out string user, 100);
@@ -142,7 +138,7 @@ namespace SSCMobile.Tests
             Assert.Equal(0m, Frozen(user));
         }
 
-        [Fact(Skip = NeedsCancel)]
+        [Fact]
         public void AnOrderOfAClosedIssueCannotBeCancelled()
         {
             Site site = Site.Member(out string user, 100);
@@ -153,7 +149,7 @@ namespace SSCMobile.Tests
             Assert.Equal(8m, Frozen(user));
         }
 
-        [Fact(Skip = NeedsRecords)]
+        [Fact]
         public void BetRecordsListTheOrdersAndTheirDetail()
         {
             Site site = Site.Member(out string user, 100);
@@ -172,7 +168,7 @@ namespace SSCMobile.Tests
             Assert.Equal("后二直选", (string)recent["recentData"]["rows"][0]["RuleName"]);
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void MarkSixBetFreezesCountTimesMoney()
         {
             Site site = Site.Member(out string user, 100);
@@ -184,7 +180,7 @@ namespace SSCMobile.Tests
             Assert.StartsWith("13|101|43-0|", (string)bet["bet_record"]);
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void QuickThreeBetCountsTheChosenSums()
         {
             EnsureOpenIssue(14);
@@ -195,7 +191,7 @@ namespace SSCMobile.Tests
             Assert.Equal(6m, Convert.ToDecimal(Bets(user).Rows[0]["bet_money"]));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void LuckyTwentyEightBetSplitsTheTotalOverItsPlays()
         {
             Site site = Site.Member(out string user, 100);
@@ -206,7 +202,7 @@ namespace SSCMobile.Tests
             Assert.Equal(10m, Convert.ToDecimal(bet["bet_money"]));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void Pk10FirstTwoCountsOnlyPairsOfDifferentCars()
         {
             EnsureOpenIssue(20);

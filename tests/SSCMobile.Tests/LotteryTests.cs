@@ -16,7 +16,6 @@ namespace SSCMobile.Tests
     /// </summary>
     public class LotteryTests
     {
-        const string NeedsMobile = null;
         static readonly Random Rnd = new Random();
 
         // a lottery of the given template with its own issues of today: (issueorder, start, end);
@@ -107,7 +106,7 @@ namespace SSCMobile.Tests
             return JObject.Parse(new Site().PostText("Mobile/GetScheduleAndIssueNumber", new System.Collections.Generic.Dictionary<string, string> { { "id", id.ToString() } }));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void CurrentIssueAndSecondsLeftFollowThePlanRow()
         {
             DateTime now = DateTime.Now;
@@ -117,7 +116,7 @@ namespace SSCMobile.Tests
             Assert.InRange((double)s["differ"], 110, 121);
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void AfterTheLastIssueOfTheDayTheIssueIsTomorrowsFirst()
         {
             DateTime today = DateTime.Today;
@@ -125,7 +124,7 @@ namespace SSCMobile.Tests
             Assert.Equal(today.AddDays(1).ToString("yyyyMMdd") + "-001", (string)Schedule(id)["issue_number"]);
         }
 
-        [Fact(Skip = "needs HistoryController.cs in the build (CGameReport: money and reports layers)")]
+        [Fact]
         public void MarkSixPageShowsZodiacAndColourOfEachNumber()
         {
             string issue = "9" + Rnd.Next(100000, 999999);
@@ -165,14 +164,14 @@ namespace SSCMobile.Tests
             return JArray.Parse(member.GetText("Mobile/GetLotteryRate?typeId=1")).First(b => (string)b["id"] == betId).Value<double>("bet_reward");
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void OddsOfAPlayFollowTheMembersRebateLevel()
         {
             // 后二直选 (bet 17): begin_bonus 170, bonus_distance 2
             Assert.Equal(182, Bonus(Member(0.03), "17"));
         }
 
-        [Fact(Skip = NeedsMobile)]
+        [Fact]
         public void EachStepOf0005InRebateAddsOneBonusDistance()
         {
             // 定位胆 (bet 22): bonus_distance 0.2

@@ -11,11 +11,6 @@ namespace SSCMobile.Tests
     /// </summary>
     public class NewsTests
     {
-        // the lead removes the Skip once paul.services.serverLottery (betting) and the controller
-        // files named are in the build
-        const string NeedsServerLottery = null;
-        const string NeedsUserController = "needs userController.cs in the build (reports layer)";
-
         static int News(string title, string content, string status)
         {
             Db.Execute("INSERT INTO [news] ([news_type],[news_title],[news_content],[status],[date_time]) VALUES (1,@t,@c,@s,GETDATE())", "@t", title, "@c", content, "@s", status);
@@ -72,7 +67,7 @@ namespace SSCMobile.Tests
             Assert.Contains("常见问题", site.GetText("help/Index?action=answer"));
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void LobbyListsEnabledLotteriesByTemplateAndTheMembersBalanceAndUnreadCount()
         {
             string user;
@@ -90,7 +85,7 @@ namespace SSCMobile.Tests
             Assert.Contains("<span id=\"Msg_count\">2</span>", page);
         }
 
-        [Fact(Skip = NeedsUserController)]
+        [Fact]
         public void MemberListsAndDeletesHisMessages()
         {
             string user;
@@ -105,7 +100,7 @@ namespace SSCMobile.Tests
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [message] WHERE [user_id]=@u", "@u", user)));
         }
 
-        [Fact(Skip = NeedsUserController)]
+        [Fact]
         public void MemberCannotDeleteAnotherMembersMessage()
         {
             string user, other;
@@ -117,7 +112,7 @@ namespace SSCMobile.Tests
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [message] WHERE [id]=@id", "@id", id)));
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void NoticeListShowsPublishedNoticesOnly()
         {
             string title = Unique("新公告"), draft = Unique("草稿");
@@ -128,7 +123,7 @@ namespace SSCMobile.Tests
             Assert.DoesNotContain(draft, page);
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void PromotionsPageListsTheLivePromotions()
         {
             string page = new Site().GetText("home/PromotionIndex");

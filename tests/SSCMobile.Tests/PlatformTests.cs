@@ -193,7 +193,7 @@ namespace SSCMobile.Tests
             Assert.Equal(80m, (decimal)page["rows"][0]["BALANCE"]);
         }
 
-        [Fact(Skip = "needs serverLottery")]
+        [Fact]
         public void AgBetRecordsListWhatThePlatformHolds()
         {
             string name;

@@ -10,12 +10,6 @@ namespace SSCMobile.Tests
     public class RealtimeTests
     {
         /// <summary>
-        /// bundles/GetUserConfig (the encrypted user id a hub connection names its user by) needs
-        /// paul.services.serverLottery; set this to null when it is in
-        /// </summary>
-        private const string NeedsServerLottery = null;
-
-        /// <summary>
         /// A client of the site's SignalR endpoint (/signalr/) connected to MainHub
         /// </summary>
         private class HubClient
@@ -67,7 +61,7 @@ namespace SSCMobile.Tests
             return (string)Db.Scalar("SELECT [online] FROM [user] WHERE user_id=@u", "@u", userName);
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void TwoUsersChatThroughTheHub()
         {
             string u1, u2, msg = "hi " + Guid.NewGuid().ToString("N");
@@ -119,7 +113,7 @@ namespace SSCMobile.Tests
             }
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void ConnectingFromAnotherAppSendsTheOldConnectionOffline()
         {
             string name, config = Config(out name);
@@ -132,7 +126,7 @@ namespace SSCMobile.Tests
             Assert.Equal("是", Online(name));
         }
 
-        [Fact(Skip = NeedsServerLottery)]
+        [Fact]
         public void ANewMessageIsPushedToTheOnlineUser()
         {
             string name, title = "t" + Guid.NewGuid().ToString("N");

@@ -213,6 +213,7 @@ namespace paul.services
             {
                 order_id = new CDBlottery_bet(paul.SLApi.CUser_lottery_pan.GetConnectionString(user.server_zone))
                     .addBet(user.user_id, user.lottery_pan, r.lotteryId, expect_number, r.ruleId, money, bet_content, r.text, bet_record_bz ?? bet_content);
+                CDBReport.addReport(user.user_id, "bet", (double)money);
                 if (taskId != null)
                 {
                     new CDBLotteryChase().addLotteryChase(order_id, taskId, user.user_id, r.lotteryId, expect_number, money, r.text, bet_content);
@@ -337,6 +338,7 @@ namespace paul.services
             }
             decimal money = Convert.ToDecimal(row["bet_money"]);
             unfreeze(user.user_id, money);
+            CDBReport.addReport(user.user_id, "bet", -(double)money);
             new CDBLotteryChase().cancelChase(order_id);
             return withMoney(new ResultObj { result = "yes", message = "撤单成功", order_id = order_id }).ToXml();
         }
