@@ -205,7 +205,7 @@ namespace ClsDatabase
         {
             ReportView v = new ReportView();
             v.user_id = r["user_id"].ToString();
-            v.user_type = userTypeName(r["user_type"].ToString());
+            v.user_type = SSCMobile.Controllers.CMobileUtil.GetUserTypeString(r["user_type"].ToString());
             v.has_children = (bool)r["has_children"];
             v.bet = (decimal)r["bet" + suffix];
             v.chongzhi = (decimal)r["chongzhi" + suffix];
@@ -218,20 +218,6 @@ namespace ClsDatabase
             return v;
         }
 
-        private static string userTypeName(string user_type)
-        {
-            switch (user_type)
-            {
-                case "1":
-                    return "总代理";
-                case "2":
-                    return "代理";
-                case "3":
-                    return "会员";
-                default:
-                    return "";
-            }
-        }
 
         private static DateTime toDate(string value, DateTime otherwise)
         {

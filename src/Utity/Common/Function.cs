@@ -9,17 +9,7 @@ namespace Utity.Common
         /// </summary>
         public static string GetUserTypeString(string userType)
         {
-            switch (userType)
-            {
-                case "1":
-                    return "总代理";
-                case "2":
-                    return "代理";
-                case "3":
-                    return "会员";
-                default:
-                    return "";
-            }
+            return SSCMobile.Controllers.CMobileUtil.GetUserTypeString(userType);
         }
     }
 }
