@@ -26,7 +26,9 @@ namespace SSCMobile.Tests
         private static Site MemberWithCard(out string name, decimal money)
         {
             Site site = Site.Member(out name, money);
-            Db.Execute("UPDATE [user] SET bank_name=N'工商银行', bank_user=N'张三', bank_number=@n WHERE user_id=@u", "@n", "6222" + name, "@u", name);
+            string card = "6222" + name;
+            Assert.Contains("绑定成功", site.PostText("UserAccount/BindUserCard", Form("BankType", "中国工商银行", "AccName", "张三", "AccNo", card, "AccNo_Confirm", card,
+                "FundPassword", Site.MemberFundPassword, "FundPassword_Confirm", Site.MemberFundPassword)));
             return site;
         }
 
@@ -154,6 +156,32 @@ namespace SSCMobile.Tests
             Site site = Site.Member(out name);
             Assert.Contains("最少的充值金额为:10", site.PostText("emaildeposit/doZhifuChat", Form("money", "5")));
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM pay_yolly WHERE PAYMENTNAME=@u", "@u", name)));
+        }
+
+        [Fact]
+        public void BankTransferDepositClaimIsRecorded()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Contains("name=\"recharge_banktype\" value=\"中国农业银行\"", site.GetText("emaildeposit/chongzhi?tag=abc"));
+            Assert.Contains("尽快为您入款", site.PostText("home/submit_recharge", Form("recharge_banktype", "中国农业银行", "trade_from", "中国农业银行",
+                "recharge_amount", "300", "recharge_accountname", "张三", "recharge_accountno", "6228001")));
+            DataRow claim = Db.Query("SELECT * FROM money_receive WHERE user_id=@u", "@u", name).Rows[0];
+            Assert.Equal(300m, Convert.ToDecimal(claim["amount"]));
+            Assert.Equal("张三", claim["acc_name"].ToString());
+            Assert.Equal("否", claim["status"].ToString());
+        }
+
+        [Fact]
+        public void FundsHistoryListsTheOrdersOfADateRange()
+        {
+            string name;
+            Site site = MemberWithCard(out name, 500);
+            Withdraw(site, "150", Site.MemberFundPassword);
+            string today = "start=" + DateTime.Today.ToString("yyyy-MM-dd") + "&end=" + DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
+            Assert.Contains("<td>-150.0000</td>", site.GetText("home/OrderList?type=withdraw&" + today));
+            Assert.Contains("共 0 条", site.GetText("home/OrderList?type=withdraw&start=2020-01-01&end=2020-01-31"));
+            Assert.Contains("\"order_money\":\"-150.00\",\"user_money\":\"350.00\"", site.GetText("UserAccount/FundingList"));
         }
     }
 }

@@ -116,5 +116,82 @@ namespace SSCMobile.Tests
                 "out_password", "fund123", "email", "d@example.com", "agree", "1"));
             Assert.Contains("该用户名已经存在", json);
         }
+
+        private static string BindCard(Site site, string number, string fundPassword)
+        {
+            return site.PostText("UserAccount/BindUserCard", Form("BankType", "中国工商银行", "AccName", "张三", "AccNo", number, "AccNo_Confirm", number,
+                "FundPassword", fundPassword, "FundPassword_Confirm", fundPassword));
+        }
+
+        [Fact]
+        public void AccountInfoShowsTheBalanceAndKeepsThePreferences()
+        {
+            string name;
+            Site site = Site.Member(out name, 120);
+            Db.Execute("UPDATE [user] SET bet_money=20 WHERE user_id=@u", "@u", name);
+            string page = site.GetText("home/UserInfo");
+            Assert.Contains(name, page);
+            Assert.Contains("<td>100.0000</td>", page);
+            Assert.Contains("\"availableMoney\":100", site.GetText("home/RefreshGamePointData"));
+
+            Assert.Contains("设置成功", site.PostText("user/UserSetting", Form("Setting_type", "check_bet_alert", "Setting_value", "0")));
+            Assert.Equal("0", Db.Scalar("SELECT is_bet_alert FROM [user] WHERE user_id=@u", "@u", name).ToString());
+            Assert.Equal("\"OK\"", site.PostText("home/SetUserLeftSideSetting", Form("setting", "1,3")));
+            Assert.Equal("1,3", Db.Scalar("SELECT attribute_value FROM user_settings WHERE user_id=@u AND category='UserLeftSideSetting'", "@u", name).ToString());
+        }
+
+        [Fact]
+        public void DeliveryAddressIsSavedAndShownMasked()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Contains("登记成功", site.PostText("home/UserAddress", Form("username", "张三", "mobile", "13812345678", "address", "北京市朝阳区建国路88号")));
+            Assert.Contains("138****5678", site.GetText("UserAccount/ChangeUserAddress"));
+            DataRow row = Db.Query("SELECT * FROM register_record WHERE user_id=@u", "@u", name).Rows[0];
+            Assert.Equal("13812345678", row["phone"].ToString());
+            Assert.Equal("北京市朝阳区建国路88号", row["address"].ToString());
+        }
+
+        [Fact]
+        public void MaskedAddressSentBackIsRefused()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            site.PostText("user/UserAddress", Form("flag", "update", "realUserName", "张三", "userTel", "13812345678", "address", "北京市朝阳区建国路88号"));
+            Assert.Contains("请重新填写联系电话", site.PostText("home/UserAddress", Form("username", "张三", "mobile", "138****5678", "address", "上海")));
+            Assert.Equal("13812345678", Db.Scalar("SELECT phone FROM register_record WHERE user_id=@u", "@u", name).ToString());
+        }
+
+        [Fact]
+        public void BoundCardIsShownMasked()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Equal("False", site.GetText("UserAccount/IsBindCard"));
+            Assert.Equal("恭喜，银行卡绑定成功！", BindCard(site, "6222" + name.Substring(1, 8) + "1234", Site.MemberFundPassword));
+            Assert.Equal("True", site.GetText("UserAccount/IsBindCard"));
+            Assert.Contains("6222********1234", site.GetText("UserAccount/ShowCardDetail"));
+            Assert.Equal("6222" + name.Substring(1, 8) + "1234", Db.Scalar("SELECT bank_number FROM [user] WHERE user_id=@u", "@u", name).ToString());
+        }
+
+        [Fact]
+        public void CardWithAWrongFundPasswordIsRefused()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Equal("资金密码错误", BindCard(site, "6222" + name, "wrong1"));
+            Assert.Equal("", Db.Scalar("SELECT ISNULL(bank_number,'') FROM [user] WHERE user_id=@u", "@u", name).ToString());
+        }
+
+        [Fact]
+        public void CardBoundByAnotherUserIsRefused()
+        {
+            string first, second;
+            BindCard(Site.Member(out first), "6222" + first, Site.MemberFundPassword);
+            Site site = Site.Member(out second);
+            Assert.Equal("\"hasbind\"", site.PostText("home/UpdateBankInfo", Form("bankInfoPayType", "招商银行", "bankInfoUserName", "李四",
+                "bankInfoNum", "6222" + first, "bankPassword", Site.MemberFundPassword)));
+            Assert.Equal("", Db.Scalar("SELECT ISNULL(bank_number,'') FROM [user] WHERE user_id=@u", "@u", second).ToString());
+        }
     }
 }
