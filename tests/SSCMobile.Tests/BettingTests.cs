@@ -169,6 +169,24 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void DesktopBetRecordsListTheOrderAndItsDetail()
+        {
+            Site site = Site.Member(out string user, 100);
+            MobileBet(site);
+            string order = (string)Bets(user).Rows[0]["order_id"], today = DateTime.Today.ToString("yyyy-MM-dd");
+            JObject list = JObject.Parse(site.GetText("Gameinfo/GameList?lotteryId=1&searchStartTime=" + today + "&searchEndTime=" + today));
+            Assert.Equal(1, (int)list["records"]);
+            Assert.Equal(order, (string)list["rows"][0]["OrderId"]);
+            string page = site.GetText("Gameinfo/Index?action=detail&nid=" + order + "&dateTime=" + today);
+            Assert.Contains("<td class=\"rule\">后二直选</td>", page);
+            Assert.Contains("<td class=\"status\">未结算</td>", page);
+            Assert.Contains("value=\"" + user + "\"", site.GetText("Gameinfo/LoadUserLotteryBet?searchUserId=" + user));
+            JObject bets = JObject.Parse(site.PostText("Gameinfo/loadUserLotteryBet", Form("searchUserId", user)));
+            Assert.Equal(order, (string)bets["rows"][0]["orderNo"]);
+            Assert.Equal("8", (string)bets["footer"][0]["betMoney"]);
+        }
+
+        [Fact]
         public void MarkSixBetFreezesCountTimesMoney()
         {
             Site site = Site.Member(out string user, 100);

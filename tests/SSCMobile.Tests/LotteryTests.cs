@@ -172,6 +172,13 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void OddsTableShowsEachPlaysOddsForTheMembersLevel()
+        {
+            // 后二直选 (bet 17): bet_peilv 190, distance 2: 190 - 2*6 + 2*0.03*100
+            Assert.Contains("<td>时时彩</td><td>17</td><td>后二直选</td><td class=\"peilv\">184</td>", Member(0.03).GetText("user/LotteryPeilv"));
+        }
+
+        [Fact]
         public void EachStepOf0005InRebateAddsOneBonusDistance()
         {
             // 定位胆 (bet 22): bonus_distance 0.2

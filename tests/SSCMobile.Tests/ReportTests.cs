@@ -83,14 +83,16 @@ namespace SSCMobile.Tests
             string agentName, name;
             Site member = Member(Agent(out agentName), out name);
             Deposit(member, name, "120");
-            // a bet of 30 as the bet code records it (CDBReport.addReport(user, "bet", 30))
-            Db.Execute("UPDATE report SET bet=bet+30, bet_tuandui=bet_tuandui+30 WHERE user_id=@u", "@u", name);
+            // a bet of 15 x 2 on 重庆时时彩 后二直选
+            Assert.Contains("\"status\":1", member.PostText("Mobile/Betting", Form("lotteryId", "1", "price", "2",
+                "bettingList", "[{\"playModel\":\"after_2_direct\",\"totalBetting\":\"15\",\"unitPrice\":\"2\",\"selNums\":\"12345,123\"}]")));
 
             string page = member.GetText("home/UserProfitLoss?start=" + Today + "&end=" + Today);
             Assert.Contains("\">" + name + "</a></td><td>会员</td><td>30.0000</td><td>120.0000</td>", page);
             Assert.Contains("<td>总合计</td><td></td><td>30.0000</td><td>120.0000</td>", page);
             Assert.Equal(120m, ReportSum("chongzhi_tuandui", agentName));
             Assert.Equal(0m, ReportSum("chongzhi", agentName));
+            Assert.Equal(30m, ReportSum("bet_tuandui", agentName));
         }
 
         [Fact]

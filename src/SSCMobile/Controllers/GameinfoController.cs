@@ -640,6 +640,7 @@ namespace SSCMobile.Controllers
         /// <summary>
         /// 查询个人彩票注单记录
         /// </summary>
+        [HttpPost]
         public void loadUserLotteryBet()
         {
             String token = CSession.GetToken(this);
