@@ -1,7 +1,5 @@
 using System;
 using System.Configuration;
-using System.IO;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace paul.Util
@@ -29,26 +27,7 @@ namespace paul.Util
         /// </summary>
         public string DESEnCode(string pToEncrypt)
         {
-            using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
-            {
-                byte[] inputByteArray = Encoding.UTF8.GetBytes(pToEncrypt ?? "");
-                des.Key = Encoding.ASCII.GetBytes(sKey);
-                des.IV = Encoding.ASCII.GetBytes(sKey);
-                using (MemoryStream ms = new MemoryStream())
-                {
-                    using (CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(), CryptoStreamMode.Write))
-                    {
-                        cs.Write(inputByteArray, 0, inputByteArray.Length);
-                        cs.FlushFinalBlock();
-                    }
-                    StringBuilder ret = new StringBuilder();
-                    foreach (byte b in ms.ToArray())
-                    {
-                        ret.AppendFormat("{0:X2}", b);
-                    }
-                    return ret.ToString();
-                }
-            }
+            return ssc.system.SafeClass.Encrypt(pToEncrypt, Encoding.ASCII.GetBytes(sKey));
         }
     }
 }

@@ -47,11 +47,19 @@ namespace ssc.system
         /// </summary>
         public static string Encrypt(string Text, string sKey)
         {
+            return Encrypt(Text, keyBytes(sKey));
+        }
+
+        /// <summary>
+        /// 以8字节密钥（同为IV）加密，结果为大写十六进制
+        /// </summary>
+        internal static string Encrypt(string Text, byte[] key)
+        {
             using (DESCryptoServiceProvider des = new DESCryptoServiceProvider())
             {
                 byte[] inputByteArray = Encoding.UTF8.GetBytes(Text ?? "");
-                des.Key = keyBytes(sKey);
-                des.IV = keyBytes(sKey);
+                des.Key = key;
+                des.IV = key;
                 using (MemoryStream ms = new MemoryStream())
                 {
                     using (CryptoStream cs = new CryptoStream(ms, des.CreateEncryptor(), CryptoStreamMode.Write))
