@@ -4,7 +4,9 @@
 // paul.MGApi.MGClient, paul.BBINAPI.CBBINFunction, paul.PokerApi.PokerClient): player accounts are made on first
 // use, each platform keeps wallets with balances, transfers in and out (idempotent by transfer id), login and
 // game URLs that point back here at plain game pages, and the bet and funds records of what was played here,
-// with reports summed from them. Everything is kept in memory while it runs.
+// with reports summed from them. The state (accounts, wallets, transfers, rounds, signs, short addresses) is kept in
+// the --state file when given: loaded when it starts and written again after each request that changed it, so the
+// platforms remember the accounts the site's database knows across a restart.
 //
 // The "game": POST (or GET) /play?platform=AG|PT|MG|BBIN|KY&user=ACCOUNT&bet=N&win=N[&game=CODE][&kind=K]
 // plays one round for a platform account: the bet leaves its wallet, the win comes back, the round is recorded.
@@ -16,7 +18,7 @@
 // The short-URL service (system_config SHORT_URL_SERVER): POST /api.php?do=create with token=..&short_url=LONG_URL answers
 // {"status":true,"message":"<here>/s/CODE"}; GET /s/CODE redirects to the long address.
 //
-// Usage: dotnet Platforms.dll [--port 8090] [--site http://127.0.0.1:8080/]
+// Usage: dotnet Platforms.dll [--port 8090] [--site http://127.0.0.1:8080/] [--state run/platforms.json]
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -86,7 +88,9 @@ namespace PlatformsStub
             {
                 if (args[i] == "--port") port = int.Parse(args[++i]);
                 else if (args[i] == "--site") Site = args[++i];
+                else if (args[i] == "--state") StateFile = args[++i];
             }
+            Load();
             if (!Site.EndsWith("/")) Site += "/";
             Base = "http://127.0.0.1:" + port + "/";
             HttpListener listener = new HttpListener();
@@ -136,6 +140,7 @@ namespace PlatformsStub
                         req.P[k] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1));
                     }
                 resp = Route(req);
+                Save();
             }
             catch (Exception e)
             {
@@ -181,6 +186,56 @@ namespace PlatformsStub
             if (p == "/api.php") return ShortUrl(q);
             if (p.StartsWith("/s/")) return ShortUrlOpen(p.Substring(3));
             return new Resp { Status = 404, Type = "text/plain", Body = "not found: " + p };
+        }
+
+        // ---------------------------------------------------------------- the state file
+
+        class State
+        {
+            public Dictionary<string, decimal> Balances; public List<Round> Rounds; public List<Funds> Funds; public long NextRound;
+            public Dictionary<string, AgAccount> AgAccounts; public Dictionary<string, string> PtAdmins; public Dictionary<string, PtPlayer> PtPlayers;
+            public Dictionary<string, string> PtSigns; public HashSet<string> MgPlayers; public Dictionary<string, BbinMember> BbinMembers;
+            public HashSet<string> KyPlayers; public Dictionary<string, string> ShortUrls;
+        }
+
+        static string StateFile, savedState;
+        static readonly JsonSerializerOptions StateJson = new JsonSerializerOptions { IncludeFields = true };
+
+        static void Load()
+        {
+            if (StateFile == null || !File.Exists(StateFile)) return;
+            savedState = File.ReadAllText(StateFile);
+            State s = JsonSerializer.Deserialize<State>(savedState, StateJson);
+            foreach (var kv in s.Balances) Balances[kv.Key] = kv.Value;
+            Rounds.AddRange(s.Rounds);
+            foreach (Funds f in s.Funds) { FundsList.Add(f); TransfersById[f.Wallet + "|" + f.Id] = f; }
+            nextRound = s.NextRound;
+            foreach (var kv in s.AgAccounts) AgAccounts[kv.Key] = kv.Value;
+            foreach (var kv in s.PtAdmins) PtAdmins[kv.Key] = kv.Value;
+            foreach (var kv in s.PtPlayers) PtPlayers[kv.Key] = kv.Value;
+            foreach (var kv in s.PtSigns) PtSigns[kv.Key] = kv.Value;
+            MgPlayers.UnionWith(s.MgPlayers);
+            foreach (var kv in s.BbinMembers) BbinMembers[kv.Key] = kv.Value;
+            KyPlayers.UnionWith(s.KyPlayers);
+            foreach (var kv in s.ShortUrls) { ShortUrls[kv.Key] = kv.Value; ShortCodes[kv.Value] = kv.Key; }
+        }
+
+        /// <summary>Writes the state file when the state is no longer what was last written or loaded.</summary>
+        static void Save()
+        {
+            if (StateFile == null) return;
+            lock (Lock)
+            {
+                string json = JsonSerializer.Serialize(new State
+                {
+                    Balances = Balances, Rounds = Rounds, Funds = FundsList, NextRound = nextRound, AgAccounts = AgAccounts, PtAdmins = PtAdmins,
+                    PtPlayers = PtPlayers, PtSigns = PtSigns, MgPlayers = MgPlayers, BbinMembers = BbinMembers, KyPlayers = KyPlayers, ShortUrls = ShortUrls
+                }, StateJson);
+                if (json == savedState) return;
+                File.WriteAllText(StateFile + ".tmp", json);
+                File.Move(StateFile + ".tmp", StateFile, true);
+                savedState = json;
+            }
         }
 
         // ---------------------------------------------------------------- wallets, transfers, rounds
