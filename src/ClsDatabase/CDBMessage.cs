@@ -74,6 +74,19 @@ namespace ClsDatabase
         }
 
         /// <summary>
+        /// 给用户发一条信息
+        /// </summary>
+        public void addMessage(string user_id, string message_title, string message_content)
+        {
+            ssc.system.manageDB db = new ssc.system.manageDB();
+            db.comm.Parameters.Add("@user_id", SqlDbType.VarChar, 50).Value = user_id ?? "";
+            db.comm.Parameters.Add("@title", SqlDbType.NVarChar, 200).Value = message_title ?? "";
+            db.comm.Parameters.Add("@content", SqlDbType.NVarChar).Value = message_content ?? "";
+            db.comm.Parameters.Add("@now", SqlDbType.DateTime).Value = DateTime.Now;
+            db.excuteSQL("INSERT INTO [message] ([user_id],[message_type],[message_title],[message_content],[date_time]) VALUES (@user_id,1,@title,@content,@now)");
+        }
+
+        /// <summary>
         /// 删除用户的一条信息（不是本人的不删）
         /// </summary>
         public void DeleteById(int id, string user_id)

@@ -95,6 +95,20 @@ namespace ClsDatabase
         }
 
         /// <summary>
+        /// 结算一张未结算的注单（即开的彩种）：记开奖号码、已结算、中奖金额，盈亏为中奖金额减投注金额
+        /// </summary>
+        public void settleBet(string order_id, string open_number, decimal reward)
+        {
+            ssc.system.manageDB m = db();
+            m.comm.Parameters.Add("@order_id", SqlDbType.NVarChar, 50).Value = order_id;
+            m.comm.Parameters.Add("@open_number", SqlDbType.NVarChar, 100).Value = open_number;
+            m.comm.Parameters.Add("@reward", SqlDbType.Decimal).Value = reward;
+            m.comm.Parameters.Add("@done", SqlDbType.NVarChar, 10).Value = STATUS_DONE;
+            m.comm.Parameters.Add("@open", SqlDbType.NVarChar, 10).Value = STATUS_OPEN;
+            m.excuteSQL("UPDATE [" + CTableName.GetlotteryBetTableName() + "] SET [status]=@done,open_number=@open_number,reward=@reward,account=@reward-bet_money WHERE order_id=@order_id AND [status]=@open");
+        }
+
+        /// <summary>
         /// 恢复撤掉的注单（重新开启的追号）。返回是否恢复了
         /// </summary>
         public bool reopenBet(string order_id)

@@ -13,8 +13,6 @@ namespace SSCMobile.Tests
     /// </summary>
     public class BettingTests
     {
-        // the betting layer is written; these controller files wait for other layers (money in wt-money, messages/news in wt-news, reports)
-
         static readonly string BetTable = "lottery_bet_" + DateTime.Now.ToString("yyyyMM");
 
         static Dictionary<string, string> Form(params string[] kv)
@@ -218,6 +216,74 @@ namespace SSCMobile.Tests
             DataRow bet = Bets(user).Rows[0];
             Assert.Equal("和值13,大", bet["bet_content"]);
             Assert.Equal(10m, Convert.ToDecimal(bet["bet_money"]));
+            // the records page parses the record's bonus as one number
+            Assert.Contains((string)bet["order_id"], site.GetText("UserAccount/GetBettingRecord?type=all"));
+        }
+
+        [Fact]
+        public void ALotterySwitchedOffInLotteryOffTakesNoBets()
+        {
+            string off = (string)Db.Scalar("SELECT config_value FROM system_config WHERE config_key='LOTTERYOFF'");
+            Db.Execute("UPDATE system_config SET config_value=@v WHERE config_key='LOTTERYOFF'", "@v", off.Substring(0, 12) + "0" + off.Substring(13));
+            try
+            {
+                Site site = Site.Member(out string user, 100);
+                JObject r = JObject.Parse(site.PostText("Mobile/Betting4", Form("lotteryId", "13", "betId", "101", "betCount", "2", "betMoney", "5", "betTotal", "10", "betNos", "01")));
+                Assert.NotEqual(1, (int)r["status"]);
+                Assert.Equal(0, Bets(user).Rows.Count);
+            }
+            finally
+            {
+                Db.Execute("UPDATE system_config SET config_value=@v WHERE config_key='LOTTERYOFF'", "@v", off);
+            }
+        }
+
+        // lottery 18 (秒秒彩) draws each bet when it is placed and settles it
+        [Fact]
+        public void AnInstantLotteryBetIsDrawnAndSettledAtOnceOnMobileAndDesktop()
+        {
+            Site site = Site.Member(out string user, 1000);
+            // every pair of the last two digits: exactly one of the 100 bets wins
+            JObject r = JObject.Parse(site.PostText("Mobile/Betting", Form("lotteryId", "18", "price", "2",
+                "bettingList", "[{\"playModel\":\"after_2_direct\",\"totalBetting\":\"100\",\"unitPrice\":\"2\",\"selNums\":\"0123456789,0123456789\"}]")));
+            Assert.Equal(1, (int)r["status"]);
+            DataRow bet = Bets(user).Rows[0];
+            decimal bonus = decimal.Parse(((string)bet["bet_record"]).Split('|')[2].Split('-')[0], System.Globalization.CultureInfo.InvariantCulture);
+            Assert.Equal("是", bet["status"]);
+            Assert.Matches(@"^\d,\d,\d,\d,\d$", (string)bet["open_number"]);
+            Assert.Equal(bonus, Convert.ToDecimal(bet["reward"]));
+            Assert.Equal(bonus - 200, Convert.ToDecimal(bet["account"]));
+            Assert.Equal("开奖号码 " + bet["open_number"] + "，中奖 " + bonus.ToString("0.00") + " 元", (string)r["message"]);
+            Assert.Equal(800 + bonus, Convert.ToDecimal(Db.Scalar("SELECT user_money FROM [user] WHERE user_id=@u", "@u", user)));
+            Assert.Equal(0m, Frozen(user));
+            JObject results = JObject.Parse(site.PostText("Mobile/GetLotteryResult?id=18", Form()));
+            Assert.Equal(bet["expect_number"], (string)results["expect_number"]);
+            Assert.Equal(bet["open_number"], string.Join(",", results["open_number"]));
+
+            string desktop = site.PostText("home/Betting", Form("lotteryId", "18", "price", "2", "isTraceModel", "0",
+                "bettingList", "[{\"ruleId\":\"21\",\"totalBetting\":\"1\",\"unitPrice\":\"2\",\"betTypeId\":\"2\",\"selNums\":\"1,2\"}]"));
+            Assert.Contains("开奖号码 " + Bets(user).Rows[1]["open_number"], desktop);
+            decimal balance = Convert.ToDecimal(Db.Scalar("SELECT user_money FROM [user] WHERE user_id=@u", "@u", user));
+            Assert.Equal(798 + bonus + Convert.ToDecimal(Bets(user).Rows[1]["reward"]), balance);
+            Assert.Contains("\"GamePoint\":" + balance.ToString("0.00"), desktop);
+        }
+
+        // 牛牛: three of the five digits summing to a multiple of 10 leave 牛(sum of the other two mod 10), else 无牛
+        [Fact]
+        public void AnInstantNiuniuBetOnEveryOptionWinsTheDrawnOptionsBonus()
+        {
+            Site site = Site.Member(out string user, 100);
+            string[] options = { "无牛", "牛1", "牛2", "牛3", "牛4", "牛5", "牛6", "牛7", "牛8", "牛9", "牛牛" };
+            JObject r = JObject.Parse(site.PostText("Mobile/Betting", Form("lotteryId", "18", "price", "2",
+                "bettingList", "[{\"playModel\":\"niuniu\",\"totalBetting\":\"11\",\"unitPrice\":\"2\",\"selNums\":\"" + string.Join(",", options) + "\"}]")));
+            Assert.Equal(1, (int)r["status"]);
+            DataRow bet = Bets(user).Rows[0];
+            int[] d = ((string)bet["open_number"]).Split(',').Select(int.Parse).ToArray();
+            int[] three = (from a in Enumerable.Range(0, 5) from b in Enumerable.Range(a + 1, 4 - a) from c in Enumerable.Range(b + 1, 4 - b)
+                           where (d[a] + d[b] + d[c]) % 10 == 0 select d[a] + d[b] + d[c]).Take(1).ToArray();
+            int drawn = three.Length == 0 ? 0 : (d.Sum() - three[0]) % 10 == 0 ? 10 : (d.Sum() - three[0]) % 10;
+            string bonus = ((string)bet["bet_record"]).Split('|')[2].Split('-')[0].Split(',')[drawn];
+            Assert.Equal(decimal.Parse(bonus, System.Globalization.CultureInfo.InvariantCulture), Convert.ToDecimal(bet["reward"]));
         }
 
         [Fact]

@@ -41,10 +41,11 @@ namespace paul.services
             }
             CultureInfo inv = CultureInfo.InvariantCulture;
             decimal unit = Math.Round((decimal)betTotal / betCount, 4);
-            string rates = string.Join(",", ids.Select(i => Convert.ToDecimal(plays[i]["bet_peilv"]).ToString("0.###", inv)).ToArray());
             string content = string.Join(",", ids.Select(i => plays[i]["bet_name"].ToString().Trim()).ToArray());
-            string text = string.Format(inv, "{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryId, ids[0], rates, 0, unit, betTotal, string.Join(",", ids.ToArray()));
-            return place(expect_number, BetRecord.Parse(text), content, null, null);
+            // 注单的奖金栏是一个每2元的奖金（第一个玩法的赔率 × 2），同其他彩种；各玩法的赔率记入 bet_record_bz（同PK拾冠亚和值）
+            string bz = content + "," + string.Join(";", ids.Select(i => i + "=" + Convert.ToDecimal(plays[i]["bet_peilv"]).ToString("0.###", inv)).ToArray());
+            string text = string.Format(inv, "{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryId, ids[0], Convert.ToDecimal(plays[ids[0]]["bet_peilv"]) * 2, 0, unit, betTotal, string.Join(",", ids.ToArray()));
+            return place(expect_number, BetRecord.Parse(text), content, bz, null);
         }
     }
 }

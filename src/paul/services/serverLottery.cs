@@ -16,7 +16,8 @@ namespace paul.services
     /// 彩票投注服务（当前用户由 Login 设定）：下注、追号、撤单，以及快3（类别5）和PK拾（类别10）的注数与奖金。
     /// 注单格式（bet_record）："彩种ID|玩法|奖金-返点|单注金额|总金额|号码"，奖金为每2元的奖金。
     /// 下注时冻结投注金额（[user].bet_money 加上总金额），余额 [user].user_money 不变，可用金额 = 余额 - 冻结金额；
-    /// 撤单时解冻。注单的结算（开奖后计算中奖、扣款、派奖）由运营方的后台完成，不在本程序中。
+    /// 撤单时解冻。注单的结算（开奖后计算中奖、扣款、派奖）由运营方的后台完成，不在本程序中；
+    /// 只有即开的秒秒彩（彩种 INSTANT_LOTTERY）在下注时开奖并结算。
     /// </summary>
     public class serverLottery : servermain
     {
@@ -26,9 +27,14 @@ namespace paul.services
         protected int lotteryId;
 
         /// <summary>
-        /// 系统暂停投注（system_config LOTTERYOFF 为 true）
+        /// 即开的彩种（秒秒彩）：没有奖期计划，期号为下注时刻（yyyyMMddHHmmss），下注时即开奖结算
         /// </summary>
-        protected bool lotteryOff;
+        public const int INSTANT_LOTTERY = 18;
+
+        /// <summary>
+        /// 各彩种的开关（system_config LOTTERYOFF）：每个彩种一位（第 彩种ID 位），为 '0' 的彩种暂停投注，同大厅
+        /// </summary>
+        protected string lotteryOff;
 
         private bool settingLoaded;
 
@@ -49,8 +55,7 @@ namespace paul.services
         /// </summary>
         public void getSetting()
         {
-            string off = new CDBSystem_config().GetInfo("LOTTERYOFF");
-            lotteryOff = "true".Equals(off, StringComparison.OrdinalIgnoreCase) || "1".Equals(off);
+            lotteryOff = new CDBSystem_config().GetInfo("LOTTERYOFF", false) ?? "";
             settingLoaded = true;
         }
 
@@ -181,7 +186,7 @@ namespace paul.services
             {
                 getSetting();
             }
-            if (lotteryOff)
+            if (r.lotteryId > 0 && r.lotteryId <= lotteryOff.Length && lotteryOff[r.lotteryId - 1] == '0')
             {
                 return ResultObj.No("系统维护中,暂停投注.");
             }
@@ -198,10 +203,15 @@ namespace paul.services
             {
                 return ResultObj.No("该彩种不存在.");
             }
-            string issueError = checkIssue(r.lotteryId, expect_number, taskId != null);
+            bool instant = r.lotteryId == INSTANT_LOTTERY;
+            string issueError = instant ? null : checkIssue(r.lotteryId, expect_number, taskId != null);
             if (issueError != null)
             {
                 return ResultObj.No(issueError);
+            }
+            if (instant)
+            {
+                expect_number = CDBServer.GetServerCurrentTime().ToString("yyyyMMddHHmmss", inv);
             }
             decimal money = r.total;
             if (!freeze(user.user_id, money))
@@ -223,6 +233,10 @@ namespace paul.services
             {
                 unfreeze(user.user_id, money);
                 throw;
+            }
+            if (instant)
+            {
+                drawInstant(order_id, expect_number, r, bet_content, money, type.lottery_name);
             }
             ResultObj ok = withMoney(new ResultObj { result = "yes", message = "投注成功", order_id = order_id });
             return ok;
@@ -302,6 +316,70 @@ namespace paul.services
             r.userMoney = Utity.Common.CUtil.string2decimal(v["user_money"].ToString()).ToString("0.00##", inv);
             r.money_dongjie = Utity.Common.CUtil.string2decimal(v["bet_money"].ToString()).ToString("0.00##", inv);
             return r;
+        }
+
+        #endregion
+
+        #region 秒秒彩（即开）
+
+        private static readonly Random random = new Random();
+
+        /// <summary>
+        /// 秒秒彩的一张注单即时开奖：开出五位号码，注单记开奖号码、已结算、中奖金额和盈亏，余额加上盈亏并解冻投注金额，
+        /// 报表记盈亏，再给用户发一条开奖信息（下注的页面读这条最新信息作为投注结果）
+        /// </summary>
+        private void drawInstant(string order_id, string expect_number, BetRecord r, string bet_content, decimal money, string lottery_name)
+        {
+            int[] open = new int[5];
+            lock (random)
+            {
+                for (int i = 0; i < open.Length; i++)
+                {
+                    open[i] = random.Next(10);
+                }
+            }
+            string open_number = string.Join(",", open.Select(n => n.ToString(inv)).ToArray());
+            decimal reward = Math.Round(instantReward(r, bet_content, open), 4);
+            new CDBlottery_bet(paul.SLApi.CUser_lottery_pan.GetConnectionString(user.server_zone)).settleBet(order_id, open_number, reward);
+            ssc.system.manageDB db = new ssc.system.manageDB();
+            db.comm.Parameters.Add("@user_id", SqlDbType.NVarChar, 50).Value = user.user_id;
+            db.comm.Parameters.Add("@money", SqlDbType.Decimal).Value = money;
+            db.comm.Parameters.Add("@reward", SqlDbType.Decimal).Value = reward;
+            db.excuteSQL("UPDATE [user] SET user_money=ISNULL(user_money,0)+@reward-@money,bet_money=ISNULL(bet_money,0)-@money WHERE [user_id]=@user_id");
+            CDBReport.addReport(user.user_id, "acount", (double)(reward - money));
+            new CDBMessage().addMessage(user.user_id, lottery_name + " 第" + expect_number + "期开奖",
+                "开奖号码 " + open_number + "，" + (reward > 0 ? "中奖 " + reward.ToString("0.00", inv) + " 元" : "未中奖"));
+        }
+
+        /// <summary>
+        /// 中奖金额：各注（"-"、";" 分开）按 ssc_reward_cal2 的中奖注数 × 奖金（每2元）× 单注金额 / 2；
+        /// 牛牛、斗牛大小单双的奖金是所选各选项的奖金（按 lottery_setting_sub 中的顺序），开中的选项各得其奖金
+        /// </summary>
+        private static decimal instantReward(BetRecord r, string bet_content, int[] open)
+        {
+            string[] bonuses = r.bonus.Split(',');
+            decimal bonus, reward = 0;
+            if (r.ruleId == 80 || r.ruleId == 81)
+            {
+                int i = 0;
+                foreach (DataRow o in new CDBlottery_setting().GetBonusByBetId(r.ruleId, 1, bet_content).Rows)
+                {
+                    string name = o["bet_name"].ToString().Trim();
+                    if (r.numbers.IndexOf(name, StringComparison.Ordinal) < 0)
+                    {
+                        continue;
+                    }
+                    if (i < bonuses.Length && ssc.lottery.ssc_reward_cal2.winCount(r.ruleId, name, open) > 0
+                        && decimal.TryParse(bonuses[i], NumberStyles.Float, inv, out bonus))
+                    {
+                        reward += bonus * r.unitPrice / 2;
+                    }
+                    i++;
+                }
+                return reward;
+            }
+            int wins = r.numbers.Split('-', ';').Sum(t => ssc.lottery.ssc_reward_cal2.winCount(r.ruleId, t, open));
+            return decimal.TryParse(bonuses[0], NumberStyles.Float, inv, out bonus) ? wins * bonus * r.unitPrice / 2 : 0;
         }
 
         #endregion

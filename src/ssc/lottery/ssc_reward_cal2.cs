@@ -9,9 +9,10 @@ namespace ssc.lottery
     /// 玩法编号（lottery_setting.bet_id）：
     /// 76 五星直选、75 后四直选、74 前四直选、0 前三直选、2 后三直选、15 前二直选、17 后二直选
     /// （加 100 为单式：号码逐注写出）；3 前三组三、4 前三组六、7 中三组选、8 后三组选；
-    /// 16 前二组选、18 后二组选；19 前三不定位、21 后三不定位；22 定位胆。
+    /// 16 前二组选、18 后二组选；19 前三不定位、21 后三不定位；22 定位胆；80 牛牛、81 斗牛大小单双。
     /// 复式内容按位用逗号分开，每位的号码用空格分开（"0 5 6 7 8,2 3 4 5 7"）；组选、不定位为一组号码；
-    /// 定位胆为五位（空位留空，",,,,3"）；单式为逗号/分号/空格分开的各注（"12,35"）。
+    /// 定位胆为五位（空位留空，",,,,3"）；单式为逗号/分号/空格分开的各注（"12,35"）；
+    /// 牛牛、斗牛大小单双为所选的选项（"牛1-牛牛"、"大-单"）。
     /// </summary>
     public static class ssc_reward_cal2
     {
@@ -70,6 +71,8 @@ namespace ssc.lottery
                 case 19: return anyPlace(digits(betContent), pick(open, 0, 1, 2));
                 case 21: return anyPlace(digits(betContent), pick(open, 2, 3, 4));
                 case 22: return fixedPlace(betContent, open);
+                case 80: return options(betContent).Count(o => o == niuniu(open));
+                case 81: return options(betContent).Count(niuniuDxds(open).Contains);
                 default: return 0;
             }
         }
@@ -139,6 +142,45 @@ namespace ssc.lottery
                 }
             }
             return wins;
+        }
+
+        /// <summary>
+        /// 牛牛的开奖结果：五位中有三位之和是10的倍数时，另两位之和的个位为 牛1…牛9（为0时是 牛牛），否则为 无牛
+        /// </summary>
+        private static string niuniu(int[] open)
+        {
+            for (int a = 0; a < 5; a++)
+            {
+                for (int b = a + 1; b < 5; b++)
+                {
+                    for (int c = b + 1; c < 5; c++)
+                    {
+                        if ((open[a] + open[b] + open[c]) % 10 == 0)
+                        {
+                            int rest = (open.Take(5).Sum() - open[a] - open[b] - open[c]) % 10;
+                            return rest == 0 ? "牛牛" : "牛" + rest;
+                        }
+                    }
+                }
+            }
+            return "无牛";
+        }
+
+        // 斗牛大小单双：牛6至牛牛为大、牛1至牛5为小，点数（牛牛为10）单双；无牛都不中
+        private static string[] niuniuDxds(int[] open)
+        {
+            string n = niuniu(open);
+            if (n == "无牛")
+            {
+                return new string[0];
+            }
+            int points = n == "牛牛" ? 10 : n[1] - '0';
+            return new[] { points >= 6 ? "大" : "小", points % 2 == 1 ? "单" : "双" };
+        }
+
+        private static IEnumerable<string> options(string content)
+        {
+            return content.Split(new[] { '-', ',', ';', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(t => t.Trim());
         }
 
         private static int[] pick(int[] open, params int[] positions)
