@@ -142,6 +142,23 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AddDownlinePagesOfferTheAgentsRebates()
+        {
+            string agentName;
+            Site agent = Agent(out agentName);
+            Assert.Contains("<option value='0.0480'>0.0480</option>", agent.GetText("UserAccount/UserProxyAdd"));
+            Assert.Contains("<option value=0.0480>0.0480</option>", agent.GetText("user/AddUser"));
+        }
+
+        [Fact]
+        public void TeamBetLogNamesTheTwoMonthsBeforeThisOne()
+        {
+            string agentName;
+            DateTime last = DateTime.Now.AddMonths(-1), before = DateTime.Now.AddMonths(-2);
+            Assert.Contains("可查 " + before.Year + "年" + before.Month + "月、" + last.Year + "年" + last.Month + "月 与本月", Agent(out agentName).GetText("home/GroupBettingLog"));
+        }
+
+        [Fact]
         public void AgentCannotGiveARebateAboveHisOwn()
         {
             string agentName;

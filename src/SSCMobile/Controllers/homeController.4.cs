@@ -125,6 +125,8 @@ namespace SSCMobile.Controllers
 
             ViewBag.Page = page;
             ViewBag.UserID = userId;
+            ViewBag.lastmonth = string.Format("{0}年{1}月", DateTime.Now.AddMonths(-1).Year, DateTime.Now.AddMonths(-1).Month);
+            ViewBag.beforemonth = string.Format("{0}年{1}月", DateTime.Now.AddMonths(-2).Year, DateTime.Now.AddMonths(-2).Month);
             return View("GroupBettingLog");
         }
         public ActionResult _GroupBettingLog(string userId, string upUserId, int page = 1)
