@@ -101,6 +101,18 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void DesktopInboxShowsTheMembersMessagesWithDeleteLinks()
+        {
+            string user;
+            Site site = Site.Member(out user);
+            string title = Unique("信");
+            int id = Message(user, title);
+            string page = site.GetText("home/Message");
+            Assert.Contains("<td>" + title + "</td>", page);
+            Assert.Contains("href=\"/user/DeleteMessage?id=" + id + "\"", page);
+        }
+
+        [Fact]
         public void MemberCannotDeleteAnotherMembersMessage()
         {
             string user, other;

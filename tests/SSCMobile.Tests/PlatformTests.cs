@@ -74,6 +74,16 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void SportsPagesLeadToTheBbinBallHall()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Contains("href=\"/Living/Login?page=1\"", site.GetText("home/SportIndex"));
+            Assert.Contains("href=\"/Living/Login?page=1\"", site.GetText("Default/Sports"));
+            Assert.Contains("&page_site=Ball", site.GetText("Living/Login?page=1"));
+        }
+
+        [Fact]
         public void AgLoginVerificationAnswersTheMembersGameUrl()
         {
             string name;

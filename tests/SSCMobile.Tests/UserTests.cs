@@ -108,6 +108,19 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void DesktopRegisterFormSendsWhatTheRegistrationReads()
+        {
+            Site site = new Site();
+            string page = site.GetText("Default/Register");
+            Dictionary<string, string> form = Form("username", "f" + Guid.NewGuid().ToString("N").Substring(0, 12), "password", "abc123", "password_confirm", "abc123",
+                "mobile_code", "13800000000", "email", "f@example.com", "verify_code", "xxxxx");
+            foreach (string name in form.Keys) Assert.Contains("name=\"" + name + "\"", page);
+            Assert.Contains("name=\"invite_code\" value=\"10214\"", page);
+            // every field passes, up to the captcha that only the image shows
+            Assert.Contains("验证码错误", site.PostText("Login/AjaxRegister", form));
+        }
+
+        [Fact]
         public void DuplicateUsernameIsRefused()
         {
             string name;

@@ -221,7 +221,8 @@ namespace SSCMobile.Controllers
         [CheckTokenFilter]
         public ActionResult Message(int page = 1)
         {
-            return View("Message");
+            string userId = (((servermain) new serverUser(CSession.GetToken(this))).GetUser()).user_id;
+            return View("Message", new CDBMessage().getUserMessages(userId, 15, page));
         }
 
         #endregion
