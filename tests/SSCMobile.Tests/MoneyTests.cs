@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using Xunit;
 
 namespace SSCMobile.Tests
@@ -154,6 +155,7 @@ namespace SSCMobile.Tests
         {
             string name;
             Site site = Site.Member(out name);
+            Assert.Contains("最低 10 元", site.GetText("emaildeposit/online_wechat"));
             Assert.Contains("最少的充值金额为:10", site.PostText("emaildeposit/doZhifuChat", Form("money", "5")));
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM pay_yolly WHERE PAYMENTNAME=@u", "@u", name)));
         }
@@ -182,6 +184,16 @@ namespace SSCMobile.Tests
             Assert.Contains("<td>-150.0000</td>", site.GetText("home/OrderList?type=withdraw&" + today));
             Assert.Contains("共 0 条", site.GetText("home/OrderList?type=withdraw&start=2020-01-01&end=2020-01-31"));
             Assert.Contains("\"order_money\":\"-150.00\",\"user_money\":\"350.00\"", site.GetText("UserAccount/FundingList"));
+        }
+
+        [Fact]
+        public void BalanceLogFormAsksForTodaysStatement()
+        {
+            string name;
+            Site site = MemberWithCard(out name, 500);
+            Withdraw(site, "150", Site.MemberFundPassword);
+            Match form = Regex.Match(site.GetText("home/UserBalanceLog"), "name=\"start\" value=\"([^\"]+)\".*name=\"end\" value=\"([^\"]+)\"");
+            Assert.Contains("<td>-150.0000</td>", site.GetText("home/UserProfitLossDetail?start=" + form.Groups[1].Value + "&end=" + form.Groups[2].Value));
         }
     }
 }

@@ -313,6 +313,7 @@ namespace SSCMobile.Controllers
                 else
                 {
                     base.ViewData["user_number"] = user.GetUser().user_number;
+                    base.ViewData["min_charge_money"] = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray())[0];
                     return base.View("online_wechat");
                 }
             }
