@@ -162,6 +162,17 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void LoadUserGivesRebatesInThePercentUpdateChildReturnPointTakes()
+        {
+            string agentName, name;
+            Site agent = Agent(out agentName);
+            Member(agent, out name);
+            string json = agent.PostText("user/LoadUser", Form("id", Db.Scalar("SELECT id FROM [user] WHERE user_id=@u", "@u", name).ToString()));
+            Assert.Contains("\"maxReturnPoint\":4.8", json);
+            Assert.Contains("\"returnPoint\":\"4.5\"", json);
+        }
+
+        [Fact]
         public void PromotionLinkPageShowsTheAgentsRegistrationLink()
         {
             string agentName;

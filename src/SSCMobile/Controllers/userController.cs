@@ -1099,7 +1099,7 @@ namespace SSCMobile.Controllers
                 return Json(new { success = -1, message = "您的账号登录已过期，请重新登录！" }, JsonRequestBehavior.AllowGet);
             }
 
-            decimal maxReturnPoint = server.GetUserInfoWithoutSetting().ReturnPoint;
+            decimal maxReturnPoint = server.GetUserInfoWithoutSetting().ReturnPoint * 100;
             CDBUser m = new CDBUser();
 
             DataTable dt = m.GetUserByIdAndUserUp(id, server.GetUser().user_id);
@@ -1111,7 +1111,7 @@ namespace SSCMobile.Controllers
             string userLevel = dt.Rows[0]["user_level"].ToString();
             string userType = dt.Rows[0]["user_type"].ToString();
             double returnPoint = (new CDBUser_level()).getLevelValueBylevel_id(int.Parse(userLevel));
-            return Json(new { id = id, userId = userId, userType = userType, maxReturnPoint = maxReturnPoint, returnPoint = returnPoint.ToString("F1") });
+            return Json(new { id = id, userId = userId, userType = userType, maxReturnPoint = maxReturnPoint, returnPoint = (returnPoint * 100).ToString("F1") });
 
 
         }
