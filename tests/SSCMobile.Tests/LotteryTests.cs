@@ -125,6 +125,18 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void MarkSixRecordsGradeTheSevenBallSumBigFrom175()
+        {
+            int id = Rnd.Next(1000, 1000000);
+            foreach (var (issue, open) in new[] { ("1", "20,21,22,23,24,25,39"), ("2", "20,21,22,23,24,25,40") })
+                Db.Execute("INSERT INTO lottery_info (lottery_type, expect_number, open_number, fenxi, open_time, accountTimes, accountTime) VALUES (@id, @e, @n, '', @o, 1, @o)",
+                    "@id", id, "@e", issue, "@n", open, "@o", DateTime.Now);
+            string page = new Site().GetText("home/Betting_HK6_Record?lotteryId=" + id);
+            Assert.Contains("<td>174</td><td>总和双</td><td>小</td>", page);
+            Assert.Contains("<td>175</td><td>总和单</td><td>大</td>", page);
+        }
+
+        [Fact]
         public void MarkSixPageShowsZodiacAndColourOfEachNumber()
         {
             string issue = "9" + Rnd.Next(100000, 999999);

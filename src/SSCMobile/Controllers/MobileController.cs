@@ -391,10 +391,8 @@ where a.is_open='是' and a.IS_StopBet='是'";
             
             GetScheduleAndIssueNumber_Json temp = new GetScheduleAndIssueNumber_Json();
             temp.issue_number = IssueNumber;
-            // The two times are formatted with "hh", a 12-hour clock with no AM/PM marker, while
-            // other endpoints in this controller use "HH".
-            temp.lottery_get_time = schedule.EndTime.ToString("yyyy-MM-dd hh:mm:ss");
-            temp.lottery_time = schedule.AnnounceTime.ToString("yyyy-MM-dd hh:mm:ss");
+            temp.lottery_get_time = schedule.EndTime.ToString("yyyy-MM-dd HH:mm:ss");
+            temp.lottery_time = schedule.AnnounceTime.ToString("yyyy-MM-dd HH:mm:ss");
             // The countdown never goes negative. It stays at 0 once betting has closed.
             temp.differ = span.TotalSeconds > 0 ? span.TotalSeconds : 0;
             #region 是否通知提速，用于PK10,空中赛车

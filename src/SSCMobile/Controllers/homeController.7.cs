@@ -123,9 +123,10 @@ namespace SSCMobile.Controllers
                     total = NM.GetTotal(arr);
                     item.Total = Convert.ToString(total);
                     item.Total_OddorEven = NM.GetTotal_OddorEven(arr);
-                    // The sum is graded big or small against 49. The special number alone is
-                    // graded against 49 too, which is the highest ball value.
-                    item.Total_BigorSmall = NM.GetBigorSmall(total, 49);
+                    // The sum of the seven balls is big from 175 up, as homeController.11 grades it:
+                    // GetBigorSmall puts half of 348 (174) and below in small. The special number
+                    // alone is graded against 49, the highest ball value.
+                    item.Total_BigorSmall = NM.GetBigorSmall(total, 348);
                     // The special number is arr[6], the last of the seven. Its odd/even and
                     // big/small status is shown apart from the totals.
                     item.Spec_OddorEven = NM.GetOddorEven(Convert.ToInt32(arr[6]));
