@@ -125,6 +125,21 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void BettingPagesShowTheCurrentIssueAndTheMembersBonus()
+        {
+            Site member = Member(0.03);
+            string desktop = member.GetText("home/Betting/10");
+            // 福彩3D closes at 20:30: the page and the schedule answer both give it on a 24-hour clock
+            JObject s = Schedule(10);
+            string line = "<p>当前期 " + s["issue_number"] + " 截止 " + s["lottery_get_time"] + "</p>";
+            Assert.EndsWith("20:30:00", (string)s["lottery_get_time"]);
+            Assert.Contains(line, desktop);
+            Assert.Contains(line, member.GetText("Mobile/Lottery/10"));
+            // 后二直选 (bet 17): begin_bonus 170, bonus_distance 2, as a unit payment price (halved): (170 + 2*6) / 2
+            Assert.Contains("<td>后二直选</td><td>21,22</td><td>0,1,2,3,4,5,6,7,8,9</td><td>91.0", desktop);
+        }
+
+        [Fact]
         public void MarkSixRecordsGradeTheSevenBallSumBigFrom175()
         {
             int id = Rnd.Next(1000, 1000000);

@@ -624,6 +624,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 ViewData["LotteryId"] = id;
                 ViewData["LotteryName"] = dm.lottery_name;
                 ViewData["LotteryTemplate"] = dm.template;
+                ViewBag.Schedule = new LotteryPlan(id).getCurrentLotterySchedule();
 
                 CDBHelper cdbhelper = new CDBHelper();
                 List<Lottery_Info> lst_opencode = new List<Lottery_Info>();

@@ -380,6 +380,7 @@ namespace SSCMobile.Controllers
             ViewData["lottery_class_id"] = mlottery_type;
             ViewData["lotteryid"] = id;
             ViewData["LotteryName"] = CMobileUtil.GetLotteryName(lotteryid);
+            ViewBag.Schedule = new paul.Plan.LotteryPlan(lotteryid).getCurrentLotterySchedule();
 
             //是否接收投注提醒
             ViewBag.isBetAlert = string.IsNullOrWhiteSpace(user.is_bet_alert) ? "0" : user.is_bet_alert;
