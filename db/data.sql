@@ -10,7 +10,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_MAIN
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_MOBILEWEBSITE', N'http://127.0.0.1:8080/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SYSTEM_DEPOSIT_URL', N'http://127.0.0.1:8080/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'STATIC_FILES_URL', N'http://127.0.0.1:8080/')
-INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SignalrServerUrl', N'http://127.0.0.1:8080/signalr')
+INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SignalrServerUrl', N'/signalr')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'SHORT_URL_SERVER', N'http://127.0.0.1:8090/')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'DNS_SUGUEST_URL', N'http://127.0.0.1:8080/Default')
 INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'tuiguang_url', N'http://127.0.0.1:8080/')
