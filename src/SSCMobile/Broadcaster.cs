@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Data;
 using System.Web;
 using Microsoft.AspNet.SignalR;
 using System.Reflection;
@@ -10,6 +11,7 @@ using SSCMobile.Models;
 using SSC.Redis.Service;
 using Newtonsoft.Json;
 using log4net;
+using ClsDatabase;
 
 namespace SSCMobile
 {
@@ -119,6 +121,24 @@ namespace SSCMobile
                 _hubContext.Clients.All.getMessage(m);
             }
             catch(Exception ex)
+            {
+                log.Error(ex);
+            }
+        }
+
+        /// <summary>
+        /// 推送各彩种最新一期开奖（已推送过的期由 GetLotteryBonusNumber 跳过）
+        /// </summary>
+        public void RefreshLotteryBonusNumber()
+        {
+            try
+            {
+                foreach (DataRow dr in new CDBLottery_info().GetPopularLottery().Rows)
+                {
+                    GetLotteryBonusNumber(Convert.ToString(dr["lottery_type"]), Convert.ToString(dr["expect_number"]), Convert.ToString(dr["open_number"]));
+                }
+            }
+            catch (Exception ex)
             {
                 log.Error(ex);
             }

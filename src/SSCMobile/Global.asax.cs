@@ -9,12 +9,12 @@ namespace SSCMobile
 {
     /// <summary>
     /// The start of the site: log4net, the global filters, the routes and the timer that pushes
-    /// each online user's newest message.
+    /// each online user's newest message and each new draw.
     /// </summary>
     public class MvcApplication : HttpApplication
     {
         /// <summary>
-        /// 推送个人消息的间隔
+        /// 推送个人消息与新开奖的间隔
         /// </summary>
         public static readonly TimeSpan MessagePushInterval = TimeSpan.FromSeconds(3);
         private static Timer messageTimer;
@@ -44,14 +44,16 @@ namespace SSCMobile
         }
 
         /// <summary>
-        /// 定时推送在线用户的最新消息（上一次还未推完时跳过这一次）
+        /// 定时推送在线用户的最新消息与各彩种的新开奖（上一次还未推完时跳过这一次）
         /// </summary>
         private static void PushUserMessages(object state)
         {
             if (Interlocked.Exchange(ref messagePushing, 1) == 1) return;
             try
             {
-                new Broadcaster().RefreshUserMessage();
+                Broadcaster broadcaster = new Broadcaster();
+                broadcaster.RefreshUserMessage();
+                broadcaster.RefreshLotteryBonusNumber();
             }
             finally
             {

@@ -138,5 +138,18 @@ namespace SSCMobile.Tests
             Assert.Equal("内容", (string)m["Content"]);
             Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [message] WHERE user_id=@u", "@u", name)));
         }
+
+        [Fact]
+        public void ANewDrawIsPushedToAConnectedClient()
+        {
+            string issue = Guid.NewGuid().ToString("N");
+            HubClient c = new HubClient(null);
+            Db.Execute("INSERT INTO lottery_info (lottery_type, expect_number, open_number, fenxi, open_time, accountTimes, accountTime) VALUES (10, @e, '1,2,3', '', @o, 1, @o)", "@e", issue, "@o", DateTime.Now);
+
+            JObject m = (JObject)c.WaitFor("getMessage", issue)[0];
+            Assert.Equal(3, (int)m["MessageType"]);
+            Assert.Equal("GetLotteryBonusNumber|10|" + issue + "|1,2,3", (string)m["Content"]);
+            Db.Execute("DELETE FROM lottery_info WHERE lottery_type=10 AND expect_number=@e", "@e", issue);
+        }
     }
 }

@@ -46,7 +46,7 @@ var hub = (function () {
     }
     handlers.offline = handlers.offlineInDifferentBrowsers = handlers.closeBrowser = goOffline;
     handlers.KickUser = function () { goOffline(); };
-    handlers.getMessage = function (m) { if (m.MessageType == 6) alert(m.Title + '\n' + m.Content); };
+    handlers.getMessage = function (m) { if (m.MessageType == 6 || m.Title == 'GetLotteryBonusNumber') alert(m.Title + '\n' + m.Content); };
 
     connect();
     return {
