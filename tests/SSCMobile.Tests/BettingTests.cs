@@ -164,6 +164,16 @@ namespace SSCMobile.Tests
             JObject recent = JObject.Parse(site.GetText("home/RefreshHistoryData?page=1"));
             Assert.Equal(1, (int)recent["recentData"]["totalRecords"]);
             Assert.Equal("后二直选", (string)recent["recentData"]["rows"][0]["RuleName"]);
+
+            // 牛牛 records hold one bonus an option, joined with commas: one drawn at once on lottery 18 (desktop), one on lottery 1 (mobile)
+            Assert.Contains("开奖号码", site.PostText("home/Betting", Form("lotteryId", "18", "price", "2", "isTraceModel", "0",
+                "bettingList", "[{\"ruleId\":\"80\",\"totalBetting\":\"2\",\"unitPrice\":\"2\",\"betTypeId\":\"2\",\"selNums\":\"牛1,牛牛\"}]")));
+            System.Threading.Thread.Sleep(3000);
+            Assert.Equal(1, (int)JObject.Parse(site.PostText("Mobile/Betting", Form("lotteryId", "1", "price", "2",
+                "bettingList", "[{\"playModel\":\"niuniu\",\"totalBetting\":\"2\",\"unitPrice\":\"2\",\"selNums\":\"牛1,牛牛\"}]")))["status"]);
+            string records = site.GetText("UserAccount/GetBettingRecord?type=all");
+            Assert.Equal(3, Bets(user).Rows.Count);
+            Assert.All(Bets(user).Rows.Cast<DataRow>(), bet => Assert.Contains((string)bet["order_id"], records));
         }
 
         [Fact]

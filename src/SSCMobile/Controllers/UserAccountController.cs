@@ -1006,7 +1006,7 @@ namespace SSCMobile.Controllers
                     r.BonusAmount = CUtil.string2decimal(dr["reward"].ToString());
                     r.BetUnitPrice = CUtil.string2decimal(betRecords[3]);
                     string[] peilvList = betRecords[2].Split("-".ToCharArray());
-                    r.UnitPaymentPrice = CUtil.string2decimal(peilvList[0]) / 2;
+                    r.UnitPaymentPrice = CUtil.string2decimal(peilvList[0].Split(',')[0]) / 2;
                     r.ReturnPoint = CUtil.string2decimal(peilvList[1]);
                     r.BonusTotalNumber = Convert.ToInt32(Math.Round((r.BonusAmount / (r.UnitPaymentPrice * r.BetUnitPrice))));
                     r.TotalBet = Convert.ToDecimal(CUtil.string2decimal(betRecords[4]) / r.BetUnitPrice);
