@@ -74,6 +74,15 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void MgGameIsLaunchedWithThePlayersOwnToken()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            HttpResponseMessage mg = site.Get("MG/MGPlayForward?Item_ID=1002&App_ID=1001");
+            Assert.Contains("token=" + Uri.EscapeDataString(site.Token) + "&", mg.Headers.Location.ToString());
+        }
+
+        [Fact]
         public void SportsPagesLeadToTheBbinBallHall()
         {
             string name;
@@ -91,6 +100,22 @@ namespace SSCMobile.Tests
             string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?><request action=\"client_loginVerf\"><element id=\"7\">"
                 + "<properties name=\"pcode\">SSC</properties><properties name=\"session_token\">" + site.Token + "</properties>"
                 + "<properties name=\"gametype\">1</properties></element></request>";
+            using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
+            {
+                string answer = http.PostAsync("AG/client_NoticeTranferVerf", new StringContent(request, System.Text.Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
+                Assert.Contains("<properties name=\"status\">0</properties>", answer);
+                Assert.Contains("ag/game?loginname=ssc_" + name.ToLower() + "&amp;gameType=1", answer);
+            }
+        }
+
+        [Fact]
+        public void AgLoginVerificationReadsARequestOnSeveralLines()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<request action=\"client_loginVerf\">\n<element id=\"8\">\n"
+                + "<properties name=\"pcode\">SSC</properties>\n<properties name=\"session_token\">" + site.Token + "</properties>\n"
+                + "<properties name=\"gametype\">1</properties>\n</element>\n</request>\n";
             using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
             {
                 string answer = http.PostAsync("AG/client_NoticeTranferVerf", new StringContent(request, System.Text.Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
@@ -225,6 +250,15 @@ namespace SSCMobile.Tests
             Assert.Equal("ok", (string)r["Key"]);
             string account = Db.Scalar("SELECT poker_user_id FROM [user] WHERE user_id=@u", "@u", name).ToString();
             Assert.StartsWith(PlatformsUrl + "poker/game?account=" + account, (string)r["Value"]);
+        }
+
+        [Fact]
+        public void PokerLoginWithAnExpiredTokenAsksToLogInAgain()
+        {
+            Site site = new Site();
+            site.Cookies.Add(Site.Root, new Cookie("token", "no-such-token"));
+            JObject r = JObject.Parse(site.PostText("Poker/LoginPoker", Form("typeId", "0")));
+            Assert.Equal("login", (string)r["Key"]);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace TalviDor.Controllers
             {
                 try
                 {
-                    body = streamReader.ReadLine();
+                    body = streamReader.ReadToEnd();
                 }
                 catch (Exception ex)
                 {

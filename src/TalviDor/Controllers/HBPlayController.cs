@@ -33,7 +33,7 @@ namespace TalviDor.Controllers
                     return null;
                 }
                 paul.MGApi.MGClient mgClient = new paul.MGApi.MGClient();
-                string AuthToken = "test0001";
+                string AuthToken = vUserToken;
                 int applicationID = 1001;
                 string langCode = "en";
                 int itemID = 1001;

@@ -21,6 +21,12 @@ namespace TalviDor.Controllers
             paul.services.servermain service = new paul.services.serverUser_sub();
             service.Login(token, out bool sucess);
             var userClass = service.GetUser();
+            if (!service.isExist)
+            {
+                key_json.Key = "login";
+                key_json.Value = "请重新登录.";
+                return Json(key_json);
+            }
             var pokerUserId = string.IsNullOrEmpty(userClass.poker_user_id) ? userClass.CreatePokerUserId() : userClass.poker_user_id;
 
             paul.PokerApi.PokerClient _client = new paul.PokerApi.PokerClient();
