@@ -160,6 +160,26 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void BbinTransfersSentTogetherFromTwoDevicesTakeTheBalanceOnlyOnce()
+        {
+            string name;
+            Site site = Site.Member(out name, 100);
+            site.GetText("Living/Login?page=4");
+            Site[] devices = new Site[4];
+            for (int i = 0; i < devices.Length; i++)
+            {
+                devices[i] = new Site();
+                devices[i].Cookies.Add(Site.Root, new Cookie("token", site.Token));
+            }
+            string[] answers = new string[devices.Length];
+            System.Threading.Tasks.Parallel.For(0, devices.Length, i =>
+                answers[i] = devices[i].PostText("Living/submitTransfer", Form("MoneyFrom", "0", "MoneyTo", "10", "Money", "60")));
+            Assert.Single(answers, a => a == "\"suc\"");
+            Assert.Equal(40m, Balance(name));
+            Assert.Equal("document.write(\"60\");", site.GetText("Living/CheckUsrBalance"));
+        }
+
+        [Fact]
         public void GenericTransferMovesMoneyToThePlatformAndBackAndReadsItsBalance()
         {
             string name;

@@ -25,6 +25,8 @@ namespace MvcMobile.Controllers
         public static readonly log4net.ILog log = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         static string SENDPTAPISIGN = "api-sign@mail.example";
+        // 转账的余额检查和扣款在同一把锁内完成
+        static readonly object TransferLock = new object();
 
         ///
         ///视讯入口
@@ -266,7 +268,7 @@ namespace MvcMobile.Controllers
                         }
                         else
                         {
-                            Session["LastLoginTime"] = DateTime.Now;
+                            Response.Cookies["LastLoginTime"].Value = DateTime.Now.ToString();
                             Response.Cookies["bbinlogin"].Value = "true";
                             Response.Write(loginInfo);
                         }
@@ -881,164 +883,167 @@ namespace MvcMobile.Controllers
                 Response.Cookies["TransferTime"].Value = DateTime.Now.ToString();
 
             }
-            //获取来源和目的地
-            string sql = "select user_id,user_type,user_money,[bbin_user_id],[bbin_pwd],uppername,is_xuxian FROM [user] where token=@token";
-            ssc.system.manageDB db = new ssc.system.manageDB();
-            db.comm.Parameters.Clear();
-            db.comm.Parameters.AddWithValue("@token", token);
-            DataTable dt = db.getDataTable(sql);
-            if (dt.Rows.Count > 0)
+            lock (TransferLock)
             {
-                decimal userBalance = decimal.Parse(dt.Rows[0]["user_money"].ToString());
-                string userid = dt.Rows[0]["user_id"].ToString();
-                string user_type = dt.Rows[0]["user_type"].ToString();
-                string bbinUserId = dt.Rows[0]["bbin_user_id"].ToString();
-                string bbinUserPass = dt.Rows[0]["bbin_pwd"].ToString();
-                string bbinUpername = dt.Rows[0]["uppername"].ToString();
-                string isXuxian = dt.Rows[0]["is_xuxian"].ToString();
+                //获取来源和目的地
+                string sql = "select user_id,user_type,user_money,[bbin_user_id],[bbin_pwd],uppername,is_xuxian FROM [user] where token=@token";
+                ssc.system.manageDB db = new ssc.system.manageDB();
+                db.comm.Parameters.Clear();
+                db.comm.Parameters.AddWithValue("@token", token);
+                DataTable dt = db.getDataTable(sql);
+                if (dt.Rows.Count > 0)
+                {
+                    decimal userBalance = decimal.Parse(dt.Rows[0]["user_money"].ToString());
+                    string userid = dt.Rows[0]["user_id"].ToString();
+                    string user_type = dt.Rows[0]["user_type"].ToString();
+                    string bbinUserId = dt.Rows[0]["bbin_user_id"].ToString();
+                    string bbinUserPass = dt.Rows[0]["bbin_pwd"].ToString();
+                    string bbinUpername = dt.Rows[0]["uppername"].ToString();
+                    string isXuxian = dt.Rows[0]["is_xuxian"].ToString();
 
-                paul.user.userClass user = new paul.user.userClass(userid);
-                decimal jedjMoney = decimal.Parse(user.mone_dongjie().ToString());
-                if (user_type != "3")
-                {
-                    ViewData["message"] = "代理和总代理不允许转账!";
-                    return View("doTransfer");
-                }
-                string moneyFrom = Request["drpMoneyFrom"];
-                string moneyTo = Request["drpMoneyTo"];
-                string money = Request["txtMoney"];
-                if (string.IsNullOrEmpty(money))
-                {
-                    ViewData["message"] = "请填写要转账的金额!";
-                    return View("doTransfer");
-                }
-                string inOrOut = "IN";
-                int changeMoney = 0;
-                int.TryParse(money, out changeMoney);
-                if (changeMoney <= 0)
-                {
-                    ViewData["message"] = "请填写要转账的金额!";
-                    return View("doTransfer");
-                }
-
-                if (string.IsNullOrEmpty(isXuxian) || isXuxian == "是")
-                {
-                    if (changeMoney > 10000)
+                    paul.user.userClass user = new paul.user.userClass(userid);
+                    decimal jedjMoney = decimal.Parse(user.mone_dongjie().ToString());
+                    if (user_type != "3")
                     {
-
-                        ViewData["message"] = "虚线账号转账金额不得大于10000!";
+                        ViewData["message"] = "代理和总代理不允许转账!";
                         return View("doTransfer");
                     }
-                }
-
-
-                if (moneyFrom == "0")
-                {
-                    if (moneyTo == moneyFrom)
+                    string moneyFrom = Request["drpMoneyFrom"];
+                    string moneyTo = Request["drpMoneyTo"];
+                    string money = Request["txtMoney"];
+                    if (string.IsNullOrEmpty(money))
                     {
-                        ViewData["message"] = "同个账户不能转账";
-                        return View();
+                        ViewData["message"] = "请填写要转账的金额!";
+                        return View("doTransfer");
+                    }
+                    string inOrOut = "IN";
+                    int changeMoney = 0;
+                    int.TryParse(money, out changeMoney);
+                    if (changeMoney <= 0)
+                    {
+                        ViewData["message"] = "请填写要转账的金额!";
+                        return View("doTransfer");
                     }
 
-                    else
+                    if (string.IsNullOrEmpty(isXuxian) || isXuxian == "是")
                     {
-                        if (moneyTo == "10")
+                        if (changeMoney > 10000)
                         {
-                            if (userBalance - jedjMoney < changeMoney)
-                            {
-                                ViewData["message"] = "余额不足,请重新填写转账金额!";
-                                return View();
-                            }
 
-
-                            inOrOut = "IN";
+                            ViewData["message"] = "虚线账号转账金额不得大于10000!";
+                            return View("doTransfer");
                         }
                     }
-                }
-                else
-                {
 
-                    if (moneyTo == moneyFrom)
+
+                    if (moneyFrom == "0")
                     {
-                        ViewData["message"] = "同个账户不能转账";
-                        return View();
+                        if (moneyTo == moneyFrom)
+                        {
+                            ViewData["message"] = "同个账户不能转账";
+                            return View();
+                        }
+
+                        else
+                        {
+                            if (moneyTo == "10")
+                            {
+                                if (userBalance - jedjMoney < changeMoney)
+                                {
+                                    ViewData["message"] = "余额不足,请重新填写转账金额!";
+                                    return View();
+                                }
+
+
+                                inOrOut = "IN";
+                            }
+                        }
                     }
                     else
                     {
-                        if (moneyTo == "0")
-                            inOrOut = "OUT";
+
+                        if (moneyTo == moneyFrom)
+                        {
+                            ViewData["message"] = "同个账户不能转账";
+                            return View();
+                        }
+                        else
+                        {
+                            if (moneyTo == "0")
+                                inOrOut = "OUT";
+                        }
                     }
-                }
 
-                if (inOrOut == "IN")
-                {
-                    ViewData["message"] = "NG即将关闭!";
-                    return View("doTransfer");
-                }
+                    if (inOrOut == "IN")
+                    {
+                        ViewData["message"] = "NG即将关闭!";
+                        return View("doTransfer");
+                    }
 
-                ssc.myadmin.money.orderClass order = new ssc.myadmin.money.orderClass();
+                    ssc.myadmin.money.orderClass order = new ssc.myadmin.money.orderClass();
 
              
 
-                string orderno = order.make_order_id();
-                try
-                {
-                    CBBINFunction bbin = new CBBINFunction();
-                    paul.BBINAPI.TransferModel info = bbin.Transfer(bbinUserId, bbinUpername, bbinUserPass, orderno, changeMoney, inOrOut);
-
-                    if (info.result)
+                    string orderno = order.make_order_id();
+                    try
                     {
-                        try
+                        CBBINFunction bbin = new CBBINFunction();
+                        paul.BBINAPI.TransferModel info = bbin.Transfer(bbinUserId, bbinUpername, bbinUserPass, orderno, changeMoney, inOrOut);
+
+                        if (info.result)
                         {
-
-
-                            double iAddMoney = 0;
-                            string tip="";
-                            if (inOrOut == "IN")
+                            try
                             {
-                                tip = "转入 NG";
-                                iAddMoney = -changeMoney;
+
+
+                                double iAddMoney = 0;
+                                string tip="";
+                                if (inOrOut == "IN")
+                                {
+                                    tip = "转入 NG";
+                                    iAddMoney = -changeMoney;
+                                }
+                                else if (inOrOut == "OUT")
+                                {
+                                    tip = "NG 转出";
+
+                                    iAddMoney = changeMoney;
+                                }
+
+
+                                user.addMoney(iAddMoney);
+
+
+                                string content = "帐号(" + user.user_id + ") " + tip + "金额:" + changeMoney.ToString() + ",订单号:" + orderno;
+
+                                order.add(user.is_xuxian, orderno, "5", user.user_id, iAddMoney, Convert.ToDouble(user.getUserInfo("user_money")), "转账", content, orderno, "是");
+
+
+                                ViewData["user_id"] = user.user_id;
+                                ViewData["user_money"] = user.getUserInfo("user_money");
+                                ViewData["message"] = "转账成功";
                             }
-                            else if (inOrOut == "OUT")
+                            catch (Exception ex)
                             {
-                                tip = "NG 转出";
-
-                                iAddMoney = changeMoney;
+                                log.Error(ex);
+                                ViewData["message"] = "转账失败,如有疑问请联系客服人员！";
+                                return View("Error");
                             }
-
-
-                            user.addMoney(iAddMoney);
-
-
-                            string content = "帐号(" + user.user_id + ") " + tip + "金额:" + changeMoney.ToString() + ",订单号:" + orderno;
-
-                            order.add(user.is_xuxian, orderno, "5", user.user_id, iAddMoney, Convert.ToDouble(user.getUserInfo("user_money")), "转账", content, orderno, "是");
-
-
-                            ViewData["user_id"] = user.user_id;
-                            ViewData["user_money"] = user.getUserInfo("user_money");
-                            ViewData["message"] = "转账成功";
                         }
-                        catch (Exception ex)
+                        else
                         {
-                            log.Error(ex);
-                            ViewData["message"] = "转账失败,如有疑问请联系客服人员！";
+                        
+                            log.Error(info.data.Message);
+                            ViewData["message"] = "转账失败,如有疑问请联系客服人员！" + info.data.Message;
                             return View("Error");
                         }
                     }
-                    else
+                    catch (Exception ex)
                     {
-                        
-                        log.Error(info.data.Message);
-                        ViewData["message"] = "转账失败,如有疑问请联系客服人员！" + info.data.Message;
+                        log.Error(ex);
+                        ViewData["message"] = "转账失败,如有疑问请联系客服人员！";
                         return View("Error");
                     }
-                }
-                catch (Exception ex)
-                {
-                    log.Error(ex);
-                    ViewData["message"] = "转账失败,如有疑问请联系客服人员！";
-                    return View("Error");
                 }
             }
             return View("doTransfer");
@@ -1071,188 +1076,191 @@ namespace MvcMobile.Controllers
                 Response.Cookies["TransferTime"].Value = DateTime.Now.ToString();
 
             }
-            //获取来源和目的地
-            string sql = "select user_id,user_type,user_money,[bbin_user_id],[bbin_pwd],uppername,is_xuxian FROM [user] where token=@token";
-            ssc.system.manageDB db = new ssc.system.manageDB();
-            db.comm.Parameters.Clear();
-            db.comm.Parameters.AddWithValue("@token", token);
-            DataTable dt = db.getDataTable(sql);
-            if (dt.Rows.Count > 0)
+            lock (TransferLock)
             {
-                decimal userBalance = decimal.Parse(dt.Rows[0]["user_money"].ToString());
-                string userid = dt.Rows[0]["user_id"].ToString();
-                string user_type = dt.Rows[0]["user_type"].ToString();
-                string bbinUserId = dt.Rows[0]["bbin_user_id"].ToString();
-                string bbinUserPass = dt.Rows[0]["bbin_pwd"].ToString();
-                string bbinUpername = dt.Rows[0]["uppername"].ToString();
-                string isXuxian = dt.Rows[0]["is_xuxian"].ToString();
-
-                paul.user.userClass user = new paul.user.userClass(userid);
-                double jedjMoney = user.mone_dongjie();
-
-                decimal djMoney = decimal.Parse(jedjMoney.ToString());
-                if (user_type != "3")
+                //获取来源和目的地
+                string sql = "select user_id,user_type,user_money,[bbin_user_id],[bbin_pwd],uppername,is_xuxian FROM [user] where token=@token";
+                ssc.system.manageDB db = new ssc.system.manageDB();
+                db.comm.Parameters.Clear();
+                db.comm.Parameters.AddWithValue("@token", token);
+                DataTable dt = db.getDataTable(sql);
+                if (dt.Rows.Count > 0)
                 {
+                    decimal userBalance = decimal.Parse(dt.Rows[0]["user_money"].ToString());
+                    string userid = dt.Rows[0]["user_id"].ToString();
+                    string user_type = dt.Rows[0]["user_type"].ToString();
+                    string bbinUserId = dt.Rows[0]["bbin_user_id"].ToString();
+                    string bbinUserPass = dt.Rows[0]["bbin_pwd"].ToString();
+                    string bbinUpername = dt.Rows[0]["uppername"].ToString();
+                    string isXuxian = dt.Rows[0]["is_xuxian"].ToString();
 
-                    string content = "代理和总代理不允许转账!";
-                    Response.Write("\"" + content + "\"");
-                    return null;
-             
-                }
-                string moneyFrom = Request["MoneyFrom"];
-                string moneyTo = Request["MoneyTo"];
-                string money = Request["Money"];
-                if (string.IsNullOrEmpty(money))
-                {
-                    string content = "请填写要转账的金额!";
-                    Response.Write("\"" + content + "\"");
-                    return null;
-                }
-                string inOrOut = "IN";
-                int changeMoney = 0;
-                int.TryParse(money, out changeMoney);
-                if (changeMoney <= 0)
-                {
-                    string content = "请填写要转账的金额!";
-                    Response.Write("\"" + content + "\"");
-                    return null;
-                }
+                    paul.user.userClass user = new paul.user.userClass(userid);
+                    double jedjMoney = user.mone_dongjie();
 
-                if (string.IsNullOrEmpty(isXuxian) || isXuxian == "是")
-                {
-                    if (changeMoney > 10000)
+                    decimal djMoney = decimal.Parse(jedjMoney.ToString());
+                    if (user_type != "3")
                     {
 
-                        string content = "虚线账号转账金额不得大于10000";
+                        string content = "代理和总代理不允许转账!";
                         Response.Write("\"" + content + "\"");
                         return null;
-                   
+             
                     }
-                }
+                    string moneyFrom = Request["MoneyFrom"];
+                    string moneyTo = Request["MoneyTo"];
+                    string money = Request["Money"];
+                    if (string.IsNullOrEmpty(money))
+                    {
+                        string content = "请填写要转账的金额!";
+                        Response.Write("\"" + content + "\"");
+                        return null;
+                    }
+                    string inOrOut = "IN";
+                    int changeMoney = 0;
+                    int.TryParse(money, out changeMoney);
+                    if (changeMoney <= 0)
+                    {
+                        string content = "请填写要转账的金额!";
+                        Response.Write("\"" + content + "\"");
+                        return null;
+                    }
+
+                    if (string.IsNullOrEmpty(isXuxian) || isXuxian == "是")
+                    {
+                        if (changeMoney > 10000)
+                        {
+
+                            string content = "虚线账号转账金额不得大于10000";
+                            Response.Write("\"" + content + "\"");
+                            return null;
+                   
+                        }
+                    }
 
                
 
-                if (moneyFrom == "0")
-                {
-                    string content;
-                    if (moneyTo == moneyFrom)
+                    if (moneyFrom == "0")
                     {
-                        return View();
-                    }
-
-                    else
-                    {
-                        if (moneyTo == "10")
+                        string content;
+                        if (moneyTo == moneyFrom)
                         {
-                            if (userBalance - djMoney < changeMoney)
-                            {
-                                content = "余额不足,请重新填写转账金额!";
-                                Response.Write("\"" + content + "\"");
-                                return null;
-                            }
-
-
-                            inOrOut = "IN";
+                            return View();
                         }
-                    }
-                }
-                else
-                {
-                    string content;
-                    if (moneyTo == moneyFrom)
-                    {
-                        content = "同个账户不能转账";
-                        Response.Write("\"" + content + "\"");
-                        return null;
+
+                        else
+                        {
+                            if (moneyTo == "10")
+                            {
+                                if (userBalance - djMoney < changeMoney)
+                                {
+                                    content = "余额不足,请重新填写转账金额!";
+                                    Response.Write("\"" + content + "\"");
+                                    return null;
+                                }
+
+
+                                inOrOut = "IN";
+                            }
+                        }
                     }
                     else
                     {
-                        if (moneyTo == "0")
-                            inOrOut = "OUT";
-                    }
-                }
-
-                if (inOrOut == "IN")
-                {
-                    if (userBalance - djMoney < changeMoney)
-                    {
-                        string content = "余额不足,请重新填写转账金额!";
-                        Response.Write("\"" + content + "\"");
-                        return null;
-                    }
-                }
-
-                ssc.myadmin.money.orderClass order = new ssc.myadmin.money.orderClass();
-
-
-
-                string orderno = order.make_order_id();
-                try
-                {
-                    CBBINFunction bbin = new CBBINFunction();
-                    paul.BBINAPI.TransferModel info = bbin.Transfer(bbinUserId, bbinUpername, bbinUserPass, orderno, changeMoney, inOrOut);
-
-                    if (info.result)
-                    {
-                        try
+                        string content;
+                        if (moneyTo == moneyFrom)
                         {
-
-
-                            double iAddMoney = 0;
-                            string tip = "";
-                            if (inOrOut == "IN")
-                            {
-                                tip = "转入 NG";
-                                iAddMoney = -changeMoney;
-                            }
-                            else if (inOrOut == "OUT")
-                            {
-                                tip = "NG 转出";
-
-                                iAddMoney = changeMoney;
-                            }
-
-
-                            user.addMoney(iAddMoney);
-
-
-                            string content = "帐号(" + user.user_id + ") " + tip + "金额:" + changeMoney.ToString() + ",订单号:" + orderno;
-
-                            order.add(user.is_xuxian, orderno, "5", user.user_id, iAddMoney, Convert.ToDouble(user.getUserInfo("user_money")), "转账", content, orderno, "是");
-
-
-                            ViewData["user_id"] = user.user_id;
-                            ViewData["user_money"] = user.getUserInfo("user_money");
-                            Response.Write("\"suc\"");
-
+                            content = "同个账户不能转账";
+                            Response.Write("\"" + content + "\"");
+                            return null;
                         }
-                        catch (Exception ex)
+                        else
                         {
-                            log.Error(ex);
-                            string content = "转账失败,如有疑问请联系客服人员！";
+                            if (moneyTo == "0")
+                                inOrOut = "OUT";
+                        }
+                    }
+
+                    if (inOrOut == "IN")
+                    {
+                        if (userBalance - djMoney < changeMoney)
+                        {
+                            string content = "余额不足,请重新填写转账金额!";
                             Response.Write("\"" + content + "\"");
                             return null;
                         }
                     }
-                    else
-                    {
 
-                        log.Error(info.data.Message);
-                        string content = "转账失败,如有疑问请联系客服人员！" + info.data.Message;
+                    ssc.myadmin.money.orderClass order = new ssc.myadmin.money.orderClass();
+
+
+
+                    string orderno = order.make_order_id();
+                    try
+                    {
+                        CBBINFunction bbin = new CBBINFunction();
+                        paul.BBINAPI.TransferModel info = bbin.Transfer(bbinUserId, bbinUpername, bbinUserPass, orderno, changeMoney, inOrOut);
+
+                        if (info.result)
+                        {
+                            try
+                            {
+
+
+                                double iAddMoney = 0;
+                                string tip = "";
+                                if (inOrOut == "IN")
+                                {
+                                    tip = "转入 NG";
+                                    iAddMoney = -changeMoney;
+                                }
+                                else if (inOrOut == "OUT")
+                                {
+                                    tip = "NG 转出";
+
+                                    iAddMoney = changeMoney;
+                                }
+
+
+                                user.addMoney(iAddMoney);
+
+
+                                string content = "帐号(" + user.user_id + ") " + tip + "金额:" + changeMoney.ToString() + ",订单号:" + orderno;
+
+                                order.add(user.is_xuxian, orderno, "5", user.user_id, iAddMoney, Convert.ToDouble(user.getUserInfo("user_money")), "转账", content, orderno, "是");
+
+
+                                ViewData["user_id"] = user.user_id;
+                                ViewData["user_money"] = user.getUserInfo("user_money");
+                                Response.Write("\"suc\"");
+
+                            }
+                            catch (Exception ex)
+                            {
+                                log.Error(ex);
+                                string content = "转账失败,如有疑问请联系客服人员！";
+                                Response.Write("\"" + content + "\"");
+                                return null;
+                            }
+                        }
+                        else
+                        {
+
+                            log.Error(info.data.Message);
+                            string content = "转账失败,如有疑问请联系客服人员！" + info.data.Message;
+                            Response.Write("\"" + content + "\"");
+                            return null;
+                        }
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex);
+                        string content = "转账失败,如有疑问请联系客服人员！";
                         Response.Write("\"" + content + "\"");
                         return null;
                     }
                 }
-                catch (Exception ex)
-                {
-                    log.Error(ex);
-                    string content = "转账失败,如有疑问请联系客服人员！";
-                    Response.Write("\"" + content + "\"");
+                else
                     return null;
-                }
             }
-            else
-                return null;
             return null;
 
         }
@@ -1339,7 +1347,7 @@ namespace MvcMobile.Controllers
                         //异常账号，用总代，否则用虚拟账号.
                         var uppername = cls_system_config.GetInfo("uppername");
                         var user_up_userid = new paul.user.userClass(usercode).getUserInfo("user_up");
-                        if (string.IsNullOrEmpty(user_up_userid))
+                        if (!string.IsNullOrEmpty(user_up_userid))
                         {
                             var user_up_name = new paul.user.userClass(user_up_userid).getUserInfo("bbin_uppername");
                             if (string.IsNullOrEmpty(user_up_name))
