@@ -206,5 +206,15 @@ namespace SSCMobile.Tests
                 "bankInfoNum", "6222" + first, "bankPassword", Site.MemberFundPassword)));
             Assert.Equal("", Db.Scalar("SELECT ISNULL(bank_number,'') FROM [user] WHERE user_id=@u", "@u", second).ToString());
         }
+
+        [Fact]
+        public void ReferralLinkIsWithheldFromAMemberWithoutRecharges()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            string page = site.GetText("Recomment/Index");
+            Assert.Contains("推荐有奖", page);
+            Assert.DoesNotContain("register.aspx?reid=", page);
+        }
     }
 }

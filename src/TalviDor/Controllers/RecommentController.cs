@@ -96,7 +96,8 @@ namespace TalviDor.Controllers
                 vReUrl = "";
             }
 
-            vReUrl = vMainSite + "register.aspx?reid=" + ss.GetUser().user_number;
+            if (string.IsNullOrEmpty(vMessage))
+                vReUrl = vMainSite + "register.aspx?reid=" + ss.GetUser().user_number;
             ViewData["message"] = vMessage;
             ViewData["mainUrl"] = vMainSite;
             ViewData["reUrl"] = vReUrl;
