@@ -17,10 +17,10 @@ namespace TalviDor
         public static string GetToken(Controller controller)
         {
             // The session entry only decides whether a value is returned; the returned text comes
-            // from the response cookie.
-            if (controller.Session["token"] != null)
+            // from the request's token cookie.
+            if (controller.Session["token"] != null && controller.Request.Cookies["token"] != null)
             {
-                return controller.Response.Cookies["token"].ToString();
+                return controller.Request.Cookies["token"].Value;
 
             }
             return null;
@@ -43,8 +43,9 @@ namespace TalviDor
         }
         public static void ClearToken(Controller controller)
         {
-            // Clears every cookie queued on this response, not only the token.
+            // Clears every cookie queued on this response, then expires the browser's token cookie.
             controller.Response.Cookies.Clear();
+            controller.Response.Cookies["token"].Expires = DateTime.Now.AddDays(-1);
         }
     }
 }
