@@ -232,7 +232,7 @@ namespace TalviDor.Controllers
         public BaseInfo GetBigorSmall(int num, int Total)
         {
             BaseInfo result = new BaseInfo();
-            if (num % 2 == 0)
+            if (Total % 2 == 0)
             {
                 int num1 = Total / 2;
                 if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
@@ -249,7 +249,7 @@ namespace TalviDor.Controllers
         {
             Total = numLength * Total;
             BaseInfo result = new BaseInfo();
-            if (num % 2 == 0)
+            if (Total % 2 == 0)
             {
                 int num1 = Total / 2;
                 if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
