@@ -41,7 +41,7 @@ namespace TalviDor.Controllers
             return JsonHelper.JsonSerializer(new CurrentIssue()
             {
                 issue = issue,
-                time = dateDiff.Minutes * 60 + dateDiff.Seconds
+                time = dateDiff.Hours * 3600 + dateDiff.Minutes * 60 + dateDiff.Seconds
             });
         }
 

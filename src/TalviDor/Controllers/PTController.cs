@@ -132,6 +132,7 @@ namespace TalviDor.Controllers
             catch (Exception e)
             {
                 log.Error("登录PT游戏失败." + e);
+                Response.Write("<script>alert('获取远程数据失败!请重新打开游戏.'); window.close();</script>");
             }
             return null;
         }

@@ -36,6 +36,10 @@ namespace TalviDor.Controllers
                     var xmlResult = client2.checkOrCreateGameAccout(paul.AGApi.AGClient.AG_REQUEST_KEY, isxuxian,
                        "", "", mUserId, mTypeId, _userClass.user_up, agcode);
                     user = client.getAGUserDetail(mUserId, "");
+                    if (user == null)
+                    {
+                        return Content("<script>alert('获取远程数据失败!请重新打开游戏.'); window.close();</script>");
+                    }
                 }
 
                 encrypted_loginname = des.DESEnCode(user.agUserId);
