@@ -74,6 +74,15 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void MgGameIsLaunchedWithThePlayersOwnToken()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            HttpResponseMessage mg = site.Get("MG/MGPlayForward?Item_ID=1002&App_ID=1001");
+            Assert.Contains("token=" + Uri.EscapeDataString(site.Token) + "&", mg.Headers.Location.ToString());
+        }
+
+        [Fact]
         public void SportsPagesLeadToTheBbinBallHall()
         {
             string name;
@@ -91,6 +100,22 @@ namespace SSCMobile.Tests
             string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?><request action=\"client_loginVerf\"><element id=\"7\">"
                 + "<properties name=\"pcode\">SSC</properties><properties name=\"session_token\">" + site.Token + "</properties>"
                 + "<properties name=\"gametype\">1</properties></element></request>";
+            using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
+            {
+                string answer = http.PostAsync("AG/client_NoticeTranferVerf", new StringContent(request, System.Text.Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
+                Assert.Contains("<properties name=\"status\">0</properties>", answer);
+                Assert.Contains("ag/game?loginname=ssc_" + name.ToLower() + "&amp;gameType=1", answer);
+            }
+        }
+
+        [Fact]
+        public void AgLoginVerificationReadsARequestOnSeveralLines()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<request action=\"client_loginVerf\">\n<element id=\"8\">\n"
+                + "<properties name=\"pcode\">SSC</properties>\n<properties name=\"session_token\">" + site.Token + "</properties>\n"
+                + "<properties name=\"gametype\">1</properties>\n</element>\n</request>\n";
             using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
             {
                 string answer = http.PostAsync("AG/client_NoticeTranferVerf", new StringContent(request, System.Text.Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
@@ -132,6 +157,26 @@ namespace SSCMobile.Tests
             Assert.Contains("余额不足", BbinTransfer(site, "0", "10", 600));
             Assert.Equal(500m, Balance(name));
             Assert.Equal("document.write(\"0\");", site.GetText("Living/CheckUsrBalance"));
+        }
+
+        [Fact]
+        public void BbinTransfersSentTogetherFromTwoDevicesTakeTheBalanceOnlyOnce()
+        {
+            string name;
+            Site site = Site.Member(out name, 100);
+            site.GetText("Living/Login?page=4");
+            Site[] devices = new Site[4];
+            for (int i = 0; i < devices.Length; i++)
+            {
+                devices[i] = new Site();
+                devices[i].Cookies.Add(Site.Root, new Cookie("token", site.Token));
+            }
+            string[] answers = new string[devices.Length];
+            System.Threading.Tasks.Parallel.For(0, devices.Length, i =>
+                answers[i] = devices[i].PostText("Living/submitTransfer", Form("MoneyFrom", "0", "MoneyTo", "10", "Money", "60")));
+            Assert.Single(answers, a => a == "\"suc\"");
+            Assert.Equal(40m, Balance(name));
+            Assert.Equal("document.write(\"60\");", site.GetText("Living/CheckUsrBalance"));
         }
 
         [Fact]
@@ -225,6 +270,15 @@ namespace SSCMobile.Tests
             Assert.Equal("ok", (string)r["Key"]);
             string account = Db.Scalar("SELECT poker_user_id FROM [user] WHERE user_id=@u", "@u", name).ToString();
             Assert.StartsWith(PlatformsUrl + "poker/game?account=" + account, (string)r["Value"]);
+        }
+
+        [Fact]
+        public void PokerLoginWithAnExpiredTokenAsksToLogInAgain()
+        {
+            Site site = new Site();
+            site.Cookies.Add(Site.Root, new Cookie("token", "no-such-token"));
+            JObject r = JObject.Parse(site.PostText("Poker/LoginPoker", Form("typeId", "0")));
+            Assert.Equal("login", (string)r["Key"]);
         }
     }
 }
