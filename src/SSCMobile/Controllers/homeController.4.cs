@@ -44,6 +44,11 @@ namespace SSCMobile.Controllers
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
                 return null;
             }
+            //只能查看自己和下级
+            if (user.user_id != userId && !new CDBUser().IsUserUpChildren(userId, user.user_id))
+            {
+                return null;
+            }
 
             if (page <= 0)
                 page = 1;
@@ -228,7 +233,11 @@ namespace SSCMobile.Controllers
 
             if (pageIndex <= 0)
                 pageIndex = 1;
-
+            //只能查看自己和下级
+            if (user.user_id != userId && !new CDBUser().IsUserUpChildren(userId, user.user_id))
+            {
+                return null;
+            }
 
             DateTime beginDate, endDate;
             GetDatePeriodByDateType(dateType, out beginDate, out endDate);
@@ -273,10 +282,15 @@ namespace SSCMobile.Controllers
             int count = dtMoneyOrder.Rows.Count;
             if (!string.IsNullOrWhiteSpace(table_2) && count < pageSize)
             {
-                //如果第一个月的数据未满一页，则查询下一个月的并合并
-
+                //如果第一个月的数据未满一页，则查询下一个月的并合并（跳过前面各页已显示的下一个月的数据）
+                int skip = Math.Max(0, (pageIndex - 1) * pageSize - recordPager.TotalRecords);
                 pageSize -= count;
-                dtMoneyOrder.Merge(moneyOrderDAL.GetOrderByUserIDAndPeriod(userId, table_2, beginDate, endDate, pageIndex, pageSize));
+                DataTable dtMoneyOrder_2 = moneyOrderDAL.GetOrderByUserIDAndPeriod(userId, table_2, beginDate, endDate, 1, skip + pageSize);
+                for (int i = 0; i < skip && dtMoneyOrder_2.Rows.Count > 0; i++)
+                {
+                    dtMoneyOrder_2.Rows.RemoveAt(0);
+                }
+                dtMoneyOrder.Merge(dtMoneyOrder_2);
                 recordPager.TotalRecords += moneyOrderDAL.GetOrderCountByUserIDandPeriod(userId, table_2, beginDate, endDate);
             }
             //如果满了则后面不需要再查了
