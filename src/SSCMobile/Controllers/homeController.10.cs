@@ -124,7 +124,7 @@ namespace SSCMobile.Controllers
                 }
                 string[] jm = dr["bet_record"].ToString().Split("|".ToArray());
                 string HrfgId = dr["bet_record_bz"].ToString();
-                if (jm.Length >= 5)
+                if (jm.Length >= 6)
                 {
                     tlm.BetUnitPrice = CUtil.string2decimal(jm[3]);
                     string[] jp = jm[2].Split("-".ToCharArray());
@@ -232,13 +232,14 @@ namespace SSCMobile.Controllers
             try
             {
                 string token = CSession.GetToken(this);
-                if (string.IsNullOrEmpty(token))
+                serverUser_sub su = new serverUser_sub();
+                if (string.IsNullOrEmpty(token) || !su.CheckLoginStatus(token))
                 {
                     return Relogin();
                 }
                 string username = Request["username"];
                 CDBUser db = new CDBUser();
-                DataTable dt = db.getUserTable(username);
+                DataTable dt = db.GetUserByUserID(username, su.GetUser().user_id);
                 if (dt.Rows.Count > 0)
                 {
                     ViewData["user_id"] = dt.Rows[0]["user_id"].ToString();
@@ -264,6 +265,7 @@ namespace SSCMobile.Controllers
             catch (Exception ex)
             {
                 logger.Error(ex.Message);
+                return null;
             }
             return View();
         }
