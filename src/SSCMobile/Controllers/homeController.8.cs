@@ -479,12 +479,9 @@ namespace SSCMobile.Controllers
             string vercode = Request["vercode"];
             SubmitRegiestResult model = new SubmitRegiestResult();
 
-            if (!string.IsNullOrEmpty(vercode))
+            if (Session["graphicsValidator"] == null || vercode != Session["graphicsValidator"].ToString())
             {
-                if (Session["graphicsValidator"] == null || vercode != Session["graphicsValidator"].ToString())
-                {
-                    return "\"verCodefail\"";
-                }
+                return "\"verCodefail\"";
             }
 
             try
