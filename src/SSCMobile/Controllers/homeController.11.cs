@@ -118,8 +118,9 @@ namespace SSCMobile.Controllers
 
                 BraveNo.Entity.UserProfitLossDetail total_detail2 = new BraveNo.Entity.UserProfitLossDetail();
                 total_detail2.NickName = "总合计";
-                total_detail2.Amount = totalPrice;
-                total_detail2.RestPoint = totalKzPrice;
+                DataTable dtTotal = db.getDataTable("SELECT SUM(a.order_money) AS order_money, SUM(a.user_money) AS user_money FROM " + CTableName.money_order() + " as a where " + wherestr);
+                total_detail2.Amount = CUtil.string2decimal(dtTotal.Rows[0]["order_money"].ToString());
+                total_detail2.RestPoint = CUtil.string2decimal(dtTotal.Rows[0]["user_money"].ToString());
                 ViewData["myUserProfitLossDetail_current_page"] = total_detail;
                 this.ViewData["myUserProfitLossDetail_total"] = total_detail2;
 
@@ -390,8 +391,6 @@ namespace SSCMobile.Controllers
 
                 string resultxml = server.addUser(db_type, userName, userPassword, sql_type, userPassword, "", "", "");
 
-                new CDBUser().update_user_returnPoint(userName, returnPoint);
-
                 XmlDocument doc = new XmlDocument();
                 doc.LoadXml(resultxml);
                 string msg = "";
@@ -404,6 +403,7 @@ namespace SSCMobile.Controllers
                 }
                 else
                 {
+                    new CDBUser().update_user_returnPoint(userName, returnPoint);
                     msg = doc.GetElementsByTagName("message").Item(0).InnerText;
                     result.ErrNum = 0;
                     result.Message = msg;
