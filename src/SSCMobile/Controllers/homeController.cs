@@ -311,6 +311,7 @@ namespace SSCMobile.Controllers
 
                 page.SiteNews.Add(sn);
             }
+            sqlcs.Close();
             return page;
         }
         /// <summary>
