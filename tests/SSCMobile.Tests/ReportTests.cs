@@ -120,6 +120,40 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AgentsMemberReportShowsOnlyHisOwnTeam()
+        {
+            string agentName, name, otherAgent, stranger;
+            Site agent = Agent(out agentName);
+            Member(agent, out name);
+            Member(Agent(out otherAgent), out stranger);
+            string dates = "home/_GroupUserReport?Begindate=" + Today + "&Enddate=" + Today + "&userId=";
+            Assert.Contains("<td>" + name + "</td>", agent.GetText(dates + agentName));
+            Assert.DoesNotContain(stranger, agent.GetText(dates + otherAgent));
+        }
+
+        [Fact]
+        public void AgentsTeamBalanceLogShowsOnlyHisOwnTeam()
+        {
+            string agentName, name, otherAgent, stranger;
+            Site agent = Agent(out agentName);
+            Deposit(Member(agent, out name), name, "100");
+            Deposit(Member(Agent(out otherAgent), out stranger), stranger, "100");
+            Assert.Contains("<td>" + name + "</td>", agent.GetText("home/_GroupBalanceLogDetail?dateType=1&userId=" + name));
+            Assert.DoesNotContain(stranger, agent.GetText("home/_GroupBalanceLogDetail?dateType=1&userId=" + stranger));
+        }
+
+        [Fact]
+        public void AddingAnExistingMemberLeavesHisRebate()
+        {
+            string agentName, otherAgent, stranger;
+            Site agent = Agent(out agentName);
+            Member(Agent(out otherAgent), out stranger);
+            string level = Db.Scalar("SELECT user_level FROM [user] WHERE user_id=@u", "@u", stranger).ToString();
+            Assert.Contains("该用户名已经存在", agent.PostText("home/AddUserMember", Form("userType", "会员", "userName", stranger, "userPassword", Site.MemberPassword, "returnPoint", "0.03")));
+            Assert.Equal(level, Db.Scalar("SELECT user_level FROM [user] WHERE user_id=@u", "@u", stranger).ToString());
+        }
+
+        [Fact]
         public void MemberIsRefusedTheAgentPages()
         {
             string agentName, name;

@@ -121,6 +121,25 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void DesktopRegistrationWithoutTheCodeIsRefused()
+        {
+            string name = "c" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            Assert.Contains("verCodefail", new Site().PostText("home/SubmitRegiest", Form("Username", name, "UserPassword", "abc123",
+                "Email", "c@example.com", "IntrCookie", "10214", "vercode", "")));
+            Assert.Equal(0, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [user] WHERE user_id=@u", "@u", name)));
+        }
+
+        [Fact]
+        public void MemberDetailShowsOnlyTheMembersOwnDetails()
+        {
+            string name, other;
+            Site site = Site.Member(out name);
+            Site.Member(out other);
+            Assert.Contains(name + "@example.com", site.GetText("home/MemberDetail?username=" + name));
+            Assert.DoesNotContain(other + "@example.com", site.GetText("home/MemberDetail?username=" + other));
+        }
+
+        [Fact]
         public void DuplicateUsernameIsRefused()
         {
             string name;
