@@ -121,6 +121,27 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AChaseWhoseLaterIssueFailsKeepsATaskForTheIssuesSaved()
+        {
+            Site site = Site.Member(out string user, 10);
+            string issue = (string)JObject.Parse(site.PostText("Mobile/GetScheduleAndIssueNumber", Form("id", "1")))["issue_number"];
+            string day = issue.Split('-')[0];
+            int n = int.Parse(issue.Split('-')[1]);
+            string trace = "[" + string.Join(",", new[] { 1, 2, 3 }.Select(i => "{\"issueNumber\":\"" + day + "-" + (n + i).ToString("000") + "\",\"times\":" + i + "}")) + "]";
+            // 2 + 4 + 6 is more than the balance of 10: the third issue fails (the form's traceTotalMoney is 0)
+            string r = site.PostText("home/Betting/1", Form("price", "2", "isTraceModel", "1", "traceTotalMoney", "0", "isCheckStopWhenBonus", "1", "traceList", trace,
+                "bettingList", "[{\"ruleId\":\"21\",\"totalBetting\":\"1\",\"unitPrice\":\"2\",\"betTypeId\":\"2\",\"selNums\":\"1,2\"}]"));
+            Assert.Contains("余额不足", r);
+            Assert.Equal(2, Bets(user).Rows.Count);
+            DataTable task = Db.Query("SELECT * FROM lottery_chase_task WHERE user_id=@u", "@u", user);
+            Assert.Equal(1, task.Rows.Count);
+            Assert.Equal(2, Convert.ToInt32(task.Rows[0]["lottery_num"]));
+            Assert.Equal(6m, Convert.ToDecimal(task.Rows[0]["lottery_total"]));
+            Assert.Equal(day + "-" + (n + 2).ToString("000"), task.Rows[0]["lottery_stop_number"]);
+            Assert.Equal(6m, Frozen(user));
+        }
+
+        [Fact]
         public void CancellingAnUnsettledOrderReturnsItsMoneyOnce()
         {
             Site site = Site.Member(out string user, 100);
@@ -192,6 +213,26 @@ namespace SSCMobile.Tests
             JObject bets = JObject.Parse(site.PostText("Gameinfo/loadUserLotteryBet", Form("searchUserId", user)));
             Assert.Equal(order, (string)bets["rows"][0]["orderNo"]);
             Assert.Equal("8", (string)bets["footer"][0]["betMoney"]);
+        }
+
+        [Fact]
+        public void RecentBetsListARecordOfFiveFields()
+        {
+            Site site = Site.Member(out string user, 100);
+            MobileBet(site);
+            Db.Execute("UPDATE " + BetTable + " SET bet_record='1|17|19.6-0|2|8' WHERE user_id=@u", "@u", user);
+            JObject recent = JObject.Parse(site.GetText("home/RefreshHistoryData?page=1"));
+            Assert.Equal(1, (int)recent["recentData"]["totalRecords"]);
+            Assert.Equal((string)Bets(user).Rows[0]["order_id"], (string)recent["recentData"]["rows"][0]["Id"]);
+        }
+
+        [Fact]
+        public void DesktopBettingPageOpenedByQueryIsThatLotterys()
+        {
+            Site site = Site.Member(out string user);
+            string page = site.GetText("home/Betting?lotteryId=20");
+            Assert.Contains("<h1>北京PK10 下注</h1>", page);
+            Assert.Contains("<input type=\"hidden\" name=\"lotteryId\" value=\"20\" />", page);
         }
 
         [Fact]
@@ -294,6 +335,17 @@ namespace SSCMobile.Tests
             int drawn = three.Length == 0 ? 0 : (d.Sum() - three[0]) % 10 == 0 ? 10 : (d.Sum() - three[0]) % 10;
             string bonus = ((string)bet["bet_record"]).Split('|')[2].Split('-')[0].Split(',')[drawn];
             Assert.Equal(decimal.Parse(bonus, System.Globalization.CultureInfo.InvariantCulture), Convert.ToDecimal(bet["reward"]));
+        }
+
+        [Fact]
+        public void DesktopPk10BetInTheOpenIssueIsTaken()
+        {
+            EnsureOpenIssue(20);
+            Site site = Site.Member(out string user, 100);
+            string r = site.PostText("home/Betting10", Form("lotteryId", "20", "price", "2",
+                "bettingList", "[{\"betTypeId\":\"2\",\"totalBetting\":\"2\",\"unitPrice\":\"2\",\"selNums\":\"01 02\"}]"));
+            Assert.Contains("\"Key\":\"0,\"", r);
+            Assert.Equal(4m, Convert.ToDecimal(Bets(user).Rows[0]["bet_money"]));
         }
 
         [Fact]

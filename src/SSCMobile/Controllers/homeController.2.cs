@@ -289,6 +289,8 @@ namespace SSCMobile.Controllers
                             string stopIssue = traceList[traceList.Count - 1].issueNumber;
                             Guid gu = Guid.NewGuid();
                             string taskId = gu.ToString();
+                            int savedCount = 0;
+                            decimal savedMoney = 0;
                             foreach (traceItem trace in traceList)
                             {
                                 //投多少倍的钱
@@ -305,13 +307,18 @@ namespace SSCMobile.Controllers
                                     keyJson.Value = xmldoc.GetElementsByTagName("message").Item(0).InnerText;
                                     break;
                                 }
-
+                                if (xmldoc.GetElementsByTagName("result").Item(0).InnerText == "yes")
+                                {
+                                    savedCount++;
+                                    savedMoney += (decimal)(amount * trace.times);
+                                    stopIssue = trace.issueNumber;
+                                }
                             }
-                            // 添加追号任务。
-                            if (xmldoc.GetElementsByTagName("result").Item(0).InnerText == "yes")
+                            // 添加追号任务（含已下注的各期，后面一期失败时也要添加）。
+                            if (savedCount > 0)
                             {
                                 task.addLotteryChaseTask(taskId, serv.GetUser().user_id,
-                                        traceList.Count, itraceTotalMoney, lotteryid, startIssue,
+                                        savedCount, savedMoney, lotteryid, startIssue,
                                         stopIssue, bet_id, str_bets, misCheckStopWhenBonus, serv.GetUser().is_xuxian);
                             }
 
@@ -362,7 +369,7 @@ namespace SSCMobile.Controllers
             }
             //--投注下注结束
             //--提示信息si
-            id = string.IsNullOrEmpty(id) ? "1" : id;
+            id = string.IsNullOrEmpty(id) ? lotteryid.ToString() : id;
             lotteryid = -1;
             int.TryParse(id, out lotteryid);
             if (lotteryid == -1)
@@ -749,6 +756,12 @@ namespace SSCMobile.Controllers
             LotteryPlan plan = new paul.Plan.LotteryPlan(lotteryid);
             LotterySchedule schedule = plan.getCurrentLotterySchedule();
             String mexpectNumber = plan.getNextExpectNumber();
+            // 判断是否在下注期限内。
+            if (DateTime.Now <= schedule.StartTime
+                || DateTime.Now >= schedule.EndTime)
+            {
+                return Error("已经过了投注时间,请返回");
+            }
 
             List<betting_Json_home> bettingList = JsonHelper
                         .JsonDeserialize<List<betting_Json_home>>(mbettingList);

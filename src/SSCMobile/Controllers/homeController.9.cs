@@ -104,11 +104,11 @@ namespace SSCMobile.Controllers
                     item.OrderStatus = dr["status"].ToString() == "是" ? 1 : 0;
                     item.ReturnPoint = string.IsNullOrEmpty(dr["return_point"].ToString()) ? 0.0M : CUtil.string2decimal(dr["return_point"].ToString());
                     // bet_record is split on '|'. Fields 2 to 5 are read below only when at least
-                    // five parts exist, and otherwise price, count, content and bonus keep their
+                    // six parts exist, and otherwise price, count, content and bonus keep their
                     // defaults.
                     string[] openData = dr["bet_record"].ToString().Split("|".ToArray());
                     string hRemark = dr["bet_record_bz"].ToString();
-                    if ( openData.Length >= 5)
+                    if ( openData.Length >= 6)
                     {
                         item.BetUnitPrice = CUtil.string2decimal(openData[3]);
                         // Field 2 holds two values joined by '-'. The first one halved is the unit
@@ -126,8 +126,6 @@ namespace SSCMobile.Controllers
                         {
                             if (item.LotteryId == 12 || item.LotteryId == 14)
                             {
-                                // Field 5 is read here although the guard only promised five
-                                // parts, so a record with exactly five parts throws at this point.
                                 // Lotteries 12 and 14 keep the content as stored, and the others
                                 // drop spaces and turn '-' into ';'.
                                 item.BetContent = openData[5];
