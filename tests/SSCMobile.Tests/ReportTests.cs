@@ -151,6 +151,30 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AgentBelowTheRebateBandIsOfferedNoRebateAboveHisOwn()
+        {
+            string name = NewName("ag");
+            Assert.Contains("\"success\":1", Add(Login("topagent", "a123456"), "2", name, "0.040"));
+            string page = Login(name, Site.MemberPassword).GetText("home/AddMember");
+            Assert.Contains("<option value=\"0.040\">", page);
+            Assert.DoesNotContain("<option value=\"0.045\">", page);
+        }
+
+        [Fact]
+        public void TeamGameRecordListsTheBetsOfTheAgentsMembers()
+        {
+            string agentName, name;
+            Site agent = Agent(out agentName);
+            Site member = Member(agent, out name);
+            Db.Execute("UPDATE [user] SET user_money=100 WHERE user_id=@u", "@u", name);
+            Assert.Contains("\"status\":1", member.PostText("Mobile/Betting", Form("lotteryId", "1", "price", "2",
+                "bettingList", "[{\"playModel\":\"after_2_direct\",\"totalBetting\":\"4\",\"unitPrice\":\"2\",\"selNums\":\"12,34\"}]")));
+            string order = Db.Scalar("SELECT order_id FROM lottery_bet_" + DateTime.Now.ToString("yyyyMM") + " WHERE user_id=@u", "@u", name).ToString();
+            // the agent himself and his member: one query each
+            Assert.Contains("<td>" + order + "</td>", agent.GetText("home/_GroupUserGameRecord"));
+        }
+
+        [Fact]
         public void TeamBetLogNamesTheTwoMonthsBeforeThisOne()
         {
             string agentName;

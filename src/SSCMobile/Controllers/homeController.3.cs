@@ -335,11 +335,11 @@ namespace SSCMobile.Controllers
                     list.Add(i);
             }
 
-            // This band is added even when the agent's own rebate is below 0.045, so an agent can
-            // be offered levels above its own.
+            // This band stops at the agent's own rebate, so an agent below 0.045 is offered no
+            // level above its own.
             for (decimal i = 0.045m; i >= 0; i -= 0.005m)
             {
-                if (list.Contains(i) == false && i >= minlevel)
+                if (list.Contains(i) == false && i >= minlevel && i <= userModel.ReturnPoint)
                 {
                     list.Add(i);
                 }
@@ -537,17 +537,17 @@ namespace SSCMobile.Controllers
                 page = 1;
             }
 
-            // Both dates default to today. A date that will not parse leaves TryParse's output at
-            // DateTime.MinValue rather than today, which widens the range.
+            // Both dates default to today, also when a date will not parse.
             DateTime begin_time = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
-            if (!string.IsNullOrEmpty(begin_date))
+            DateTime parsed;
+            if (!string.IsNullOrEmpty(begin_date) && DateTime.TryParse(begin_date + " 00:00:00", out parsed))
             {
-                DateTime.TryParse(begin_date + " 00:00:00", out begin_time);
+                begin_time = parsed;
             }
             DateTime end_time = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 23, 59, 59);
-            if (!string.IsNullOrEmpty(end_date))
+            if (!string.IsNullOrEmpty(end_date) && DateTime.TryParse(end_date + " 23:59:59", out parsed))
             {
-                DateTime.TryParse(end_date + " 23:59:59", out end_time);
+                end_time = parsed;
             }
 
             // 数据库查询

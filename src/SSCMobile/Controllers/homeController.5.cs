@@ -154,6 +154,7 @@ namespace SSCMobile.Controllers
                 {
                     userId = Convert.ToString(item["user_id"]);
                     db.connString = CUser_lottery_pan.GetConnectionString(Convert.ToString(item["server_zone"]));
+                    db.comm.Parameters.Clear();
                     db.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = userId;
                     db.comm.Parameters.Add("@startDate", SqlDbType.DateTime).Value = dtStart;
                     db.comm.Parameters.Add("@endDate", SqlDbType.DateTime).Value = dtEnd;                    
@@ -213,14 +214,14 @@ namespace SSCMobile.Controllers
                             }
                             lp.ExpectNumber = Convert.ToString(row["expect_number"]);
                             lp.date_time = Convert.ToString(row["date_time"]);
-                            lp.BetTime = Convert.ToDateTime(row["date_time"]).ToString("MM-dd hh:mm:ss");
+                            lp.BetTime = Convert.ToDateTime(row["date_time"]).ToString("MM-dd HH:mm:ss");
 
                             string[] result = Convert.ToString(row["bet_record"]).Split('|');
 
                             decimal reward = string.IsNullOrEmpty(row["reward"].ToString()) ? 0 : Convert.ToDecimal(row["reward"]); 
                             lp.WinningMoney = reward;
                             
-                            lp.Content = result[5];
+                            lp.Content = result.Length > 5 ? result[5] : "";
                             lp.BetMoney = result[4];
                             lp.BetCount = Convert.ToString(Convert.ToDecimal(result[4]) / Convert.ToDecimal(result[3]));//，花费总额/单价=注数。
 
@@ -258,7 +259,7 @@ namespace SSCMobile.Controllers
             else if (dateType == "4") //本周
             {
                 System.DateTime now = System.DateTime.Now;
-                int s = (int)now.DayOfWeek;
+                int s = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
                 beginDate = Convert.ToDateTime(now.AddDays(-s + 1).ToShortDateString() + " 00:00:00");
                 endDate = Convert.ToDateTime(now.AddDays(6 - s + 1).ToShortDateString() + " 23:59:59");
             }
