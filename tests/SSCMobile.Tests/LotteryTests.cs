@@ -152,6 +152,20 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void QuickThreeRecordsGradeTheDiceSumBigFrom11()
+        {
+            int id = Rnd.Next(1000, 1000000);
+            foreach (var (issue, open) in new[] { ("1", "1,2,3"), ("2", "2,4,4"), ("3", "5,3,3"), ("4", "4,5,6") })
+                Db.Execute("INSERT INTO lottery_info (lottery_type, expect_number, open_number, fenxi, open_time, accountTimes, accountTime) VALUES (@id, @e, @n, '', @o, 1, @o)",
+                    "@id", id, "@e", issue, "@n", open, "@o", DateTime.Now);
+            string page = new Site().GetText("home/Betting_K3_Record?lotteryId=" + id);
+            Assert.Contains("<td>6</td><td>小双</td>", page);
+            Assert.Contains("<td>10</td><td>小双</td>", page);
+            Assert.Contains("<td>11</td><td>大单</td>", page);
+            Assert.Contains("<td>15</td><td>大单</td>", page);
+        }
+
+        [Fact]
         public void MarkSixPageShowsZodiacAndColourOfEachNumber()
         {
             string issue = "9" + Rnd.Next(100000, 999999);

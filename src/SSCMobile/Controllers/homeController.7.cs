@@ -173,13 +173,14 @@ namespace SSCMobile.Controllers
                     item.Thr_num = Convert.ToString(arr[2]);
                     item.Total = Convert.ToString(NM.GetTotal(arr));
                     // This value is overwritten by GetNumstatus two lines below, so the later
-                    // assignment is the one the view sees. Both use 6 as the per-die maximum.
+                    // assignment is the one the view sees. This one uses 6 as the per-die maximum.
                     item.Total_BigorSmall = NM.GetNumBigorSmall(Convert.ToInt32(item.Total), 6);
                     item.NumberStatus = NM.GetNumberStatus(arr);
                     // This is the final Total_BigorSmall for the K3 row, and it replaces the
                     // GetNumBigorSmall result above. The order of these two lines decides what is
-                    // displayed.
-                    item.Total_BigorSmall = NM.GetNumstatus(Convert.ToInt32(item.Total), 6);
+                    // displayed. The dice sum (3 to 18) is big from 11 up: GetNumstatus puts
+                    // (21 - 1) / 2 = 10 and below in small.
+                    item.Total_BigorSmall = NM.GetNumstatus(Convert.ToInt32(item.Total), 21);
                 }
             }
             return View("Betting_K3_Record", model);
@@ -520,10 +521,10 @@ namespace SSCMobile.Controllers
 
         }
         /// <summary>
-        /// The default id 7 is the same as the 11X5 action's default. It is used only when
+        /// The default id 12 is the same as the HK6 record action's default. It is used only when
         /// lotteryId is absent, because GetAnalysis always passes one.
         /// </summary>
-        public ActionResult Analysis_HK6(string lotteryId = "7", int pageSize = 30)
+        public ActionResult Analysis_HK6(string lotteryId = "12", int pageSize = 30)
         {
             ViewBag.lotteryID = lotteryId;
             CDBLottery_info lottery_info = new CDBLottery_info();
