@@ -318,7 +318,7 @@ namespace SSCMobile.Controllers
                             if (savedCount > 0)
                             {
                                 task.addLotteryChaseTask(taskId, serv.GetUser().user_id,
-                                        savedCount, savedMoney, lotteryid, startIssue,
+                                        savedCount, savedCount == traceList.Count ? itraceTotalMoney : savedMoney, lotteryid, startIssue,
                                         stopIssue, bet_id, str_bets, misCheckStopWhenBonus, serv.GetUser().is_xuxian);
                             }
 
