@@ -120,6 +120,20 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AgentListsTheDownlinesOfHisTeamOnly()
+        {
+            string agentName, subName, name;
+            Site agent = Agent(out agentName);
+            subName = NewName("ag");
+            Assert.Contains("\"success\":1", Add(agent, "2", subName, "0.046"));
+            Member(Login(subName, Site.MemberPassword), out name);
+            Assert.Contains("\"Username\":\"" + name + "\"", agent.GetText("user/List?userUp=" + subName));
+            string others = agent.GetText("user/List?userUp=topagent");
+            Assert.DoesNotContain(agentName, others);
+            Assert.Contains("\"total\":0", others);
+        }
+
+        [Fact]
         public void MemberIsRefusedTheAgentPages()
         {
             string agentName, name;

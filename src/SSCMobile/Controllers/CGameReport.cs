@@ -155,7 +155,7 @@ namespace SSCMobile.Controllers
             serverLottery api = new serverLottery();
             bool b;
             api.Login(token, out b);
-            if (!b)
+            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -230,7 +230,7 @@ namespace SSCMobile.Controllers
             serverLottery api = new serverLottery();
             bool b;
             api.Login(token, out b);
-            if (!b)
+            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -289,7 +289,7 @@ namespace SSCMobile.Controllers
             serverMoney api = new serverMoney();
             bool b;
             api.Login(token, out b);
-            if (!b)
+            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;

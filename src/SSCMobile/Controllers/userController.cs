@@ -979,6 +979,11 @@ namespace SSCMobile.Controllers
                 else
                 {
                     myusername = Request["userUp"];
+                    if (myusername != username && !new CDBUser().IsUserUpChildren(myusername, username))
+                    {
+                        pager.Users = new List<BraveNo.Entity.User>();
+                        return pager;
+                    }
 
                     if (username == myusername)
                     {
