@@ -177,6 +177,15 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void BetRecordListWithoutATypeListsAllOrders()
+        {
+            Site site = Site.Member(out string user, 100);
+            MobileBet(site);
+            JArray list = JArray.Parse(site.GetText("UserAccount/BettingRecordList"));
+            Assert.Equal((string)Bets(user).Rows[0]["order_id"], (string)Assert.Single(list)["order_id"]);
+        }
+
+        [Fact]
         public void DesktopBetRecordsListTheOrderAndItsDetail()
         {
             Site site = Site.Member(out string user, 100);

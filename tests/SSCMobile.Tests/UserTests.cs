@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Net;
+using System.Net.Http;
 using Xunit;
 
 namespace SSCMobile.Tests
@@ -43,6 +45,22 @@ namespace SSCMobile.Tests
             Assert.NotNull(site.Token);
             Assert.Equal(site.Token, Db.Scalar("SELECT token FROM [user] WHERE user_id=@u", "@u", name).ToString());
             Assert.Equal(1, Convert.ToInt32(Db.Scalar("SELECT COUNT(*) FROM [system_log] WHERE user_id=@u AND log_type='登录成功'", "@u", name)));
+        }
+
+        [Fact]
+        public void DesktopAccountPageIsServedOnTheWwwHost()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            using (HttpClient http = new HttpClient(new HttpClientHandler { CookieContainer = site.Cookies, AllowAutoRedirect = false }) { BaseAddress = Site.Root })
+            {
+                HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Get, "UserAccount/Index");
+                request.Headers.Host = "www.example.com";
+                request.Headers.TryAddWithoutValidation("User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0");
+                HttpResponseMessage response = http.SendAsync(request).Result;
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Contains(name, response.Content.ReadAsStringAsync().Result);
+            }
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace SSCMobile.Controllers
             //判断是否已登陆
             if (!CMobileUtil.IsWap(Request))
             {
-                if (Request.Url.ToString().IndexOf("www") < 0 || Request.Url.ToString().IndexOf("localhost") < 0)
+                if (Request.Url.ToString().IndexOf("www") < 0 && Request.Url.ToString().IndexOf("localhost") < 0)
                 {
                     string domain = CMobileUtil.GetUrlDomainName(Request.Url.ToString());
 
@@ -448,15 +448,15 @@ namespace SSCMobile.Controllers
             string whereStr = "user_id=@user_id";
             if (!string.IsNullOrEmpty(type))
             {
-                if (Request["type"].ToString() == "wait")
+                if (type == "wait")
                 {
                     whereStr = "user_id=@user_id and status='否' and lottery_pan=@lottery_pan";
                 }
-                else if (Request["type"].ToString() == "win")
+                else if (type == "win")
                 {
                     whereStr = "user_id=@user_id and status='是' and reward>0 and lottery_pan=@lottery_pan";
                 }
-                else if (Request["type"].ToString() == "all")
+                else if (type == "all")
                 {
                     whereStr = "user_id=@user_id and lottery_pan=@lottery_pan";
                 }
