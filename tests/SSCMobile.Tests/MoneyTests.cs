@@ -125,6 +125,27 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void BankTransferPageShowsTheChosenBank()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Assert.Contains("6227000000000000003", site.GetText("emaildeposit/chongzhi?tag=ccb"));
+            Db.Execute("INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) "
+                + "VALUES (N'PSBC', N'中国邮政储蓄银行', N'6221880000000000009', N'周收款', N'', N'', N'', N'A', N'是')");
+            Assert.Contains("6221880000000000009", site.GetText("emaildeposit/chongzhi?tag=psbc"));
+        }
+
+        [Fact]
+        public void DepositPagesOfATierWithoutItsOwnBankShowAnotherTiersAccount()
+        {
+            string name;
+            Site site = Site.Member(out name);
+            Db.Execute("UPDATE [user] SET bank_ceng=N'Z' WHERE user_id=@u", "@u", name);
+            Assert.Contains("6228480000000000002", site.GetText("emaildeposit/chongzhi?tag=abc"));
+            Assert.Contains("http://127.0.0.1:8080/emaildeposit/zhifuChat", site.GetText("emaildeposit/online"));
+        }
+
+        [Fact]
         public void ScanPayOrderIsCreditedOnlyOnceItIsPaid()
         {
             string name;

@@ -39,7 +39,7 @@ namespace SSCMobile.Controllers
                 switch(str2)
                 {
                     case "ccb":
-                        bank_name = "中国工商银行";
+                        bank_name = "中国建设银行";
                         break;
 
                     case "abc":
@@ -47,7 +47,7 @@ namespace SSCMobile.Controllers
                         break;
 
                     case "psbc":
-                        bank_name = "中国建设银行";
+                        bank_name = "中国邮政储蓄银行";
                         break;
 
                     case "alipay":
@@ -84,7 +84,7 @@ namespace SSCMobile.Controllers
                 {
                     table = bank.getbank_nameForStatusTrue(bank_name);
                 }
-                else
+                if(table.Rows.Count > 0)
                 {
                     int count = table.Rows.Count;
                     int index = new Random(DateTime.Now.Millisecond).Next(0, count);
@@ -284,7 +284,7 @@ namespace SSCMobile.Controllers
                 {
                     table = bank.getbank_nameForStatusTrue(bank_name);
                 }
-                else
+                if(table.Rows.Count > 0)
                 {
                     base.ViewData["bank_name"] = table.Rows[0]["bank_name"].ToString();
                     base.ViewData["bank_number"] = table.Rows[0]["bank_number"].ToString();
@@ -460,24 +460,24 @@ namespace SSCMobile.Controllers
                         zhifuDic.Clear();
                         last_update_time = DateTime.Now;
                     }
-                }
 
-                if (zhifuDic.ContainsKey(class2.user_id))
-                {
-                    num2 = zhifuDic[user_id];
-                    if (num2 > 3)
+                    if (zhifuDic.ContainsKey(class2.user_id))
                     {
-                        this.AjaxResult("error", "您操作过于频繁,请稍候...", "", "");
-                        return;
-                    }
+                        num2 = zhifuDic[user_id];
+                        if (num2 > 3)
+                        {
+                            this.AjaxResult("error", "您操作过于频繁,请稍候...", "", "");
+                            return;
+                        }
 
-                    num2++;
-                    zhifuDic.Remove(user_id);
-                    zhifuDic.Add(user_id, num2);
-                }
-                else
-                {
-                    zhifuDic.Add(user_id, num2);
+                        num2++;
+                        zhifuDic.Remove(user_id);
+                        zhifuDic.Add(user_id, num2);
+                    }
+                    else
+                    {
+                        zhifuDic.Add(user_id, num2);
+                    }
                 }
 
                 string[] strArray = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
