@@ -217,9 +217,8 @@ namespace SSCMobile.Controllers
 
         public ActionResult GetIP()
         { 
-            // UserAgent can be null for requests that send no User-Agent header, and ToLower below
-            // would then throw.
-            string agent = HttpContext.Request.UserAgent;
+            // UserAgent is null for requests that send no User-Agent header; it is read as empty.
+            string agent = HttpContext.Request.UserAgent ?? "";
             string online = "";
             // Edge is matched by its "edge/" token before falling back to Browser.Browser; an
             // agent string containing that token takes this branch whatever browser the framework

@@ -218,6 +218,7 @@ namespace SSCMobile.Controllers
             checkDatax.closeDB();
             UserOrderSummary summaryrow = new UserOrderSummary();
             summaryrow.LotteryName = "本页小计";
+            summaryrow.reward = totalReward;
             summaryrow.BetMoney = totalBetMoney;
             summaryrow.BetProfitLoss = totalProfitLoss;
             userProfitLossSummarys.Add(summaryrow);

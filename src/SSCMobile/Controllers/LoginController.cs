@@ -232,7 +232,7 @@ namespace SSCMobile.Controllers
             }
 
             var forbiddenNames = new List<string>() { "admin", "user", "administrtor", "home" };
-            if (forbiddenNames.Contains(username))
+            if (forbiddenNames.Contains(username.ToLower()))
             {
                 var result = new
                 {

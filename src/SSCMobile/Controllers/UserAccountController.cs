@@ -270,7 +270,7 @@ namespace SSCMobile.Controllers
                     {
                         string RootProxy = sysconfig.GetInfo("uppername");
                         string bbin_proxy = new paul.user.userClass(user_id).getUserInfo("user_up");
-                        if (string.IsNullOrEmpty(bbin_proxy))
+                        if (!string.IsNullOrEmpty(bbin_proxy))
                         {
                             string _bbin_proxy = new paul.user.userClass(bbin_proxy).getUserInfo("bbin_uppername");
                             if (string.IsNullOrEmpty(_bbin_proxy))

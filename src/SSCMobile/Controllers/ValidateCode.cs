@@ -113,7 +113,7 @@ namespace SSCMobile.Controllers
             System.Drawing.Bitmap Img = new Bitmap(im , 20);
             Graphics gg = System.Drawing.Graphics.FromImage(Img);
             gg.Clear(Color.White);
-            gg.DrawRectangle(new Pen(Color.LightGray, 1), 0, 0, im - 1, 19);
+            using (Pen p = new Pen(Color.LightGray, 1)) gg.DrawRectangle(p, 0, 0, im - 1, 19);
             Font f = new System.Drawing.Font("Arial", 10);
             Random z = new Random();
             for (int i = 0; i < displayNumber.Length; i++)
@@ -124,7 +124,9 @@ namespace SSCMobile.Controllers
                 // grid.
                 Point d = new Point(i * 13 + 1 + z.Next(3), 1 + z.Next(3));
                 gg.DrawString(s, f, b, d);
+                b.Dispose();
             }
+            f.Dispose();
             MemoryStream Ms = new MemoryStream();
             Img.Save(Ms, System.Drawing.Imaging.ImageFormat.Png);
             // Any buffered output is cleared so the response body holds only the PNG bytes.

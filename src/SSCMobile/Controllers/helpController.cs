@@ -112,24 +112,30 @@ namespace SSCMobile.Controllers
             recordPager.SiteNews = new List<SiteNew>();
             manageDB manageDb = new manageDB();
             SqlDataReader dataReader = manageDb.getDataReader("select * from news where status='是' order by id desc");
-            while (dataReader.Read())
+            try
             {
-                SiteNew siteNew = new SiteNew();
-                siteNew.id = int.Parse(dataReader["id"].ToString());
-                siteNew.Content = dataReader["news_content"].ToString();
-                siteNew.Title = dataReader["news_title"].ToString();
-                siteNew.Priority = 0;
-                // date_time must parse with the server culture, or DateTime.Parse throws and the
-                // list is not returned.
-                siteNew.DateModified = DateTime.Parse(dataReader["date_time"].ToString());
-                siteNew.LastModifiedID = 10001;
-                siteNew.DateInserted = DateTime.Parse(dataReader["date_time"].ToString());
-                siteNew.SortOrder = int.Parse(dataReader["id"].ToString());
-                siteNew.Enabled = true;
-                recordPager.SiteNews.Add(siteNew);
+                while (dataReader.Read())
+                {
+                    SiteNew siteNew = new SiteNew();
+                    siteNew.id = int.Parse(dataReader["id"].ToString());
+                    siteNew.Content = dataReader["news_content"].ToString();
+                    siteNew.Title = dataReader["news_title"].ToString();
+                    siteNew.Priority = 0;
+                    // date_time must parse with the server culture, or DateTime.Parse throws and the
+                    // list is not returned.
+                    siteNew.DateModified = DateTime.Parse(dataReader["date_time"].ToString());
+                    siteNew.LastModifiedID = 10001;
+                    siteNew.DateInserted = DateTime.Parse(dataReader["date_time"].ToString());
+                    siteNew.SortOrder = int.Parse(dataReader["id"].ToString());
+                    siteNew.Enabled = true;
+                    recordPager.SiteNews.Add(siteNew);
+                }
             }
-            dataReader.Close();
-            manageDb.closeDB();
+            finally
+            {
+                dataReader.Close();
+                manageDb.closeDB();
+            }
             return recordPager;
         }
 

@@ -439,7 +439,7 @@ namespace SSCMobile.Controllers
             jsonObj.Add("msg", message);
             str = JSONConvert.SerializeObject(jsonObj);
 
-            return Content(str, "json/application");
+            return Content(str, "application/json");
         }
 
         /// <summary>
