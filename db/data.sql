@@ -525,6 +525,7 @@ INSERT INTO [system_config] ([config_key], [config_value]) VALUES (N'OPEN_ZHIFU_
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ICBC', N'中国工商银行', N'6222020000000000001', N'张收款', N'', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ABC', N'中国农业银行', N'6228480000000000002', N'李收款', N'', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'CCB', N'中国建设银行', N'6227000000000000003', N'王收款', N'', N'', N'', N'A', N'是')
+INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'PSBC', N'中国邮政储蓄银行', N'6221880000000000009', N'周收款', N'', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'ALIPAY', N'支付宝', N'pay@example.com', N'赵收款', N'', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'TENPAY', N'财付通', N'10000000', N'钱收款', N'', N'', N'', N'A', N'是')
 INSERT INTO [bank] ([bank_no], [bank_name], [bank_number], [bank_user], [pay_url], [Mer_code], [Mer_key], [bank_ceng], [status]) VALUES (N'WECHAT', N'微信红包', N'wx_shoukuan', N'孙收款', N'', N'', N'', N'A', N'是')

@@ -432,7 +432,11 @@ namespace SqlServerStub
             }
             if (values.Count == 0 || !(values[0].value is string sql)) throw new SqlError(8144, "sp_executesql needs the statement as its first parameter.");
             var ps = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
-            foreach (var v in values.Skip(2)) ps[v.name] = v.value;
+            foreach (var v in values.Skip(2))
+            {
+                if (ps.ContainsKey(v.name)) throw new SqlError(134, "The variable name '" + v.name + "' has already been declared. Variable names must be unique within a query batch or stored procedure.");
+                ps[v.name] = v.value;
+            }
             Execute(sql, ps, true);
         }
 

@@ -439,7 +439,7 @@ namespace SSCMobile.Controllers
             jsonObj.Add("msg", message);
             str = JSONConvert.SerializeObject(jsonObj);
 
-            return Content(str, "json/application");
+            return Content(str, "application/json");
         }
 
         /// <summary>
@@ -979,6 +979,11 @@ namespace SSCMobile.Controllers
                 else
                 {
                     myusername = Request["userUp"];
+                    if (myusername != username && !new CDBUser().IsUserUpChildren(myusername, username))
+                    {
+                        pager.Users = new List<BraveNo.Entity.User>();
+                        return pager;
+                    }
 
                     if (username == myusername)
                     {
