@@ -82,7 +82,7 @@ namespace SSCMobile.Controllers
                     entity.userId = dr["user_id"].ToString();
                     entity.lotteryName = lotteryName;
                     entity.lotteryPlay = lotteryPlayName;
-                    entity.taskStatus = dr["task_status"].ToString().Equals("是") ? "已完成" : "进行中";
+                    entity.taskStatus = dr["task_status"].ToString().Equals("是") ? "已完成" : dr["task_status"].ToString().Equals("否") ? "进行中" : "已关闭";
                     entity.lotteryContent = dr["lottery_content"].ToString();
                     et.Add(entity);
                 }
@@ -97,7 +97,8 @@ namespace SSCMobile.Controllers
 
         public void searchChaseDetail()
         {
-            if (String.IsNullOrEmpty(CSession.GetToken(this)))
+            String token = CSession.GetToken(this);
+            if (String.IsNullOrEmpty(token))
             {
                 return;
             }
@@ -112,7 +113,9 @@ namespace SSCMobile.Controllers
                 pageSize = Int32.Parse(Request["rows"].ToString());
             }
             string taskId = Request["taskId"];
-            if (String.IsNullOrEmpty(taskId))
+            DataRow task = new CDBLotteryChaseTask().getLotteryChaseTask(taskId);
+            //只能查看自己的追号任务
+            if (String.IsNullOrEmpty(taskId) || task == null || task["user_id"].ToString() != new userClass(token, true).user_id)
             {
                 return;
             }
@@ -158,7 +161,8 @@ namespace SSCMobile.Controllers
             {
                 CDBLotteryChase ch = new CDBLotteryChase();
                 DataRow row = ch.getLotteryChase(orderId);
-                if (row == null)
+                //不是自己的追号记录时按找不到处理
+                if (row == null || row["user_id"].ToString() != new userClass(token, true).user_id)
                 {
                     obj.webCode = "error";
                     obj.webValue = "找不到该期追号记录.请重新刷新页面.";
@@ -207,7 +211,8 @@ namespace SSCMobile.Controllers
             {
                 CDBLotteryChase ch = new CDBLotteryChase();
                 DataRow row = ch.getLotteryChase(orderId);
-                if (row == null)
+                //不是自己的追号记录时按找不到处理
+                if (row == null || row["user_id"].ToString() != new userClass(token, true).user_id)
                 {
                     obj.webCode = "error";
                     obj.webValue = "找不到该期追号记录.请重新刷新页面.";
