@@ -27,9 +27,9 @@ namespace SSCMobile
                 {
                     string appId = GetAppId();  //获取客户端Id ,保证不会被其他人使用相同帐号登录
                     string browserType = GetBrowserType();  //获取浏览器类型  ,保证不同浏览器之间的访问
-                    if (!OnlineUsers.ContainsKey(userName))  //不存在用户时
+                    lock (locker)
                     {
-                        lock (locker)
+                        if (!OnlineUsers.ContainsKey(userName))  //不存在用户时
                         {
                             SignalRUser item = new SignalRUser();
                             item.AppId = appId;
@@ -38,47 +38,47 @@ namespace SSCMobile
                             item.ConnectionId = Context.ConnectionId;
                             OnlineUsers.Add(userName, item);
                         }
-                    }
-                    else
-                    {
-                        var signalRUser = OnlineUsers[userName] as SignalRUser;
-                        Clients.Client(Context.ConnectionId)
-                         .write(new
-                         {
-                             UserId = signalRUser.UserId,
-                             OldBrowserType = signalRUser.BrowserType, //从原始数据中获取浏览器类型
-                             NewBrowserType = browserType,       //传入的浏览器类型
-                             OldConnectionId = signalRUser.ConnectionId, //从原始数据中获取ConnectionId
-                             NewConnectionId = Context.ConnectionId,
-                             OldAppId = signalRUser.AppId,  //从原始数据中获取客户端Id
-                             NewAppId = appId
-                         });
-
-                        //如果appId为空则不处理
-                        if (!string.IsNullOrWhiteSpace(appId))
+                        else
                         {
-                            //原始Id 和 状态Id相同的情形下,则表明是同一个客户端同一个浏览器的访问，此时就踢掉用户
-                            if (signalRUser.AppId == appId && signalRUser.BrowserType == browserType)
+                            var signalRUser = OnlineUsers[userName] as SignalRUser;
+                            Clients.Client(Context.ConnectionId)
+                             .write(new
+                             {
+                                 UserId = signalRUser.UserId,
+                                 OldBrowserType = signalRUser.BrowserType, //从原始数据中获取浏览器类型
+                                 NewBrowserType = browserType,       //传入的浏览器类型
+                                 OldConnectionId = signalRUser.ConnectionId, //从原始数据中获取ConnectionId
+                                 NewConnectionId = Context.ConnectionId,
+                                 OldAppId = signalRUser.AppId,  //从原始数据中获取客户端Id
+                                 NewAppId = appId
+                             });
+
+                            //如果appId为空则不处理
+                            if (!string.IsNullOrWhiteSpace(appId))
                             {
-                                Clients.Client(signalRUser.ConnectionId).closeBrowser(signalRUser.ConnectionId);
+                                //原始Id 和 状态Id相同的情形下,则表明是同一个客户端同一个浏览器的访问，此时就踢掉用户
+                                if (signalRUser.AppId == appId && signalRUser.BrowserType == browserType)
+                                {
+                                    Clients.Client(signalRUser.ConnectionId).closeBrowser(signalRUser.ConnectionId);
+                                }
+                                //原始Id 与 客户端传入Id相同，但是浏览器不同，则不允许访问.浏览器之间的访问不允许
+                                else if (signalRUser.AppId == appId && signalRUser.BrowserType != browserType)
+                                {
+                                    Clients.Client(signalRUser.ConnectionId).offlineInDifferentBrowsers(signalRUser.ConnectionId);
+                                }
+                                //原始Id 与 客户端传入Id不同,则是不同客户端之间的访问
+                                else if (signalRUser.AppId != appId)
+                                {
+                                    Clients.Client(signalRUser.ConnectionId).offline(signalRUser.ConnectionId);
+                                }
                             }
-                            //原始Id 与 客户端传入Id相同，但是浏览器不同，则不允许访问.浏览器之间的访问不允许
-                            else if (signalRUser.AppId == appId && signalRUser.BrowserType != browserType)
-                            {
-                                Clients.Client(signalRUser.ConnectionId).offlineInDifferentBrowsers(signalRUser.ConnectionId);
-                            }
-                            //原始Id 与 客户端传入Id不同,则是不同客户端之间的访问
-                            else if (signalRUser.AppId != appId)
-                            {
-                                Clients.Client(signalRUser.ConnectionId).offline(signalRUser.ConnectionId);
-                            }
-                        }
-                        
-                        signalRUser.AppId = appId;
-                        signalRUser.BrowserType = browserType;
-                        signalRUser.ConnectionId = Context.ConnectionId;
-                        OnlineUsers[userName] = signalRUser;
-                    }                     
+
+                            signalRUser.AppId = appId;
+                            signalRUser.BrowserType = browserType;
+                            signalRUser.ConnectionId = Context.ConnectionId;
+                            OnlineUsers[userName] = signalRUser;
+                        }                     
+                    }
                     new userClass(userName).onlineLast();
                 }
                 catch (Exception ex)
@@ -167,6 +167,12 @@ namespace SSCMobile
         }
         public void KickUser()
         {
+            //只有管理员可以踢出所有用户
+            userClass caller = new userClass(GetUserId());
+            if (!caller.isExist || caller.user_type != userClass.UserType.Admin)
+            {
+                return;
+            }
             Clients.All.KickUser();
         }
 
@@ -227,6 +233,11 @@ namespace SSCMobile
         /// <param name="msg"></param>
         public void ChatBroadcast(string userId, string nickName, string msg)
         {
+            //只能以本连接的用户发送
+            if (userId != GetUserId())
+            {
+                return;
+            }
             var service = new ChatRoomService();
             Clients.All.ChatBroadcast(userId, nickName, JsonConvert.SerializeObject(service.InserChatContent(0, userId, msg)));
         }

@@ -40,6 +40,15 @@ namespace SSCMobile.Tests
                 throw new Exception(method + " with " + part + " never reached " + Id);
             }
 
+            /// <summary>Whether a call of the method whose text has the given part reaches this client within the given seconds</summary>
+            public bool Gets(string method, string part, int seconds)
+            {
+                for (DateTime until = DateTime.Now.AddSeconds(seconds); DateTime.Now < until; )
+                    foreach (JToken call in JArray.Parse(site.GetText("signalr/poll?timeout=1&connectionId=" + Id)))
+                        if ((string)call["method"] == method && call["args"].ToString(Formatting.None).Contains(part)) return true;
+                return false;
+            }
+
             public void Disconnect()
             {
                 site.PostText("signalr/disconnect", new Dictionary<string, string> { { "connectionId", Id } });
@@ -83,16 +92,41 @@ namespace SSCMobile.Tests
         [Fact]
         public void ChatHistoryComesFromRedisAfterTheSenderLeaves()
         {
-            string msg = "history " + Guid.NewGuid().ToString("N");
-            HubClient a = new HubClient(null), b = new HubClient(null);
-            a.Send("ChatBroadcast", "u1", "nick1", msg);
+            string u1, msg = "history " + Guid.NewGuid().ToString("N");
+            HubClient a = new HubClient(Config(out u1)), b = new HubClient(null);
+            a.Send("ChatBroadcast", u1, "nick1", msg);
             a.WaitFor("ChatBroadcast", msg);
             a.Disconnect();
 
             b.Send("LoadChatContent", "me");
             JArray got = b.WaitFor("LoadChatContent", msg);
             Assert.Equal("me", (string)got[0]);
-            Assert.Contains(JArray.Parse((string)got[1]), c => (string)c["Content"] == msg && (string)c["UserId"] == "u1");
+            Assert.Contains(JArray.Parse((string)got[1]), c => (string)c["Content"] == msg && (string)c["UserId"] == u1);
+        }
+
+        [Fact]
+        public void AChatMessageGoesOutOnlyUnderItsSendersOwnName()
+        {
+            string u1, u2, msg = "as " + Guid.NewGuid().ToString("N");
+            HubClient a = new HubClient(Config(out u1)), b = new HubClient(Config(out u2));
+            a.Send("ChatBroadcast", u2, "nick2", msg);
+            Assert.False(b.Gets("ChatBroadcast", msg, 5));
+            a.Send("ChatBroadcast", u1, "nick1", msg);
+            Assert.Equal(u1, (string)b.WaitFor("ChatBroadcast", msg)[0]);
+        }
+
+        [Fact]
+        public void OnlyAnAdministratorKicksEveryone()
+        {
+            string admin;
+            HubClient member = new HubClient(Config(out _)), other = new HubClient(null);
+            member.Send("KickUser");
+            Assert.False(other.Gets("KickUser", "", 5));
+
+            string config = Config(out admin);
+            Db.Execute("UPDATE [user] SET user_type=0 WHERE user_id=@u", "@u", admin);
+            new HubClient(config).Send("KickUser");
+            Assert.True(other.Gets("KickUser", "", 20));
         }
 
         [Fact]
