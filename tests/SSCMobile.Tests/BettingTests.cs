@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -121,6 +122,40 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
+        public void AnotherMembersChaseCanBeNeitherReadNorClosedNorReopened()
+        {
+            Site owner = Site.Member(out string user, 100), other = Site.Member(out string _, 100);
+            string issue = (string)JObject.Parse(owner.PostText("Mobile/GetScheduleAndIssueNumber", Form("id", "1")))["issue_number"];
+            string trace = "[" + string.Join(",", new[] { 1, 2, 3 }.Select(i => "{\"issueNumber\":\"" + issue.Split('-')[0] + "-" + (int.Parse(issue.Split('-')[1]) + i).ToString("000") + "\",\"times\":1}")) + "]";
+            owner.PostText("home/Betting/1", Form("price", "2", "isTraceModel", "1", "traceTotalMoney", "6", "isCheckStopWhenBonus", "0", "traceList", trace,
+                "bettingList", "[{\"ruleId\":\"21\",\"totalBetting\":\"1\",\"unitPrice\":\"2\",\"betTypeId\":\"2\",\"selNums\":\"1,2\"}]"));
+            DataTable chase = Db.Query("SELECT * FROM lottery_chase WHERE user_id=@u ORDER BY expect_number", "@u", user);
+            string last = (string)chase.Rows[2]["order_id"];
+
+            Assert.DoesNotContain(last, other.GetText("Chase/searchChaseDetail?taskId=" + chase.Rows[0]["task_id"]));
+            Assert.Contains("\"webCode\":\"error\"", other.PostText("Chase/closeChase", Form("orderId", last)));
+            Assert.Equal("否", Db.Scalar("SELECT status FROM lottery_chase WHERE order_id=@o", "@o", last));
+            Assert.Equal(6m, Frozen(user));
+            Assert.Contains("\"webCode\":\"ok\"", owner.PostText("Chase/closeChase", Form("orderId", last)));
+            Assert.Contains("\"webCode\":\"error\"", other.PostText("Chase/openChase", Form("orderId", last)));
+            Assert.Equal("关", Db.Scalar("SELECT status FROM lottery_chase WHERE order_id=@o", "@o", last));
+            Assert.Equal(4m, Frozen(user));
+        }
+
+        // 广东11选5 后三直选单式: each bet's three numbers stay together, bets apart
+        [Fact]
+        public void AnElevenFiveSingleBetKeepsEachBetsNumbersApart()
+        {
+            EnsureOpenIssue(7);
+            Site site = Site.Member(out string user, 100);
+            site.PostText("home/Betting", Form("lotteryId", "7", "price", "2", "isTraceModel", "0",
+                "bettingList", "[{\"ruleId\":\"12\",\"totalBetting\":\"2\",\"unitPrice\":\"2\",\"betTypeId\":\"2\",\"selNums\":\"010203,040506\"}]"));
+            DataRow bet = Bets(user).Rows[0];
+            Assert.StartsWith("7|33|", (string)bet["bet_record"]);
+            Assert.EndsWith("|2|4|01,02,03;04,05,06", (string)bet["bet_record"]);
+        }
+
+        [Fact]
         public void CancellingAnUnsettledOrderReturnsItsMoneyOnce()
         {
             Site site = Site.Member(out string user, 100);
@@ -174,6 +209,18 @@ namespace SSCMobile.Tests
             string records = site.GetText("UserAccount/GetBettingRecord?type=all");
             Assert.Equal(3, Bets(user).Rows.Count);
             Assert.All(Bets(user).Rows.Cast<DataRow>(), bet => Assert.Contains((string)bet["order_id"], records));
+        }
+
+        [Fact]
+        public void RecentBetsShowWhenEachOrderWasPlaced()
+        {
+            Site site = Site.Member(out string user, 100);
+            MobileBet(site);
+            Db.Execute("UPDATE " + BetTable + " SET date_time=@d WHERE user_id=@u", "@d", DateTime.Today, "@u", user);
+            JObject recent = JsonConvert.DeserializeObject<JObject>(site.GetText("home/RefreshHistoryData?page=1"),
+                new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+            long ms = (long)(DateTime.Today - new DateTime(1970, 1, 1, 8, 0, 0)).TotalMilliseconds;
+            Assert.Equal("/Date(" + ms + ")/", (string)recent["recentData"]["rows"][0]["OrderDate"]);
         }
 
         [Fact]

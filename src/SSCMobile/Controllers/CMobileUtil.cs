@@ -112,8 +112,7 @@ namespace SSCMobile.Controllers
             return _settingClass.lotteryNamerray[id - 1];
         }
         /// <summary>
-        /// Shared across all requests and filled lazily on first use, so concurrent first calls can
-        /// race on Add.
+        /// Shared across all requests and filled lazily on first use, each under a lock on itself.
         /// </summary>
         public static Hashtable ht = new Hashtable();
         public static Hashtable ht_11x5 = new Hashtable();
@@ -178,8 +177,7 @@ namespace SSCMobile.Controllers
         }
         
         /// <summary>
-        /// Pairs become comma-joined but groups are concatenated with no separator: "0102,03" gives
-        /// "01,0203".
+        /// Each pair of characters becomes its own number: "0102,03" gives "01,02;03".
         /// </summary>
         public static string bet_record_format3(string content)
         {
@@ -193,9 +191,9 @@ namespace SSCMobile.Controllers
                 {
                     sbInfo.Append(strArray[x].Substring(n, m) +",");
                 }
-                sb.Append(sbInfo.ToString().Trim(','));
+                sb.Append(sbInfo.ToString().Trim(',') + ";");
             }
-            return sb.ToString();
+            return sb.ToString().Trim(';');
         }
 
         /// <summary>
@@ -227,6 +225,7 @@ namespace SSCMobile.Controllers
             {
             #region ssc
             // Filled once per process; codes 1-50 that are absent here fall through to -1.
+            lock (ht)
             if (ht.Count <= 0)
             {
                 ht.Add("1", 76);
@@ -283,6 +282,7 @@ namespace SSCMobile.Controllers
             else if(lottery_class_id==2)
             {
                 #region eleven
+                lock (ht_11x5)
                 if (ht_11x5.Count <= 0)
                 {
 
@@ -324,9 +324,9 @@ namespace SSCMobile.Controllers
         public static string GetHomeRuleName(int lotteryId, string lotteryPan, int ruleId)
         {
            
-            // Cached on first call using only that call's lotteryPan; later calls with another pan
-            // still read the first pan's names.
-            if (ht_name.Count <= 0)
+            // Cached per lotteryPan on its first call; the pan's own key marks it loaded.
+            lock (ht_name)
+            if (!ht_name.ContainsKey(lotteryPan))
             {
                 manageDB info_DB = new manageDB();
 
@@ -337,15 +337,16 @@ namespace SSCMobile.Controllers
                 SqlDataReader betSetData = info_DB.getDataReader(sql);
                 while (betSetData.Read())
                 {  
-                    // Key is "lottery_type_bet_id", matched below as lotteryId + "_" + ruleId; a
-                    // duplicate pair throws on Add.
-                    ht_name.Add(betSetData["lottery_type"]+"_"+ betSetData["bet_id"], betSetData["bet_name"].ToString());
+                    // Key is "pan_lottery_type_bet_id", matched below as lotteryPan + "_" + lotteryId
+                    // + "_" + ruleId; a duplicate pair throws on Add.
+                    ht_name.Add(lotteryPan + "_" + betSetData["lottery_type"]+"_"+ betSetData["bet_id"], betSetData["bet_name"].ToString());
                 }
                 betSetData.Close();
                 info_DB.closeDB();
+                ht_name.Add(lotteryPan, lotteryPan);
             }
-            // Example key for lottery 3, rule 17: "3_17".
-            string key = lotteryId + "_" + ruleId;
+            // Example key for pan A, lottery 3, rule 17: "A_3_17".
+            string key = lotteryPan + "_" + lotteryId + "_" + ruleId;
             if (ht_name.ContainsKey(key))
             {
                    return ht_name[key].ToString();
@@ -359,9 +360,8 @@ namespace SSCMobile.Controllers
         public static string GetPhpTime(DateTime dt)
         {
             // Epoch taken at 08:00 local time, i.e. UTC midnight when the server runs at UTC+8.
-            // The dt argument is ignored; the current time is used.
             DateTime unixEpoch = Convert.ToDateTime("1970-1-1 8:00:00");
-            TimeSpan unixSpan = DateTime.Now - unixEpoch;
+            TimeSpan unixSpan = dt - unixEpoch;
 
             return ((long)unixSpan.TotalMilliseconds).ToString();
         }
