@@ -466,8 +466,8 @@ where a.is_open='是' and a.IS_StopBet='是'";
             {
                 CDBHelper cdbhelper = new CDBHelper();
                 List<Lottery_Info> lst_lottery = cdbhelper.GetLottery_Info(id, 10);
-                // First() expects at least one draw record for this lottery.
-                Lottery_Info model = lst_lottery.First();
+                // With no draw record yet the result is empty.
+                Lottery_Info model = lst_lottery.FirstOrDefault() ?? new Lottery_Info { open_number = "" };
                 string open_time = model.open_time;
                 string open_number = model.open_number;
                 string expect_number = model.expect_number;
@@ -493,7 +493,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
             {
                 CDBHelper cdbhelper = new CDBHelper();
                 List<Lottery_Info> lst_lottery = cdbhelper.GetLottery_Info(id, 10);
-                Lottery_Info model = lst_lottery.First();
+                Lottery_Info model = lst_lottery.FirstOrDefault() ?? new Lottery_Info { open_number = "" };
                 string open_time = model.open_time;
                 string open_number = model.open_number;
                 string expect_number = model.expect_number;
@@ -732,19 +732,22 @@ where a.is_open='是' and a.IS_StopBet='是'";
             }
             // The first bet from a token only records the time. Later bets under 3 seconds apart
             // are refused, and the stamp is updated only when a bet passes.
-            if (!ht_bet_last_time.ContainsKey(token))
+            lock (myLockedObject)
             {
-                ht_bet_last_time.Add(token, DateTime.Now);
-            }
-            else
-            {
-                DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
-                TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
-                if (_timeSpanLeast.TotalSeconds < 3)
+                if (!ht_bet_last_time.ContainsKey(token))
                 {
-                    return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    ht_bet_last_time.Add(token, DateTime.Now);
                 }
-                ht_bet_last_time[token] = DateTime.Now;
+                else
+                {
+                    DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                    TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
+                    if (_timeSpanLeast.TotalSeconds < 3)
+                    {
+                        return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    }
+                    ht_bet_last_time[token] = DateTime.Now;
+                }
             }
 
             sl.getSetting();
@@ -815,19 +818,22 @@ where a.is_open='是' and a.IS_StopBet='是'";
             {
                 return JsonData(0, "投注失败，重新投注！");
             }
-            if (!ht_bet_last_time.ContainsKey(token))
+            lock (myLockedObject)
             {
-                ht_bet_last_time.Add(token, DateTime.Now);
-            }
-            else
-            {
-                DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
-                TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
-                if (_timeSpanLeast.TotalSeconds < 3)
+                if (!ht_bet_last_time.ContainsKey(token))
                 {
-                    return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    ht_bet_last_time.Add(token, DateTime.Now);
                 }
-                ht_bet_last_time[token] = DateTime.Now;
+                else
+                {
+                    DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                    TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
+                    if (_timeSpanLeast.TotalSeconds < 3)
+                    {
+                        return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    }
+                    ht_bet_last_time[token] = DateTime.Now;
+                }
             }
 
             LotteryPlan plan = new LotteryPlan(lotteryId);
@@ -871,19 +877,22 @@ where a.is_open='是' and a.IS_StopBet='是'";
             {
                 return JsonData(0, "投注失败！参数错误！");
             }
-            if (!ht_bet_last_time.ContainsKey(token))
+            lock (myLockedObject)
             {
-                ht_bet_last_time.Add(token, DateTime.Now);
-            }
-            else
-            {
-                DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
-                TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
-                if (_timeSpanLeast.TotalSeconds < 3)
+                if (!ht_bet_last_time.ContainsKey(token))
                 {
-                    return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    ht_bet_last_time.Add(token, DateTime.Now);
                 }
-                ht_bet_last_time[token] = DateTime.Now;
+                else
+                {
+                    DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                    TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
+                    if (_timeSpanLeast.TotalSeconds < 3)
+                    {
+                        return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                    }
+                    ht_bet_last_time[token] = DateTime.Now;
+                }
             }
             LotteryPlan plan = new LotteryPlan(lotteryId);
             LotterySchedule _schedule = plan.getCurrentLotterySchedule();
@@ -941,8 +950,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
             {
                 return JsonData(0, "投注失败！参数错误！");
             }
-            // Only this action wraps the speed check in the shared lock. It also runs before login
-            // here, unlike the other betting actions.
+            // The speed check runs before login here, unlike the other betting actions.
             lock (myLockedObject)
             {
                 if (!ht_bet_last_time.ContainsKey(token))
@@ -1043,19 +1051,22 @@ where a.is_open='是' and a.IS_StopBet='是'";
 
                 // The bet time is stamped before the bet is saved. A bet that later fails still
                 // starts the 3-second wait for this token.
-                if (!ht_bet_last_time.ContainsKey(token))
+                lock (myLockedObject)
                 {
-                    ht_bet_last_time.Add(token, DateTime.Now);
-                }
-                else
-                {
-                    DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
-                    TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
-                    if (_timeSpanLeast.TotalSeconds < 3)
+                    if (!ht_bet_last_time.ContainsKey(token))
                     {
-                        return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                        ht_bet_last_time.Add(token, DateTime.Now);
                     }
-                    ht_bet_last_time[token] = DateTime.Now;
+                    else
+                    {
+                        DateTime _lastDateTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                        TimeSpan _timeSpanLeast = DateTime.Now - _lastDateTime;
+                        if (_timeSpanLeast.TotalSeconds < 3)
+                        {
+                            return JsonData(0, "您下注速度太快,请稍等下注,请返回");
+                        }
+                        ht_bet_last_time[token] = DateTime.Now;
+                    }
                 }
 
                 int lotteryType = settingClass.toLotteryClass(lotteryId);
