@@ -39,27 +39,35 @@ namespace SSCMobile
                 ArrayList TempArr = new ArrayList(MainHub.OnlineUsers.Keys);
                 foreach (var UserKey in TempArr)
                 {
-                    string tempUserID = Convert.ToString(UserKey);
+                    // A failure for one user is logged and the loop goes on with the next.
+                    try
+                    {
+                        string tempUserID = Convert.ToString(UserKey);
 
-                    // A user may have disconnected since the snapshot was taken, so check the key
-                    // again before reading the entry.
-                    if (MainHub.OnlineUsers.ContainsKey(tempUserID) == true) {
-                        SignalRUser CurrentConn = MainHub.OnlineUsers[tempUserID] as SignalRUser;
+                        // A user may have disconnected since the snapshot was taken, so check the key
+                        // again before reading the entry.
+                        if (MainHub.OnlineUsers.ContainsKey(tempUserID) == true) {
+                            SignalRUser CurrentConn = MainHub.OnlineUsers[tempUserID] as SignalRUser;
 
-                        // A null result means this user has nothing new, and they are sent
-                        // nothing.
-                        Tuple<string, string> tmp = LotteryDB.GetUserMessage(tempUserID);
-                        if (tmp != null)
-                        {
-                            Message m = new Message();
-                            // Type 6 marks a personal message. Clients branch on MessageType, so
-                            // the value must match theirs.
-                            m.MessageType = 6;
-                            m.Title = tmp.Item1;
-                            m.Content = tmp.Item2;
+                            // A null result means this user has nothing new, and they are sent
+                            // nothing.
+                            Tuple<string, string> tmp = LotteryDB.GetUserMessage(tempUserID);
+                            if (tmp != null)
+                            {
+                                Message m = new Message();
+                                // Type 6 marks a personal message. Clients branch on MessageType, so
+                                // the value must match theirs.
+                                m.MessageType = 6;
+                                m.Title = tmp.Item1;
+                                m.Content = tmp.Item2;
 
-                            _hubContext.Clients.Client(CurrentConn.ConnectionId).getMessage(m);
+                                _hubContext.Clients.Client(CurrentConn.ConnectionId).getMessage(m);
+                            }
                         }
+                    }
+                    catch (Exception ex)
+                    {
+                        log.Error(ex);
                     }
                 }
             }
@@ -76,11 +84,14 @@ namespace SSCMobile
             try {
                 // Key example: lottery "5" with draw "20180101001" gives "5_20180101001".
                 string hashKey = lottery_type + "_" + expect_number;
-                if (ht_PayoutFinish.ContainsKey(hashKey) == true)
+                lock (ht_PayoutFinish)
                 {
-                    return;
+                    if (ht_PayoutFinish.ContainsKey(hashKey) == true)
+                    {
+                        return;
+                    }
+                    ht_PayoutFinish.Add(hashKey, hashKey);
                 }
-                ht_PayoutFinish.Add(hashKey, hashKey);
 
 
                 Message m = new Message();
@@ -104,11 +115,14 @@ namespace SSCMobile
             try
             {
                 string hashKey = lottery_type + "_" + expect_number;
-                if (ht_GetLotteryBonusNumber.ContainsKey(hashKey) == true)
+                lock (ht_GetLotteryBonusNumber)
                 {
-                    return;
+                    if (ht_GetLotteryBonusNumber.ContainsKey(hashKey) == true)
+                    {
+                        return;
+                    }
+                    ht_GetLotteryBonusNumber.Add(hashKey, hashKey);
                 }
-                ht_GetLotteryBonusNumber.Add(hashKey, hashKey);
 
                 Message m = new Message();
                 m.MessageType = 3;
