@@ -137,6 +137,8 @@ namespace SSCMobile.Tests
             HubClient a = new HubClient(null), b = new HubClient(null);
             Dictionary<string, string> form = new Dictionary<string, string> { { "Name", name }, { "NickName", "nick" }, { "Message", image } };
             Assert.Equal(302, (int)new Site().Post("ChatRoom/SendImage", form).StatusCode);   // 未登录：不发送
+            Site.Member(out _).PostText("ChatRoom/SendImage", form);   // 别的会员以他的名义：不发送
+            Assert.False(a.Gets("receiveImage", image, 3));
 
             site.PostText("ChatRoom/SendImage", form);
             foreach (HubClient c in new[] { a, b })

@@ -22,6 +22,11 @@ namespace TalviDor.Controllers
             {
                 return RedirectToAction("Relogin", "home");
             }
+            //只能以登录用户的名义发送
+            if (model.Name != new paul.user.userClass(CSession.GetToken(this), true).user_id)
+            {
+                return null;
+            }
             Broadcaster broadcaster = new Broadcaster();
             broadcaster.SendImage(model.Name, model.NickName, model.Message);
             return null;
