@@ -213,6 +213,7 @@ namespace SSCMobile.Tests
             Assert.Single(list);
             Assert.Equal(order, (string)list[0]["order_id"]);
             Assert.Equal("未结算", (string)list[0]["account"]);
+            Assert.Equal(order, (string)Assert.Single(JArray.Parse(site.GetText("UserAccount/BettingRecordList")))["order_id"]);   // no type: all
             string page = site.GetText("UserAccount/BettingRecordDetail?id=" + order);
             Assert.Contains(order, page);
             Assert.Contains("<td class=\"bet_record\">1 2,3 4</td>", page);
@@ -233,22 +234,15 @@ namespace SSCMobile.Tests
         }
 
         [Fact]
-        public void BetRecordListWithoutATypeListsAllOrders()
+        public void RecentBetsShowWhenEachOrderWasPlacedAndListARecordOfFiveFields()
         {
             Site site = Site.Member(out string user, 100);
             MobileBet(site);
-            JArray list = JArray.Parse(site.GetText("UserAccount/BettingRecordList"));
-            Assert.Equal((string)Bets(user).Rows[0]["order_id"], (string)Assert.Single(list)["order_id"]);
-        }
-
-        [Fact]
-        public void RecentBetsShowWhenEachOrderWasPlaced()
-        {
-            Site site = Site.Member(out string user, 100);
-            MobileBet(site);
-            Db.Execute("UPDATE " + BetTable + " SET date_time=@d WHERE user_id=@u", "@d", DateTime.Today, "@u", user);
+            Db.Execute("UPDATE " + BetTable + " SET date_time=@d, bet_record='1|17|19.6-0|2|8' WHERE user_id=@u", "@d", DateTime.Today, "@u", user);
             JObject recent = JsonConvert.DeserializeObject<JObject>(site.GetText("home/RefreshHistoryData?page=1"),
                 new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+            Assert.Equal(1, (int)recent["recentData"]["totalRecords"]);
+            Assert.Equal((string)Bets(user).Rows[0]["order_id"], (string)recent["recentData"]["rows"][0]["Id"]);
             long ms = (long)(DateTime.Today - new DateTime(1970, 1, 1, 8, 0, 0)).TotalMilliseconds;
             Assert.Equal("/Date(" + ms + ")/", (string)recent["recentData"]["rows"][0]["OrderDate"]);
         }
@@ -269,17 +263,6 @@ namespace SSCMobile.Tests
             JObject bets = JObject.Parse(site.PostText("Gameinfo/loadUserLotteryBet", Form("searchUserId", user)));
             Assert.Equal(order, (string)bets["rows"][0]["orderNo"]);
             Assert.Equal("8", (string)bets["footer"][0]["betMoney"]);
-        }
-
-        [Fact]
-        public void RecentBetsListARecordOfFiveFields()
-        {
-            Site site = Site.Member(out string user, 100);
-            MobileBet(site);
-            Db.Execute("UPDATE " + BetTable + " SET bet_record='1|17|19.6-0|2|8' WHERE user_id=@u", "@u", user);
-            JObject recent = JObject.Parse(site.GetText("home/RefreshHistoryData?page=1"));
-            Assert.Equal(1, (int)recent["recentData"]["totalRecords"]);
-            Assert.Equal((string)Bets(user).Rows[0]["order_id"], (string)recent["recentData"]["rows"][0]["Id"]);
         }
 
         [Fact]

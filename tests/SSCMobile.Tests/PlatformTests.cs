@@ -97,23 +97,8 @@ namespace SSCMobile.Tests
         {
             string name;
             Site site = Site.Member(out name);
-            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?><request action=\"client_loginVerf\"><element id=\"7\">"
-                + "<properties name=\"pcode\">SSC</properties><properties name=\"session_token\">" + site.Token + "</properties>"
-                + "<properties name=\"gametype\">1</properties></element></request>";
-            using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
-            {
-                string answer = http.PostAsync("AG/client_NoticeTranferVerf", new StringContent(request, System.Text.Encoding.UTF8, "text/xml")).Result.Content.ReadAsStringAsync().Result;
-                Assert.Contains("<properties name=\"status\">0</properties>", answer);
-                Assert.Contains("ag/game?loginname=ssc_" + name.ToLower() + "&amp;gameType=1", answer);
-            }
-        }
-
-        [Fact]
-        public void AgLoginVerificationReadsARequestOnSeveralLines()
-        {
-            string name;
-            Site site = Site.Member(out name);
-            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<request action=\"client_loginVerf\">\n<element id=\"8\">\n"
+            // the request comes on several lines
+            string request = "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<request action=\"client_loginVerf\">\n<element id=\"7\">\n"
                 + "<properties name=\"pcode\">SSC</properties>\n<properties name=\"session_token\">" + site.Token + "</properties>\n"
                 + "<properties name=\"gametype\">1</properties>\n</element>\n</request>\n";
             using (HttpClient http = new HttpClient { BaseAddress = Site.Root })
