@@ -108,19 +108,22 @@ namespace SSCMobile.Controllers
                     }
                 }
                 // 下注间隔时间不能少于3秒
-                if (!ht_bet_last_time.ContainsKey(token))
+                lock (ht_bet_last_time)
                 {
-                    ht_bet_last_time.Add(token, DateTime.Now);
-                }
-                else
-                {
-                    DateTime dt1 = DateTime.Parse(ht_bet_last_time[token].ToString());
-                    TimeSpan ts = DateTime.Now - dt1;
-                    if (ts.TotalSeconds < 3)
+                    if (!ht_bet_last_time.ContainsKey(token))
                     {
-                        return Error("您下注速度太快,请稍等下注,请返回");
+                        ht_bet_last_time.Add(token, DateTime.Now);
                     }
-                    ht_bet_last_time[token] = DateTime.Now;
+                    else
+                    {
+                        DateTime dt1 = DateTime.Parse(ht_bet_last_time[token].ToString());
+                        TimeSpan ts = DateTime.Now - dt1;
+                        if (ts.TotalSeconds < 3)
+                        {
+                            return Error("您下注速度太快,请稍等下注,请返回");
+                        }
+                        ht_bet_last_time[token] = DateTime.Now;
+                    }
                 }
                 // 下注
                 InfoList_Json returnJson = new InfoList_Json();
