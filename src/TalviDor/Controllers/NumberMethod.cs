@@ -28,14 +28,7 @@ namespace TalviDor.Controllers
 
         public NumberMethod(int length)
         {
-            if (length != 5)
-            {
-                numLength = length;
-            }
-            else
-            {
-                numLength = 5;
-            }
+            numLength = length;
         }
         /// <summary>
         ///求各数之和
@@ -65,8 +58,8 @@ namespace TalviDor.Controllers
                 //假如是偶数 那么TotalNum属于偶数 比如3
                 //实际5位  数据为 0  1  2  3  4  最大值4分界线为 2
                 //实际4位  数据为 0  1  2  3       最大值3分界线为1
-                int num1 = TotalNum / 2;
-                if (num > num1)
+                int boundary = TotalNum / 2;
+                if (num > boundary)
                 {
                     result.Text = "大";
                 }
@@ -79,8 +72,8 @@ namespace TalviDor.Controllers
             {
                 //假如是奇数 那么TotalNum属于奇数 比如4
                 //实际5位  数据为 0  1  2  3  4 5 6 7 8 9  最大值9分界线为 (TatolNum-1)/2
-                int num1 = (TotalNum - 1) / 2;
-                if (num > num1)
+                int boundary = (TotalNum - 1) / 2;
+                if (num > boundary)
                 {
                     result.Text = "大";
                 }
@@ -234,13 +227,13 @@ namespace TalviDor.Controllers
             BaseInfo result = new BaseInfo();
             if (Total % 2 == 0)
             {
-                int num1 = Total / 2;
-                if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
+                int boundary = Total / 2;
+                if (num <= boundary) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
             }
             else
             {
-                int num1 = (Total - 1) / 2;
-                if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else if (num == num1 + 1) { result.Classname = "c3"; result.Text = "和值"; } else { result.Classname = "c1"; result.Text = "大"; }
+                int boundary = (Total - 1) / 2;
+                if (num <= boundary) { result.Classname = "c2"; result.Text = "小"; } else if (num == boundary + 1) { result.Classname = "c3"; result.Text = "和值"; } else { result.Classname = "c1"; result.Text = "大"; }
             }
             return result;
         }
@@ -251,13 +244,13 @@ namespace TalviDor.Controllers
             BaseInfo result = new BaseInfo();
             if (Total % 2 == 0)
             {
-                int num1 = Total / 2;
-                if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
+                int boundary = Total / 2;
+                if (num <= boundary) { result.Classname = "c2"; result.Text = "小"; } else { result.Classname = "c1"; result.Text = "大"; }
             }
             else
             {
-                int num1 = (Total - 1) / 2;
-                if (num <= num1) { result.Classname = "c2"; result.Text = "小"; } else if (num == num1 + 1) { result.Classname = "c3"; result.Text = "和值"; } else { result.Classname = "c1"; result.Text = "大"; }
+                int boundary = (Total - 1) / 2;
+                if (num <= boundary) { result.Classname = "c2"; result.Text = "小"; } else if (num == boundary + 1) { result.Classname = "c3"; result.Text = "和值"; } else { result.Classname = "c1"; result.Text = "大"; }
             }
             return result;
         }
@@ -268,16 +261,16 @@ namespace TalviDor.Controllers
         public BaseInfo GetNumberStatus(string[] arr_num)
         {
             BaseInfo result = new BaseInfo();
-            string num1 = arr_num[0];
-            string num2 = arr_num[1];
-            string num3 = arr_num[2];
-            if (num1 == num2 && num1 == num3)
+            string first = arr_num[0];
+            string second = arr_num[1];
+            string third = arr_num[2];
+            if (first == second && first == third)
             {
                 result.Text = "三同号";
                 result.Classname = "c3";
 
             }
-            else if (num1 == num2 || num2 == num3 || num1 == num3)
+            else if (first == second || second == third || first == third)
             {
                 result.Text = "二同号";
                 result.Classname = "c1";
