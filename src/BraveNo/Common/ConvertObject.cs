@@ -34,9 +34,6 @@ namespace BraveNo.Common
         /// <returns></returns>
         public static T DeserializerXMLObject<T>(string xml)
         {
-            // Stays default(T) only if Deserialize throws, because the value is returned from
-            // inside both using blocks.
-            T result = default(T);
             using (StringReader sr = new StringReader(xml))
             {
                 // XmlReader.Create is used with default settings, so the input must be a single
@@ -46,8 +43,7 @@ namespace BraveNo.Common
                     //XmlSerializer的构造方法,它需要一个type参数
                     XmlSerializer xmlformat = new XmlSerializer(typeof(T));
                     //把XML字符串反序列化为T类型对象
-                    result = (T)xmlformat.Deserialize(xr);
-                    return result;
+                    return (T)xmlformat.Deserialize(xr);
                 }
             }
         }
@@ -75,17 +71,17 @@ namespace BraveNo.Common
         /// <summary>
         /// 对象序列化字符串
         /// </summary>
-        /// <param name="obj"></param>
+        /// <param name="data"></param>
         /// <returns></returns>
-        public static string SerializerXMLObject<T>(T obj)
+        public static string SerializerXMLObject<T>(T data)
         {
             //定义一个XmlSerializer对象，传入对象的type
-            XmlSerializer xmlformat = new XmlSerializer(obj.GetType());
-            // The serializer uses the runtime type of obj, not T, so obj must not be null or
+            XmlSerializer xmlformat = new XmlSerializer(data.GetType());
+            // The serializer uses the runtime type of data, not T, so data must not be null or
             // GetType throws.
             StringBuilder stringBuilder = new StringBuilder(); // 构造一个StringBuilder对象，用来存储Xml信息；
             StringWriter writer = new StringWriter(stringBuilder);
-            xmlformat.Serialize(writer, obj);
+            xmlformat.Serialize(writer, data);
             // The writer is never flushed, so the result relies on StringWriter writing straight
             // into the builder.
             return stringBuilder.ToString();

@@ -9,8 +9,8 @@ namespace SscMVC.DB
         {
             db.comm.Parameters.AddWithValue("@bank_name", bank_name);
             // Only rows whose status is '是' are returned; the name is bound as a parameter.
-            string t = "select * from bank where bank_name=@bank_name and status='是'";
-            return db.getDataTable(t);
+            string sql = "select * from bank where bank_name=@bank_name and status='是'";
+            return db.getDataTable(sql);
         }
 
         manageDB db = new manageDB();

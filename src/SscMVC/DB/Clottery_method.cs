@@ -12,8 +12,8 @@ namespace SscMVC.DB
             db.comm.Parameters.Clear();
             db.comm.Parameters.AddWithValue("@lottery_class", lottery_class);
             // The argument is matched against the lottery_type column.
-            string t = "select * from lottery_method where lottery_type=@lottery_class";
-            return db.getDataTable(t);
+            string sql = "select * from lottery_method where lottery_type=@lottery_class";
+            return db.getDataTable(sql);
         }
         manageDB db = new manageDB();   
     }
