@@ -91,10 +91,10 @@ namespace TalviDor.Controllers
             string tupId = user.user_up;
             string is_xuxian = user.is_xuxian;
 
-            paul.AGApi.AGClient commonFunction = new paul.AGApi.AGClient();
-            string uri = commonFunction.getAGPlayUrlNew(mid, ttype, tupId, is_xuxian, gametype, flashid);
+            paul.AGApi.AGClient agClient = new paul.AGApi.AGClient();
+            string uri = agClient.getAGPlayUrlNew(mid, ttype, tupId, is_xuxian, gametype, flashid);
 
-            paul.AGApi.AGUserDetail agUser = commonFunction.getAGUserDetail(mid, "");
+            paul.AGApi.AGUserDetail agUser = agClient.getAGUserDetail(mid, "");
 
             if (string.IsNullOrEmpty(uri))
             {
@@ -116,7 +116,7 @@ namespace TalviDor.Controllers
                 String userId, String acType, String pwd, String gameLevel, String vip, String domain, String ip,
                 String cur, String sessionToken, String url)
         {
-            String result = "<?xml version=\"1.0\"?>" + "<response action=\"client_loginVerf\">"
+            return "<?xml version=\"1.0\"?>" + "<response action=\"client_loginVerf\">"
                 + "<element id=\"" + XmlText(id) + "\">" + "<properties name=\"pcode\">"
                 + XmlText(pCode)
                 + "</properties>"
@@ -144,7 +144,6 @@ namespace TalviDor.Controllers
                 + XmlText(sessionToken)
                 + "</properties>"
                 + "<properties name=\"url\">" + XmlText(url) + "</properties>" + "</element>" + "</response>";
-            return result;
         }
 
         private static string XmlText(string value)

@@ -24,13 +24,13 @@ namespace TalviDor.Controllers
         public string getTime(string lottery_type)
         {
             
-            DataRow CurrentRoom = new CDBLottery_plan().getCurrentIssueNumber(lottery_type);
-            if(CurrentRoom == null)
+            DataRow currentPlan = new CDBLottery_plan().getCurrentIssueNumber(lottery_type);
+            if(currentPlan == null)
             {
                 return "";
             }
-            string issue = DateTime.Today.ToString("yyyyMMdd") + "-" + CurrentRoom["IssueOrder"].ToString();
-            string stopdate = CurrentRoom["EndTimeHour"].ToString();
+            string issue = DateTime.Today.ToString("yyyyMMdd") + "-" + currentPlan["IssueOrder"].ToString();
+            string stopdate = currentPlan["EndTimeHour"].ToString();
             string p_date = DateTime.Today.ToString("yyyy-MM-dd");
             long nowTick = DateTime.Now.Ticks;
             DateTime dt = DateTime.Parse(p_date + " " + stopdate);
@@ -78,8 +78,7 @@ namespace TalviDor.Controllers
         public string Notice()
         {
             CDBHelper db = new CDBHelper();
-            string str=db.GetLastNews_content();
-            return str;
+            return db.GetLastNews_content();
         }
     }
 }

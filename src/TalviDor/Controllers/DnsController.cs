@@ -9,8 +9,8 @@ namespace TalviDor.Controllers
         // GET: /dns/
         public ActionResult Index()
         {
-            string str=new CDBSystem_config().GetInfo ("DNS_SUGUEST_URL");
-            this.Response.Redirect(str);
+            string url=new CDBSystem_config().GetInfo ("DNS_SUGUEST_URL");
+            this.Response.Redirect(url);
             return null ;
         }
     }

@@ -33,7 +33,6 @@ namespace TalviDor.Controllers
                     return null;
                 }
                 paul.MGApi.MGClient mgClient = new paul.MGApi.MGClient();
-                string AuthToken = vUserToken;
                 int applicationID = 1001;
                 string langCode = "en";
                 int itemID = 1001;
@@ -46,7 +45,7 @@ namespace TalviDor.Controllers
                     int.TryParse(Request["App_ID"].ToString(), out applicationID);
                 }
 
-                string url = mgClient.GetLaunchGameUrlWithExtRef(AuthToken, applicationID, langCode, itemID);
+                string url = mgClient.GetLaunchGameUrlWithExtRef(vUserToken, applicationID, langCode, itemID);
 
 
                 return Redirect(url);
@@ -99,9 +98,7 @@ namespace TalviDor.Controllers
                 }
             }
 
-            string r = "";
-            r = paul.json.JsonHelper.JsonSerializer<MGSettingPage>(setting.loadFrontMGSetting("Flash",vMenuCode, vNew,vHot, pageSize, pageIndex));
-            this.Response.Write(r);
+            this.Response.Write(paul.json.JsonHelper.JsonSerializer<MGSettingPage>(setting.loadFrontMGSetting("Flash",vMenuCode, vNew,vHot, pageSize, pageIndex)));
 
         }
 
@@ -199,10 +196,10 @@ namespace TalviDor.Controllers
         public MGLoginResult()
         { }
 
-        public MGLoginResult(string stauts, string msg)
+        public MGLoginResult(string status, string msg)
         {
             this.msg = msg;
-            this.status = stauts;
+            this.status = status;
         }
 
         public MGLoginResult(string status, string msg, string ptUserId, string ptPwd)

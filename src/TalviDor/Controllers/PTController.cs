@@ -38,12 +38,12 @@ namespace TalviDor.Controllers
                 var dvUser = dbUser.GetDataViewBytoken(vUserToken);
                 if (null != dvUser && dvUser.Table.Rows.Count > 0)
                 {
-                    var vRows = dvUser.Table.Rows[0];
-                    string pt_user_id = vRows["pt_user_id"].ToString();
-                    string pt_pwd = vRows["pt_pwd"].ToString();
-                    string vUser_Id = vRows["user_id"].ToString();
-                    string vUser_up = vRows["user_up"].ToString();
-                    string vvUser_type = vRows["user_type"].ToString();
+                    var userRow = dvUser.Table.Rows[0];
+                    string pt_user_id = userRow["pt_user_id"].ToString();
+                    string pt_pwd = userRow["pt_pwd"].ToString();
+                    string vUser_Id = userRow["user_id"].ToString();
+                    string vUser_up = userRow["user_up"].ToString();
+                    string vUser_type = userRow["user_type"].ToString();
                     paul.PTApi.PTClient client = new paul.PTApi.PTClient();
                     string sign = client.getSign(SENDPTAPISIGN);
                     string vCode = System.Configuration.ConfigurationManager.AppSettings["LOGIN_USER_KEY"].ToString();
@@ -102,8 +102,8 @@ namespace TalviDor.Controllers
                         {
                             //创建ag账户
                             string agCode = ssc.system.CSettting.getSetting("AG_CODE");
-                            paul.ag.agSoapClient AgSale = new paul.ag.agSoapClient();
-                            AgSale.initProxyUser(paul.AGApi.AGClient.AG_REQUEST_KEY, agCode, vUser_Id, vvUser_type, vUser_up, "", pt_user_id);
+                            paul.ag.agSoapClient agClient = new paul.ag.agSoapClient();
+                            agClient.initProxyUser(paul.AGApi.AGClient.AG_REQUEST_KEY, agCode, vUser_Id, vUser_type, vUser_up, "", pt_user_id);
 
                         }
                     }
@@ -176,9 +176,7 @@ namespace TalviDor.Controllers
                 }
             }
 
-            string r = "";
-            r = paul.json.JsonHelper.JsonSerializer<PTSettingPage>(setting.loadFrontPTSetting(vMenuCode, vNew, vHot, pageSize, pageIndex));
-            this.Response.Write(r);
+            this.Response.Write(paul.json.JsonHelper.JsonSerializer<PTSettingPage>(setting.loadFrontPTSetting(vMenuCode, vNew, vHot, pageSize, pageIndex)));
 
         }
         public void loadPTUserBetReport()
@@ -254,10 +252,10 @@ namespace TalviDor.Controllers
         public PTLoginResult()
         { }
 
-        public PTLoginResult(string stauts, string msg)
+        public PTLoginResult(string status, string msg)
         {
             this.msg = msg;
-            this.status = stauts;
+            this.status = status;
         }
 
         public PTLoginResult(string status, string msg, string ptUserId, string ptPwd)

@@ -19,7 +19,7 @@ namespace TalviDor.Controllers
                 return Json(key_json);
             }
             paul.services.servermain service = new paul.services.serverUser_sub();
-            service.Login(token, out bool sucess);
+            service.Login(token, out bool success);
             var userClass = service.GetUser();
             if (!service.isExist)
             {
@@ -45,7 +45,7 @@ namespace TalviDor.Controllers
                 return Json(key_json);
             }
             paul.services.servermain service = new paul.services.serverUser_sub();
-            service.Login(token, out bool sucess);
+            service.Login(token, out bool success);
             var userClass = service.GetUser();
             if (!service.isExist)
             {

@@ -27,11 +27,11 @@ namespace TalviDor.Controllers
                 Response.End();
                 return null;
             }
-            paul.services.serverUser_sub ss = new paul.services.serverUser_sub();
+            paul.services.serverUser_sub userService = new paul.services.serverUser_sub();
            
 
             bool vIsLogined = false;
-             ss.Login(vUserToken, out vIsLogined);
+             userService.Login(vUserToken, out vIsLogined);
             if (!vIsLogined)
             {
                 return View("login");
@@ -44,15 +44,15 @@ namespace TalviDor.Controllers
             }
 
 
-            int userType= ss.GetUser().user_type;
+            int userType= userService.GetUser().user_type;
             string vMessage = "";
             string vReUrl = "";
 
             //代理不允许推荐
-             if (3 == userType)
+             if (paul.user.userClass.UserType.NormalMember == userType)
                 {
 
-                    string[] data = ss.getCountAndMoneyByMonth(ss.GetUser().user_number);
+                    string[] data = userService.getCountAndMoneyByMonth(userService.GetUser().user_number);
                     if (null != data)
                     {
                         int rechargeCount = int.Parse(data[0]);
@@ -73,7 +73,7 @@ namespace TalviDor.Controllers
                         }
                         else
                         {
-                            string vGuiShuUser_number = ss.GetUser().user_number;
+                            string vGuiShuUser_number = userService.GetUser().user_number;
                             vMessage = "";
 
                           
@@ -97,7 +97,7 @@ namespace TalviDor.Controllers
             }
 
             if (string.IsNullOrEmpty(vMessage))
-                vReUrl = vMainSite + "register.aspx?reid=" + ss.GetUser().user_number;
+                vReUrl = vMainSite + "register.aspx?reid=" + userService.GetUser().user_number;
             ViewData["message"] = vMessage;
             ViewData["mainUrl"] = vMainSite;
             ViewData["reUrl"] = vReUrl;

@@ -31,9 +31,9 @@ namespace TalviDor.Controllers
                 {
                     var agcode = ssc.system.CSettting.getSetting("AG_CODE");
                     var mTypeId = _userClass.user_type + "";
-                    var client2 = new paul.ag.agSoapClient();
+                    var agSoapClient = new paul.ag.agSoapClient();
                     var isxuxian = "是".Equals(_userClass.is_xuxian) ? "0" : "1";
-                    var xmlResult = client2.checkOrCreateGameAccout(paul.AGApi.AGClient.AG_REQUEST_KEY, isxuxian,
+                    var xmlResult = agSoapClient.checkOrCreateGameAccout(paul.AGApi.AGClient.AG_REQUEST_KEY, isxuxian,
                        "", "", mUserId, mTypeId, _userClass.user_up, agcode);
                     user = client.getAGUserDetail(mUserId, "");
                     if (user == null)
