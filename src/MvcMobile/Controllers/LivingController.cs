@@ -1404,8 +1404,7 @@ namespace MvcMobile.Controllers
 
                 result.status = "error";
                 result.msg = "转账失败,如有疑问请联系客服人员! " + info.data.Message;
-                string str = JsonHelper.JsonSerializer<ChangeResult>(result);
-                Response.Write(str);
+                Response.Write(JsonHelper.JsonSerializer<ChangeResult>(result));
                 return false;
             }
             //查询可能需要等待才查得到，所以延时2秒
@@ -1424,8 +1423,7 @@ namespace MvcMobile.Controllers
 
                 result.status = "error";
                 result.msg = "转账失败,如有疑问请联系客服人员! " + info.data.Message;
-                string str = JsonHelper.JsonSerializer<ChangeResult>(result);
-                Response.Write(str);
+                Response.Write(JsonHelper.JsonSerializer<ChangeResult>(result));
                 return false;
             }
             return true;
@@ -1444,8 +1442,7 @@ namespace MvcMobile.Controllers
             {
                 result.status = "error";
                 result.msg = "余额不足,请重新填写转账金额!";
-                string str = JsonHelper.JsonSerializer<ChangeResult>(result);
-                Response.Write(str);
+                Response.Write(JsonHelper.JsonSerializer<ChangeResult>(result));
 
 
                 return false;
@@ -1462,8 +1459,7 @@ namespace MvcMobile.Controllers
 
                 result.status = "error";
                 result.msg = "转账失败,如有疑问请联系客服人员! " + info.data.Message;
-                string str = JsonHelper.JsonSerializer<ChangeResult>(result);
-                Response.Write(str);
+                Response.Write(JsonHelper.JsonSerializer<ChangeResult>(result));
                 return false;
             }
             //查询可能需要等待才查得到，所以延时2秒
@@ -1483,8 +1479,7 @@ namespace MvcMobile.Controllers
 
                 result.status = "error";
                 result.msg = "转账失败,如有疑问请联系客服人员! " + info.data.Message;
-                string str = JsonHelper.JsonSerializer<ChangeResult>(result);
-                Response.Write(str);
+                Response.Write(JsonHelper.JsonSerializer<ChangeResult>(result));
                 return false;
             }
 
@@ -1499,13 +1494,13 @@ namespace MvcMobile.Controllers
         public ActionResult ChangeMoney()
         {
             string token = SSCMobile.Controllers.CSession.GetToken(this);
-            string c = Request["code"];
-            string m = Request["money"];
+            string code = Request["code"];
+            string moneyText = Request["money"];
             double money = 0;
-            double.TryParse(m, out money);
-            paul.user.Transfer tr = new paul.user.Transfer();
+            double.TryParse(moneyText, out money);
+            paul.user.Transfer transfer = new paul.user.Transfer();
 
-            return Content(tr.Exchange(token, c, money, Request.UserHostAddress));
+            return Content(transfer.Exchange(token, code, money, Request.UserHostAddress));
 
         }
 
@@ -1513,10 +1508,10 @@ namespace MvcMobile.Controllers
         {
 
             string token = SSCMobile.Controllers.CSession.GetToken(this);
-            string c = Request["code"];
-            paul.user.Transfer tr = new paul.user.Transfer();
+            string code = Request["code"];
+            paul.user.Transfer transfer = new paul.user.Transfer();
 
-            return Content(tr.GetBalance(token, c));
+            return Content(transfer.GetBalance(token, code));
 
         }
 
