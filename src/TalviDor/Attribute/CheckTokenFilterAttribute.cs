@@ -17,7 +17,7 @@ namespace TalviDor.Attribute
                 filterContext.Result = new RedirectToRouteResult(new System.Web.Routing.RouteValueDictionary(new { Controller = "Home", Action = "Login", Id = string.Empty }));
                 return;
             }
-            string token = Convert.ToString(tokenCookie.Value);
+            string token = tokenCookie.Value;
 
             if (!new serverUser_sub().CheckLoginStatus(token))
             {                

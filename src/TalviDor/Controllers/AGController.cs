@@ -276,10 +276,10 @@ namespace TalviDor.Controllers
             string nwip = "";
             if (Request.ServerVariables.Get("Local_Addr") != null)
             {
-                nwip = Request.ServerVariables.Get("Local_Addr").ToString();//获取本地Ip地址 
+                nwip = Request.ServerVariables.Get("Local_Addr");//获取本地Ip地址 
             }
 
-            string content = "获取AG游戏地址" + nwip + "," + Request.Url.Host.ToString() + ":" + Request.Url.Port.ToString();
+            string content = "获取AG游戏地址" + nwip + "," + Request.Url.Host + ":" + Request.Url.Port.ToString();
             string ip = CIP.GetRealIp(Request);//获取用户真实IP。
 
             ClsDatabase.CDBSystemLog.addlog(mUserId, "获取AG游戏地址", content, ip);
@@ -334,10 +334,10 @@ namespace TalviDor.Controllers
             string nwip = "";
             if (Request.ServerVariables.Get("Local_Addr") != null)
             {
-                nwip = Request.ServerVariables.Get("Local_Addr").ToString();//获取本地Ip地址 
+                nwip = Request.ServerVariables.Get("Local_Addr");//获取本地Ip地址 
             }
 
-            string content = "获取AG游戏地址" + nwip + "," + Request.Url.Host.ToString() + ":" + Request.Url.Port.ToString();
+            string content = "获取AG游戏地址" + nwip + "," + Request.Url.Host + ":" + Request.Url.Port.ToString();
             string ip = CIP.GetRealIp(Request);//获取用户真实IP。
 
             ClsDatabase.CDBSystemLog.addlog(mUserId, "获取AG游戏地址", content, ip);

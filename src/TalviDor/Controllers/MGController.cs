@@ -38,11 +38,11 @@ namespace TalviDor.Controllers
                 int itemID = 1001;
                 if (Request["Item_ID"] != null)
                 {
-                    int.TryParse(Request["Item_ID"].ToString(),out itemID);
+                    int.TryParse(Request["Item_ID"],out itemID);
                 }
                 if (Request["App_ID"] != null)
                 {
-                    int.TryParse(Request["App_ID"].ToString(), out applicationID);
+                    int.TryParse(Request["App_ID"], out applicationID);
                 }
 
                 string url = mgClient.GetLaunchGameUrlWithExtRef(vUserToken, applicationID, langCode, itemID);

@@ -205,12 +205,12 @@ namespace TalviDor.Controllers
             int vRows = 20;
             if (!string.IsNullOrEmpty(Request["page"]))
             {
-                vPage = int.Parse(Request["page"].ToString());
+                vPage = int.Parse(Request["page"]);
             }
 
             if (!string.IsNullOrEmpty(Request["rows"]))
             {
-                vRows = int.Parse(Request["rows"].ToString());
+                vRows = int.Parse(Request["rows"]);
             }
         
             paul.PTApi.PTUserBetRecords vRecord = client.getPTPlayerBets(SENDPTAPISIGN, Option, playDateFrom, playDateTo, pt_user_id, vPage+"", vRows+"");
