@@ -64,9 +64,9 @@ namespace SSCMobile.Controllers
             {
                 foreach (DataRow dr in table.Rows)
                 {
-                    int num = Int32.Parse(dr["lottery_type"].ToString());
-                    settingClass setClass = new settingClass(num, user.lottery_pan);
-                    string lotteryName = setClass.lotteryNamerray[num - 1];
+                    int lotteryId = Int32.Parse(dr["lottery_type"].ToString());
+                    settingClass setClass = new settingClass(lotteryId, user.lottery_pan);
+                    string lotteryName = setClass.lotteryNamerray[lotteryId - 1];
                     string lotteryPlay = dr["lottery_play"].ToString();
                     string lotteryPlayName = setClass.betNameArray[lotteryPlay].ToString();
                     string taskId = dr["task_id"].ToString();
@@ -128,8 +128,8 @@ namespace SSCMobile.Controllers
                 settingClass setClass = new settingClass();
                 foreach (DataRow dr in table.Rows)
                 {
-                    int num = Int32.Parse(dr["lottery_type"].ToString());
-                    string lotteryName = setClass.lotteryNamerray[num - 1];
+                    int lotteryId = Int32.Parse(dr["lottery_type"].ToString());
+                    string lotteryName = setClass.lotteryNamerray[lotteryId - 1];
                     string betRecords = dr["bet_record"].ToString();
                     ChaseEntity entity = new ChaseEntity();
                     entity.betMoney = dr["bet_money"].ToString();
@@ -137,8 +137,8 @@ namespace SSCMobile.Controllers
                     entity.expectNumber = dr["expect_number"].ToString();
                     entity.lotteryName = lotteryName;
                     entity.betContent = dr["bet_content"].ToString();
-                    string bb = dr["status"].ToString();
-                    entity.status = bb.Equals("是") ? "已完成" : bb.Equals("否") ? "进行中" : "已关闭";
+                    string chaseStatus = dr["status"].ToString();
+                    entity.status = chaseStatus.Equals("是") ? "已完成" : chaseStatus.Equals("否") ? "进行中" : "已关闭";
                     entity.betRecord = betRecords.Split('|')[5];
                     et.Add(entity);
                 }
@@ -156,16 +156,16 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             string orderId = Request["orderId"];
-            WebJsonObject obj = checkChase(orderId, token);
-            if (!"error".Equals(obj.webCode))
+            WebJsonObject reply = checkChase(orderId, token);
+            if (!"error".Equals(reply.webCode))
             {
                 CDBLotteryChase ch = new CDBLotteryChase();
                 DataRow row = ch.getLotteryChase(orderId);
                 //不是自己的追号记录时按找不到处理
                 if (row == null || row["user_id"].ToString() != new userClass(token, true).user_id)
                 {
-                    obj.webCode = "error";
-                    obj.webValue = "找不到该期追号记录.请重新刷新页面.";
+                    reply.webCode = "error";
+                    reply.webValue = "找不到该期追号记录.请重新刷新页面.";
                 }
                 else
                 {
@@ -173,8 +173,8 @@ namespace SSCMobile.Controllers
                     string expectNumber = row["expect_number"].ToString().Replace("-", "");
                     if ("是".Equals(row["status"].ToString()))
                     {
-                        obj.webCode = "error";
-                        obj.webValue = "该期追号任务已完成,不能关闭.";
+                        reply.webCode = "error";
+                        reply.webValue = "该期追号任务已完成,不能关闭.";
                     }
                     else
                     {
@@ -183,8 +183,8 @@ namespace SSCMobile.Controllers
                         string nextExpectNumber = lp.getNextExpectNumber().Replace("-", "");
                         if (Double.Parse(expectNumber) <= Double.Parse(nextExpectNumber))
                         {
-                            obj.webCode = "error";
-                            obj.webValue = "该期追号任务已完成或则当期任务正在进行中.不能关闭追号任务.";
+                            reply.webCode = "error";
+                            reply.webValue = "该期追号任务已完成或则当期任务正在进行中.不能关闭追号任务.";
                         }
                         else
                         {
@@ -192,13 +192,13 @@ namespace SSCMobile.Controllers
                             userClass user = new userClass(token, true);
                             double money = user.mone_dongjie();
                             user.updateMoney_dongjie(money);
-                            obj.webCode = "ok";
-                            obj.webValue = "操作成功.该期追号任务已关闭.";
+                            reply.webCode = "ok";
+                            reply.webValue = "操作成功.该期追号任务已关闭.";
                         }
                     }
                 }
             }
-            string result = JsonHelper.JsonSerializer<WebJsonObject>(obj);
+            string result = JsonHelper.JsonSerializer<WebJsonObject>(reply);
             Response.Write(result);
         }
 
@@ -206,16 +206,16 @@ namespace SSCMobile.Controllers
         {
             string orderId = Request["orderId"];
             String token = CSession.GetToken(this);
-            WebJsonObject obj = checkChase(orderId, token);
-            if (!"error".Equals(obj.webCode))
+            WebJsonObject reply = checkChase(orderId, token);
+            if (!"error".Equals(reply.webCode))
             {
                 CDBLotteryChase ch = new CDBLotteryChase();
                 DataRow row = ch.getLotteryChase(orderId);
                 //不是自己的追号记录时按找不到处理
                 if (row == null || row["user_id"].ToString() != new userClass(token, true).user_id)
                 {
-                    obj.webCode = "error";
-                    obj.webValue = "找不到该期追号记录.请重新刷新页面.";
+                    reply.webCode = "error";
+                    reply.webValue = "找不到该期追号记录.请重新刷新页面.";
                 }
                 else
                 {
@@ -236,8 +236,8 @@ namespace SSCMobile.Controllers
                                 string nextExpectNumber = lp.getNextExpectNumber().Replace("-", "");
                                 if (Double.Parse(expectNumber) <= Double.Parse(nextExpectNumber))
                                 {
-                                    obj.webCode = "error";
-                                    obj.webValue = "该期追号任务已过期或则该期任务正在进行中.不能开启该期追号任务.";
+                                    reply.webCode = "error";
+                                    reply.webValue = "该期追号任务已过期或则该期任务正在进行中.不能开启该期追号任务.";
                                 }
                                 else
                                 {
@@ -245,30 +245,30 @@ namespace SSCMobile.Controllers
                                     userClass user = new userClass(token, true);
                                     double money = user.mone_dongjie();
                                     user.updateMoney_dongjie(money);
-                                    obj.webCode = "ok";
-                                    obj.webValue = "操作成功.该期追号任务已开启.";
+                                    reply.webCode = "ok";
+                                    reply.webValue = "操作成功.该期追号任务已开启.";
                                 }
                             }
                             else
                             {
-                                obj.webCode = "error";
-                                obj.webValue = "该期追号任务已完成或则追号任务已开启.无需重新开启.";
+                                reply.webCode = "error";
+                                reply.webValue = "该期追号任务已完成或则追号任务已开启.无需重新开启.";
                             }
                         }
                         else if ("是".Equals(taskStatus))
                         {
-                            obj.webCode = "error";
-                            obj.webValue = "追号任务已完成.不能开启追号.";
+                            reply.webCode = "error";
+                            reply.webValue = "追号任务已完成.不能开启追号.";
                         }
                         else if ("关".Equals(taskStatus))
                         {
-                            obj.webCode = "error";
-                            obj.webValue = "追号任务已关闭.不能开启追号.";
+                            reply.webCode = "error";
+                            reply.webValue = "追号任务已关闭.不能开启追号.";
                         }
                     }
                 }
             }
-            string result = JsonHelper.JsonSerializer<WebJsonObject>(obj);
+            string result = JsonHelper.JsonSerializer<WebJsonObject>(reply);
             Response.Write(result);
         }
 
@@ -277,18 +277,18 @@ namespace SSCMobile.Controllers
         /// </summary>
         public WebJsonObject checkChase(string orderId, string token)
         {
-            WebJsonObject obj = new WebJsonObject();
+            WebJsonObject reply = new WebJsonObject();
             if (String.IsNullOrEmpty(token))
             {
-                obj.webCode = "error";
-                obj.webValue = "用户登录已超时.请重新登录.";
+                reply.webCode = "error";
+                reply.webValue = "用户登录已超时.请重新登录.";
             }
             else if (String.IsNullOrEmpty(orderId))
             {
-                obj.webCode = "error";
-                obj.webValue = "找不到追号记录.请重新刷新页面.";
+                reply.webCode = "error";
+                reply.webValue = "找不到追号记录.请重新刷新页面.";
             }
-            return obj;
+            return reply;
         }
     }
 
