@@ -26,13 +26,13 @@ namespace SSCMobile.Controllers
 
         public ActionResult Index()
         {
-            if (string.IsNullOrEmpty(CSession.GetToken((Controller)this)))
+            if (string.IsNullOrEmpty(CSession.GetToken(this)))
             {
                 this.Response.Write("<script type=\"text/javascript\">window.top.location=\"/\";</script>");
                 this.Response.End();
-                return (ActionResult)null;
+                return null;
             }
-            return (ActionResult)this.View();
+            return this.View();
         }
 
         /// <summary>
@@ -41,57 +41,57 @@ namespace SSCMobile.Controllers
         /// </summary>
         public ActionResult lhc()
         {
-            string str = "";
+            string ballsHtml = "";
             manageDB manageDb = new manageDB();
             string sql1 = "select top 1 * from lottery_info where lottery_type=12 order by expect_number desc ";
-            DataTable dataTable = manageDb.getDataTable(sql1);
-            int num = 0;
-            if (dataTable != null && dataTable.Rows.Count > 0)
+            DataTable drawTable = manageDb.getDataTable(sql1);
+            int expectNumber = 0;
+            if (drawTable != null && drawTable.Rows.Count > 0)
             {
-                DataRow row = dataTable.Rows[0];
+                DataRow row = drawTable.Rows[0];
                 var no4Zodiac = LHCUtil.getNo4Zodiac();
-                num = int.Parse(row["expect_number"].ToString());
+                expectNumber = int.Parse(row["expect_number"].ToString());
                 // open_number is a comma-separated list of numbers, and each one must be a key in
                 // the zodiac map, or the lookup throws.
-                string[] strArray = row["open_number"].ToString().Trim().Split(',');
-                string empty = string.Empty;
+                string[] openNumbers = row["open_number"].ToString().Trim().Split(',');
+                string colourClass = string.Empty;
                 // The colour class carries over from the previous ball when a number is in none of
                 // the three colour lists.
-                for (int index = 0; index < strArray.Length; ++index)
+                for (int index = 0; index < openNumbers.Length; ++index)
                 {
-                    string str2 = strArray[index];
-                    if (LHCUtil.redNo.IndexOf(str2) >= 0)
-                        empty = "red_class";
-                    if (LHCUtil.blueNo.IndexOf(str2) >= 0)
-                        empty = "blue_class";
-                    if (LHCUtil.greenNo.IndexOf(str2) >= 0)
-                        empty = "green_class";
-                    str = str + "<div class=\"" + empty + "\" ><i>" + strArray[index] + "</i><em>" + no4Zodiac[strArray[index]] + "</em></div>";
+                    string number = openNumbers[index];
+                    if (LHCUtil.redNo.IndexOf(number) >= 0)
+                        colourClass = "red_class";
+                    if (LHCUtil.blueNo.IndexOf(number) >= 0)
+                        colourClass = "blue_class";
+                    if (LHCUtil.greenNo.IndexOf(number) >= 0)
+                        colourClass = "green_class";
+                    ballsHtml = ballsHtml + "<div class=\"" + colourClass + "\" ><i>" + openNumbers[index] + "</i><em>" + no4Zodiac[openNumbers[index]] + "</em></div>";
                     // A plus sign is placed before the last number, so with seven numbers it goes
                     // between the sixth and the seventh.
-                    if (index == strArray.Length - 2)
-                        str += "<div class=\"addchar\">+</div>";
+                    if (index == openNumbers.Length - 2)
+                        ballsHtml += "<div class=\"addchar\">+</div>";
                 }
-                this.ViewData["CURRENT_NO"] = (object)num;
-                this.ViewData["LHC_RECORD"] = (object)str;
+                this.ViewData["CURRENT_NO"] = expectNumber;
+                this.ViewData["LHC_RECORD"] = ballsHtml;
             }
             // Takes the earliest plan whose end time has not passed yet as the next draw, with no
             // parameters left over from earlier queries.
             string sql2 = "select top 1 * from lottery_plan where lottery_type=12 and EndTime>GETDATE() order by startTime ";
             manageDb.comm.Parameters.Clear();
-            DataTable objDataTable = manageDb.getDataTable(sql2);
-            string str1 = "";
-            string str2_1 = "";
-            if (objDataTable != null && objDataTable.Rows.Count > 0)
+            DataTable planTable = manageDb.getDataTable(sql2);
+            string nextExpectNumber = "";
+            string diffTime = "";
+            if (planTable != null && planTable.Rows.Count > 0)
             {
-                DateTime dateTime = DateTime.Parse(objDataTable.Rows[0]["EndTime"].ToString());
-                str1 = objDataTable.Rows[0]["issueorder"].ToString();
+                DateTime endTime = DateTime.Parse(planTable.Rows[0]["EndTime"].ToString());
+                nextExpectNumber = planTable.Rows[0]["issueorder"].ToString();
                 // An empty next number and countdown reach the view when no future plan exists.
-                str2_1 = DateUtil.DateDiff(dateTime, DateTime.Now);
+                diffTime = DateUtil.DateDiff(endTime, DateTime.Now);
             }
-            this.ViewData["NEXT_EXPECT_NUMBER"] = (object)str1;
-            this.ViewData["DIFF_TIME"] = (object)str2_1;
-            return (ActionResult)this.View("HistoryNum");
+            this.ViewData["NEXT_EXPECT_NUMBER"] = nextExpectNumber;
+            this.ViewData["DIFF_TIME"] = diffTime;
+            return this.View("HistoryNum");
         }
 
         /// <summary>
@@ -99,52 +99,52 @@ namespace SSCMobile.Controllers
         /// </summary>
         public void list()
         {
-            string token = CSession.GetToken((Controller)this);
+            string token = CSession.GetToken(this);
             if (string.IsNullOrEmpty(token))
                 return;
-            int num1 = 10;
-            int num2 = 1;
+            int pageSize = 10;
+            int pageIndex = 1;
             if (!string.IsNullOrEmpty(this.Request["page"]))
-                num2 = int.Parse(this.Request["page"].ToString());
+                pageIndex = int.Parse(this.Request["page"].ToString());
             if (!string.IsNullOrEmpty(this.Request["rows"]))
-                num1 = int.Parse(this.Request["rows"].ToString());
-            int result = 0;
+                pageSize = int.Parse(this.Request["rows"].ToString());
+            int lotteryId = 0;
             // The check reads lotteryId and the parse reads lotteryid, and ASP.NET request keys
             // match regardless of case.
             if (!string.IsNullOrEmpty(this.Request["lotteryId"]))
-                int.TryParse(this.Request["lotteryid"], out result);
-            DateTime today = DateTime.Today;
-            DateTime dateTime = DateTime.Today.AddDays(1.0);
+                int.TryParse(this.Request["lotteryid"], out lotteryId);
+            DateTime startTime = DateTime.Today;
+            DateTime endTime = DateTime.Today.AddDays(1.0);
             // Dates are whole days: the start is taken from midnight and the end up to 23:59:59,
             // and by default the range is today only.
             if (!string.IsNullOrEmpty(this.Request["searchStartTime"]))
-                DateTime.TryParse(this.Request["searchStartTime"] + " 00:00:00", out today);
+                DateTime.TryParse(this.Request["searchStartTime"] + " 00:00:00", out startTime);
             if (!string.IsNullOrEmpty(this.Request["searchEndTime"]))
-                DateTime.TryParse(this.Request["searchEndTime"] + " 23:59:59", out dateTime);
-            HistoryPage toserial = new HistoryPage();
-            string str;
+                DateTime.TryParse(this.Request["searchEndTime"] + " 23:59:59", out endTime);
+            HistoryPage historyPage = new HistoryPage();
+            string json;
             // Type 18 is read from the user's bet database instead of the shared game report.
-            if (18 != result)
+            if (paul.services.serverLottery.INSTANT_LOTTERY != lotteryId)
             {
-                RecordPager history = new CGameReport().GetHistory(token, "", num1, num2, result.ToString(), today, dateTime, this.ViewData);
+                RecordPager history = new CGameReport().GetHistory(token, "", pageSize, pageIndex, lotteryId.ToString(), startTime, endTime, this.ViewData);
                 // GetHistory hands back its rows through ViewData["list"], not in its return
                 // value.
-                toserial.rows = (List<SSCMobile.Models.Lottery_Info>)this.ViewData["list"];
-                toserial.total = history.TotalRecords;
+                historyPage.rows = (List<SSCMobile.Models.Lottery_Info>)this.ViewData["list"];
+                historyPage.total = history.TotalRecords;
             }
             else
             {
-                userClass _UserClass = new userClass(token, true);
-                CDBlottery_bet lotteryBet = new CDBlottery_bet(CUser_lottery_pan.GetConnectionString(_UserClass.server_zone));
-                DataTable objDataTable = lotteryBet.loadUserHistoryRecord(_UserClass.user_id, "18", _UserClass.lottery_pan, today, dateTime, num1, num2);
+                userClass user = new userClass(token, true);
+                CDBlottery_bet lotteryBet = new CDBlottery_bet(CUser_lottery_pan.GetConnectionString(user.server_zone));
+                DataTable recordTable = lotteryBet.loadUserHistoryRecord(user.user_id, "18", user.lottery_pan, startTime, endTime, pageSize, pageIndex);
                 List<SSCMobile.Models.Lottery_Info> lotteryInfoList = new List<SSCMobile.Models.Lottery_Info>();
                 // lotteryNamerray is indexed from one, so type 18 reads element 17.
-                string lotteryNamerray = new settingClass().lotteryNamerray[result - 1];
+                string lotteryNamerray = new settingClass().lotteryNamerray[lotteryId - 1];
                 // If there are no rows for type 18, rows stays null and total stays 0.
-                if (objDataTable != null && objDataTable.Rows.Count > 0)
+                if (recordTable != null && recordTable.Rows.Count > 0)
                 {
-                    int recordCount = lotteryBet.loadUserHistoryRecordCount(_UserClass.user_id, "18", _UserClass.lottery_pan, today, dateTime);
-                    foreach (DataRow row in (InternalDataCollectionBase)objDataTable.Rows)
+                    int recordCount = lotteryBet.loadUserHistoryRecordCount(user.user_id, "18", user.lottery_pan, startTime, endTime);
+                    foreach (DataRow row in recordTable.Rows)
                     {
                         SSCMobile.Models.Lottery_Info lotteryInfo = new SSCMobile.Models.Lottery_Info();
                         lotteryInfo.lottery_type = lotteryNamerray;
@@ -153,12 +153,12 @@ namespace SSCMobile.Controllers
                         lotteryInfo.open_time = row["date_time"].ToString();
                         lotteryInfoList.Add(lotteryInfo);
                     }
-                    toserial.rows = lotteryInfoList;
-                    toserial.total = recordCount;
+                    historyPage.rows = lotteryInfoList;
+                    historyPage.total = recordCount;
                 }
             }
-            str = paul.json.JsonHelper.JsonSerializer<HistoryPage>(toserial);
-            this.Response.Write(str);
+            json = paul.json.JsonHelper.JsonSerializer<HistoryPage>(historyPage);
+            this.Response.Write(json);
         }
     }
 }
