@@ -55,9 +55,9 @@ namespace SSCMobile.Controllers
 
             string token = CSession.GetToken(this);
             serverLottery sl = new serverLottery();
-            bool b = false;
-            sl.Login(token, out b);
-            if (b)
+            bool loggedIn = false;
+            sl.Login(token, out loggedIn);
+            if (loggedIn)
             {
                 CDBHelper cdbhelper = new CDBHelper();
                 string user_id = sl.GetUser().user_id;
@@ -69,7 +69,7 @@ namespace SSCMobile.Controllers
                 ViewBag.NoticeCount = 0;
             }
 
-            ViewBag.IsLogin = b;
+            ViewBag.IsLogin = loggedIn;
 
             #region 加载首页公告
             string all_news_cache_key = "all_news_cache_key";
@@ -179,13 +179,13 @@ where a.is_open='是' and a.IS_StopBet='是'";
             foreach (DataRow _datarow in dt.Rows)
             {
                 Lottery_Info model = new Lottery_Info();
-                int _intTemp = 1;
+                int lotteryTypeId = 1;
                 // TryParse sets the value to 0 on failure, so an unparsable type is looked up as
                 // 0, not 1.
-                int.TryParse(_datarow["lottery_type"].ToString(), out _intTemp);
+                int.TryParse(_datarow["lottery_type"].ToString(), out lotteryTypeId);
 
                 model.id = _datarow["id"].ToString();
-                model.lottery_name = CMobileUtil.GetLotteryName(_intTemp);
+                model.lottery_name = CMobileUtil.GetLotteryName(lotteryTypeId);
                 model.lottery_type = _datarow["lottery_type"].ToString();
                 model.expect_number = _datarow["expect_number"].ToString();
                 model.open_number = _datarow["open_number"].ToString();
@@ -210,9 +210,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 return Content("<script>alert('请先登录再充值！');location.href='/login';</script>");
             }
             serverLottery sl = new serverLottery();
-            bool b = false;
-            sl.Login(token, out b);
-            if (!b) { return Redirect("/login"); }
+            bool loggedIn = false;
+            sl.Login(token, out loggedIn);
+            if (!loggedIn) { return Redirect("/login"); }
             userClass user = sl.GetUser();
 
             string deposit_setting = CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
@@ -327,9 +327,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 return null;
             }
             serverLottery sl = new serverLottery();
-            bool b = false;
-            sl.Login(token, out b);
-            if (!b)
+            bool loggedIn = false;
+            sl.Login(token, out loggedIn);
+            if (!loggedIn)
             {
                 Response.Redirect("/login/index");
                 return null;
@@ -427,7 +427,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
 
             // Lottery 18 shows the user's last 10 bets. When there are none, it falls back to
             // "0,0,0,0,0" with the current server time as the issue number.
-            if (id == 18)
+            if (id == serverLottery.INSTANT_LOTTERY)
             {
                 userClass user = new userClass(token, true);
                 CDBlottery_bet bet = new CDBlottery_bet(CUser_lottery_pan.GetConnectionString(user.server_zone));
@@ -528,9 +528,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 return Content("<script>alert('您未登录或登录已过期，请重新登录！');location.href='/login';</script>");
             }
             serverLottery sl = new serverLottery();
-            bool b = false;
-            string _loginError = sl.Login(token, out b);
-            if (!b) { return Content("<script>alert('" + _loginError + "');location.href='/login';</script>"); }
+            bool loggedIn = false;
+            string _loginError = sl.Login(token, out loggedIn);
+            if (!loggedIn) { return Content("<script>alert('" + _loginError + "');location.href='/login';</script>"); }
             sl.GetUser().onlineLast();
             userClass user = sl.GetUser();
 
@@ -630,7 +630,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 List<Lottery_Info> lst_opencode = new List<Lottery_Info>();
                 // The open-code history for lottery 18 comes from the user's own bets, not from
                 // the shared draw table.
-                if (id == 18)
+                if (id == serverLottery.INSTANT_LOTTERY)
                 {
                     userClass userModel = new userClass(token, true);
                     CDBlottery_bet bet = new CDBlottery_bet(CUser_lottery_pan.GetConnectionString(userModel.server_zone));
@@ -704,7 +704,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 }
                 // Lottery 18 has its own view. Every other lottery uses the view "Game" followed
                 // by its template name.
-                if (id == 18)
+                if (id == serverLottery.INSTANT_LOTTERY)
                 {
                     return View("GameMMC", bets);
                 }
@@ -721,9 +721,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
             string token = CSession.GetToken(this);
 
             serverLottery sl = new serverLottery();
-            bool b = false;
-            string _loginError = sl.Login(token, lotteryId.ToString(), out b);
-            if (!b) { return JsonData(0, _loginError); }
+            bool loggedIn = false;
+            string _loginError = sl.Login(token, lotteryId.ToString(), out loggedIn);
+            if (!loggedIn) { return JsonData(0, _loginError); }
             sl.GetUser().onlineLast();
             int lotteryClass = settingClass.toLotteryClass(lotteryId);
             if (lotteryId == 0 || string.IsNullOrEmpty(bettingList) || price == 0 || lotteryClass != 10)
@@ -809,9 +809,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
             string token = CSession.GetToken(this);
 
             Lucky28ServerLottery sl = new Lucky28ServerLottery();
-            bool b = false;
-            string _loginError = sl.Login(token, lotteryId.ToString(), out b);
-            if (!b) { return JsonData(0, _loginError); }
+            bool loggedIn = false;
+            string _loginError = sl.Login(token, lotteryId.ToString(), out loggedIn);
+            if (!loggedIn) { return JsonData(0, _loginError); }
             sl.GetUser().onlineLast();
             int lotteryClass = settingClass.toLotteryClass(lotteryId);
             if (betCount < 1 || betTotal < 1 || string.IsNullOrEmpty(betNos) || lotteryClass != 6)
@@ -844,12 +844,12 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 return JsonData(0, "已经过了投注时间，重新投注！");
             }
 
-            ResultObj xml = sl.bet(ExpectNumber, betCount, betTotal, betNos);
+            ResultObj result = sl.bet(ExpectNumber, betCount, betTotal, betNos);
             
             //返回投注状态结果
-            if ("no".Equals(xml.result))
+            if ("no".Equals(result.result))
             {
-                return JsonData(0, xml.message);
+                return JsonData(0, result.message);
             }
             return JsonData(1, "恭喜，投注成功，祝您中奖！");
         }
@@ -868,9 +868,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
             string token = CSession.GetToken(this);
 
             serverLottery sl = new serverLottery();
-            bool b = false;
-            string _loginError = sl.Login(token, lotteryId.ToString(), out b);
-            if (!b) { return JsonData(0, _loginError); }
+            bool loggedIn = false;
+            string _loginError = sl.Login(token, lotteryId.ToString(), out loggedIn);
+            if (!loggedIn) { return JsonData(0, _loginError); }
             sl.GetUser().onlineLast();
             int lotteryClass = settingClass.toLotteryClass(lotteryId);
             if (lotteryId == 0 || string.IsNullOrEmpty(bettingList) || price == 0 || lotteryClass != 5)
@@ -969,10 +969,10 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 }
             }
 
-            bool b = false;
+            bool loggedIn = false;
             LHCServerLottery sl = new LHCServerLottery();
-            string _loginError = sl.Login(token, lotteryId.ToString(), out b);
-            if (!b) { return JsonData(0, _loginError); }
+            string _loginError = sl.Login(token, lotteryId.ToString(), out loggedIn);
+            if (!loggedIn) { return JsonData(0, _loginError); }
             sl.GetUser().onlineLast();
 
             LotterySchedule _schedule = null;
@@ -1019,9 +1019,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
 
 
             serverLottery sl = new serverLottery();
-            bool b = false;
-            string _loginError = sl.Login(token, lotteryId.ToString(), out b);
-            if (!b) { return JsonData(0, _loginError); }
+            bool loggedIn = false;
+            string _loginError = sl.Login(token, lotteryId.ToString(), out loggedIn);
+            if (!loggedIn) { return JsonData(0, _loginError); }
             sl.GetUser().onlineLast();
             userClass user = sl.GetUser();
 
@@ -1040,7 +1040,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
 
                 // Lottery 18 skips the betting-window check. It is the self-drawing type, where
                 // the user's own bets produce the result.
-                if (lotteryId != 18)//排除自动产生型彩种
+                if (lotteryId != serverLottery.INSTANT_LOTTERY)//排除自动产生型彩种
                 {
                     DateTime current = CDBServer.GetServerCurrentTime();
                     if (!(current > _schedule.StartTime && current < _schedule.EndTime))
@@ -1152,14 +1152,14 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     {
                         if (ruleId == 79)
                         {
-                            ruleId = 22;
+                            ruleId = CEnumsscLottery_BetType.str定位胆;
                         }
                         #region 极速赛车额外定位
                         // This play model is saved as the position-bet rule. The same four empty
                         // positions are prefixed to the whole number string.
                         if (t.playModel == "after_1_after1direct")
                         {
-                            ruleId = (int)CEnumsscLottery_BetType.str定位胆;
+                            ruleId = CEnumsscLottery_BetType.str定位胆;
                             betting_number = ",,,," + betting_number;
                         }
                         #endregion
@@ -1168,12 +1168,12 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     {
                         if (ruleId == 79)
                         {
-                            ruleId = (int)CEnum11x5Lottery2_BetType.str定位胆;
+                            ruleId = CEnum11x5Lottery2_BetType.str定位胆;
                         }
                         #region 极速赛车额外定位
                         if (t.playModel == "after_1_after1direct")
                         {
-                            ruleId = (int)CEnum11x5Lottery2_BetType.str定位胆;
+                            ruleId = CEnum11x5Lottery2_BetType.str定位胆;
                             betting_number = ",,,," + betting_number;
                         }
                         #endregion
@@ -1222,9 +1222,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     string _strData = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
                         , lotteryId, ruleId, bonus, 0, price_temp, bettingPrice, betting_number);
 
-                    string str_temp = plan.getNextExpectNumber();
+                    string nextExpectNumber = plan.getNextExpectNumber();
 
-                    string xml = sl.saveBet(str_temp, _strData);
+                    string xml = sl.saveBet(nextExpectNumber, _strData);
                     XmlDocument xd_temp = new XmlDocument();
                     // With no XmlResolver set, external references in the returned XML are not
                     // resolved.
@@ -1237,7 +1237,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     }
                     // For lottery 18 the user's newest message is returned in place of the generic
                     // success text. When there is no message, the loop continues.
-                    if (lotteryId == 18)
+                    if (lotteryId == serverLottery.INSTANT_LOTTERY)
                     {
                         DataRow dr = new CDBMessage().getUserNewMessage(user.user_id, true);
                         if (dr != null)
@@ -1288,8 +1288,7 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     };
                     bigList.Add(smallList);
                 }
-                string array = JsonConvert.SerializeObject(bigList);
-                return Content(array);
+                return Content(JsonConvert.SerializeObject(bigList));
             }
             else
             {
@@ -1323,9 +1322,9 @@ where a.is_open='是' and a.IS_StopBet='是'";
             }
 
             serverUser_sub sl = new serverUser_sub();
-            bool b = false;
-            sl.Login(token, out b);
-            if (!b) { return Redirect("/login/index"); }
+            bool loggedIn = false;
+            sl.Login(token, out loggedIn);
+            if (!loggedIn) { return Redirect("/login/index"); }
 
             userClass user = sl.GetUser();
             usermodel model = new usermodel();
