@@ -70,24 +70,24 @@ namespace SSCMobile.Controllers
         public static bool IsWap(HttpRequestBase request)
         {
             // A null or empty user agent is treated as mobile by the first check below.
-            string str = (request.UserAgent ?? "").ToLower().Trim();
+            string userAgent = (request.UserAgent ?? "").ToLower().Trim();
             // Plain substring tests, so short tokens like "lg" and "mot" also match desktop agents
             // that contain those letters anywhere.
             if (
-              str == "" ||
-              str.IndexOf("mobile") != -1 ||
-              str.IndexOf("mobi") != -1 ||
-              str.IndexOf("nokia") != -1 ||
-              str.IndexOf("samsung") != -1 ||
-              str.IndexOf("sonyericsson") != -1 ||
-              str.IndexOf("mot") != -1 ||
-              str.IndexOf("blackberry") != -1 ||
-              str.IndexOf("lg") != -1 ||
-              str.IndexOf("htc") != -1 ||
-              str.IndexOf("j2me") != -1 ||
-              str.IndexOf("ucweb") != -1 ||
-              str.IndexOf("opera mini") != -1 ||
-              str.IndexOf("mobi") != -1)
+              userAgent == "" ||
+              userAgent.IndexOf("mobile") != -1 ||
+              userAgent.IndexOf("mobi") != -1 ||
+              userAgent.IndexOf("nokia") != -1 ||
+              userAgent.IndexOf("samsung") != -1 ||
+              userAgent.IndexOf("sonyericsson") != -1 ||
+              userAgent.IndexOf("mot") != -1 ||
+              userAgent.IndexOf("blackberry") != -1 ||
+              userAgent.IndexOf("lg") != -1 ||
+              userAgent.IndexOf("htc") != -1 ||
+              userAgent.IndexOf("j2me") != -1 ||
+              userAgent.IndexOf("ucweb") != -1 ||
+              userAgent.IndexOf("opera mini") != -1 ||
+              userAgent.IndexOf("mobi") != -1)
             {
                 return true;
             }
@@ -203,12 +203,12 @@ namespace SSCMobile.Controllers
         public static int GetRuleId(int lotteryType, string bet_id_code)
         {
             string sql = "SELECT * FROM lottery_mobile_setting WHERE lottery_type=@lottery_type AND bet_id_code=@bet_id_code ";
-            manageDB delDB = new manageDB();
-            delDB.comm.Parameters.Clear();
-            delDB.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value =  lotteryType.ToString();
-            delDB.comm.Parameters.Add("@bet_id_code", SqlDbType.VarChar).Value =  bet_id_code;
+            manageDB db = new manageDB();
+            db.comm.Parameters.Clear();
+            db.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value =  lotteryType.ToString();
+            db.comm.Parameters.Add("@bet_id_code", SqlDbType.VarChar).Value =  bet_id_code;
 
-            DataTable dt = delDB.getDataTable(sql);
+            DataTable dt = db.getDataTable(sql);
             if (dt.Rows.Count > 0)
             {
                 return int.Parse(dt.Rows[0]["old_bet_id"].ToString());
@@ -368,12 +368,12 @@ namespace SSCMobile.Controllers
         /// <summary>
         /// Ticks of 1970-01-01 00:00 UTC.
         /// </summary>
-        private static long lLeft = 621355968000000000;
+        private static long unixEpochTicks = 621355968000000000;
 
         public static string GetIntFromTime(DateTime dt)
         {
             // Unix seconds: ticks count 100 ns, so dividing by 10,000,000 gives seconds.
-            return ((dt.ToUniversalTime().Ticks - lLeft) / 10000000).ToString();
+            return ((dt.ToUniversalTime().Ticks - unixEpochTicks) / 10000000).ToString();
         }
 
         /// <summary>
@@ -487,11 +487,11 @@ namespace SSCMobile.Controllers
             return digits;
         }
 
-        public static DigitInfo GetNumstatus(int num, string index)
+        public static DigitInfo GetNumstatus(int number, string index)
         {
             DigitInfo digit = new DigitInfo();
             // Digits 5-9 are big, 0-4 small; e.g. 7 gives "大单" and odd.
-            if (num> 4)
+            if (number> 4)
             {
                 digit.Fst_Num = "大";              
             }
@@ -500,7 +500,7 @@ namespace SSCMobile.Controllers
                 digit.Fst_Num = "小";              
             }
             // Negative odd numbers have remainder -1, so they take the odd branch too.
-            if (num % 2 == 0)
+            if (number % 2 == 0)
             {
                 digit.Fst_Num = digit.Fst_Num + "双";
                 digit.Digittype = "even";

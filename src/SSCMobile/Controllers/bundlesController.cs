@@ -116,10 +116,10 @@ namespace SSCMobile.Controllers
 
                 return Content(performString, "application/x-javascript", System.Text.Encoding.UTF8);
             }
-            paul.services.serverLottery s = new paul.services.serverLottery();
-            bool flag = false;
-            ((paul.services.servermain)s).Login(token, out flag);
-            if (!flag)
+            paul.services.serverLottery server = new paul.services.serverLottery();
+            bool loggedIn = false;
+            server.Login(token, out loggedIn);
+            if (!loggedIn)
             {
                 performString = string.Format(performString, new object[] { "", "", "", "", "" });
 
@@ -127,7 +127,7 @@ namespace SSCMobile.Controllers
             }
 
             // Past this point the token has logged in successfully.
-            userClass user = ((paul.services.servermain)s).GetUser();
+            userClass user = server.GetUser();
 
             string user_id = user.user_id;
             string encrypt_user_id = ssc.system.SafeClass.Encrypt(user.user_id, ssc.system.SafeClass.default_key);
