@@ -149,28 +149,28 @@ namespace SSCMobile.Controllers
 
            
 
-            manageDB checkDatax = new manageDB();
-            checkDatax.connString = paul.SLApi.CUser_lottery_pan.GetConnectionString(userOption.GetUser().server_zone);
-            checkDatax.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value =userOption.GetUser().user_id;
-            checkDatax.comm.Parameters.Add("@startDate", SqlDbType.DateTime).Value = startDate;
-            checkDatax.comm.Parameters.Add("@endDate", SqlDbType.DateTime).Value = endDate;
+            manageDB betDb = new manageDB();
+            betDb.connString = paul.SLApi.CUser_lottery_pan.GetConnectionString(userOption.GetUser().server_zone);
+            betDb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value =userOption.GetUser().user_id;
+            betDb.comm.Parameters.Add("@startDate", SqlDbType.DateTime).Value = startDate;
+            betDb.comm.Parameters.Add("@endDate", SqlDbType.DateTime).Value = endDate;
             string searchSql = "[user_id]=@user_id AND date_time BETWEEN @startDate AND @endDate";
             if (!string.IsNullOrWhiteSpace(status))
             {
                 searchSql += " AND [status]=@status";
-                checkDatax.comm.Parameters.Add("@status", SqlDbType.NVarChar).Value = status;
+                betDb.comm.Parameters.Add("@status", SqlDbType.NVarChar).Value = status;
             }
             if (searchKeyword != "0")
             {
                 searchSql += " AND lottery_type=@lottery_type";
-                checkDatax.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value = searchKeyword;
+                betDb.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value = searchKeyword;
             }
             string countSql = "SELECT COUNT(id) AS cnt FROM " + CTableName.GetlotteryBetTableName() + " WHERE " + searchSql;
-            pager.TotalRecords = Convert.ToInt32(checkDatax.GetScalar(countSql));
+            pager.TotalRecords = Convert.ToInt32(betDb.GetScalar(countSql));
             List<UserOrderSummary> userProfitLossSummarys = new List<UserOrderSummary>();
             int index = rowIndex + pageSize - 1;
             var sql = "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [date_time] DESC) AS rowId, * FROM " + CTableName.GetlotteryBetTableName() + " WHERE " + searchSql + "\r\n                          ) AS c WHERE rowId BETWEEN " + rowIndex + " AND " + index;
-            DataTable dt = checkDatax.getDataTable(sql);
+            DataTable dt = betDb.getDataTable(sql);
             int i = 0;
             decimal totalReward = 0;
             decimal totalBetMoney = 0;
@@ -215,7 +215,7 @@ namespace SSCMobile.Controllers
                 totalProfitLoss = totalProfitLoss + userProfitLossSummary.BetProfitLoss;
                 userProfitLossSummarys.Add(userProfitLossSummary);
             }
-            checkDatax.closeDB();
+            betDb.closeDB();
             UserOrderSummary summaryrow = new UserOrderSummary();
             summaryrow.LotteryName = "本页小计";
             summaryrow.reward = totalReward;
@@ -224,7 +224,7 @@ namespace SSCMobile.Controllers
             userProfitLossSummarys.Add(summaryrow);
 
             var statSql = "SELECT SUM(bet_money) AS bet_money,SUM(account) AS account,SUM(reward) AS reward FROM " + CTableName.GetlotteryBetTableName() + " WHERE " + searchSql;
-            DataTable statDt = checkDatax.getDataTable(statSql);
+            DataTable statDt = betDb.getDataTable(statSql);
             UserOrderSummary statrow = new UserOrderSummary();
             statrow.LotteryName = "总计";
             statrow.reward = Utity.Common.CUtil.string2decimal(statDt.Rows[0]["reward"].ToString());
@@ -262,28 +262,28 @@ namespace SSCMobile.Controllers
             }
 
            
-            manageDB checkDatax = new manageDB();
-            checkDatax.connString = paul.SLApi.CUser_lottery_pan.GetConnectionString(user.server_zone);
-            checkDatax.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user.user_id;
-            checkDatax.comm.Parameters.Add("@startDate", SqlDbType.DateTime).Value = startDate;
-            checkDatax.comm.Parameters.Add("@endDate", SqlDbType.DateTime).Value = endDate;
+            manageDB betDb = new manageDB();
+            betDb.connString = paul.SLApi.CUser_lottery_pan.GetConnectionString(user.server_zone);
+            betDb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user.user_id;
+            betDb.comm.Parameters.Add("@startDate", SqlDbType.DateTime).Value = startDate;
+            betDb.comm.Parameters.Add("@endDate", SqlDbType.DateTime).Value = endDate;
             string searchSql = "user_id=@user_id and date_time between @startDate and @endDate";
             if (!string.IsNullOrWhiteSpace(status))
             {
                 searchSql += " and status=@status";
-                checkDatax.comm.Parameters.Add("@status", SqlDbType.NVarChar).Value = status;
+                betDb.comm.Parameters.Add("@status", SqlDbType.NVarChar).Value = status;
             }
             if (searchKeyword != "0")
             {
                 searchSql += " and lottery_type=@lottery_type";
-                checkDatax.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value = searchKeyword;
+                betDb.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value = searchKeyword;
             }
             string countSql = "SELECT COUNT(id) AS cnt FROM " + tableName + " WHERE " + searchSql;
-            pager.TotalRecords = Convert.ToInt32(checkDatax.GetScalar(countSql));
+            pager.TotalRecords = Convert.ToInt32(betDb.GetScalar(countSql));
             List<UserOrderSummary> userProfitLossSummarys = new List<UserOrderSummary>();
             int index = rowIndex + pageSize - 1;
             var sql = "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [date_time] DESC) AS rowId, * FROM " + tableName + " WHERE " + searchSql + "\r\n                          ) AS c WHERE rowId BETWEEN " + rowIndex + " AND " + index;
-            DataTable dt = checkDatax.getDataTable(sql);
+            DataTable dt = betDb.getDataTable(sql);
             int i = 0;
             decimal totalReward = 0;
             decimal totalBetMoney = 0;
@@ -293,17 +293,17 @@ namespace SSCMobile.Controllers
                 UserOrderSummary userProfitLossSummary = new UserOrderSummary();
                 int lotteryId = int.Parse(row["lottery_type"].ToString());
                 userProfitLossSummary.LotteryName = CMobileUtil.GetLotteryName(lotteryId);
-                string[] SqlString = Convert.ToString(row["bet_record_bz"]).Split(',');
+                string[] betRecordBzParts = Convert.ToString(row["bet_record_bz"]).Split(',');
                 string betContent = Convert.ToString(row["bet_content"]);
-                if (SqlString.Length > 0)
+                if (betRecordBzParts.Length > 0)
                 {
-                    if (SqlString[0].IndexOf("撤单") >= 0)
-                        userProfitLossSummary.RuleName = SqlString[0].Split(')')[1];
+                    if (betRecordBzParts[0].IndexOf("撤单") >= 0)
+                        userProfitLossSummary.RuleName = betRecordBzParts[0].Split(')')[1];
                     else
                     {
-                        if (!SqlString[0].Equals(betContent))
+                        if (!betRecordBzParts[0].Equals(betContent))
                         {
-                            userProfitLossSummary.RuleName = string.Format("{0} - {1}", betContent, SqlString[0]);
+                            userProfitLossSummary.RuleName = string.Format("{0} - {1}", betContent, betRecordBzParts[0]);
                         }
                         else
                         {
@@ -357,7 +357,7 @@ namespace SSCMobile.Controllers
             userProfitLossSummarys.Add(summaryrow);
 
             var statSql = "SELECT ISNULL(SUM(bet_money),0) AS bet_money,ISNULL(SUM(account),0) AS account,ISNULL(SUM(reward),0) AS reward FROM " + tableName + " WHERE " + searchSql;
-            DataTable statDt = checkDatax.getDataTable(statSql);
+            DataTable statDt = betDb.getDataTable(statSql);
             UserOrderSummary statrow = new UserOrderSummary();
             statrow.LotteryName = "总计";
             statrow.reward = Utity.Common.CUtil.string2decimal(statDt.Rows[0]["reward"].ToString());
@@ -454,15 +454,15 @@ namespace SSCMobile.Controllers
             }
             string user_id = userOption.GetUser().user_id;
             string server_zone=userOption.GetUser().server_zone;
-            manageDB checkDatax = new manageDB();
-            checkDatax.connString =paul.SLApi.CUser_lottery_pan.GetConnectionString(server_zone);
-            checkDatax.comm.Parameters.Add("@order_id", SqlDbType.VarChar).Value = order_id;
-            checkDatax.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user_id;
+            manageDB betDb = new manageDB();
+            betDb.connString =paul.SLApi.CUser_lottery_pan.GetConnectionString(server_zone);
+            betDb.comm.Parameters.Add("@order_id", SqlDbType.VarChar).Value = order_id;
+            betDb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user_id;
             DateTime bet_time = Convert.ToDateTime(Request["dateTime"]);
             string tableName = string.Format("lottery_bet_{0}", bet_time.ToString("yyyyMM"));
             var sql = "SELECT TOP 1 * FROM " + tableName + " WHERE [user_id]=@user_id AND order_id=@order_id";
 
-            DataTable dt = checkDatax.getDataTable(sql);
+            DataTable dt = betDb.getDataTable(sql);
             UserOrderSummary userProfitLossSummary = new UserOrderSummary();
             foreach (DataRow row in dt.Rows)
             {
