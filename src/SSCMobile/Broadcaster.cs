@@ -36,32 +36,32 @@ namespace SSCMobile
             try {
                 // Snapshot the keys first so users connecting or leaving during the loop cannot
                 // break the enumeration.
-                ArrayList TempArr = new ArrayList(MainHub.OnlineUsers.Keys);
-                foreach (var UserKey in TempArr)
+                ArrayList onlineUserIds = new ArrayList(MainHub.OnlineUsers.Keys);
+                foreach (var userKey in onlineUserIds)
                 {
                     // A failure for one user is logged and the loop goes on with the next.
                     try
                     {
-                        string tempUserID = Convert.ToString(UserKey);
+                        string userId = Convert.ToString(userKey);
 
                         // A user may have disconnected since the snapshot was taken, so check the key
                         // again before reading the entry.
-                        if (MainHub.OnlineUsers.ContainsKey(tempUserID) == true) {
-                            SignalRUser CurrentConn = MainHub.OnlineUsers[tempUserID] as SignalRUser;
+                        if (MainHub.OnlineUsers.ContainsKey(userId) == true) {
+                            SignalRUser onlineUser = MainHub.OnlineUsers[userId] as SignalRUser;
 
                             // A null result means this user has nothing new, and they are sent
                             // nothing.
-                            Tuple<string, string> tmp = LotteryDB.GetUserMessage(tempUserID);
-                            if (tmp != null)
+                            Tuple<string, string> userMessage = LotteryDB.GetUserMessage(userId);
+                            if (userMessage != null)
                             {
                                 Message m = new Message();
                                 // Type 6 marks a personal message. Clients branch on MessageType, so
                                 // the value must match theirs.
                                 m.MessageType = 6;
-                                m.Title = tmp.Item1;
-                                m.Content = tmp.Item2;
+                                m.Title = userMessage.Item1;
+                                m.Content = userMessage.Item2;
 
-                                _hubContext.Clients.Client(CurrentConn.ConnectionId).getMessage(m);
+                                _hubContext.Clients.Client(onlineUser.ConnectionId).getMessage(m);
                             }
                         }
                     }
