@@ -481,7 +481,7 @@ namespace SSCMobile.Controllers
 
                 if (betRecord.Length > 5)
                 {
-                    if (userProfitLossSummary.LotteryId == 12 || userProfitLossSummary.LotteryId == 14)
+                    if (userProfitLossSummary.LotteryId == CDBLottery_info.LHC_LOTTERY_TYPE || userProfitLossSummary.LotteryId == 14)
                     {
                         userProfitLossSummary.BetContent = betRecord[5];
                     }
