@@ -400,15 +400,15 @@ where a.is_open='是' and a.IS_StopBet='是'";
             // close and announce. Example: close 10:00:00, announce 10:01:00. At 10:00:30 the gap
             // of 60s exceeds the 30s left, so advance is 30. At 09:59:00 the 120s left exceeds the
             // gap, so advance is 60. Once the announce time has passed it is 0.
-            TimeSpan _differTime_Result = schedule.AnnounceTime - current;
-            TimeSpan _differTime = schedule.AnnounceTime - schedule.EndTime;
-            if (_differTime.TotalSeconds > _differTime_Result.TotalSeconds)
+            TimeSpan untilAnnounce = schedule.AnnounceTime - current;
+            TimeSpan closeToAnnounce = schedule.AnnounceTime - schedule.EndTime;
+            if (closeToAnnounce.TotalSeconds > untilAnnounce.TotalSeconds)
             {
-                temp.advance = (_differTime_Result.TotalSeconds <= 0) ? 0 : Convert.ToInt32(_differTime_Result.TotalSeconds);
+                temp.advance = (untilAnnounce.TotalSeconds <= 0) ? 0 : Convert.ToInt32(untilAnnounce.TotalSeconds);
             }
             else
             {
-                temp.advance = Convert.ToInt32(_differTime.TotalSeconds);
+                temp.advance = Convert.ToInt32(closeToAnnounce.TotalSeconds);
             }
             #endregion
 
@@ -452,14 +452,14 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     }
                 }
 
-                var json_FirstOrDefault = new
+                var lotteryResult = new
                 {
                     expect_number = expect_number,
                     open_number = open_number.Split(','),
                     open_time = open_time,
                     lst_lottery = lst_lottery
                 };
-                return Json(json_FirstOrDefault);
+                return Json(lotteryResult);
             }
             #region 加拿大28
             else if (id == 19)
@@ -479,14 +479,14 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     int sumMoney = open_number_temp.Split(',').Select(x => Convert.ToInt32(x)).Sum();
                     item.open_number = open_number_temp.Replace(",", " + ") + "=" + sumMoney;
                 }
-                var json_FirstOrDefault = new
+                var lotteryResult = new
                 {
                     expect_number = expect_number,
                     open_number = open_number.Split(','),
                     open_time = open_time,
                     lst_lottery = lst_lottery
                 };
-                return Json(json_FirstOrDefault);
+                return Json(lotteryResult);
             #endregion
             }
             else
@@ -497,14 +497,14 @@ where a.is_open='是' and a.IS_StopBet='是'";
                 string open_time = model.open_time;
                 string open_number = model.open_number;
                 string expect_number = model.expect_number;
-                var json_FirstOrDefault = new
+                var lotteryResult = new
                 {
                     expect_number = expect_number,
                     open_number = open_number.Split(','),
                     open_time = open_time,
                     lst_lottery = lst_lottery
                 };
-                return Json(json_FirstOrDefault);
+                return Json(lotteryResult);
             }
         }
         #endregion
@@ -1085,8 +1085,8 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     }
 
                     var ruleId = CMobileUtil.GetRuleId(lotteryType, t.playModel);
-                    var price_temp = double.Parse(t.unitPrice);
-                    var bettingPrice = price_temp * double.Parse(t.totalBetting);
+                    var unitPrice = double.Parse(t.unitPrice);
+                    var bettingPrice = unitPrice * double.Parse(t.totalBetting);
 
                     //单注注单记录格式处理
 
@@ -1219,21 +1219,21 @@ where a.is_open='是' and a.IS_StopBet='是'";
                     // lotteryId|ruleId|bonus-0|unitPrice|totalPrice|numbers, for example
                     // "1|22|1.95-0|2|20|1,2". The same layout is built in Betting10 and Betting5,
                     // so all three must change together.
-                    string _strData = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
-                        , lotteryId, ruleId, bonus, 0, price_temp, bettingPrice, betting_number);
+                    string betRecord = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
+                        , lotteryId, ruleId, bonus, 0, unitPrice, bettingPrice, betting_number);
 
                     string nextExpectNumber = plan.getNextExpectNumber();
 
-                    string xml = sl.saveBet(nextExpectNumber, _strData);
-                    XmlDocument xd_temp = new XmlDocument();
+                    string xml = sl.saveBet(nextExpectNumber, betRecord);
+                    XmlDocument resultXml = new XmlDocument();
                     // With no XmlResolver set, external references in the returned XML are not
                     // resolved.
-                    xd_temp.XmlResolver = null;
-                    xd_temp.LoadXml(xml);
+                    resultXml.XmlResolver = null;
+                    resultXml.LoadXml(xml);
                     //返回投注状态结果
-                    if (xd_temp.GetElementsByTagName("result").Item(0).InnerText == "no")
+                    if (resultXml.GetElementsByTagName("result").Item(0).InnerText == "no")
                     {
-                        return JsonData(-100, xd_temp.GetElementsByTagName("message").Item(0).InnerText);
+                        return JsonData(-100, resultXml.GetElementsByTagName("message").Item(0).InnerText);
                     }
                     // For lottery 18 the user's newest message is returned in place of the generic
                     // success text. When there is no message, the loop continues.
