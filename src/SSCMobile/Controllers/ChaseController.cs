@@ -58,7 +58,7 @@ namespace SSCMobile.Controllers
             userClass user = new userClass(token, true);
             string user_id = user.user_id;
             DataTable table = db.loadLotteryChaseTask(user_id, lotteryType, status, pageSize, pageIndex);
-            List<ChaseTaskEntity> et = new List<ChaseTaskEntity>();
+            List<ChaseTaskEntity> entities = new List<ChaseTaskEntity>();
             int count = 0;
             if (table != null && table.Rows.Count > 0)
             {
@@ -84,12 +84,12 @@ namespace SSCMobile.Controllers
                     entity.lotteryPlay = lotteryPlayName;
                     entity.taskStatus = dr["task_status"].ToString().Equals("是") ? "已完成" : dr["task_status"].ToString().Equals("否") ? "进行中" : "已关闭";
                     entity.lotteryContent = dr["lottery_content"].ToString();
-                    et.Add(entity);
+                    entities.Add(entity);
                 }
                 count = db.loadLotteryChaseTaskCount(user_id, lotteryType, status);
             }
             ChaseTaskView view = new ChaseTaskView();
-            view.rows = et;
+            view.rows = entities;
             view.total = count;
             string result = JsonHelper.JsonSerializer<ChaseTaskView>(view);
             Response.Write(result);
@@ -121,7 +121,7 @@ namespace SSCMobile.Controllers
             }
             CDBLotteryChase cc = new CDBLotteryChase();
             DataTable table = cc.loadLotteryChase(taskId, pageSize, pageIndex);
-            List<ChaseEntity> et = new List<ChaseEntity>();
+            List<ChaseEntity> entities = new List<ChaseEntity>();
             int count = 0;
             if (table != null && table.Rows.Count > 0)
             {
@@ -140,13 +140,13 @@ namespace SSCMobile.Controllers
                     string chaseStatus = dr["status"].ToString();
                     entity.status = chaseStatus.Equals("是") ? "已完成" : chaseStatus.Equals("否") ? "进行中" : "已关闭";
                     entity.betRecord = betRecords.Split('|')[5];
-                    et.Add(entity);
+                    entities.Add(entity);
                 }
                 count = cc.loadLotteryChaseCount(taskId);
             }
 
             ChaseView view = new ChaseView();
-            view.rows = et;
+            view.rows = entities;
             view.total = count;
             string result = JsonHelper.JsonSerializer<ChaseView>(view);
             Response.Write(result);
