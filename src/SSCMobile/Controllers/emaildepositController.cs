@@ -33,10 +33,10 @@ namespace SSCMobile.Controllers
 
             string token = CSession.GetToken(this);
             string bank_name = "中国工商银行";
-            string str2 = base.Request["tag"];
-            if(!string.IsNullOrEmpty(str2))
+            string tag = base.Request["tag"];
+            if(!string.IsNullOrEmpty(tag))
             {
-                switch(str2)
+                switch(tag)
                 {
                     case "ccb":
                         bank_name = "中国建设银行";
@@ -64,10 +64,10 @@ namespace SSCMobile.Controllers
                 }
             }
 
-            string[] strArray = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
-            if(strArray.Length != 0)
+            string[] chargeLimits = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
+            if(chargeLimits.Length != 0)
             {
-                base.ViewData["min_charge_money"] = strArray[0];
+                base.ViewData["min_charge_money"] = chargeLimits[0];
             }
 
             serverUser user = new serverUser(token);
@@ -107,10 +107,10 @@ namespace SSCMobile.Controllers
         public ActionResult chongzhi_alert()
         {
             string token = CSession.GetToken(this);
-            paul.user.userClass class2 = new paul.user.userClass(token, true);
-            if(class2.isExist)
+            paul.user.userClass user = new paul.user.userClass(token, true);
+            if(user.isExist)
             {
-                string user_number = class2.user_number;
+                string user_number = user.user_number;
                 string url = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
                 url = url + "?id=" + user_number + "&token=" + token;
                 base.ViewData["depositUrl"] = url;
@@ -123,45 +123,45 @@ namespace SSCMobile.Controllers
         {
             if (this.CheckLoginLoginAgain())
             {
-                string key = base.Request["flowNumber"];
-                if (string.IsNullOrEmpty(key))
+                string flowNumber = base.Request["flowNumber"];
+                if (string.IsNullOrEmpty(flowNumber))
                 {
                     this.AjaxResult("ok", "充值信息处理中.请稍候...", "", "");
                 }
                 else
                 {
                     CDBPayYolly yolly = new CDBPayYolly();
-                    DataRow yolly2 = yolly.getYolly(key);
-                    if (yolly2 != null)
+                    DataRow order = yolly.getYolly(flowNumber);
+                    if (order != null)
                     {
-                        string str2 = yolly2["RSPSTATUS"].ToString();
-                        string str3 = yolly2["PAYMENTNAME"].ToString();
-                        if (!string.IsNullOrEmpty(str2) && str2.Equals("1"))
+                        string orderStatus = order["RSPSTATUS"].ToString();
+                        string userId = order["PAYMENTNAME"].ToString();
+                        if (!string.IsNullOrEmpty(orderStatus) && orderStatus.Equals("1"))
                         {
-                            string yOLLYID = yolly2["YOLLYID"].ToString();
-                            string yollyKey = yolly.getYollyKey(yOLLYID);
+                            string yollyId = order["YOLLYID"].ToString();
+                            string yollyKey = yolly.getYollyKey(yollyId);
                             TalviDor.Recharge.RechargeServiceSoapClient client = new TalviDor.Recharge.RechargeServiceSoapClient();
-                            string ss = client.queryByPaymentSerialNumber(METHODKEY, yOLLYID, yollyKey, key);
-                            log.Info("查询微信速充结果：" + ss);
-                            XElement element = XElement.Load(new StringReader(ss));
-                            string str7 = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
-                            if (str7 != "0000")
+                            string reply = client.queryByPaymentSerialNumber(METHODKEY, yollyId, yollyKey, flowNumber);
+                            log.Info("查询微信速充结果：" + reply);
+                            XElement element = XElement.Load(new StringReader(reply));
+                            string rspCode = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
+                            if (rspCode != "0000")
                             {
-                                string str8 = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
-                                log.Error("用户(" + str3 + ")查询智付速充失败flowNuber:" + key + ".编码:" + str7 + ", 错误提醒:" + str8);
+                                string rspDesc = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
+                                log.Error("用户(" + userId + ")查询智付速充失败flowNuber:" + flowNumber + ".编码:" + rspCode + ", 错误提醒:" + rspDesc);
                                 this.AjaxResult("ok", "充值信息处理中.请稍候...", "", "");
                             }
                             else
                             {
-                                string str9 = element.XPathSelectElement("/RESPONSE/RSPSTATUS").Value;
-                                if (!string.IsNullOrEmpty(str9) && str9.Equals("2"))
+                                string rspStatus = element.XPathSelectElement("/RESPONSE/RSPSTATUS").Value;
+                                if (!string.IsNullOrEmpty(rspStatus) && rspStatus.Equals("2"))
                                 {
-                                    yolly.updateYolly(key);
-                                    double num = Convert.ToDouble(yolly2["PAYMENTAMOUNT"].ToString());
+                                    yolly.updateYolly(flowNumber);
+                                    double amount = Convert.ToDouble(order["PAYMENTAMOUNT"].ToString());
                                     string realIp = CIP.GetRealIp(base.Request);
-                                    paul.myadmin.money.chongzhi chongzhi = new paul.myadmin.money.chongzhi(str3);
-                                    string str12 = chongzhi.doChongzhi("微信速充", num, realIp, "SYSTEM", "智付微信", "智付微信", yOLLYID);
-                                    if (chongzhi.result && "充值成功".Equals(str12))
+                                    paul.myadmin.money.chongzhi chongzhi = new paul.myadmin.money.chongzhi(userId);
+                                    string message = chongzhi.doChongzhi("微信速充", amount, realIp, "SYSTEM", "智付微信", "智付微信", yollyId);
+                                    if (chongzhi.result && paul.myadmin.money.chongzhi.SUCCESS.Equals(message))
                                     {
                                         this.AjaxResult("ok", "充值成功.", "", "");
                                         return;
@@ -171,7 +171,7 @@ namespace SSCMobile.Controllers
                                 this.AjaxResult("ok", "充值信息处理中.请稍候...", "", "");
                             }
                         }
-                        else if (!string.IsNullOrEmpty(str2) && str2.Equals("2"))
+                        else if (!string.IsNullOrEmpty(orderStatus) && orderStatus.Equals("2"))
                         {
                             this.AjaxResult("ok", "充值成功.", "", "");
                         }
@@ -209,27 +209,26 @@ namespace SSCMobile.Controllers
                 }
 
                 base.ViewData["action"] = action;
-                string str3 = action;
-                if(str3 != null)
+                if(action != null)
                 {
-                    if (!(str3 == "chongzhi"))
+                    if (!(action == "chongzhi"))
                     {
-                        if (str3 == "chongzhi_alert")
+                        if (action == "chongzhi_alert")
                         {
                             return this.chongzhi_alert();
                         }
 
-                        if (str3 == "online")
+                        if (action == "online")
                         {
                             return this.online();
                         }
 
-                        if (str3 == "platwithdraw")
+                        if (action == "platwithdraw")
                         {
                             return this.platwithdraw();
                         }
 
-                        if(str3 == "online_wechat")
+                        if(action == "online_wechat")
                         {
                             return this.online_wechat();
                         }
@@ -247,10 +246,10 @@ namespace SSCMobile.Controllers
                 return base.View("error");
             }
 
-            paul.user.userClass class2 = new paul.user.userClass(token, true);
-            if(class2.isExist)
+            paul.user.userClass user = new paul.user.userClass(token, true);
+            if(user.isExist)
             {
-                string user_number = class2.user_number;
+                string user_number = user.user_number;
                 string url = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
                 url = url + "?id=" + user_number + "&token=" + token;
                 base.ViewData["depositUrl"] = url;
@@ -333,18 +332,18 @@ namespace SSCMobile.Controllers
                 return base.View("nomessage");
             }
 
-            BraveNo.Entity.User user2 = user.GetUserInfoWithoutSetting();
-            if (!string.IsNullOrEmpty(user2.BankInfo.AccNo))
+            BraveNo.Entity.User userInfo = user.GetUserInfoWithoutSetting();
+            if (!string.IsNullOrEmpty(userInfo.BankInfo.AccNo))
             {
-                base.ViewData["PaymentTypeName"] = user2.BankInfo.PaymentTypeName;
-                base.ViewData["AccName"] = user2.BankInfo.AccName.Substring(0, 1) + "***" + user2.BankInfo.AccName.Substring(user2.BankInfo.AccName.Length - 1);
-                if (user2.BankInfo.AccNo.Length > 6)
+                base.ViewData["PaymentTypeName"] = userInfo.BankInfo.PaymentTypeName;
+                base.ViewData["AccName"] = userInfo.BankInfo.AccName.Substring(0, 1) + "***" + userInfo.BankInfo.AccName.Substring(userInfo.BankInfo.AccName.Length - 1);
+                if (userInfo.BankInfo.AccNo.Length > 6)
                 {
-                    base.ViewData["AccNo"] = user2.BankInfo.AccNo.Substring(0, 3) + "*********************************************".Substring(0, user2.BankInfo.AccNo.Length - 6) + user2.BankInfo.AccNo.Substring(user2.BankInfo.AccNo.Length - 3);
+                    base.ViewData["AccNo"] = userInfo.BankInfo.AccNo.Substring(0, 3) + "*********************************************".Substring(0, userInfo.BankInfo.AccNo.Length - 6) + userInfo.BankInfo.AccNo.Substring(userInfo.BankInfo.AccNo.Length - 3);
                 }
                 else
                 {
-                    base.ViewData["AccNo"] = user2.BankInfo.AccNo;
+                    base.ViewData["AccNo"] = userInfo.BankInfo.AccNo;
                 }
 
                 return base.View("platwithdraw");
@@ -371,42 +370,42 @@ namespace SSCMobile.Controllers
                 return Json(new { success = false, msg = "登录已过时，请重新登录！" }, JsonRequestBehavior.AllowGet);
             }
 
-            JObject obj2 = new JObject();
-            string str = string.Empty;
+            JObject reply = new JObject();
+            string json = string.Empty;
             if (!string.IsNullOrEmpty(model.flag) && (model.flag == "withdraw"))
             {
-                string str2 = model.money;
-                string str3 = model.secpass;
-                if (!(string.IsNullOrEmpty(str2) || string.IsNullOrEmpty(str3)))
+                string amount = model.money;
+                string secPass = model.secpass;
+                if (!(string.IsNullOrEmpty(amount) || string.IsNullOrEmpty(secPass)))
                 {
-                    str3 = paul.validator.md5.getMd5(str3);
-                    string s = money.moneyGet(DateTime.Now.AddSeconds(-5).ToString(), str2, str3);
+                    secPass = paul.validator.md5.getMd5(secPass);
+                    string xml = money.moneyGet(DateTime.Now.AddSeconds(-5).ToString(), amount, secPass);
                     XmlDocument document = new XmlDocument();
-                    document.LoadXml(s);
-                    string str5 = "";
+                    document.LoadXml(xml);
+                    string message = "";
                     if (document.GetElementsByTagName("result").Item(0).InnerText == "no")
                     {
-                        obj2.Add("result", false);
+                        reply.Add("result", false);
                         if (document.GetElementsByTagName("message").Item(0).InnerText != "")
                         {
-                            str5 = document.GetElementsByTagName("message").Item(0).InnerText;
+                            message = document.GetElementsByTagName("message").Item(0).InnerText;
                         }
                     }
                     else
                     {
-                        obj2.Add("result", true);
-                        str5 = document.GetElementsByTagName("message").Item(0).InnerText;
+                        reply.Add("result", true);
+                        message = document.GetElementsByTagName("message").Item(0).InnerText;
                     }
-                    obj2.Add("msg", str5);
+                    reply.Add("msg", message);
                 }
                 else
                 {
-                    obj2.Add("result", false);
-                    obj2.Add("msg", "请输入提款金额和提款密码！");
+                    reply.Add("result", false);
+                    reply.Add("msg", "请输入提款金额和提款密码！");
                 }
             }
-            str = JsonConvert.SerializeObject(obj2);
-            return Content(str, "application/json");
+            json = JsonConvert.SerializeObject(reply);
+            return Content(json, "application/json");
         }
 
         public ActionResult zhifuChat()
@@ -428,18 +427,18 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                string str = ssc.system.CSettting.getSetting("OPEN_ZHIFU_CHAT");
-                if (string.IsNullOrEmpty(str) || "false".Equals(str.ToLower()))
+                string openZhifuChat = ssc.system.CSettting.getSetting("OPEN_ZHIFU_CHAT");
+                if (string.IsNullOrEmpty(openZhifuChat) || "false".Equals(openZhifuChat.ToLower()))
                 {
                     this.AjaxResult("error", "该功能暂未开放.", "", "");
                     return;
                 }
 
                 string money = base.Request["money"];
-                double num = 0.0;
+                double amount = 0.0;
                 try
                 {
-                    num = Convert.ToDouble(money);
+                    amount = Convert.ToDouble(money);
                 }
                 catch
                 {
@@ -448,11 +447,11 @@ namespace SSCMobile.Controllers
                 }
 
                 string token = CSession.GetToken(this);
-                serverUser user2 = new serverUser(token);
-                paul.user.userClass class2 = user2.GetUser();
-                string user_id = class2.user_id;
-                string vipKefu = class2.vip.vipKefu;
-                int num2 = 1;
+                serverUser user = new serverUser(token);
+                paul.user.userClass userInfo = user.GetUser();
+                string user_id = userInfo.user_id;
+                string vipKefu = userInfo.vip.vipKefu;
+                int attempts = 1;
                 lock (symObj)
                 {
                     if ((DateTime.Now - last_update_time).TotalMinutes > 3.0)
@@ -461,40 +460,40 @@ namespace SSCMobile.Controllers
                         last_update_time = DateTime.Now;
                     }
 
-                    if (zhifuDic.ContainsKey(class2.user_id))
+                    if (zhifuDic.ContainsKey(userInfo.user_id))
                     {
-                        num2 = zhifuDic[user_id];
-                        if (num2 > 3)
+                        attempts = zhifuDic[user_id];
+                        if (attempts > 3)
                         {
                             this.AjaxResult("error", "您操作过于频繁,请稍候...", "", "");
                             return;
                         }
 
-                        num2++;
+                        attempts++;
                         zhifuDic.Remove(user_id);
-                        zhifuDic.Add(user_id, num2);
+                        zhifuDic.Add(user_id, attempts);
                     }
                     else
                     {
-                        zhifuDic.Add(user_id, num2);
+                        zhifuDic.Add(user_id, attempts);
                     }
                 }
 
-                string[] strArray = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
-                double num4 = 0.0;
-                if(strArray.Length != 0)
+                string[] chargeLimits = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
+                double minCharge = 0.0;
+                if(chargeLimits.Length != 0)
                 {
-                    num4 = Convert.ToDouble(strArray[0]);
+                    minCharge = Convert.ToDouble(chargeLimits[0]);
                 }
 
-                if(num < num4)
+                if(amount < minCharge)
                 {
-                    this.AjaxResult("error", string.Concat(new object[] { "最少的充值金额为:", num4, ",请重新输入." }), "", "");
+                    this.AjaxResult("error", string.Concat(new object[] { "最少的充值金额为:", minCharge, ",请重新输入." }), "", "");
                 }
                 else
                 {
                     string paymentTypeName = "智付微信";
-                    string bank_ceng = class2.getBank_ceng();
+                    string bank_ceng = userInfo.getBank_ceng();
                     CDBBank bank = new CDBBank();
                     DataTable table = bank.getBank(bank_ceng, paymentTypeName);
                     if((table == null) || (table.Rows.Count <= 0))
@@ -509,55 +508,55 @@ namespace SSCMobile.Controllers
                     else
                     {
                         DataRow row = table.Rows[0];
-                        string str6 = row["Mer_code"].ToString();
-                        string str7 = row["Mer_key"].ToString();
+                        string merCode = row["Mer_code"].ToString();
+                        string merKey = row["Mer_key"].ToString();
                         string dateTimeUUID = paul.Util.DateUtil.getDateTimeUUID();
                         TalviDor.Recharge.RechargeServiceSoapClient client = new TalviDor.Recharge.RechargeServiceSoapClient();
-                        string s = client.prePayForScanPayByWechat(METHODKEY, str6, str7, dateTimeUUID, num, class2.user_number, user_id);
-                        log.Info("微信速充调用结果：" + s);
-                        if (string.IsNullOrEmpty(s))
+                        string reply = client.prePayForScanPayByWechat(METHODKEY, merCode, merKey, dateTimeUUID, amount, userInfo.user_number, user_id);
+                        log.Info("微信速充调用结果：" + reply);
+                        if (string.IsNullOrEmpty(reply))
                         {
                             this.AjaxResult("error", "微信速充提交充值失败,请联系客服.", "", "");
                         }
                         else
                         {
-                            XElement element = XElement.Load(new StringReader(s));
-                            string str9 = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
-                            if (str9 != "0000")
+                            XElement element = XElement.Load(new StringReader(reply));
+                            string rspCode = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
+                            if (rspCode != "0000")
                             {
-                                string str10 = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
-                                log.Error("用户(" + class2.user_id + ")微信速充失败.编码:" + str9 + ", 错误提醒:" + str10);
+                                string rspDesc = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
+                                log.Error("用户(" + userInfo.user_id + ")微信速充失败.编码:" + rspCode + ", 错误提醒:" + rspDesc);
                                 this.AjaxResult("error", "微信速充提交充值失败,请联系客服.", "", "");
                             }
                             else
                             {
-                                string g = Guid.NewGuid().ToString();
-                                string str12 = element.XPathSelectElement("/YOLLYID").Value;
+                                string guid = Guid.NewGuid().ToString();
+                                string yollyId = element.XPathSelectElement("/YOLLYID").Value;
                                 string yolly_key = element.XPathSelectElement("/YOLLYCODE").Value;
                                 string yolly_number = element.XPathSelectElement("/YOLLYFLOW").Value;
-                                string str15 = element.XPathSelectElement("/YOLLYTIME").Value;
-                                string str16 = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
-                                string str17 = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
+                                string yollyTime = element.XPathSelectElement("/YOLLYTIME").Value;
+                                string confirmedRspCode = element.XPathSelectElement("/RESPONSE/RSPCODE").Value;
+                                string rspDesc = element.XPathSelectElement("/RESPONSE/RSPDESC").Value;
                                 string flowNumber = element.XPathSelectElement("/RESPONSE/RSPFLOWNUMBER").Value;
-                                string str19 = element.XPathSelectElement("/RESPONSE/PRETRADECODE").Value;
-                                string str20 = element.XPathSelectElement("/RESPONSE/PAYMENTNAME").Value;
-                                string str21 = element.XPathSelectElement("/RESPONSE/PAYMENTAMOUNT").Value;
-                                string str22 = element.XPathSelectElement("/RESPONSE/PAYPRODUCTTYPECODE").Value;
-                                string str23 = element.XPathSelectElement("/RESPONSE/RSPSTATUS").Value;
-                                string str24 = element.XPathSelectElement("/RESPONSE/REMARK").Value;
-                                string str25 = element.XPathSelectElement("/RESPONSE/PEYMENTDATETIME").Value;
-                                string str26 = element.XPathSelectElement("/RESPONSE/REFUNDAMOUNT").Value;
-                                string str27 = element.XPathSelectElement("/RESPONSE/REFUNDDATETIME").Value;
+                                string preTradeCode = element.XPathSelectElement("/RESPONSE/PRETRADECODE").Value;
+                                string paymentName = element.XPathSelectElement("/RESPONSE/PAYMENTNAME").Value;
+                                string paymentAmount = element.XPathSelectElement("/RESPONSE/PAYMENTAMOUNT").Value;
+                                string payProductTypeCode = element.XPathSelectElement("/RESPONSE/PAYPRODUCTTYPECODE").Value;
+                                string rspStatus = element.XPathSelectElement("/RESPONSE/RSPSTATUS").Value;
+                                string remark = element.XPathSelectElement("/RESPONSE/REMARK").Value;
+                                string paymentDateTime = element.XPathSelectElement("/RESPONSE/PEYMENTDATETIME").Value;
+                                string refundAmount = element.XPathSelectElement("/RESPONSE/REFUNDAMOUNT").Value;
+                                string refundDateTime = element.XPathSelectElement("/RESPONSE/REFUNDDATETIME").Value;
                                 CDBPayYolly yolly = new CDBPayYolly();
-                                yolly.saveYolly(g, str12, yolly_key, yolly_number, str15, str9, str17, flowNumber, str19, user_id, str21, str22, str23, "", "", "", "");
+                                yolly.saveYolly(guid, yollyId, yolly_key, yolly_number, yollyTime, rspCode, rspDesc, flowNumber, preTradeCode, user_id, paymentAmount, payProductTypeCode, rspStatus, "", "", "", "");
                                 paul.Util.QRCodeHandler handler = new paul.Util.QRCodeHandler();
                                 string applicationBase = AppDomain.CurrentDomain.SetupInformation.ApplicationBase;
-                                string str30 = applicationBase + @"/images/qr/";
-                                string codeText = str19;
-                                string sourcefileName = str30 + "logo.png";
-                                string str33 = str30 + g + ".png";
-                                handler.CreateQRCode(codeText, "Byte", 6, 6, "H", str33, true, sourcefileName);
-                                this.AjaxResult("ok", g, flowNumber, vipKefu);
+                                string qrFolder = applicationBase + @"/images/qr/";
+                                string codeText = preTradeCode;
+                                string sourcefileName = qrFolder + "logo.png";
+                                string qrFilePath = qrFolder + guid + ".png";
+                                handler.CreateQRCode(codeText, "Byte", 6, 6, "H", qrFilePath, true, sourcefileName);
+                                this.AjaxResult("ok", guid, flowNumber, vipKefu);
                             }
                         }
                     }
