@@ -129,10 +129,10 @@ namespace SSCMobile.Controllers
             }
             string userUp = "";
             BraveNo.Entity.RecordPager recordpager = this.GetUsers(token, eUserName, PageSize, PageIndex, userUp);
-            UserPage u = new UserPage();
-            u.rows = recordpager.Users;
-            u.total = recordpager.TotalRecords;
-            return Json(u, JsonRequestBehavior.AllowGet);
+            UserPage userPage = new UserPage();
+            userPage.rows = recordpager.Users;
+            userPage.total = recordpager.TotalRecords;
+            return Json(userPage, JsonRequestBehavior.AllowGet);
 
         }
 
@@ -210,9 +210,9 @@ namespace SSCMobile.Controllers
                 if (data.flag == "update")
                 {
                     paul.user.userClass user = server.GetUser();
-                    CDBUser userInfo = new ClsDatabase.CDBUser();
+                    CDBUser dbUser = new ClsDatabase.CDBUser();
                     string realUserName = data.user_name;
-                    userInfo.UpdateUser_name(user.user_id, realUserName);
+                    dbUser.UpdateUser_name(user.user_id, realUserName);
                     ViewData["message"] = "修改成功";
                 }
             }
@@ -234,32 +234,32 @@ namespace SSCMobile.Controllers
             serverUser server = new serverUser(CSession.GetToken(this));
 
             ViewBag.ActionName = "团队推广设定";
-            paul.user.userClass e = server.GetUser();
-            ViewBag.UserType = e.user_type;
-            if (e.user_type == 3)
+            paul.user.userClass user = server.GetUser();
+            ViewBag.UserType = user.user_type;
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 ViewBag.Message = "抱歉，您不是代理不能设置推广连接！";
                 return View("Forbiden");
             }
-            string long_url = Request.Url.Scheme + "://" + Request.Url.Authority + "/home/regiest?intr=" + e.user_number;
+            string long_url = Request.Url.Scheme + "://" + Request.Url.Authority + "/home/regiest?intr=" + user.user_number;
 
             ViewData["long_url"] = long_url;
-            string UrlInfo = e.getUserInfo("tuiguang_short_url");
+            string shortUrl = user.getUserInfo("tuiguang_short_url");
 
-            if (string.IsNullOrEmpty(UrlInfo))
+            if (string.IsNullOrEmpty(shortUrl))
             {
 
                 string url = ClsAppSetting.SHORT_URL_SERVER + "api.php?do=create";
                 string data = "token=YOUR_SHORT_URL_TOKEN&short_url=" + long_url;
-                JObject obj = JsonConvert.DeserializeObject(HttpUtil.Post(url, data)) as JObject;
-                if (obj.Value<bool>("status"))
+                JObject reply = JsonConvert.DeserializeObject(HttpUtil.Post(url, data)) as JObject;
+                if (reply.Value<bool>("status"))
                 {
-                    string message = obj.Value<string>("message");
+                    string message = reply.Value<string>("message");
                     ViewData["short_url"] = message;
                     ssc.system.manageDB m = new ssc.system.manageDB();
                     m.comm.Parameters.Clear();
                     m.comm.Parameters.Add("@user_id", SqlDbType.NVarChar);
-                    m.comm.Parameters["@user_id"].Value = e.user_id;
+                    m.comm.Parameters["@user_id"].Value = user.user_id;
                     m.comm.Parameters.Add("@tuiguang_short_url", SqlDbType.NVarChar);
                     m.comm.Parameters["@tuiguang_short_url"].Value = message.ToString();
 
@@ -274,7 +274,7 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                ViewData["short_url"] = UrlInfo;
+                ViewData["short_url"] = shortUrl;
             }
             return View();
         }
@@ -369,7 +369,7 @@ namespace SSCMobile.Controllers
             {
                 return View("nomessage");
             }
-            if (server.GetUser().user_type == 3)
+            if (server.GetUser().user_type == userClass.UserType.NormalMember)
             {
                 ViewData["message"] = "您是会员，无权添加下级。请升级为代理后再操作！";
                 return View("error");
@@ -435,11 +435,11 @@ namespace SSCMobile.Controllers
                 message = doc.GetElementsByTagName("message").Item(0).InnerText;
             }
 
-            string str = string.Empty;
+            string json = string.Empty;
             jsonObj.Add("msg", message);
-            str = JSONConvert.SerializeObject(jsonObj);
+            json = JSONConvert.SerializeObject(jsonObj);
 
-            return Content(str, "application/json");
+            return Content(json, "application/json");
         }
 
         /// <summary>
@@ -463,21 +463,21 @@ namespace SSCMobile.Controllers
 
             DataTable dtable = m.getDataTable(sql);
             double uservalue = server.GetUser().level_value();
-            foreach (DataRow rows in dtable.Rows)
+            foreach (DataRow row in dtable.Rows)
             {
-                rows["lottery_type"] = settingclass.lotteryClassArray[Convert.ToInt32(rows["lottery_type"]) - 1];
-                string distance = rows["bet_peilv_distance"].ToString();
+                row["lottery_type"] = settingclass.lotteryClassArray[Convert.ToInt32(row["lottery_type"]) - 1];
+                string distance = row["bet_peilv_distance"].ToString();
                 double dis = 0;
                 double.TryParse(distance, out dis);
-                double kuanxi = double.Parse(rows["bet_peilv"].ToString()) - dis * 6 + dis * uservalue * 100;
-                LotteryPeilv_Model lb = new LotteryPeilv_Model();
-                lb.id = rows["id"].ToString();
-                lb.lottery_type = rows["lottery_type"].ToString();
-                lb.bet_id = rows["bet_id"].ToString();
-                lb.bet_name = rows["bet_name"].ToString();
-                lb.bet_peilv = kuanxi.ToString();
-                lb.bet_peilv_distance = rows["bet_peilv_distance"].ToString();
-                list.Add(lb);
+                double kuanxi = double.Parse(row["bet_peilv"].ToString()) - dis * 6 + dis * uservalue * 100;
+                LotteryPeilv_Model item = new LotteryPeilv_Model();
+                item.id = row["id"].ToString();
+                item.lottery_type = row["lottery_type"].ToString();
+                item.bet_id = row["bet_id"].ToString();
+                item.bet_name = row["bet_name"].ToString();
+                item.bet_peilv = kuanxi.ToString();
+                item.bet_peilv_distance = row["bet_peilv_distance"].ToString();
+                list.Add(item);
 
 
 
@@ -533,9 +533,9 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult CheckPwd()
         {
-            string s = Request["pwd"];
+            string pwd = Request["pwd"];
             Regex charReg = new Regex(@"^[0-9a-zA-Z]{6,20}$");
-            if (!charReg.IsMatch(s))
+            if (!charReg.IsMatch(pwd))
             {
                 return Content("1");
             }
@@ -550,29 +550,29 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult UserCheck()
         {
-            string s = Request["username"];
-            if (string.IsNullOrEmpty(s))
+            string userName = Request["username"];
+            if (string.IsNullOrEmpty(userName))
             {
                 return Content("1");
             }
             Regex charReg = new Regex(@"^[\d\w]{4,20}$");
-            if (!charReg.IsMatch(s))
+            if (!charReg.IsMatch(userName))
             {
                 return Content("1");
             }
             //不能是敏感词汇
-            if ((new List<string>() { "admin", "user", "administrtor", "home" }).Contains(s))
+            if ((new List<string>() { "admin", "user", "administrtor", "home" }).Contains(userName))
             {
                 return Content("1");
             }
             //检查用户是否存在
             ssc.system.manageDB m = new ssc.system.manageDB();
-            m.comm.Parameters.Add("@user_id", SqlDbType.NVarChar, 20).Value = s;
-            string sqlstr = "SELECT COUNT(id) AS cnt FROM [user] WHERE [user_id]=@user_id";
-            object obj = m.GetScalar(sqlstr);
-            if (obj != null)
+            m.comm.Parameters.Add("@user_id", SqlDbType.NVarChar, 20).Value = userName;
+            string sql = "SELECT COUNT(id) AS cnt FROM [user] WHERE [user_id]=@user_id";
+            object count = m.GetScalar(sql);
+            if (count != null)
             {
-                if (Convert.ToInt32(obj) == 0)
+                if (Convert.ToInt32(count) == 0)
                 {
                     return Content("0");
                 }
@@ -595,29 +595,29 @@ namespace SSCMobile.Controllers
         public ActionResult UserSetting(Setting_detail data)
         {
             var resultStr = string.Empty;
-            var obj = new JObject();
+            var reply = new JObject();
             serverUser server = new serverUser(CSession.GetToken(this));
             CDBUser dbUser = new CDBUser();
             if (string.IsNullOrWhiteSpace(data.Setting_type) || string.IsNullOrWhiteSpace(data.Setting_value))
             {
-                obj.Add("status", "0");
-                obj.Add("msg", "设置失败");
-                obj.Add("icon", 2);
+                reply.Add("status", "0");
+                reply.Add("msg", "设置失败");
+                reply.Add("icon", 2);
             }
             else if (data.Setting_type == "check_bet_alert")
             {
                 try
                 {
                     dbUser.update_user_bet_alert(server.GetUser().user_id, data.Setting_value);
-                    obj.Add("status", "1");
-                    obj.Add("msg", "设置成功");
-                    obj.Add("icon", 1);
+                    reply.Add("status", "1");
+                    reply.Add("msg", "设置成功");
+                    reply.Add("icon", 1);
                 }
                 catch (Exception ex)
                 {
-                    obj.Add("status", "0");
-                    obj.Add("msg", "设置失败");
-                    obj.Add("icon", 2);
+                    reply.Add("status", "0");
+                    reply.Add("msg", "设置失败");
+                    reply.Add("icon", 2);
                     log.Error(ex);
                 }
             }
@@ -626,27 +626,27 @@ namespace SSCMobile.Controllers
                 try
                 {
                     dbUser.update_user_show_betconfirm(server.GetUser().user_id, data.Setting_value);
-                    obj.Add("status", "1");
-                    obj.Add("msg", "设置成功");
-                    obj.Add("icon", 1);
+                    reply.Add("status", "1");
+                    reply.Add("msg", "设置成功");
+                    reply.Add("icon", 1);
                 }
                 catch (Exception ex)
                 {
-                    obj.Add("status", "0");
-                    obj.Add("msg", "设置失败");
-                    obj.Add("icon", 2);
+                    reply.Add("status", "0");
+                    reply.Add("msg", "设置失败");
+                    reply.Add("icon", 2);
                     log.Error(ex);
                 }
             }
             else
             {
-                obj.Add("status", "0");
-                obj.Add("msg", "设置失败");
-                obj.Add("icon", 2);
+                reply.Add("status", "0");
+                reply.Add("msg", "设置失败");
+                reply.Add("icon", 2);
 
             }
 
-            resultStr = JsonConvert.SerializeObject(obj);
+            resultStr = JsonConvert.SerializeObject(reply);
 
             return Content(resultStr, "application/json");
         }
@@ -701,7 +701,7 @@ namespace SSCMobile.Controllers
             decimal outto = m.getDecimalQuantity(sql);
 
 
-            var obj = new
+            var reply = new
             {
                 result = new
                 {
@@ -716,7 +716,7 @@ namespace SSCMobile.Controllers
                 },
             };
 
-            return Json(obj, JsonRequestBehavior.AllowGet);
+            return Json(reply, JsonRequestBehavior.AllowGet);
         }
         public ActionResult GroupUserStats(string beginDate, string endDate)
         {
@@ -765,7 +765,7 @@ namespace SSCMobile.Controllers
             decimal fenhong_tuandui = CUtil.string2decimal(dt.Rows[0]["fenhong"].ToString());
 
 
-            var obj = new
+            var reply = new
             {
                 result = new
                 {
@@ -782,29 +782,29 @@ namespace SSCMobile.Controllers
                 },
             };
 
-            return Json(obj, JsonRequestBehavior.AllowGet);
+            return Json(reply, JsonRequestBehavior.AllowGet);
         }
         [CheckTokenFilter]
         public ActionResult LoadMessages(int page = 1, int pageSize = 15)
         {
             List<Message_Model> list = new List<Message_Model>();
-            string paultoken = CSession.GetToken(this);
-            paul.services.serverUser_sub s = new paul.services.serverUser_sub();
+            string token = CSession.GetToken(this);
+            paul.services.serverUser_sub server = new paul.services.serverUser_sub();
             bool sessionOk = false;
-            s.Login(paultoken, out sessionOk);
+            server.Login(token, out sessionOk);
             if (!sessionOk)
             {
                 return Json(new { page = 1, page_cnt = 0, data = list, rowCount = 0 }, JsonRequestBehavior.AllowGet);
             }
 
-            paul.user.userClass user = s.GetUser();
+            paul.user.userClass user = server.GetUser();
             CDBMessage message = new CDBMessage();
             DataTable dt = message.getUserMessages(user.user_id, pageSize, page);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    Message_Model m = new Message_Model()
+                    Message_Model item = new Message_Model()
                     {
                         id = Convert.ToString(dr["id"]),
                         user_id = Convert.ToString(dr["user_id"]),
@@ -813,7 +813,7 @@ namespace SSCMobile.Controllers
                         message_content = Convert.ToString(dr["message_content"]),
                         date_time = Convert.ToString(dr["date_time"])
                     };
-                    list.Add(m);
+                    list.Add(item);
                 }
             }
             int total = message.getUserMessagesCount(user.user_id);
@@ -1020,8 +1020,8 @@ namespace SSCMobile.Controllers
 
 
             //总共多少记录
-            string sqlstr1 = "select  count(id) as cnt from [user] where " + whereString;
-            DataTable dt = m.getDataTable(sqlstr1);
+            string countSql = "select  count(id) as cnt from [user] where " + whereString;
+            DataTable dt = m.getDataTable(countSql);
             if (dt.Rows.Count > 0)
             {
                 pager.TotalRecords = int.Parse(dt.Rows[0][0].ToString());
@@ -1169,11 +1169,11 @@ namespace SSCMobile.Controllers
                 }
             }
 
-            CDBUser d = new CDBUser();
-            DataView catView = d.GetDataViewByUser_Id(userId);
-            if (catView != null && catView.Table.Rows.Count > 0)
+            CDBUser dbUser = new CDBUser();
+            DataView userView = dbUser.GetDataViewByUser_Id(userId);
+            if (userView != null && userView.Table.Rows.Count > 0)
             {
-                string userUp = catView.Table.Rows[0]["user_up"].ToString();
+                string userUp = userView.Table.Rows[0]["user_up"].ToString();
                 if (mainUserId != userUp)
                 {
                     return Json(new { success = "no", message = "只有自己的下级才能修改!" });
@@ -1184,15 +1184,15 @@ namespace SSCMobile.Controllers
                 return Json(new { success = "no", message = "账号不存在!" });
             }
 
-            decimal myReturnPoint = returnPoint / 100.0M;
-            decimal returnPoint2 = server.GetUserInfoWithoutSetting().ReturnPoint;
-            if (returnPoint2.CompareTo(myReturnPoint) < 0)
+            decimal newReturnPoint = returnPoint / 100.0M;
+            decimal ownReturnPoint = server.GetUserInfoWithoutSetting().ReturnPoint;
+            if (ownReturnPoint.CompareTo(newReturnPoint) < 0)
             {
                 return Json(new { success = "no", message = "返点不能大于上级!" });
             }
-            int level_1000 = (new CDBUser_level()).getLevelByReturnPoint(myReturnPoint);
+            int level_1000 = (new CDBUser_level()).getLevelByReturnPoint(newReturnPoint);
 
-            d.UpdateUser(userId, userType, level_1000);
+            dbUser.UpdateUser(userId, userType, level_1000);
 
             string strIP = CIP.GetRealIp(Request);
             string strServerIPAddress = "";
