@@ -23,33 +23,33 @@ namespace SSCMobile.Controllers
         {
             // With no token the script sends the whole window, frames included, back to the site
             // root, and the response ends before any view is chosen.
-            if (string.IsNullOrEmpty(CSession.GetToken((Controller)this)))
+            if (string.IsNullOrEmpty(CSession.GetToken(this)))
             {
                 this.Response.Write("<script type=\"text/javascript\">window.top.location=\"/\";</script>");
                 this.Response.End();
-                return (ActionResult)null;
+                return null;
             }
             // The action query value selects the help page, and any value not listed here falls
             // through to the default Index view.
-            string str = this.Request["action"];
+            string action = this.Request["action"];
             try
             {
-                if (str != null)
+                if (action != null)
                 {
-                    switch (str)
+                    switch (action)
                     {
                         case "answer":
-                            return (ActionResult)this.View("answer");
+                            return this.View("answer");
                         case "howtosaving":
-                            return (ActionResult)this.View("howtosaving");
+                            return this.View("howtosaving");
                         case "notice":
                             // Notice is called directly, so the notice view is rendered inside
                             // this request and its exceptions reach the catch below.
                             return this.Notice();
                         case "playinfo":
-                            return (ActionResult)this.View("playinfo");
+                            return this.View("playinfo");
                         case "VipDesc":
-                            return (ActionResult)this.View("VipDesc");
+                            return this.View("VipDesc");
                     }
                 }
             }
@@ -57,28 +57,28 @@ namespace SSCMobile.Controllers
             {
                 // Only exceptions thrown while picking or building the view are logged here, and
                 // the user sees a generic error view instead.
-                log.Error((object)ex);
-                this.ViewData["message"] = (object)"内部错误!";
-                return (ActionResult)this.View("Error");
+                log.Error(ex);
+                this.ViewData["message"] = "内部错误!";
+                return this.View("Error");
             }
-            return (ActionResult)this.View();
+            return this.View();
         }
 
         public ActionResult Vip()
         {
-            return (ActionResult)this.View("Vip");
+            return this.View("Vip");
         }
 
         public ActionResult Notice()
         {
             // A missing or non-numeric nid leaves the id at 0, so the query will usually match no
             // row and an empty SiteNew is shown.
-            int result = 0;
+            int newsId = 0;
             if (this.Request["nid"] != null)
-                int.TryParse(this.Request["nid"], out result);
+                int.TryParse(this.Request["nid"], out newsId);
             SiteNew siteNew = new SiteNew();
             manageDB manageDb = new manageDB();
-            manageDb.comm.Parameters.AddWithValue("@id", (object)result);
+            manageDb.comm.Parameters.AddWithValue("@id", newsId);
             // Only rows whose status holds the published marker are returned, so an unpublished
             // notice reads as empty.
             string sql = "select * from news where status='是' and id=@id";
@@ -98,8 +98,8 @@ namespace SSCMobile.Controllers
             }
             dataReader.Close();
             manageDb.closeDB();
-            this.ViewData["SiteNew"] = (object)siteNew;
-            return (ActionResult)this.View("notice");
+            this.ViewData["SiteNew"] = siteNew;
+            return this.View("notice");
         }
 
         /// <summary>
@@ -146,24 +146,24 @@ namespace SSCMobile.Controllers
         public void AjaxNotice()
         {
             string sql = "select top 3 * from news where status='是' order by id desc";
-            DataTable dataTable = new manageDB().getDataTable(sql);
-            if (dataTable == null || dataTable.Rows.Count <= 0)
+            DataTable news = new manageDB().getDataTable(sql);
+            if (news == null || news.Rows.Count <= 0)
                 return;
-            List<NoticeEntity> toserial = new List<NoticeEntity>();
-            foreach (DataRow row in (InternalDataCollectionBase)dataTable.Rows)
+            List<NoticeEntity> notices = new List<NoticeEntity>();
+            foreach (DataRow row in news.Rows)
             {
                 NoticeEntity noticeEntity = new NoticeEntity();
                 noticeEntity.title = row["news_title"].ToString();
                 noticeEntity.content = row["news_content"].ToString();
                 noticeEntity.date = row["date_time"].ToString();
-                toserial.Add(noticeEntity);
+                notices.Add(noticeEntity);
             }
-            this.Response.Write(paul.json.JsonHelper.JsonSerializer<List<NoticeEntity>>(toserial));
+            this.Response.Write(paul.json.JsonHelper.JsonSerializer<List<NoticeEntity>>(notices));
         }
 
         public ActionResult AboutJoinUs()
         {
-            return (ActionResult)this.View();
+            return this.View();
         }
     }
 }
