@@ -26,9 +26,9 @@ namespace SSCMobile.Controllers
         public void GetSum(string token, DateTime startDate, DateTime endDate, ViewDataDictionary ViewData)
         {
             serverLottery api = new serverLottery();
-            bool b;
-            api.Login(token, out b);
-            if (!b) return;
+            bool loggedIn;
+            api.Login(token, out loggedIn);
+            if (!loggedIn) return;
 
             manageDB select = new manageDB();
             select.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = api.GetUser().user_id;
@@ -83,16 +83,16 @@ namespace SSCMobile.Controllers
         {
             if (pageSize > 20) pageSize = 20;//每页最多为20
             if (pageIndex < 1) pageIndex = 1;//当前页码默认为1
-            int InitPageIndex = pageSize * (pageIndex - 1) + 1;
+            int firstRow = pageSize * (pageIndex - 1) + 1;
             RecordPager myRecordPager = new RecordPager();
             myRecordPager.TotalRecords = 0;
             myRecordPager.PageSize = pageSize;
             myRecordPager.PageIndex = pageIndex;
             myRecordPager.UserHierarchy = "&" + eUsername + "&";
             serverLottery api = new serverLottery();
-            bool b;
-            api.Login(token, out b);
-            if (!b)
+            bool loggedIn;
+            api.Login(token, out loggedIn);
+            if (!loggedIn)
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -107,11 +107,11 @@ namespace SSCMobile.Controllers
                 strWHERE = " lottery_type=@lottery_type AND open_time BETWEEN @startDate AND @endDate ";
                 select.comm.Parameters.Add("@lottery_type", SqlDbType.VarChar).Value = searchKeyword;
             }
-            string sqlp = "SELECT COUNT(id) AS cnt FROM lottery_info WHERE " + strWHERE;
-            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(sqlp));
+            string countSql = "SELECT COUNT(id) AS cnt FROM lottery_info WHERE " + strWHERE;
+            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(countSql));
 
-            int expectpage = InitPageIndex + pageSize - 1;
-            string sql = "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY open_time DESC) AS rowId,[id],[lottery_type],[expect_number],[open_number],[fenxi],\r\n            [open_time],[accountTimes],[accountTime] FROM [lottery_info] WHERE " + strWHERE + ") AS c WHERE c.rowId BETWEEN " + InitPageIndex + " AND " + expectpage;
+            int lastRow = firstRow + pageSize - 1;
+            string sql = "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY open_time DESC) AS rowId,[id],[lottery_type],[expect_number],[open_number],[fenxi],\r\n            [open_time],[accountTimes],[accountTime] FROM [lottery_info] WHERE " + strWHERE + ") AS c WHERE c.rowId BETWEEN " + firstRow + " AND " + lastRow;
             List<Lottery_Info> reportList = new List<Lottery_Info>();
             DataTable dt = select.getDataTable(sql);
             settingClass set = new settingClass();
@@ -146,16 +146,16 @@ namespace SSCMobile.Controllers
         {
             if (pageSize > 20) pageSize = 20;//每页最多为20
             if (pageIndex < 1) pageIndex = 1;//当前页码默认为1
-            int InitPageIndex = pageSize * (pageIndex - 1) + 1;
+            int firstRow = pageSize * (pageIndex - 1) + 1;
             RecordPager myRecordPager = new RecordPager();
             myRecordPager.TotalRecords = 0;
             myRecordPager.PageSize = pageSize;
             myRecordPager.PageIndex = pageIndex;
             myRecordPager.UserHierarchy = "&" + eUsername + "&";
             serverLottery api = new serverLottery();
-            bool b;
-            api.Login(token, out b);
-            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
+            bool loggedIn;
+            api.Login(token, out loggedIn);
+            if (!loggedIn || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -172,32 +172,32 @@ namespace SSCMobile.Controllers
             {
                 strWHERE = "[user_id]=@user_id AND order_type=@order_type AND date_time BETWEEN @startDate AND @endDate ";
             }
-            string sqlp = "SELECT COUNT(id) AS cnt FROM " + CTableName.money_order() + " WHERE " + strWHERE;
-            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(sqlp));
+            string countSql = "SELECT COUNT(id) AS cnt FROM " + CTableName.money_order() + " WHERE " + strWHERE;
+            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(countSql));
 
-            int expectpage = InitPageIndex + pageSize - 1;
+            int lastRow = firstRow + pageSize - 1;
             string sql = "select * from (select row_number() over (order by date_time desc) as rowId, * FROM " + CTableName.money_order() + @" WHERE " + strWHERE + @")
-            as c where c.rowId between " + InitPageIndex + " and " + expectpage;
+            as c where c.rowId between " + firstRow + " and " + lastRow;
             List<Money_order_model> reportList = new List<Money_order_model>();
             DataTable dt = select.getDataTable(sql);
             foreach (DataRow dr in dt.Rows)
             {
-                Money_order_model mm = new Money_order_model();
-                mm.id = dr["id"].ToString();
-                mm.order_id = dr["order_id"].ToString();
-                mm.user_id = dr["user_id"].ToString();
-                mm.bet_order_id = dr["bet_order_id"].ToString();
-                mm.order_type = dr["order_type"].ToString();
-                mm.order_money = CUtil.string2decimal(dr["order_money"].ToString());
-                mm.user_money = CUtil.string2decimal(dr["user_money"].ToString());
-                mm.money_from = dr["money_from"].ToString();
-                mm.order_bz = dr["order_bz"].ToString();
-                mm.date_time = dr["date_time"].ToString();
-                mm.status = dr["status"].ToString();
-                reportList.Add(mm);
+                Money_order_model order = new Money_order_model();
+                order.id = dr["id"].ToString();
+                order.order_id = dr["order_id"].ToString();
+                order.user_id = dr["user_id"].ToString();
+                order.bet_order_id = dr["bet_order_id"].ToString();
+                order.order_type = dr["order_type"].ToString();
+                order.order_money = CUtil.string2decimal(dr["order_money"].ToString());
+                order.user_money = CUtil.string2decimal(dr["user_money"].ToString());
+                order.money_from = dr["money_from"].ToString();
+                order.order_bz = dr["order_bz"].ToString();
+                order.date_time = dr["date_time"].ToString();
+                order.status = dr["status"].ToString();
+                reportList.Add(order);
             }
             string sqlOM = "SELECT SUM(order_money) AS order_money FROM (SELECT ROW_NUMBER() OVER (ORDER BY date_time DESC) AS rowId, * FROM " + CTableName.money_order() + " WHERE " + strWHERE + @")
-            AS c WHERE c.rowId BETWEEN " + InitPageIndex + " AND " + expectpage;
+            AS c WHERE c.rowId BETWEEN " + firstRow + " AND " + lastRow;
             ViewData["order_money"] = select.getDecimalQuantity(sqlOM);
 
             select.closeDB();
@@ -221,16 +221,16 @@ namespace SSCMobile.Controllers
         {
             if (pageSize > 20) pageSize = 20;//每页最多为20
             if (pageIndex < 1) pageIndex = 1;//当前页码默认为1
-            int InitPageIndex = pageSize * (pageIndex - 1) + 1;
+            int firstRow = pageSize * (pageIndex - 1) + 1;
             RecordPager myRecordPager = new RecordPager();
             myRecordPager.TotalRecords = 0;
             myRecordPager.PageSize = pageSize;
             myRecordPager.PageIndex = pageIndex;
             myRecordPager.UserHierarchy = "&" + eUsername + "&";
             serverLottery api = new serverLottery();
-            bool b;
-            api.Login(token, out b);
-            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
+            bool loggedIn;
+            api.Login(token, out loggedIn);
+            if (!loggedIn || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -247,29 +247,29 @@ namespace SSCMobile.Controllers
             {
                 strWHERE = "[user_id]=@user_id AND order_type=@order_type AND date_time BETWEEN @startDate AND @endDate";
             }
-            string sqlp = "SELECT COUNT(id) AS cnt FROM " + tableName + " WHERE " + strWHERE;
-            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(sqlp));
+            string countSql = "SELECT COUNT(id) AS cnt FROM " + tableName + " WHERE " + strWHERE;
+            myRecordPager.TotalRecords = Convert.ToInt32(select.GetScalar(countSql));
 
             List<Money_order_model> reportList = new List<Money_order_model>();
-            int expectpage = InitPageIndex + pageSize - 1;
+            int lastRow = firstRow + pageSize - 1;
             string sql = "SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY [date_time] DESC) AS rowId, * FROM " + tableName + @" WHERE " + strWHERE + @")
-            AS c WHERE c.rowId BETWEEN " + InitPageIndex + " AND " + expectpage;
+            AS c WHERE c.rowId BETWEEN " + firstRow + " AND " + lastRow;
             DataTable dt = select.getDataTable(sql);
             foreach (DataRow dr in dt.Rows)
             {
-                Money_order_model mm = new Money_order_model();
-                mm.id = dr["id"].ToString();
-                mm.order_id = dr["order_id"].ToString();
-                mm.user_id = dr["user_id"].ToString();
-                mm.bet_order_id = dr["bet_order_id"].ToString();
-                mm.order_type = dr["order_type"].ToString();
-                mm.order_money = CUtil.string2decimal(dr["order_money"].ToString());
-                mm.user_money = CUtil.string2decimal(dr["user_money"].ToString());
-                mm.money_from = dr["money_from"].ToString();
-                mm.order_bz = dr["order_bz"].ToString();
-                mm.date_time = dr["date_time"].ToString();
-                mm.status = dr["status"].ToString();
-                reportList.Add(mm);
+                Money_order_model order = new Money_order_model();
+                order.id = dr["id"].ToString();
+                order.order_id = dr["order_id"].ToString();
+                order.user_id = dr["user_id"].ToString();
+                order.bet_order_id = dr["bet_order_id"].ToString();
+                order.order_type = dr["order_type"].ToString();
+                order.order_money = CUtil.string2decimal(dr["order_money"].ToString());
+                order.user_money = CUtil.string2decimal(dr["user_money"].ToString());
+                order.money_from = dr["money_from"].ToString();
+                order.order_bz = dr["order_bz"].ToString();
+                order.date_time = dr["date_time"].ToString();
+                order.status = dr["status"].ToString();
+                reportList.Add(order);
             }
             select.closeDB();
             ViewData["list"] = reportList;
@@ -287,9 +287,9 @@ namespace SSCMobile.Controllers
             myRecordPager.PageIndex = pageIndex;
             myRecordPager.UserHierarchy = "&" + eUsername + "&";
             serverMoney api = new serverMoney();
-            bool b;
-            api.Login(token, out b);
-            if (!b || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
+            bool loggedIn;
+            api.Login(token, out loggedIn);
+            if (!loggedIn || (!string.IsNullOrEmpty(eUsername) && eUsername != api.GetUser().user_id && !new CDBUser().IsUserUpChildren(eUsername, api.GetUser().user_id)))
             {
                 myRecordPager.UserProfitLossSummarys = new List<UserProfitLossSummary>();
                 return myRecordPager;
@@ -300,7 +300,7 @@ namespace SSCMobile.Controllers
             }
             CReport db = new CReport();
             myRecordPager.TotalRecords = db.getUserReportCount(eUsername, startDate, endDate);
-            DataTable dataTable = db.getUserReport(pageIndex, pageSize, eUsername, startDate, endDate);
+            DataTable userReports = db.getUserReport(pageIndex, pageSize, eUsername, startDate, endDate);
             List<UserProfitLossSummary> userProfitLossSummarys = new List<UserProfitLossSummary>();
             int sortOrder = 0;
             decimal pageBet = 0m;
@@ -317,7 +317,7 @@ namespace SSCMobile.Controllers
             decimal totalReturnPoint = 0m;
             decimal totalRor = 0m;
             decimal totalWithdraw = 0m;
-            foreach (DataRow dataRow in dataTable.Rows)
+            foreach (DataRow dataRow in userReports.Rows)
             {
                 string userId = dataRow["user_id"].ToString();
                 decimal acount = CUtil.string2decimal(dataRow["acount"].ToString());
@@ -367,27 +367,27 @@ namespace SSCMobile.Controllers
                 totalRor += acount;
                 totalWithdraw += tixian;
             }
-            UserProfitLossSummary userProfitLossSummary = new UserProfitLossSummary();
-            userProfitLossSummary.BetOrderAmount = pageBet;
-            userProfitLossSummary.BonusAmount = pageBonus;
-            userProfitLossSummary.NickName = "本页小计";
-            userProfitLossSummary.PayoffAmount = pagePayoff;
-            userProfitLossSummary.RechargeAmount = pageRecharge;
-            userProfitLossSummary.ReturnPointAmount = pageReturnPoint;
-            userProfitLossSummary.RORAmount = pageRor;
-            userProfitLossSummary.WithdrawAmount = pageWithdraw;
-            UserProfitLossSummary userProfitLossSummary2 = new UserProfitLossSummary();
-            userProfitLossSummary2.BetOrderAmount = totalBet;
-            userProfitLossSummary2.BonusAmount = totalBonus;
-            userProfitLossSummary2.NickName = "总计";
-            userProfitLossSummary2.PayoffAmount = totalPayoff;
-            userProfitLossSummary2.RechargeAmount = totalRecharge;
-            userProfitLossSummary2.ReturnPointAmount = totalReturnPoint;
-            userProfitLossSummary2.RORAmount = totalRor;
-            userProfitLossSummary2.WithdrawAmount = totalWithdraw;
+            UserProfitLossSummary pageSummary = new UserProfitLossSummary();
+            pageSummary.BetOrderAmount = pageBet;
+            pageSummary.BonusAmount = pageBonus;
+            pageSummary.NickName = "本页小计";
+            pageSummary.PayoffAmount = pagePayoff;
+            pageSummary.RechargeAmount = pageRecharge;
+            pageSummary.ReturnPointAmount = pageReturnPoint;
+            pageSummary.RORAmount = pageRor;
+            pageSummary.WithdrawAmount = pageWithdraw;
+            UserProfitLossSummary totalSummary = new UserProfitLossSummary();
+            totalSummary.BetOrderAmount = totalBet;
+            totalSummary.BonusAmount = totalBonus;
+            totalSummary.NickName = "总计";
+            totalSummary.PayoffAmount = totalPayoff;
+            totalSummary.RechargeAmount = totalRecharge;
+            totalSummary.ReturnPointAmount = totalReturnPoint;
+            totalSummary.RORAmount = totalRor;
+            totalSummary.WithdrawAmount = totalWithdraw;
             myRecordPager.UserProfitLossSummarys = userProfitLossSummarys;
-            ViewData["myUserProfitLossSummary_current_page"] = userProfitLossSummary;
-            ViewData["myUserProfitLossSummary_total"] = userProfitLossSummary2;
+            ViewData["myUserProfitLossSummary_current_page"] = pageSummary;
+            ViewData["myUserProfitLossSummary_total"] = totalSummary;
             ViewData["myRecordPager"] = myRecordPager;
             ViewData["gamerecord_BeginDate"] = startDate;
             ViewData["gamerecord_EndDate"] = endDate;
