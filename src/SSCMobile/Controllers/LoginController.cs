@@ -53,8 +53,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult ChangePassword()
         {
-            string key = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(key))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Redirect("/login/index");
             }
@@ -83,7 +83,7 @@ namespace SSCMobile.Controllers
 
                 paul.services.servermain service = new paul.services.dbserverUser();
                 bool isSucc = false;
-                service.Login(key, out  isSucc);
+                service.Login(token, out  isSucc);
                 if (!isSucc)
                 {
                     Response.Write("\"请重新登录！\"");
@@ -93,15 +93,15 @@ namespace SSCMobile.Controllers
 
                 oldPwd = paul.validator.md5.getMd5(oldPwd);
                 newPwd1 = paul.validator.md5.getMd5(newPwd1);
-                string re = ((paul.services.dbserverUser)service).userPassword(newPwd1, oldPwd);
+                string replyXml = ((paul.services.dbserverUser)service).userPassword(newPwd1, oldPwd);
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(re);
+                xmlDoc.LoadXml(replyXml);
                 if (xmlDoc.GetElementsByTagName("result").Item(0).InnerText == "no")
                 {
                     if (xmlDoc.GetElementsByTagName("message").Item(0).InnerText != "")
                     {
-                        string Comment = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
-                        Response.Write("\"" + Comment + "\"");
+                        string message = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
+                        Response.Write("\"" + message + "\"");
                         return null;
                     }
                 }
@@ -125,8 +125,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult ChangeFundPassword()
         {
-            string key = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(key))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Redirect("/login/index");
             }
@@ -154,7 +154,7 @@ namespace SSCMobile.Controllers
             {
                 paul.services.servermain service = new paul.services.dbserverUser();
                 bool isSucc = false;
-                service.Login(key, out  isSucc);
+                service.Login(token, out  isSucc);
                 if (!isSucc)
                 {
                     Response.Write("\"请重新登录！\"");
@@ -164,15 +164,15 @@ namespace SSCMobile.Controllers
 
                 oldPwd = paul.validator.md5.getMd5(oldPwd);
                 newPwd1 = paul.validator.md5.getMd5(newPwd1);
-                string re = ((paul.services.dbserverUser)service).userPasswordMoney(newPwd1, oldPwd);
+                string replyXml = ((paul.services.dbserverUser)service).userPasswordMoney(newPwd1, oldPwd);
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(re);
+                xmlDoc.LoadXml(replyXml);
                 if (xmlDoc.GetElementsByTagName("result").Item(0).InnerText == "no")
                 {
                     if (xmlDoc.GetElementsByTagName("message").Item(0).InnerText != "")
                     {
-                        string Comment = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
-                        Response.Write("\"" + Comment + "\"");
+                        string message = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
+                        Response.Write("\"" + message + "\"");
                         return null;
                     }
                 }
@@ -385,9 +385,9 @@ namespace SSCMobile.Controllers
                 var user_level = level.ToString();
                 pwd = paul.validator.md5.getMd5(pwd);
 
-                string result2 = upuser.addUser(user_type, username.ToLower(), pwd, user_level, pwd, "", mobile_code, email);
+                string addUserReply = upuser.addUser(user_type, username.ToLower(), pwd, user_level, pwd, "", mobile_code, email);
                 XmlDocument xmlDoc = new XmlDocument();
-                xmlDoc.LoadXml(result2);
+                xmlDoc.LoadXml(addUserReply);
                 if (xmlDoc.GetElementsByTagName("result").Item(0).InnerText == "no")
                 {
                     var result = new
@@ -408,15 +408,15 @@ namespace SSCMobile.Controllers
                     string Local_Addr = "";
                     if (Request.ServerVariables.Get("Local_Addr") != null)
                         Local_Addr = Request.ServerVariables.Get("Local_Addr").ToString();
-                    string rs = "新版-手机版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+                    string source = "新版-手机版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
                     if (Request.Browser.IsMobileDevice == false)
                     {//如果不是手机访问，则认定为网页访问
-                        rs = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+                        source = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
                     }
-                    bool isSucc2 = false;
-                    service.login(ip, rs, username, "", pwd, sessionId, ref isSucc2);
+                    bool loggedIn = false;
+                    service.login(ip, source, username, "", pwd, sessionId, ref loggedIn);
 
-                    if (isSucc2)
+                    if (loggedIn)
                     {
                         //此处保存密钥
                         CSession.SetToken(this, sessionId);
@@ -486,12 +486,12 @@ namespace SSCMobile.Controllers
             string Local_Addr = "";
             if (Request.ServerVariables.Get("Local_Addr") != null)
                 Local_Addr = Request.ServerVariables.Get("Local_Addr").ToString();
-            string rs = "新版-手机版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+            string source = "新版-手机版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
             if (!string.IsNullOrEmpty(validcode))
             {//如果存在验证码，则PC访问id设置为 新版-网页版
-                rs = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+                source = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
             }
-            string lg_msg = service.login(ip, rs, username, "", pwd, sessionId, ref success);
+            string loginMessage = service.login(ip, source, username, "", pwd, sessionId, ref success);
 
             if (success)
             {
@@ -502,15 +502,15 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                if (lg_msg.IndexOf("您的帐号暂时无法登录") >= 0)
+                if (loginMessage.IndexOf("您的帐号暂时无法登录") >= 0)
                 {
                     return Content("freeze");
                 }
-                if (lg_msg.IndexOf("您的帐号暂时无法登录") >= 0)
+                if (loginMessage.IndexOf("您的帐号暂时无法登录") >= 0)
                 {
                     return Content("freeze");
                 }
-                if (lg_msg.IndexOf("您的帐号在该地区暂时无法登录") > 0)
+                if (loginMessage.IndexOf("您的帐号在该地区暂时无法登录") > 0)
                 {
                     return Content("no_login");
                 }
@@ -520,37 +520,37 @@ namespace SSCMobile.Controllers
 
         public void ajaxAGLogin()
         {
-            Key_Json v = new Key_Json();
+            Key_Json reply = new Key_Json();
             string username = Request["username"];
             string password = Request["password"];
             string verCode = Request["vercode"];
             if (string.IsNullOrEmpty(username))
             {
-                v.Key = "error";
-                v.Value = "用户名不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "error";
+                reply.Value = "用户名不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             if (string.IsNullOrEmpty(password))
             {
-                v.Key = "error";
-                v.Value = "密码不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "error";
+                reply.Value = "密码不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             if (string.IsNullOrEmpty(verCode))
             {
-                v.Key = "error";
-                v.Value = "验证码不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "error";
+                reply.Value = "验证码不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
 
             if (Session["graphicsValidator"] == null || verCode != Session["graphicsValidator"].ToString())
             {
-                v.Key = "error";
-                v.Value = "验证码错误,请重新填写.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "error";
+                reply.Value = "验证码错误,请重新填写.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             string sessionId = CSession.GetToken(this);
@@ -562,21 +562,21 @@ namespace SSCMobile.Controllers
                 Local_Addr = Request.ServerVariables.Get("Local_Addr").ToString();
             bool success = false;
             string pwd = paul.validator.md5.getMd5(password);
-            string rs = "新版-网页版AG登录" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+            string source = "新版-网页版AG登录" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
             paul.services.dbserverUser service = new paul.services.dbserverUser();
-            service.login(ip, rs, username, "", pwd, sessionId, ref success);
+            service.login(ip, source, username, "", pwd, sessionId, ref success);
             if (success)
             {
                 paul.Util.DES des = new paul.Util.DES();
-                v.Key = "ok";
+                reply.Key = "ok";
                 //EG通道
-                v.Value = ssc.system.CSettting.getSetting("AG_EGAME_URL") + "?pid=" + ClsAppSetting.AGPID + "&u=" + des.DESEnCode(ClsAppSetting.USER) + "&k=" + des.DESEnCode(ClsAppSetting.AGSETTING) + "&cur=CNY&lang=zh&st=" + sessionId + "&custom=" + "&_t=" + System.DateTime.Now.Ticks;
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Value = ssc.system.CSettting.getSetting("AG_EGAME_URL") + "?pid=" + ClsAppSetting.AGPID + "&u=" + des.DESEnCode(ClsAppSetting.USER) + "&k=" + des.DESEnCode(ClsAppSetting.AGSETTING) + "&cur=CNY&lang=zh&st=" + sessionId + "&custom=" + "&_t=" + System.DateTime.Now.Ticks;
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
-            v.Key = "error";
-            v.Value = "登录失败.用户名或密码错误.";
-            Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+            reply.Key = "error";
+            reply.Value = "登录失败.用户名或密码错误.";
+            Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
         }
 
         public void AjaxLogin()
@@ -585,7 +585,7 @@ namespace SSCMobile.Controllers
             string password = Request["password"];
             if (string.IsNullOrEmpty(username) || string.IsNullOrEmpty(password))
                 return;
-            SSCMobile.Models.usermodel v = new SSCMobile.Models.usermodel();
+            SSCMobile.Models.usermodel reply = new SSCMobile.Models.usermodel();
             string sessionId = System.Guid.NewGuid().ToString();
             string ip = CIP.GetRealIp(Request);
             bool success = false;
@@ -597,29 +597,29 @@ namespace SSCMobile.Controllers
             if (Request.ServerVariables.Get("Local_Addr") != null)
                 Local_Addr = Request.ServerVariables.Get("Local_Addr").ToString();
 
-            string rs = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
+            string source = "新版-网页版" + Local_Addr + "," + Request.Url.Authority + ",User-Agent:" + Request.UserAgent;
 
 
-            string lg_msg = service.login(ip, rs, username, "", pwd, sessionId, ref success);
+            string loginMessage = service.login(ip, source, username, "", pwd, sessionId, ref success);
             if (success)
             {
                 //此处保存密钥
                 CSession.SetToken(this, sessionId);
                 paul.user.userClass user = service.GetUser();
-                v.user_id = user.user_id;
-                v.user_type = user.user_type;
-                v.FreezePoint = user.mone_dongjie();
-                v.GamePoint = Convert.ToDouble(user.getUserInfo("user_money"));
-                v.AvailablePoint = v.GamePoint - v.FreezePoint;
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.user_id = user.user_id;
+                reply.user_type = user.user_type;
+                reply.FreezePoint = user.mone_dongjie();
+                reply.GamePoint = Convert.ToDouble(user.getUserInfo("user_money"));
+                reply.AvailablePoint = reply.GamePoint - reply.FreezePoint;
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             else
             {
-                v.user_id = lg_msg;
-                v.FreezePoint = 0;
-                v.AvailablePoint = 0;
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.user_id = loginMessage;
+                reply.FreezePoint = 0;
+                reply.AvailablePoint = 0;
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
 
             }
         }
@@ -638,7 +638,7 @@ namespace SSCMobile.Controllers
 
         public void ajaxRegisterXB()
         {
-            Key_Json_EX v = new Key_Json_EX();
+            Key_Json_EX reply = new Key_Json_EX();
             string upid = Request["userUpId"];
             string username = Request["userId"];
             string tag_name = Request["userName"];
@@ -651,104 +651,104 @@ namespace SSCMobile.Controllers
             //是否同意
             if (String.IsNullOrEmpty(tag_agree) || tag_agree != "1")
             {
-                v.Key = "no";
-                v.Code = "agree";
-                v.Value = "请查看开户协议,是否符合条件?";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "agree";
+                reply.Value = "请查看开户协议,是否符合条件?";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             if (String.IsNullOrEmpty(username))
             {
-                v.Key = "no";
-                v.Code = "userId";
-                v.Value = "用户名不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "userId";
+                reply.Value = "用户名不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             Regex r = new Regex("^[\\w]+$");
             if (!r.IsMatch(username))
             {
-                v.Key = "no";
-                v.Code = "userId";
-                v.Value = "用户名只能是字母和数字.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "userId";
+                reply.Value = "用户名只能是字母和数字.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
 
 
             if (String.IsNullOrEmpty(pwd))
             {
-                v.Key = "no";
-                v.Code = "password";
-                v.Value = "密码不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "password";
+                reply.Value = "密码不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             if (String.IsNullOrEmpty(password_confirm))
             {
-                v.Key = "no";
-                v.Code = "password_ex";
-                v.Value = "确认密码不能为空.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "password_ex";
+                reply.Value = "确认密码不能为空.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             if (pwd != password_confirm)
             {
-                v.Key = "no";
-                v.Value = "两密码不一致.";
-                v.Code = "password_ex";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Value = "两密码不一致.";
+                reply.Code = "password_ex";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             //校验输入数据 电子邮箱
             if (String.IsNullOrEmpty(email))
             {
-                v.Key = "no";
-                v.Value = "邮箱不能为空.";
-                v.Code = "email";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Value = "邮箱不能为空.";
+                reply.Code = "email";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
             r = new Regex(@"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+");
             if (!r.IsMatch(email))
             {
-                v.Key = "no";
-                v.Code = "email";
-                v.Value = "邮箱格式不正确.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "email";
+                reply.Value = "邮箱格式不正确.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
 
             if (String.IsNullOrEmpty(out_password) || out_password == "0000")
             {
-                v.Key = "no";
-                v.Code = "select_password_4";
-                v.Value = "请修改取款密码.";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "select_password_4";
+                reply.Value = "请修改取款密码.";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
 
             try
             {
-                int upid2 = 0;
+                int upNumber = 0;
                 bool isInt = false;
                 if (String.IsNullOrEmpty(upid))
                 {
-                    upid2 = 10214;
+                    upNumber = 10214;
                     isInt = true;
                 }
                 else
-                    isInt = int.TryParse(upid, out upid2);
+                    isInt = int.TryParse(upid, out upNumber);
 
                 if (isInt)
                 {
-                    paul.services.serverUser_sub upuser = new paul.services.serverUser_sub(upid2);
+                    paul.services.serverUser_sub upuser = new paul.services.serverUser_sub(upNumber);
                     if (!upuser.isExist)
                     {
-                        v.Key = "no";
-                        v.Code = "userUpId";
-                        v.Value = "如果不知道介绍人,请默认为空.";
-                        Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                        reply.Key = "no";
+                        reply.Code = "userUpId";
+                        reply.Value = "如果不知道介绍人,请默认为空.";
+                        Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                         return;
                     }
 
@@ -760,26 +760,26 @@ namespace SSCMobile.Controllers
                     pwd = paul.validator.md5.getMd5(pwd);
                     out_password = paul.validator.md5.getMd5(out_password);
 
-                    string result = upuser.addUser(user_type, username, pwd, user_level, out_password, tag_name, tag_phone, email);
+                    string addUserReply = upuser.addUser(user_type, username, pwd, user_level, out_password, tag_name, tag_phone, email);
                     XmlDocument xmlDoc = new XmlDocument();
-                    xmlDoc.LoadXml(result);
+                    xmlDoc.LoadXml(addUserReply);
                     if (xmlDoc.GetElementsByTagName("result").Item(0).InnerText == "no")
                     {
                         if (xmlDoc.GetElementsByTagName("message").Item(0).InnerText != "")
                         {
-                            v.Key = "no";
-                            v.Code = "";
-                            v.Value = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
-                            Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                            reply.Key = "no";
+                            reply.Code = "";
+                            reply.Value = xmlDoc.GetElementsByTagName("message").Item(0).InnerText;
+                            Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                             return;
                         }
                     }
                     else
                     {
-                        v.Key = "ok";
-                        v.Code = "";
-                        v.Value = "感谢您的注册." + ClsAppSetting.SYSTEM_NAME + "祝您游戏愉快!";
-                        Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                        reply.Key = "ok";
+                        reply.Code = "";
+                        reply.Value = "感谢您的注册." + ClsAppSetting.SYSTEM_NAME + "祝您游戏愉快!";
+                        Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                         return;
                     }
                 }
@@ -787,10 +787,10 @@ namespace SSCMobile.Controllers
             catch (Exception ex)
             {
                 log.Error(ex);
-                v.Key = "no";
-                v.Code = "";
-                v.Value = "内部错误！";
-                Response.Write(paul.json.JsonHelper.JsonSerializer(v));
+                reply.Key = "no";
+                reply.Code = "";
+                reply.Value = "内部错误！";
+                Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
         }
