@@ -161,125 +161,125 @@ namespace SSCMobile.Controllers
 
             if (query.Rows.Count > 0)
             {
-                DataRow r = query.Rows[0];
-                decimal GamePoint = Utity.Common.CUtil.string2decimal(r["user_money"].ToString());
+                DataRow row = query.Rows[0];
+                decimal GamePoint = Utity.Common.CUtil.string2decimal(row["user_money"].ToString());
                 decimal FreezePoint = Convert.ToDecimal(this.user.mone_dongjie());
                 // Same derivation as GetUserMoney: available equals balance minus frozen, with no
                 // lower bound.
                 decimal AvailablePoint = GamePoint - FreezePoint;
-                BraveNo.Entity.User user = new BraveNo.Entity.User();
+                BraveNo.Entity.User profile = new BraveNo.Entity.User();
                 // The numeric id is parsed from user_number, so a non-numeric value throws.
-                user.Id = int.Parse(this.user.user_number);
-                user.Username = this.user.user_id;
-                user.UserMoney = 0;
-                user.AllMoney = 0;
+                profile.Id = int.Parse(this.user.user_number);
+                profile.Username = this.user.user_id;
+                profile.UserMoney = 0;
+                profile.AllMoney = 0;
                 // A user type that matches none of these cases leaves UserType at its default
                 // value.
                 switch (this.user.user_type)
                 {
-                    case paul.user.userClass.UserType.Admin: user.UserType = "管理员"; break;
-                    case paul.user.userClass.UserType.ZongDaiLi: user.UserType = "总代理"; break;
-                    case paul.user.userClass.UserType.DaiLi: user.UserType = "代理商"; break;
+                    case paul.user.userClass.UserType.Admin: profile.UserType = "管理员"; break;
+                    case paul.user.userClass.UserType.ZongDaiLi: profile.UserType = "总代理"; break;
+                    case paul.user.userClass.UserType.DaiLi: profile.UserType = "代理商"; break;
                     case paul.user.userClass.UserType.NormalMember:
-                        user.UserType = "会员"; break;
+                        profile.UserType = "会员"; break;
                 };
                 // A user with no matching level row gets the text of a null level_value here. The
                 // string2decimal helper then decides the rebate.
-                decimal LevelReturnPoint = Utity.Common.CUtil.string2decimal(r["level_value"].ToString());
-                user.GamePoint = GamePoint;
-                user.AvailablePoint = AvailablePoint;
-                user.FreezePoint = FreezePoint;
-                user.NickName = this.user.user_id;
-                user.Pid = 0;
-                user.ReturnPoint = LevelReturnPoint;
-                user.LevelReturnPoint = LevelReturnPoint;
-                user.Activated = 0;
-                user.Email = "";
+                decimal LevelReturnPoint = Utity.Common.CUtil.string2decimal(row["level_value"].ToString());
+                profile.GamePoint = GamePoint;
+                profile.AvailablePoint = AvailablePoint;
+                profile.FreezePoint = FreezePoint;
+                profile.NickName = this.user.user_id;
+                profile.Pid = 0;
+                profile.ReturnPoint = LevelReturnPoint;
+                profile.LevelReturnPoint = LevelReturnPoint;
+                profile.Activated = 0;
+                profile.Email = "";
                 // onlineLastTime must hold text that DateTime.Parse accepts, or loading the
                 // profile throws. Both login and online times take this one column.
-                user.LastLogonTime = DateTime.Parse(r["onlineLastTime"].ToString());
-                user.LastOnlineTime = DateTime.Parse(r["onlineLastTime"].ToString());
-                user.ChildCount = 0;
-                user.SocketPort = 0;
-                user.SocketIP = "";
+                profile.LastLogonTime = DateTime.Parse(row["onlineLastTime"].ToString());
+                profile.LastOnlineTime = DateTime.Parse(row["onlineLastTime"].ToString());
+                profile.ChildCount = 0;
+                profile.SocketPort = 0;
+                profile.SocketIP = "";
                 // This list is created here so that GetUserInfo can append settings to it.
-                user.UserSettings = new List<BraveNo.Entity.UserSetting>();
-                var accName = r["bank_user"].ToString();
-                user.BankInfo = new BraveNo.Entity.UserBankInfo();
+                profile.UserSettings = new List<BraveNo.Entity.UserSetting>();
+                var accName = row["bank_user"].ToString();
+                profile.BankInfo = new BraveNo.Entity.UserBankInfo();
 
                 // An empty account holder name leaves BankInfo as a blank object, so callers
                 // always receive a non-null BankInfo.
                 if (!string.IsNullOrEmpty(accName))
                 {
-                    user.BankInfo.Id = 0;
-                    user.BankInfo.AccName = paul.user.CStaticUtitl.FormatBank_Name(accName);
-                    user.BankInfo.AccNo = paul.user.CStaticUtitl.FormatBank_Name(r["bank_number"].ToString());
-                    var typeStr = r["bank_name"].ToString();
+                    profile.BankInfo.Id = 0;
+                    profile.BankInfo.AccName = paul.user.CStaticUtitl.FormatBank_Name(accName);
+                    profile.BankInfo.AccNo = paul.user.CStaticUtitl.FormatBank_Name(row["bank_number"].ToString());
+                    var bankName = row["bank_name"].ToString();
                     
                     // Matching is exact on the stored bank name. A name missing from this list
                     // leaves PaymentType at its default.
-                    switch (typeStr)
+                    switch (bankName)
                     {
                         case "中国工商银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankICBC;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankICBC;
                             break;
                         case "支付宝":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineAlipay;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineAlipay;
                             break;
                         case "中国建设银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCCB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCCB;
                             break;
                         case "财付通":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineTenpay;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineTenpay;
                             break;
                         case "中国农业银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankABC;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankABC;
                             break;
                         case "福建农村信用社":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankFJNX;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankFJNX;
                             break;
                         case "邮政储蓄银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankYZCX;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankYZCX;
                             break;
                         case "交通银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOCOM;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOCOM;
                             break;
                         case "招商银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMB;
                             break;
                         case "中信银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCNCB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCNCB;
                             break;
                         case "中国民生银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMBC;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMBC;
                             break;
                         case "光大银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCEBBANK;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCEBBANK;
                             break;
                         case "华夏银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankHXB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankHXB;
                             break;
                         case "中国银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOC;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOC;
                             break;
                         case "兴业银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCIB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCIB;
                             break;
                         case "深圳平安银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSPDB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSPDB;
                             break;
                         case "上海浦东发展银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSDB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSDB;
                             break;
                         case "北京银行":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBCCB;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBCCB;
                             break;
                         case "农村信用合作社":
-                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankRCC;
+                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankRCC;
                             break;
                     }
                 }
-                return user;
+                return profile;
             }
             // Returns null when no user row matches the current user id.
             return null;
