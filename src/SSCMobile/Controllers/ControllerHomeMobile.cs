@@ -219,7 +219,7 @@ namespace SSCMobile.Controllers
         { 
             // UserAgent is null for requests that send no User-Agent header; it is read as empty.
             string agent = HttpContext.Request.UserAgent ?? "";
-            string online = "";
+            string browser = "";
             // Edge is matched by its "edge/" token before falling back to Browser.Browser; an
             // agent string containing that token takes this branch whatever browser the framework
             // would report.
@@ -231,11 +231,11 @@ namespace SSCMobile.Controllers
                 // (for "Edge/18.1" this yields "18.1"); it runs to the end of the agent string, so
                 // any trailing tokens are kept.
                 string ver = agent.ToLower().Substring(index + strKey.Length + 1);
-                online = "Edge" + ver;
+                browser = "Edge" + ver;
             }
             else
             {
-                online = this.HttpContext.Request.Browser.Browser;
+                browser = this.HttpContext.Request.Browser.Browser;
             }
             
             string[] usefulProperties = new[] { "HTTP_CLIENT_IP", "HTTP_X_FORWARDED_FOR", "HTTP_X_FORWARDED", "HTTP_X_CLUSTER_CLIENT_IP", "HTTP_FORWARDED_FOR", "HTTP_FORWARDED", "REMOTE_ADDR", "HTTP_VIA" };
@@ -254,7 +254,7 @@ namespace SSCMobile.Controllers
 
             // The reported address comes from CIP.GetRealIp; availableHeaders lists the raw
             // candidates separately, so the two can differ.
-            return Json(new { ua = agent, os = online, ip = CIP.GetRealIp(Request), availableHeaders = resultBuilder.ToString() }, JsonRequestBehavior.AllowGet);
+            return Json(new { ua = agent, os = browser, ip = CIP.GetRealIp(Request), availableHeaders = resultBuilder.ToString() }, JsonRequestBehavior.AllowGet);
         }
 
         #endregion
