@@ -138,13 +138,13 @@ namespace SSCMobile.Controllers
             // 查询用户
             DataView dv = new ClsDatabase.CDBUser().GetDataViewByUser_Id(searchUserId);
 
-            string user_type = "";
+            string userUp = "";
 
             if (dv != null && dv.Table.Rows.Count > 0)
             {
-                user_type = dv.Table.Rows[0]["user_up"].ToString();
+                userUp = dv.Table.Rows[0]["user_up"].ToString();
 
-                if (!loginUserId.Equals(user_type))
+                if (!loginUserId.Equals(userUp))
                 {
                     Response.Write("<script>alert('不是自己的下级,不能查看!');</script>");
                     return View("profit");
@@ -268,19 +268,19 @@ namespace SSCMobile.Controllers
             string token = CSession.GetToken(this);
             if (string.IsNullOrWhiteSpace(token))
             {
-                var noravlid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
-                return Json(noravlid, JsonRequestBehavior.AllowGet);
+                var invalid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
+                return Json(invalid, JsonRequestBehavior.AllowGet);
             }
-            string _user_id = "";
+            string reportUserId = "";
             if (string.IsNullOrWhiteSpace(user_id))
             {
                 paul.user.userClass us = new paul.user.userClass(token, true);
                 if (!us.isExist)
                 {
-                    var noravlid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
-                    return Json(noravlid, JsonRequestBehavior.AllowGet);
+                    var invalid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
+                    return Json(invalid, JsonRequestBehavior.AllowGet);
                 }
-                _user_id = us.user_id;
+                reportUserId = us.user_id;
             }
             else
             {
@@ -288,10 +288,10 @@ namespace SSCMobile.Controllers
                 paul.user.userClass currentUser = new paul.user.userClass(token, true);
                 if (currentUser.user_id != user_id && currentUser.user_id != parentUser.GetUser().user_up)
                 {
-                    var noravlid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
-                    return Json(noravlid, JsonRequestBehavior.AllowGet);
+                    var invalid = new { footer = new List<Utity.Models.ReportView>(), total = 0, rows = new List<Utity.Models.ReportView>() };
+                    return Json(invalid, JsonRequestBehavior.AllowGet);
                 }
-                _user_id = user_id;
+                reportUserId = user_id;
             }
 
             var startTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
@@ -308,7 +308,7 @@ namespace SSCMobile.Controllers
                 DateTime.TryParse(end_date, out endTime);
             }
 
-            Utity.Models.ReportPage rp = new ClsDatabase.CDBReport().loadUserReoports(_user_id, "", startTime, endTime, pageSize, page);
+            Utity.Models.ReportPage rp = new ClsDatabase.CDBReport().loadUserReoports(reportUserId, "", startTime, endTime, pageSize, page);
 
             return Json(rp, JsonRequestBehavior.AllowGet);
         }
@@ -318,7 +318,7 @@ namespace SSCMobile.Controllers
             Utity.Models.ReportPage rp = new Utity.Models.ReportPage();
 
 
-            string _user_id = "";
+            string reportUserId = "";
             if (string.IsNullOrWhiteSpace(user_id))
             {
                 paul.user.userClass us = new paul.user.userClass(token, true);
@@ -329,7 +329,7 @@ namespace SSCMobile.Controllers
                     rp.rows = new List<Utity.Models.ReportView>();
                     return rp;
                 }
-                _user_id = us.user_id;
+                reportUserId = us.user_id;
             }
             else
             {
@@ -342,7 +342,7 @@ namespace SSCMobile.Controllers
                     rp.rows = new List<Utity.Models.ReportView>();
                     return rp;
                 }
-                _user_id = user_id;
+                reportUserId = user_id;
             }
 
             var startTime = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0);
@@ -359,7 +359,7 @@ namespace SSCMobile.Controllers
                 DateTime.TryParse(end_date + " 23:59:59", out endTime);
             }
 
-            rp = new ClsDatabase.CDBReport().loadUserReoports(_user_id, "", startTime, endTime, pageSize, page);
+            rp = new ClsDatabase.CDBReport().loadUserReoports(reportUserId, "", startTime, endTime, pageSize, page);
             return rp;
 
         }
@@ -423,25 +423,25 @@ namespace SSCMobile.Controllers
 
                 if (dv != null && dv.Table.Rows.Count > 0)
                 {
-                    string user_type = dv.Table.Rows[0]["user_up"].ToString();
+                    string userUp = dv.Table.Rows[0]["user_up"].ToString();
 
-                    paul.user.userClass u = new paul.user.userClass(token, true);
+                    paul.user.userClass loginUser = new paul.user.userClass(token, true);
 
-                    if (!u.user_id.Equals(user_type))
+                    if (!loginUser.user_id.Equals(userUp))
                     {
                         return;
                     }
                 }
             }
-            int page = 10;
-            int rows = 1;
+            int pageSize = 10;
+            int pageIndex = 1;
             if (!string.IsNullOrEmpty(Request["page"]))
-                rows = int.Parse(Request["page"].ToString());
+                pageIndex = int.Parse(Request["page"].ToString());
             if (!string.IsNullOrEmpty(Request["rows"]))
-                page = int.Parse(Request["rows"].ToString());
+                pageSize = int.Parse(Request["rows"].ToString());
 
             CGameReport cgr = new CGameReport();
-            RecordPager records = cgr.GetUserProfitLossSummary(token, searchUserName, page, rows, "", startTime.ToString(), endTime.ToString(), base.ViewData);
+            RecordPager records = cgr.GetUserProfitLossSummary(token, searchUserName, pageSize, pageIndex, "", startTime.ToString(), endTime.ToString(), base.ViewData);
 
             TDReportPage model = new TDReportPage();
             model.total = records.TotalRecords;
@@ -480,8 +480,8 @@ namespace SSCMobile.Controllers
                 });
             }
 
-            serverUser m = new serverUser(token);
-            string user_id = m.GetUser().user_id;
+            serverUser server = new serverUser(token);
+            string user_id = server.GetUser().user_id;
             if (string.IsNullOrEmpty(user_id))
             {
                 return Json(new
@@ -541,14 +541,14 @@ namespace SSCMobile.Controllers
             {
                 foreach (DataRow dr in dt.Rows)
                 {
-                    ProfitView pv = new ProfitView();
-                    pv.id = dr["id"].ToString();
-                    pv.userId = dr["user_id"].ToString();
-                    pv.orderMoney = Convert.ToDecimal(dr["order_money"]);
-                    pv.userMoney = Convert.ToDecimal(dr["user_money"]);
-                    pv.moneyFrom = dr["money_from"].ToString();
-                    pv.dateTime = dr["date_time"].ToString();
-                    profits.Add(pv);
+                    ProfitView profit = new ProfitView();
+                    profit.id = dr["id"].ToString();
+                    profit.userId = dr["user_id"].ToString();
+                    profit.orderMoney = Convert.ToDecimal(dr["order_money"]);
+                    profit.userMoney = Convert.ToDecimal(dr["user_money"]);
+                    profit.moneyFrom = dr["money_from"].ToString();
+                    profit.dateTime = dr["date_time"].ToString();
+                    profits.Add(profit);
                 }
             }
 
@@ -698,9 +698,9 @@ namespace SSCMobile.Controllers
 
                     if (dv != null && dv.Table.Rows.Count > 0)
                     {
-                        string user_type = dv.Table.Rows[0]["user_up"].ToString();
+                        string userUp = dv.Table.Rows[0]["user_up"].ToString();
                         string ptUserId = dv.Table.Rows[0]["pt_user_id"].ToString();
-                        if (!user_type.Equals(searchUserId))
+                        if (!userUp.Equals(searchUserId))
                         {
                             return;
                         }
@@ -737,11 +737,11 @@ namespace SSCMobile.Controllers
                         footData.WINS = WINS + "";
                         footData.NETLOSS = NETLOSS + "";
                         footData.STATSDATE = "合计";
-                        List<paul.PTApi.PTUserReportData> foo = new List<paul.PTApi.PTUserReportData>();
-                        foo.Add(footData);
+                        List<paul.PTApi.PTUserReportData> footer = new List<paul.PTApi.PTUserReportData>();
+                        footer.Add(footData);
 
-                        model.footer = foo;
-                        model.total = (int)pageinfo.totalCount;
+                        model.footer = footer;
+                        model.total = pageinfo.totalCount;
 
                         String json = paul.json.JsonHelper.JsonSerializer<PTUserReportPage>(model);
 
@@ -798,11 +798,11 @@ namespace SSCMobile.Controllers
 
             string memberType = "";
 
-            paul.user.userClass u = null;
+            paul.user.userClass reportUser = null;
             
             if (string.IsNullOrEmpty(userId))  // 用户id为空，查询自己下级
             {
-                u = new paul.user.userClass(token, true);
+                reportUser = new paul.user.userClass(token, true);
             }
             else
             {
@@ -816,17 +816,17 @@ namespace SSCMobile.Controllers
                     Response.Write("<script>alert('找不到用户.');</script>");
                     return;
                 }
-                u = new paul.user.userClass(userId);
+                reportUser = new paul.user.userClass(userId);
             }
 
-            if (!u.isExist)
+            if (!reportUser.isExist)
             {
                 Response.Write("<script>alert('找不到用户.');</script>");
                 return;
             }
 
-            userId = u.user_id;
-            memberType = u.user_type + "";
+            userId = reportUser.user_id;
+            memberType = reportUser.user_type + "";
 
             string jsonStr = new paul.ag.agSoapClient().loadProxyReport(paul.AGApi.AGClient.AG_REQUEST_KEY, agCode, userId,
                 memberType, startTime, endTime, isShowDetail, page, rows);
