@@ -59,19 +59,19 @@ namespace SSCMobile.Controllers
             
 
             var user = sl.GetUser();
-            usermodel du = new usermodel();
-            du.user_id = user.user_id;
-            du.user_type = user.user_type;
-            du.FreezePoint = user.mone_dongjie();
-            du.GamePoint = CUtil.string2double(user.getUserInfo("user_money"));
-            du.AvailablePoint = du.GamePoint - du.FreezePoint;
+            usermodel userModel = new usermodel();
+            userModel.user_id = user.user_id;
+            userModel.user_type = user.user_type;
+            userModel.FreezePoint = user.mone_dongjie();
+            userModel.GamePoint = CUtil.string2double(user.getUserInfo("user_money"));
+            userModel.AvailablePoint = userModel.GamePoint - userModel.FreezePoint;
 
             string user_number = user.user_number;
-            string webgame_addess = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
-            webgame_addess = webgame_addess + "?id=" + user_number + "&token=" + token;
-            ViewData["depositUrl"] = webgame_addess;
+            string depositUrl = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
+            depositUrl = depositUrl + "?id=" + user_number + "&token=" + token;
+            ViewData["depositUrl"] = depositUrl;
             
-            return View(du);
+            return View(userModel);
         }
         public ActionResult IsBindCard()
         {
@@ -257,7 +257,7 @@ namespace SSCMobile.Controllers
 
                 if (string.IsNullOrEmpty(bbin_user_id))
                 {
-                    CBBINFunction b = new CBBINFunction();
+                    CBBINFunction bbinFunction = new CBBINFunction();
                     string usernamePinyin = PinYinConverter.Get(user_id).ToLower();
                     CDBSystem_config sysconfig = new CDBSystem_config();
                     bbin_user_id = sysconfig.GetInfo("BBIN_TAG") + CBBINAPIUtil.GetAKey(4) + usernamePinyin;
@@ -272,8 +272,8 @@ namespace SSCMobile.Controllers
                         string bbin_proxy = new paul.user.userClass(user_id).getUserInfo("user_up");
                         if (!string.IsNullOrEmpty(bbin_proxy))
                         {
-                            string _bbin_proxy = new paul.user.userClass(bbin_proxy).getUserInfo("bbin_uppername");
-                            if (string.IsNullOrEmpty(_bbin_proxy))
+                            string bbinUpperName = new paul.user.userClass(bbin_proxy).getUserInfo("bbin_uppername");
+                            if (string.IsNullOrEmpty(bbinUpperName))
                             {
                                 ViewData["message"] = "NG代理号设置错误！请稍后重试或联系客服专员!";
                                 return View("loginfailed");
@@ -415,9 +415,9 @@ namespace SSCMobile.Controllers
             ViewData["TypeName"] = TypeName;
 
             string user_number = user.user_number;
-            string webgame_addess = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
-            webgame_addess = webgame_addess + "?id=" + user_number + "&token=" + token;
-            ViewData["depositUrl"] = webgame_addess;
+            string depositUrl = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
+            depositUrl = depositUrl + "?id=" + user_number + "&token=" + token;
+            ViewData["depositUrl"] = depositUrl;
             return View();
         }
 
@@ -470,18 +470,18 @@ namespace SSCMobile.Controllers
             db.comm.Parameters.AddWithValue("@user_id", user.user_id);
             string fields = "order_id,[lottery_type],[expect_number],[bet_money],[reward],[account],[bet_record],[bet_content],[open_number],[status]";
             DataTable dt = db.GetListByPageByWhere4(CTableName.GetlotteryBetTableName(), fields, rows, page, whereStr, "id", "desc");
-            List<bettingRecord>  brList=new List<bettingRecord>();
+            List<bettingRecord>  records=new List<bettingRecord>();
             ssc.system.settingClass sc = new ssc.system.settingClass();
             foreach (DataRow dr in dt.Rows)
             {
 
               
-                bettingRecord br=new bettingRecord();
-                br.order_id=dr["order_id"].ToString();
-                br.lottery_type=sc.lotteryNamerray[Convert.ToInt32(dr["lottery_type"].ToString())-1];
-                br.expect_number=dr["expect_number"].ToString();
-                br.bet_money = CUtil.string2decimal(dr["bet_money"].ToString());
-                br.reward = string.Format("{0:F}", CUtil.string2decimal(dr["reward"].ToString()));
+                bettingRecord record=new bettingRecord();
+                record.order_id=dr["order_id"].ToString();
+                record.lottery_type=sc.lotteryNamerray[Convert.ToInt32(dr["lottery_type"].ToString())-1];
+                record.expect_number=dr["expect_number"].ToString();
+                record.bet_money = CUtil.string2decimal(dr["bet_money"].ToString());
+                record.reward = string.Format("{0:F}", CUtil.string2decimal(dr["reward"].ToString()));
 
                 string status = dr["status"].ToString();
                 decimal account = CUtil.string2decimal(dr["account"].ToString());
@@ -489,34 +489,34 @@ namespace SSCMobile.Controllers
                 {
                     if (string.IsNullOrEmpty(dr["open_number"].ToString()))
                     {
-                        br.status = -1;
-                        br.account = "已撤单";
+                        record.status = -1;
+                        record.account = "已撤单";
                     }
                     else
                     {
                         if (account > 0)
                         {
-                            br.status = 1;
-                            br.account = string.Format("赢:{0:F}元", account);
+                            record.status = 1;
+                            record.account = string.Format("赢:{0:F}元", account);
                         }
                         else
                         {
-                            br.status = -1;
-                            br.account = string.Format("亏:{0:F}元", account);
+                            record.status = -1;
+                            record.account = string.Format("亏:{0:F}元", account);
                         }
                     }
                 }
                 else {
-                    br.status = 0;
-                    br.account = "未结算";
+                    record.status = 0;
+                    record.account = "未结算";
                 }
 
-                br.bet_name = dr["bet_content"].ToString();
-                brList.Add(br)
+                record.bet_name = dr["bet_content"].ToString();
+                records.Add(record)
                     ;
               
             }
-            return Json(brList, JsonRequestBehavior.AllowGet);
+            return Json(records, JsonRequestBehavior.AllowGet);
         }
 
 
@@ -552,13 +552,13 @@ namespace SSCMobile.Controllers
             ssc.system.settingClass sc= new ssc.system.settingClass();
             if (data.Table.Rows.Count > 0)
             {
-                var r = data.Table.Rows[0];
+                var row = data.Table.Rows[0];
 
-                decimal reward = CUtil.string2decimal(r["reward"].ToString());
-                decimal bet_money = CUtil.string2decimal(r["bet_money"].ToString());
-                decimal account = CUtil.string2decimal(r["account"].ToString());
-                string bet_name = r["bet_record_bz"].ToString().Split(',')[0];
-                string bet_name1 = r["bet_content"].ToString();
+                decimal reward = CUtil.string2decimal(row["reward"].ToString());
+                decimal bet_money = CUtil.string2decimal(row["bet_money"].ToString());
+                decimal account = CUtil.string2decimal(row["account"].ToString());
+                string bet_name = row["bet_record_bz"].ToString().Split(',')[0];
+                string bet_name1 = row["bet_content"].ToString();
                 string bet_content = "";
                 if (bet_name == bet_name1)
                 {
@@ -573,22 +573,22 @@ namespace SSCMobile.Controllers
                     bet_content = bet_name1 + "-" + bet_name;
                 }
 
-                model.order_id = r["order_id"].ToString();
-                model.lottery_id = r["lottery_type"].ToString();
-                model.lottery_type = sc.lotteryNamerray[Convert.ToInt32(r["lottery_type"].ToString())-1];
-                model.expect_number = r["expect_number"].ToString();
-                model.user_id = r["user_id"].ToString();
-                model.bet_record = r["bet_record"].ToString();
-                model.expect_number = r["expect_number"].ToString();
+                model.order_id = row["order_id"].ToString();
+                model.lottery_id = row["lottery_type"].ToString();
+                model.lottery_type = sc.lotteryNamerray[Convert.ToInt32(row["lottery_type"].ToString())-1];
+                model.expect_number = row["expect_number"].ToString();
+                model.user_id = row["user_id"].ToString();
+                model.bet_record = row["bet_record"].ToString();
+                model.expect_number = row["expect_number"].ToString();
                 model.bet_money = string.Format("{0:N}", bet_money);
 
                 model.reward = string.Format("{0:N}", reward);
 
-                model.account = string.IsNullOrEmpty(r["account"].ToString()) ? "" : string.Format("{0:N}", account);
-                model.return_point = r["return_point"].ToString();
-                model.open_number = r["open_number"].ToString();
-                model.status = r["status"].ToString();
-                model.date_time = r["date_time"].ToString();
+                model.account = string.IsNullOrEmpty(row["account"].ToString()) ? "" : string.Format("{0:N}", account);
+                model.return_point = row["return_point"].ToString();
+                model.open_number = row["open_number"].ToString();
+                model.status = row["status"].ToString();
+                model.date_time = row["date_time"].ToString();
                 model.bet_name = bet_content;
 
                 char[] splitChar = "|".ToCharArray();
@@ -683,7 +683,7 @@ namespace SSCMobile.Controllers
                 }
 
 
-                List<BankInfo> lt = new List<BankInfo>();
+                List<BankInfo> banks = new List<BankInfo>();
                 foreach (System.Data.DataRow dr in dt.Rows)
                 {
                     BankInfo model = new BankInfo()
@@ -694,10 +694,10 @@ namespace SSCMobile.Controllers
                         bank_user = dr["bank_user"].ToString(),
                         pay_url = dr["pay_url"].ToString()
                     };
-                    lt.Add(model);
+                    banks.Add(model);
                 }
                 ViewData["user_number"] = sl.GetUser().user_number;
-                ViewData["list"] = lt;
+                ViewData["list"] = banks;
             }
             catch (Exception ex)
             {
@@ -734,9 +734,9 @@ namespace SSCMobile.Controllers
             ViewData["LotteryTypes"] = GetLotteryTypes();
             ViewData["LotteryId"] = 0;
             string user_number = user.user_number;
-            string webgame_addess = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
-            webgame_addess = webgame_addess + "?id=" + user_number + "&token=" + token;
-            ViewData["depositUrl"] = webgame_addess;
+            string depositUrl = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
+            depositUrl = depositUrl + "?id=" + user_number + "&token=" + token;
+            ViewData["depositUrl"] = depositUrl;
             return View();
         }
 
@@ -768,19 +768,19 @@ namespace SSCMobile.Controllers
             
             string fields = "[order_money],user_money,[money_from],date_time";
             DataTable dt = db.GetListByPageByWhere4(CTableName.money_order(), fields, rows, page, whereStr, "id", "desc");
-            List<money_order> lm = new List<money_order>();
+            List<money_order> orders = new List<money_order>();
             foreach (DataRow dr in dt.Rows)
             {
-                money_order m_order = new money_order();
+                money_order order = new money_order();
                 decimal order_money = CUtil.string2decimal(dr["order_money"].ToString());
                 decimal user_money = CUtil.string2decimal(dr["user_money"].ToString());
-                m_order.money_from = dr["money_from"].ToString();
-                m_order.order_money = string.Format("{0:N}", order_money);
-                m_order.user_money = string.Format("{0:N}", user_money);
-                m_order.date_time = dr["date_time"].ToString();
-                lm.Add(m_order);
+                order.money_from = dr["money_from"].ToString();
+                order.order_money = string.Format("{0:N}", order_money);
+                order.user_money = string.Format("{0:N}", user_money);
+                order.date_time = dr["date_time"].ToString();
+                orders.Add(order);
             }
-            return Json(lm, JsonRequestBehavior.AllowGet);
+            return Json(orders, JsonRequestBehavior.AllowGet);
         }
 
         /// <summary>
@@ -811,9 +811,9 @@ namespace SSCMobile.Controllers
             ViewData["LotteryTypes"] = GetLotteryTypes();
             ViewData["LotteryId"] = 0;
             string user_number = user.user_number;
-            string webgame_addess = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
-            webgame_addess = webgame_addess + "?id=" + user_number + "&token=" + token;
-            ViewData["depositUrl"] = webgame_addess;
+            string depositUrl = ssc.system.CSettting.getSetting("SYSTEM_DEPOSIT_URL", false);
+            depositUrl = depositUrl + "?id=" + user_number + "&token=" + token;
+            ViewData["depositUrl"] = depositUrl;
             return View();
         }
 
@@ -869,14 +869,14 @@ namespace SSCMobile.Controllers
                 return null;
             }
 
-            serverUser user = new serverUser(token);
-            if (!user.isExist)
+            serverUser server = new serverUser(token);
+            if (!server.isExist)
             {
                 Response.Redirect("/login");
                 return null;
             }
-            string user_id = user.GetUser().user_id;
-            CDBRegister_record drecord = new CDBRegister_record();
+            string user_id = server.GetUser().user_id;
+            CDBRegister_record registerRecord = new CDBRegister_record();
             if (!string.IsNullOrEmpty(Request["realUserName"]))
             {
 
@@ -893,20 +893,20 @@ namespace SSCMobile.Controllers
                 {
                     return Content("请重新填写收货地址");
                 }
-                if (drecord.loadRegisterRecord4UserId(user_id) == null)
+                if (registerRecord.loadRegisterRecord4UserId(user_id) == null)
                 {
-                    drecord.addRegisterRecord(realUserName, userTel, address, "", "", user_id, "");
+                    registerRecord.addRegisterRecord(realUserName, userTel, address, "", "", user_id, "");
                 }
                 else
                 {
 
-                    drecord.updateRegisterRecord(realUserName, userTel, address, "", "", user_id, "");
+                    registerRecord.updateRegisterRecord(realUserName, userTel, address, "", "", user_id, "");
                 }
                 return Content("登记成功");
             }
             else
             {
-                System.Data.DataRow dr = drecord.loadRegisterRecord4UserId(user_id);
+                System.Data.DataRow dr = registerRecord.loadRegisterRecord4UserId(user_id);
                 if (dr != null)
                 {
                     ViewData["realUserName"] = dr["name"];
@@ -988,13 +988,13 @@ namespace SSCMobile.Controllers
             ssc.system.settingClass sc = new ssc.system.settingClass();
             foreach (DataRow dr in data.Table.Rows)
             {
-                var r = new record_detail();
-                r.Id = dr["order_id"].ToString();
-                r.EncodeId.Add(dr["order_id"].ToString());
-                r.LotteryId = dr["lottery_type"].ToString();
-                r.LotteryName.Add(sc.lotteryNamerray[Convert.ToInt32(dr["lottery_type"].ToString())-1]);
-                r.IssueNumber = dr["expect_number"].ToString();
-                r.BetRuleName.Add(dr["bet_content"].ToString());
+                var record = new record_detail();
+                record.Id = dr["order_id"].ToString();
+                record.EncodeId.Add(dr["order_id"].ToString());
+                record.LotteryId = dr["lottery_type"].ToString();
+                record.LotteryName.Add(sc.lotteryNamerray[Convert.ToInt32(dr["lottery_type"].ToString())-1]);
+                record.IssueNumber = dr["expect_number"].ToString();
+                record.BetRuleName.Add(dr["bet_content"].ToString());
 
                 decimal reward = CUtil.string2decimal(dr["reward"].ToString());
                 decimal account = CUtil.string2decimal(dr["account"].ToString());
@@ -1002,33 +1002,33 @@ namespace SSCMobile.Controllers
                 if (betRecords.Length > 5)
                 {
                     decimal totalBetMoney = CUtil.string2decimal(betRecords[4]);
-                    r.BetRuleId = betRecords[1];
-                    r.BonusAmount = CUtil.string2decimal(dr["reward"].ToString());
-                    r.BetUnitPrice = CUtil.string2decimal(betRecords[3]);
+                    record.BetRuleId = betRecords[1];
+                    record.BonusAmount = CUtil.string2decimal(dr["reward"].ToString());
+                    record.BetUnitPrice = CUtil.string2decimal(betRecords[3]);
                     string[] peilvList = betRecords[2].Split("-".ToCharArray());
-                    r.UnitPaymentPrice = CUtil.string2decimal(peilvList[0].Split(',')[0]) / 2;
-                    r.ReturnPoint = CUtil.string2decimal(peilvList[1]);
-                    r.BonusTotalNumber = Convert.ToInt32(Math.Round((r.BonusAmount / (r.UnitPaymentPrice * r.BetUnitPrice))));
-                    r.TotalBet = Convert.ToDecimal(CUtil.string2decimal(betRecords[4]) / r.BetUnitPrice);
+                    record.UnitPaymentPrice = CUtil.string2decimal(peilvList[0].Split(',')[0]) / 2;
+                    record.ReturnPoint = CUtil.string2decimal(peilvList[1]);
+                    record.BonusTotalNumber = Convert.ToInt32(Math.Round((record.BonusAmount / (record.UnitPaymentPrice * record.BetUnitPrice))));
+                    record.TotalBet = Convert.ToDecimal(CUtil.string2decimal(betRecords[4]) / record.BetUnitPrice);
                     if (account > 0)
                     {
-                        r.BonusMoneyInfo.Add("赢(" + account + ")");
+                        record.BonusMoneyInfo.Add("赢(" + account + ")");
                     }
                     else if (account == 0)
                     {
-                        r.BonusMoneyInfo.Add("未结算");
+                        record.BonusMoneyInfo.Add("未结算");
                     }
                     else
                     {
-                        r.BonusMoneyInfo.Add("亏(" + account + ")");
+                        record.BonusMoneyInfo.Add("亏(" + account + ")");
                     }
                 }
                 model.newLastSeen = 214593;
-                model.records.Add(r);
+                model.records.Add(record);
             }
-            string result = JsonHelper.JsonSerializer(model);
+            string json = JsonHelper.JsonSerializer(model);
 
-            Response.Write(result);
+            Response.Write(json);
 
             return null;
         }
@@ -1060,16 +1060,16 @@ namespace SSCMobile.Controllers
 
             try {
 
-                serverMoney user = new serverMoney();
+                serverMoney server = new serverMoney();
                 bool isExist = false;
-                user.Login(token, out isExist);
+                server.Login(token, out isExist);
                 if (!isExist)
                 {
                     return Content("请重新登录！");
                 }
 
                 FundPassword = md5.getMd5(FundPassword);
-                string xmlStr = user.moneyGet(System.DateTime.Now.AddSeconds(-5).ToString(), Money.ToString(), FundPassword);
+                string xmlStr = server.moneyGet(System.DateTime.Now.AddSeconds(-5).ToString(), Money.ToString(), FundPassword);
                 System.Xml.XmlDocument xdoc = new System.Xml.XmlDocument();
                 xdoc.LoadXml(xmlStr);
                 if (xdoc.GetElementsByTagName("result").Item(0).InnerText == "no")
@@ -1098,19 +1098,19 @@ namespace SSCMobile.Controllers
                 return Redirect("/login");
             }
 
-            serverUser user = new serverUser(token);
-            if (!user.isExist)
+            serverUser server = new serverUser(token);
+            if (!server.isExist)
             {
                 return Redirect("/login");
             }
 
-            userClass user1 = user.GetUser();
-            if (user1.user_type == 3)
+            userClass user = server.GetUser();
+            if (user.user_type == userClass.UserType.NormalMember)
             {
-                CDBSystemLog.addlog(user1.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
+                CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 return Content("<h3 style='font-size:2rem'>抱歉，您不是代理身份，无法访问此页面！</h3><a style='font-size:2rem' href='javascript:history.go(-1);'>返回上一页</a>");
             }
-            ViewData["UserId"] = user1.user_id;
+            ViewData["UserId"] = user.user_id;
             return View();
         }
 
@@ -1122,25 +1122,25 @@ namespace SSCMobile.Controllers
                 return this.RedirectToAction("index", "login");
             }
 
-            serverUser user = new serverUser(token);
-            if (!user.isExist)
+            serverUser server = new serverUser(token);
+            if (!server.isExist)
             {
                 return this.RedirectToAction("index", "login");
             }
-            if (user.GetUser().user_type == 3)
+            if (server.GetUser().user_type == userClass.UserType.NormalMember)
             {
                 return Content("<h3 style='font-size:2rem'>您是会员，没有权限添加下级用户。</h3><a style='font-size:2rem' href='javascript:history.go(-1);'>返回上一页</a>");
             }
-            var vo = user.GetUserInfoWithoutSetting();
-            var returnPoint = vo.ReturnPoint;
+            var userInfo = server.GetUserInfoWithoutSetting();
+            var returnPoint = userInfo.ReturnPoint;
 
             System.Text.StringBuilder sbOption = new System.Text.StringBuilder();
-            for (decimal i = vo.ReturnPoint; i >= 0.045M; i -= 0.001M)
+            for (decimal i = userInfo.ReturnPoint; i >= 0.045M; i -= 0.001M)
             {
                 sbOption.AppendFormat("<option value='{0}'>{0}</option>", i);
             }
 
-            for (decimal i = vo.ReturnPoint; i >= 0.035M; i -= 0.005M)
+            for (decimal i = userInfo.ReturnPoint; i >= 0.035M; i -= 0.005M)
             {
                 if (i < 0.045M)
                 {
@@ -1177,8 +1177,8 @@ namespace SSCMobile.Controllers
             {
                 return Json(new q<int, string>(-1, "用户名只能是4-20位的字母和数字！"));
             }
-            List<string> sxz = new List<string>() { "admin", "user", "administrtor" };
-            if (sxz.Contains(username))
+            List<string> forbiddenNames = new List<string>() { "admin", "user", "administrtor" };
+            if (forbiddenNames.Contains(username))
             {
                 return Json(new q<int, string>(-1, "用户名包含特殊字符，请选择其他名称！"));
             }
@@ -1198,16 +1198,16 @@ namespace SSCMobile.Controllers
                 return Json(new q<int, string>(-1, "请选择用户返点！"));
             }
             password = md5.getMd5(password);
-            serverUser user = new serverUser(token);
-            var currentUser = user.GetUser();
+            serverUser server = new serverUser(token);
+            var currentUser = server.GetUser();
             var currentUserLevel = currentUser.user_level;
-            var targetUserLevel = user.getLevelByReturnPoint(returnPoint);
+            var targetUserLevel = server.getLevelByReturnPoint(returnPoint);
             if (targetUserLevel > currentUserLevel)
             {
                 return Json(new q<int, string>(-1, "用户返点选择错误！") );
             }
 
-            var result = user.addUser(userType.ToString(), username.ToLower(), password, targetUserLevel.ToString());
+            var result = server.addUser(userType.ToString(), username.ToLower(), password, targetUserLevel.ToString());
 
             System.Xml.XmlDocument xdoc = new System.Xml.XmlDocument();
             xdoc.LoadXml(result);
@@ -1232,35 +1232,35 @@ namespace SSCMobile.Controllers
                 return this.RedirectToAction("index", "Login");
             }
 
-            serverUser user = new serverUser(token);
-            if (!user.isExist)
+            serverUser server = new serverUser(token);
+            if (!server.isExist)
             {
                 return this.RedirectToAction("index", "Login");
             }
 
-            userClass user1 = user.GetUser();
+            userClass user = server.GetUser();
 
 
-            ViewData["UserId"] = user1.user_id;
+            ViewData["UserId"] = user.user_id;
             var longUrl=Request.Url.AbsoluteUri.Substring(0, Request.Url.AbsoluteUri.IndexOf(Request.RawUrl))
-                              +"/home/regiest?intr=" + user1.user_number;
+                              +"/home/regiest?intr=" + user.user_number;
             ViewData["long_url"] = longUrl;
-            var short_url=user1.getUserInfo("tuiguang_short_url");
+            var short_url=user.getUserInfo("tuiguang_short_url");
             if(string.IsNullOrEmpty(short_url))
             {
                 string url = ClsAppSetting.SHORT_URL_SERVER + "api.php?do=create";
                 string postStr = "token=YOUR_SHORT_URL_TOKEN&short_url=" + longUrl;
-                Newtonsoft.Json.Linq.JObject jo = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(paul.Util.HttpUtil.Post(url, postStr));
-                if (jo.Value<bool>("status"))
+                Newtonsoft.Json.Linq.JObject reply = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(paul.Util.HttpUtil.Post(url, postStr));
+                if (reply.Value<bool>("status"))
                 {
-                    string surl = jo.Value<string>("message");
-                    ViewData["short_url"] = surl;
+                    string newShortUrl = reply.Value<string>("message");
+                    ViewData["short_url"] = newShortUrl;
                     ssc.system.manageDB db = new ssc.system.manageDB();
                     db.comm.Parameters.Clear();
                     db.comm.Parameters.Add("@user_id", SqlDbType.NVarChar);
-                    db.comm.Parameters["@user_id"].Value = user1.user_id;
+                    db.comm.Parameters["@user_id"].Value = user.user_id;
                     db.comm.Parameters.Add("@tuiguang_short_url", SqlDbType.NVarChar);
-                    db.comm.Parameters["@tuiguang_short_url"].Value = surl;
+                    db.comm.Parameters["@tuiguang_short_url"].Value = newShortUrl;
                     string sql = "UPDATE [user] SET [tuiguang_short_url]=@tuiguang_short_url where user_id=@user_id";
                     db.excuteSQL(sql);
                 }
@@ -1291,16 +1291,16 @@ namespace SSCMobile.Controllers
                 return this.RedirectToAction("index", "Login");
             }
 
-            serverUser user = new serverUser(token);
-            if (!user.isExist)
+            serverUser server = new serverUser(token);
+            if (!server.isExist)
             {
                 return this.RedirectToAction("index", "Login");
             }
 
-            userClass user1 = user.GetUser();
-            if (user1.user_type == 3)
+            userClass user = server.GetUser();
+            if (user.user_type == userClass.UserType.NormalMember)
             {
-                CDBSystemLog.addlog(user1.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
+                CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 return Content("<h3 style='font-size:2rem'>抱歉，您不是代理身份，无法访问此页面！</h3><a style='font-size:2rem' href='javascript:history.go(-1);'>返回上一页</a>");
             }
 
@@ -1315,13 +1315,13 @@ namespace SSCMobile.Controllers
         {
             if (string.IsNullOrEmpty(CSession.GetToken(this))) return null;
 
-            var ltm = paul.system.Lottery_type_Cache.getAll();
+            var cachedTypes = paul.system.Lottery_type_Cache.getAll();
             List<TalviDor.Models.LotteryType> ltList = new List<TalviDor.Models.LotteryType>();
-            foreach (var lt in ltm)
+            foreach (var lt in cachedTypes)
             {
                 if (lt.isOpen && lt.IS_StopBet && lt.template!="HK6")
                 {
-                    var o = new TalviDor.Models.LotteryType
+                    var lotteryType = new TalviDor.Models.LotteryType
                     {
                         Id = lt.lottery_id.ToString(),
                         Code = lt.lottery_code,
@@ -1329,7 +1329,7 @@ namespace SSCMobile.Controllers
                         Template=lt.template,SortId=lt.SortId
                         ,ClassId=ssc.system.settingClass.toLotteryClass(lt.template)
                     };
-                    ltList.Add(o);
+                    ltList.Add(lotteryType);
                 }
             }
             return ltList.OrderBy(p=>p.SortId).ToList();
