@@ -46,11 +46,11 @@ namespace SSCMobile.Controllers
             db.comm.Parameters.Add("@user_id", SqlDbType.VarChar, 50).Value = user_id;
 
             string sql = "SELECT COUNT(*) AS cnt FROM [message] WHERE [user_id]=@user_id";
-            object obj = db.GetScalar(sql);
+            object count = db.GetScalar(sql);
             // A null scalar counts as zero messages.
-            if (obj != null)
+            if (count != null)
             {
-                return Convert.ToInt32(obj);
+                return Convert.ToInt32(count);
             }
 
             return 0;
@@ -65,10 +65,10 @@ namespace SSCMobile.Controllers
             manageDB db = new manageDB();
 
             string sql = "SELECT TOP 1 [news_content] FROM [news] WHERE [status]='是' ORDER BY id DESC";
-            object obj = db.GetScalar(sql);
-            if (obj != null)
+            object content = db.GetScalar(sql);
+            if (content != null)
             {
-                return obj.ToString();
+                return content.ToString();
             }
 
             // Returns an empty string when there is no notice.
@@ -229,9 +229,9 @@ namespace SSCMobile.Controllers
             string prepanelString = "";
             // Only lottery 10 needs the combined PK10 odds, so they are loaded once before the
             // loop.
-            if (lottery_type == 10)
+            if (lottery_type == (int)BraveNo.Entity.LotteryClass.PK10)
             {
-                prepanelString = loadPK10SumRate(lottery_pan, 10);
+                prepanelString = loadPK10SumRate(lottery_pan, (int)BraveNo.Entity.LotteryClass.PK10);
             }
             foreach (DataRow dr in dt.Rows)
             {
@@ -243,7 +243,7 @@ namespace SSCMobile.Controllers
                 type.PreDataPanel = dr["PreDataPanel"].ToString();
                 // Bet type 600 of lottery 10 gets its pre-panel from those odds instead of the
                 // stored column.
-                if (dr["BetTypeId"].ToString() == "600" && lottery_type == 10)
+                if (dr["BetTypeId"].ToString() == "600" && lottery_type == (int)BraveNo.Entity.LotteryClass.PK10)
                 {
                     type.PreDataPanel = prepanelString;
                 }
@@ -253,9 +253,9 @@ namespace SSCMobile.Controllers
                 decimal bonus_distance = decimal.Parse(dr["bonus_distance"].ToString());
                 // The first rule id chooses the home rule. Ids of 100 and above fold back by 100,
                 // and 79 maps to 22.
-                string[] str = type.RulesString.Split(",".ToCharArray());
+                string[] ruleIds = type.RulesString.Split(",".ToCharArray());
 
-                int homeRuleId = CMobileUtil.GetHomeRuleId(lottery_type, str[0]);
+                int homeRuleId = CMobileUtil.GetHomeRuleId(lottery_type, ruleIds[0]);
                 if (homeRuleId >= 100)
                 {
                     homeRuleId = homeRuleId - 100;
@@ -325,26 +325,25 @@ namespace SSCMobile.Controllers
         /// <param name="offsetPaymentPrice"></param>
         /// <param name="returnPoint"></param>
         /// <param name="levelValue"></param>
-        public void ddd(decimal unitPaymentPrice, decimal offsetPaymentPrice, decimal returnPoint, decimal levelValue)
+        public void QuickBetFormula(decimal unitPaymentPrice, decimal offsetPaymentPrice, decimal returnPoint, decimal levelValue)
         {
-            decimal userLevelNumber = Convert.ToDecimal(levelValue);
+            decimal userLevelNumber = levelValue;
             // This rounds the level to the nearest multiple of 0.005.
-            decimal x = (Math.Round(userLevelNumber / 0.005M) * 0.005M);
-            decimal y = 0.0M;
+            decimal roundedLevel = (Math.Round(userLevelNumber / 0.005M) * 0.005M);
+            decimal lockedReturnPoint = 0.0M;
             if (userLevelNumber >= 0.045M)
             {
                 // At 0.045 or more the locked point is a fixed 10 * 0.005 = 0.05.
-                y = (Math.Round(10M) * 0.005M);
+                lockedReturnPoint = (Math.Round(10M) * 0.005M);
             }
             else
             {
-                y = (Math.Round(userLevelNumber / 0.005M) * 0.005M);
+                lockedReturnPoint = (Math.Round(userLevelNumber / 0.005M) * 0.005M);
             }
-            decimal _lockedReturnPoint = y;
-            var SpotMakeReturnPoint = _lockedReturnPoint - returnPoint;
+            var SpotMakeReturnPoint = lockedReturnPoint - returnPoint;
             // Each 0.005 of rebate difference is worth one offset step, because 0.005 * 200 = 1.
             var fandian = SpotMakeReturnPoint * 200 * offsetPaymentPrice;
-            var da = (unitPaymentPrice) + fandian;
+            var paymentPrice = (unitPaymentPrice) + fandian;
         }
     }
 }
