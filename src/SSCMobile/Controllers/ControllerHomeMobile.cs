@@ -191,7 +191,7 @@ namespace SSCMobile.Controllers
                 CDBlottery_setting db = new CDBlottery_setting();
                 // Lottery class 6 is fixed here; the rows also depend on the user's lottery_pan,
                 // so users on different pans get different rates.
-                DataView view = db.GetByLottery_class(6, server.GetUser().lottery_pan);
+                DataView view = db.GetByLottery_class((int)BraveNo.Entity.LotteryClass.PCEGG, server.GetUser().lottery_pan);
 
                 if (view != null && view.Table.Rows.Count > 0)
                 {
