@@ -59,12 +59,12 @@ namespace SSCMobile.Controllers
         /// </summary>
         private Color getRandomColor()
         {
-            Random randomNum_First = new Random();
+            Random random = new Random();
             // A new Random is seeded from the clock, so the pause keeps consecutive calls from
             // returning the same colour.
             System.Threading.Thread.Sleep(20);
-            int randomNum_Sencond = randomNum_First.Next(0, 8);
-            switch (randomNum_Sencond)
+            int colorIndex = random.Next(0, 8);
+            switch (colorIndex)
             {
                 case 0: return Color.Black;
                 case 1: return Color.Red;
@@ -85,14 +85,14 @@ namespace SSCMobile.Controllers
         private string getRandomNumber(int length)
         {
             string returnValue = string.Empty;
-            using (System.Security.Cryptography.RandomNumberGenerator randomNum_First = System.Security.Cryptography.RandomNumberGenerator.Create())
+            using (System.Security.Cryptography.RandomNumberGenerator generator = System.Security.Cryptography.RandomNumberGenerator.Create())
             {
                 byte[] buffer = new byte[1];
                 for (int i = 0; i < length; i++)
                 {
                     do
                     {
-                        randomNum_First.GetBytes(buffer);
+                        generator.GetBytes(buffer);
                     } while (buffer[0] >= 250);
                     // Each digit is 0 to 9, so the code is always exactly length digits and may
                     // start with zero.
@@ -109,36 +109,36 @@ namespace SSCMobile.Controllers
         {
             displayNumber = getRandomNumber(numberLength);
             // Each digit gets a 13-pixel cell; with 5 digits the image is 65 by 20 pixels.
-            int im = displayNumber.Length * 13;
-            System.Drawing.Bitmap Img = new Bitmap(im , 20);
-            Graphics gg = System.Drawing.Graphics.FromImage(Img);
-            gg.Clear(Color.White);
-            using (Pen p = new Pen(Color.LightGray, 1)) gg.DrawRectangle(p, 0, 0, im - 1, 19);
-            Font f = new System.Drawing.Font("Arial", 10);
-            Random z = new Random();
+            int width = displayNumber.Length * 13;
+            System.Drawing.Bitmap image = new Bitmap(width , 20);
+            Graphics graphics = System.Drawing.Graphics.FromImage(image);
+            graphics.Clear(Color.White);
+            using (Pen pen = new Pen(Color.LightGray, 1)) graphics.DrawRectangle(pen, 0, 0, width - 1, 19);
+            Font font = new System.Drawing.Font("Arial", 10);
+            Random random = new Random();
             for (int i = 0; i < displayNumber.Length; i++)
             {
-                string s = displayNumber.Substring(i, 1);
-                Brush b = new System.Drawing.SolidBrush(getRandomColor());
+                string digit = displayNumber.Substring(i, 1);
+                Brush brush = new System.Drawing.SolidBrush(getRandomColor());
                 // Digits shift by 0 to 2 pixels inside their cell so they do not sit on a fixed
                 // grid.
-                Point d = new Point(i * 13 + 1 + z.Next(3), 1 + z.Next(3));
-                gg.DrawString(s, f, b, d);
-                b.Dispose();
+                Point position = new Point(i * 13 + 1 + random.Next(3), 1 + random.Next(3));
+                graphics.DrawString(digit, font, brush, position);
+                brush.Dispose();
             }
-            f.Dispose();
-            MemoryStream Ms = new MemoryStream();
-            Img.Save(Ms, System.Drawing.Imaging.ImageFormat.Png);
+            font.Dispose();
+            MemoryStream stream = new MemoryStream();
+            image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
             // Any buffered output is cleared so the response body holds only the PNG bytes.
             controller.Response.Clear();
             controller.Response.ContentType = "image/png";
-            controller.Response.BinaryWrite(Ms.ToArray());
+            controller.Response.BinaryWrite(stream.ToArray());
             // The session keeps the last code served; a newer image replaces the value checked
             // against user input.
             controller.Session["graphicsValidator"] = displayNumber;
-            gg.Dispose();
-            Img.Dispose();
-            Ms.Dispose();
+            graphics.Dispose();
+            image.Dispose();
+            stream.Dispose();
         }
     }
 }
