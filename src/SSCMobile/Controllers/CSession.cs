@@ -11,15 +11,15 @@ namespace SSCMobile.Controllers
         /// <summary>
         /// Returns the "token" cookie value, or null when the cookie is absent.
         /// </summary>
-        public static string GetToken(HttpRequest Request)
+        public static string GetToken(HttpRequest request)
         {
-            if (Request.Cookies["token"] == null)
+            if (request.Cookies["token"] == null)
             {
                 return null;
             }
-            if (Request.Cookies["token"].Value != null)
+            if (request.Cookies["token"].Value != null)
             {
-                return Request.Cookies["token"].Value.ToString();
+                return request.Cookies["token"].Value.ToString();
             }
             return null;
         }
