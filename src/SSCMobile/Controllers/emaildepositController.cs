@@ -410,10 +410,10 @@ namespace SSCMobile.Controllers
 
         public ActionResult zhifuChat()
         {
-            string[] strArray = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
-            if(strArray.Length != 0)
+            string[] chargeLimits = new CDBSystem_config().GetInfo("MONEY_CHONGZHI").Split("|".ToCharArray());
+            if(chargeLimits.Length != 0)
             {
-                base.ViewData["min_charge_money"] = strArray[0];
+                base.ViewData["min_charge_money"] = chargeLimits[0];
             }
 
             return base.View("zhifuChat");
