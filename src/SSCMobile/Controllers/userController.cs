@@ -1105,9 +1105,9 @@ namespace SSCMobile.Controllers
             }
 
             decimal maxReturnPoint = server.GetUserInfoWithoutSetting().ReturnPoint * 100;
-            CDBUser m = new CDBUser();
+            CDBUser dbUser = new CDBUser();
 
-            DataTable dt = m.GetUserByIdAndUserUp(id, server.GetUser().user_id);
+            DataTable dt = dbUser.GetUserByIdAndUserUp(id, server.GetUser().user_id);
             if (dt.Rows.Count == 0)
             {
                 return Json(new { id = id, userId = "", userType = "", maxReturnPoint = maxReturnPoint, returnPoint = "0.0" });
