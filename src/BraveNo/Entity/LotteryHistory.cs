@@ -15,7 +15,7 @@ namespace BraveNo.Entity
         /// <summary>排列顺序（0 为最新）</summary>
         public int SortOrder { get; set; }
 
-        /// <summary>期号（LotteryDB 用）或开奖号码（走势页用，见 homeController.7）</summary>
+        /// <summary>期号（LotteryDB 用）或开奖号码（走势页用，见 homeController.RecordsAnalysis）</summary>
         public string IssueNumber { get; set; }
 
         /// <summary>期号（走势页）</summary>

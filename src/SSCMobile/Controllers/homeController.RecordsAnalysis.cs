@@ -123,7 +123,7 @@ namespace SSCMobile.Controllers
                     total = NM.GetTotal(arr);
                     item.Total = Convert.ToString(total);
                     item.Total_OddorEven = NM.GetTotal_OddorEven(arr);
-                    // The sum of the seven balls is big from 175 up, as homeController.11 grades it:
+                    // The sum of the seven balls is big from 175 up, as homeController.SettingsLhc grades it:
                     // GetBigorSmall puts half of 348 (174) and below in small. The special number
                     // alone is graded against 49, the highest ball value.
                     item.Total_BigorSmall = NM.GetBigorSmall(total, 348);
