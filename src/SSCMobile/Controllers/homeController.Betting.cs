@@ -99,7 +99,7 @@ namespace SSCMobile.Controllers
                 String mexpectNumber = plan.getNextExpectNumber();
 
                 // 判断是否在下注期限内。
-                if (!"18".Equals(mlotteryid))
+                if (!serverLottery.INSTANT_LOTTERY.ToString().Equals(mlotteryid))
                 {
                     if (DateTime.Now <= schedule.StartTime
                         || DateTime.Now >= schedule.EndTime)
@@ -201,7 +201,7 @@ namespace SSCMobile.Controllers
                     {
                         if (bet_id == 79)
                         {
-                            bet_id = 22;
+                            bet_id = config.CEnumsscLottery_BetType.str定位胆;
                         }
                     }
                     else if (mlottery_type == 2)
@@ -251,8 +251,8 @@ namespace SSCMobile.Controllers
                         }
                         DataRowView drv = dv[0];
                         double base_bonus = double.Parse(drv["begin_bonus"].ToString());//下限奖金
-                        double bd = double.Parse(drv["bonus_distance"].ToString());
-                        double new_bonus_value = (base_bonus + (value / 0.005 * bd));
+                        double bonusDistance = double.Parse(drv["bonus_distance"].ToString());
+                        double new_bonus_value = (base_bonus + (value / 0.005 * bonusDistance));
                         new_bonus = new_bonus_value.ToString("f3");
                     }
                     XmlDocument xmldoc = new XmlDocument();
@@ -290,8 +290,7 @@ namespace SSCMobile.Controllers
                             CDBLotteryChaseTask task = new CDBLotteryChaseTask();
                             string startIssue = traceList[0].issueNumber;
                             string stopIssue = traceList[traceList.Count - 1].issueNumber;
-                            Guid gu = Guid.NewGuid();
-                            string taskId = gu.ToString();
+                            string taskId = Guid.NewGuid().ToString();
                             int savedCount = 0;
                             decimal savedMoney = 0;
                             foreach (traceItem trace in traceList)
@@ -347,7 +346,7 @@ namespace SSCMobile.Controllers
                     {
                         keyJson.Key = "0,";
                         string resultInfo = "您的投注订单已经提交成功，请注意系统通知，祝您游戏愉快！";
-                        if ("18".Equals(mlotteryid))
+                        if (serverLottery.INSTANT_LOTTERY.ToString().Equals(mlotteryid))
                         {
                             DataRow dr = new CDBMessage().getUserNewMessage(user.user_id, true);
                             if (dr != null)
@@ -381,7 +380,7 @@ namespace SSCMobile.Controllers
             }
             var db = new CDBHelper();
             var level_value = user.level_value();
-            var ble = db.GetBetTypePanels(user.user_level, level_value,
+            db.GetBetTypePanels(user.user_level, level_value,
                         user.lottery_pan, mlottery_type
             );
             ViewData["BetType_list"] = db.GetBetTypePanels(
@@ -396,7 +395,7 @@ namespace SSCMobile.Controllers
             ViewBag.isBetAlert = string.IsNullOrWhiteSpace(user.is_bet_alert) ? "0" : user.is_bet_alert;
 
             //统一获取服务端赔率参数
-            List<TalviDor.Models.BetSettingSub> ls = new List<TalviDor.Models.BetSettingSub>();
+            List<TalviDor.Models.BetSettingSub> betSettings = new List<TalviDor.Models.BetSettingSub>();
 
             if (mlottery_type == 1)
             {
@@ -414,7 +413,7 @@ namespace SSCMobile.Controllers
                         double bonus_distance = CUtil.string2double(Convert.ToString(dr["bonus_distance"]));
                         double bet_peilv = Math.Round(begin_bonus + (level_value / 0.005 * bonus_distance), 2);
                         model.bet_peilv = bet_peilv.ToString();
-                        ls.Add(model);
+                        betSettings.Add(model);
                     }
                 }
             }
@@ -437,21 +436,21 @@ namespace SSCMobile.Controllers
                         double bonus_distance = CUtil.string2double(Convert.ToString(dr["bonus_distance"]));
                         double bet_peilv = Math.Round(begin_bonus + (level_value / 0.005 * bonus_distance), 3);
                         model.bet_peilv = bet_peilv.ToString();
-                        ls.Add(model);
+                        betSettings.Add(model);
                     }
                 }
             }
 
             //--提示信息
-            if (lotteryid == 18)
+            if (lotteryid == serverLottery.INSTANT_LOTTERY)
             {
-                return View("betting6", ls);
+                return View("betting6", betSettings);
             }
             else if (lotteryid == 19)
             {
                 return View("betting7");
             }
-            return View("betting" + mlottery_type, ls);
+            return View("betting" + mlottery_type, betSettings);
         }
 
         // 六合彩下注
@@ -665,9 +664,9 @@ namespace SSCMobile.Controllers
             }
             try
             {
-                int c = int.Parse(mbetCount);
-                int t = int.Parse(mbetTotal);
-                if (c < 1 || t < 1)
+                int betCount = int.Parse(mbetCount);
+                int betTotal = int.Parse(mbetTotal);
+                if (betCount < 1 || betTotal < 1)
                 {
                     return Error("投注失败.请刷新页面,重新投注.");
                 }

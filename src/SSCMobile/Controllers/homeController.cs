@@ -42,9 +42,9 @@ namespace SSCMobile.Controllers
                 model.ELEVENTX5_lottery = new List<lottery_type>();
                 // Only lottery types whose status is "是" are listed, already in sort order, so
                 // each list below keeps that order.
-                DataTable dt2 = new CDBLottery_type().GetByStatusOrderBySortId("是");
+                DataTable dtLotteryTypes = new CDBLottery_type().GetByStatusOrderBySortId("是");
                 lottery_type lt = null;
-                foreach (DataRow dr in dt2.Rows)
+                foreach (DataRow dr in dtLotteryTypes.Rows)
                 {
                     lt = new lottery_type();
                     lt.lottery_id = CUtil.string2int(dr["lottery_id"].ToString());
