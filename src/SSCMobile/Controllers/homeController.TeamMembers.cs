@@ -152,50 +152,50 @@ namespace SSCMobile.Controllers
 
             foreach (DataRow r in dt.Rows)
             {
-                BraveNo.Entity.User o = new BraveNo.Entity.User();
+                BraveNo.Entity.User member = new BraveNo.Entity.User();
 
-                o.Id = int.Parse(r["id"].ToString());
+                member.Id = int.Parse(r["id"].ToString());
                 string username = r["user_id"].ToString();
-                o.Username = username;
-                o.Address = "";
-                o.UserMoney = 0;
-                o.AllMoney = 0;
-                o.Online = r["online"].ToString();
-                o.ReturnPoint = CUtil.string2decimal(r["level_value"].ToString());
-                o.UserType = Function.GetUserTypeString(r["user_type"].ToString());
-                o.GamePoint = CUtil.string2decimal(r["user_money"].ToString());
-                o.AvailablePoint = CUtil.string2decimal(r["user_money"].ToString());
-                o.FreezePoint = 0;
-                o.NickName = username;
+                member.Username = username;
+                member.Address = "";
+                member.UserMoney = 0;
+                member.AllMoney = 0;
+                member.Online = r["online"].ToString();
+                member.ReturnPoint = CUtil.string2decimal(r["level_value"].ToString());
+                member.UserType = Function.GetUserTypeString(r["user_type"].ToString());
+                member.GamePoint = CUtil.string2decimal(r["user_money"].ToString());
+                member.AvailablePoint = CUtil.string2decimal(r["user_money"].ToString());
+                member.FreezePoint = 0;
+                member.NickName = username;
                 // The lock column holds "否" for an unlocked account; only that exact value marks
                 // the user as activated.
-                o.Activated = r["lock"].ToString() == "否" ? 1 : 0;
+                member.Activated = r["lock"].ToString() == "否" ? 1 : 0;
                 // A user who has never come online gets the current time rather than an empty
                 // date, so the formatted string is always filled.
                 if (String.IsNullOrEmpty(r["onlineLastTime"].ToString()))
                 {
-                    o.LastLogonTime = DateTime.Now;
+                    member.LastLogonTime = DateTime.Now;
                 }
                 else
                 {
-                    o.LastLogonTime = DateTime.Parse(r["onlineLastTime"].ToString());
+                    member.LastLogonTime = DateTime.Parse(r["onlineLastTime"].ToString());
                 }
-                o.LastLogonTimeStr = o.LastLogonTime.ToString("yyyy-MM-dd HH:mm:ss");
-                o.LastOnlineTime = DateTime.Now;
-                o.dateTime = r["date_time"].ToString();
+                member.LastLogonTimeStr = member.LastLogonTime.ToString("yyyy-MM-dd HH:mm:ss");
+                member.LastOnlineTime = DateTime.Now;
+                member.dateTime = r["date_time"].ToString();
 
                 // One extra query per row to count direct children; with the 20-row cap this is at
                 // most 20 lookups per page.
                 int childCount = db.GetUserCountByUserup(username);
-                o.HasUnderuser = childCount != 0;
-                o.ChildCount = childCount;
+                member.HasUnderuser = childCount != 0;
+                member.ChildCount = childCount;
                 // index is never incremented, so every row gets SortOrder 0.
-                o.SortOrder = index;
+                member.SortOrder = index;
 
-                o.UserSettings = new List<BraveNo.Entity.UserSetting>();
-                o.SocketPort = 0;
+                member.UserSettings = new List<BraveNo.Entity.UserSetting>();
+                member.SocketPort = 0;
 
-                users.Add(o);
+                users.Add(member);
             }
             mdb.closeDB();
             recordPager.Users = users;
@@ -232,7 +232,7 @@ namespace SSCMobile.Controllers
             }
             userClass user = server.GetUser();
             // 阻止会员登陆
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 ViewBag.Message = "抱歉，您无法访问此页面！";
@@ -252,7 +252,7 @@ namespace SSCMobile.Controllers
             }
             userClass user = server.GetUser();
             // 阻止会员访问
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面", CIP.GetRealIp(Request));
                 return null;
@@ -309,7 +309,7 @@ namespace SSCMobile.Controllers
                 return View("nomessage");
             }
             // 阻止会员登陆
-            if (server.GetUser().user_type == 3)
+            if (server.GetUser().user_type == userClass.UserType.NormalMember)
             {
                 ViewBag.ActionName = "新增代理";
                 ViewData["message"] = "您是会员，无权添加下级";
@@ -362,7 +362,7 @@ namespace SSCMobile.Controllers
             }
             userClass user = server.GetUser();
             // 阻止会员访问
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面", CIP.GetRealIp(Request));
                 ViewBag.Message = "抱歉，您无法访问此页面！";
@@ -383,27 +383,27 @@ namespace SSCMobile.Controllers
             List<decimal> _total_fenhong = new List<decimal>();
 
             // 获取15天的日期
-            List<String> arr = new List<String>();
+            List<String> days = new List<String>();
             // Fifteen labels, oldest first, ending today; these are the chart's x-axis, and each
             // series below must line up with them one for one.
             for (int i = 14; i >= 0; i--)
             {
-                arr.Add(DateTime.Now.AddDays(-1 * i).ToString("yyyy-MM-dd"));
+                days.Add(DateTime.Now.AddDays(-1 * i).ToString("yyyy-MM-dd"));
             }
-            vm.Before_15_Days = JsonConvert.SerializeObject(arr);
+            vm.Before_15_Days = JsonConvert.SerializeObject(days);
 
             // 计算开始时间
             string beginDate = System.DateTime.Now.AddDays(-15).ToString("yyyy-MM-dd 00:00:00");
             // 计算结束时间
             string endDate = System.DateTime.Now.ToString("yyyy-MM-dd 23:59:59");
             // 查询当前用户
-            paul.user.userClass db = new paul.user.userClass(token, true);
+            paul.user.userClass currentUser = new paul.user.userClass(token, true);
             // 构造查询 结果
             ssc.system.manageDB mdb = new ssc.system.manageDB();
             mdb.comm.Parameters.Clear();
 
             // 构造SQL参数
-            mdb.comm.Parameters.Add("@user_id", SqlDbType.NVarChar).Value = db.user_id;
+            mdb.comm.Parameters.Add("@user_id", SqlDbType.NVarChar).Value = currentUser.user_id;
             mdb.comm.Parameters.AddWithValue("@beginDate", beginDate);
             mdb.comm.Parameters.AddWithValue("@endDate", endDate);
 
@@ -416,24 +416,24 @@ namespace SSCMobile.Controllers
 
             DataTable dt = mdb.getDataTable(sql);
 
-            foreach (string item in arr)
+            foreach (string item in days)
             {
                 // A day with no report row is filled with zeros, so every series keeps exactly 15
                 // points.
-                DataRow[] list = dt.Select("date_time='" + item + "'");
-                if (list.Count() > 0)
+                DataRow[] dayRows = dt.Select("date_time='" + item + "'");
+                if (dayRows.Count() > 0)
                 {
-                    _total_chongzhi.Add((CUtil.string2decimal(list[0]["chongzhi"].ToString())));
-                    _total_tixian.Add((CUtil.string2decimal(list[0]["tixian"].ToString())));
-                    _total_bet.Add((CUtil.string2decimal(list[0]["bet"].ToString())));
-                    _total_return_point.Add((CUtil.string2decimal(list[0]["return_point"].ToString())));
-                    _total_return_point_other.Add((CUtil.string2decimal(list[0]["return_point_other"].ToString())));
-                    _total_caijin.Add((CUtil.string2decimal(list[0]["caijin"].ToString())));
-                    _total_acount.Add((CUtil.string2decimal(list[0]["acount"].ToString())));
+                    _total_chongzhi.Add((CUtil.string2decimal(dayRows[0]["chongzhi"].ToString())));
+                    _total_tixian.Add((CUtil.string2decimal(dayRows[0]["tixian"].ToString())));
+                    _total_bet.Add((CUtil.string2decimal(dayRows[0]["bet"].ToString())));
+                    _total_return_point.Add((CUtil.string2decimal(dayRows[0]["return_point"].ToString())));
+                    _total_return_point_other.Add((CUtil.string2decimal(dayRows[0]["return_point_other"].ToString())));
+                    _total_caijin.Add((CUtil.string2decimal(dayRows[0]["caijin"].ToString())));
+                    _total_acount.Add((CUtil.string2decimal(dayRows[0]["acount"].ToString())));
                     // The payout series is filled from the acount column, so it carries the same
                     // numbers as profit and loss.
-                    _total_win.Add((CUtil.string2decimal(list[0]["acount"].ToString())));
-                    _total_fenhong.Add((CUtil.string2decimal(list[0]["fenhong"].ToString())));
+                    _total_win.Add((CUtil.string2decimal(dayRows[0]["acount"].ToString())));
+                    _total_fenhong.Add((CUtil.string2decimal(dayRows[0]["fenhong"].ToString())));
                 }
                 else
                 {
@@ -475,7 +475,7 @@ namespace SSCMobile.Controllers
             }
             userClass user = server.GetUser();
             // 管理员会员 阻止会员访问
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 ViewBag.Message = "抱歉，您无法访问此页面！";
@@ -513,7 +513,7 @@ namespace SSCMobile.Controllers
 
             userClass user = server.GetUser();
             // 管理员会员 阻止会员访问
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 return null;
@@ -581,7 +581,7 @@ namespace SSCMobile.Controllers
             }
             // 阻止会员查看代理页面
             userClass user = server.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, CIP.GetRealIp(Request));
                 ViewBag.Message = "抱歉，您无法访问此页面！";
