@@ -25,20 +25,20 @@ namespace SSCMobile.Controllers
         public ActionResult _GroupUserReport(DateTime Begindate, DateTime Enddate, string userId = "", int page = 1)
         {
             ViewBag.UserID = userId;
-            ViewBag.Begindate = Begindate.ToString("yyyy-MM-dd HH:mm:ss"); ;
-            ViewBag.Enddate = Enddate.ToString("yyyy-MM-dd HH:mm:ss"); ;
+            ViewBag.Begindate = Begindate.ToString("yyyy-MM-dd HH:mm:ss");
+            ViewBag.Enddate = Enddate.ToString("yyyy-MM-dd HH:mm:ss");
             string userToken = CSession.GetToken(this);
             serverUser_sub su = new serverUser_sub();
-            bool flg;
-            su.Login(userToken, out flg);
-            if (!flg)
+            bool isLogin;
+            su.Login(userToken, out isLogin);
+            if (!isLogin)
             {
                 return Redirect("/home/login");
 
             }
             userClass user = su.GetUser();
 
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
@@ -52,28 +52,28 @@ namespace SSCMobile.Controllers
 
             if (page <= 0)
                 page = 1;
-            TalviDor.Models.ViewModel.GroupReport beteInfo = new TalviDor.Models.ViewModel.GroupReport();
-            ReportData_Json Moudle = new ReportData_Json();
-            ClsDatabase.CDBReport Report = new ClsDatabase.CDBReport();
+            TalviDor.Models.ViewModel.GroupReport groupReport = new TalviDor.Models.ViewModel.GroupReport();
+            ReportData_Json memberReport = new ReportData_Json();
+            ClsDatabase.CDBReport reportDb = new ClsDatabase.CDBReport();
             string begin = Convert.ToString(Begindate);
             string end = string.Format(@"{0}-{1}-{2} 23:59:59", Enddate.Year, Enddate.Month, Enddate.Day);
-            var dtInfo = Report.loadUserReportByUserId(userId, begin, end);
+            var dtInfo = reportDb.loadUserReportByUserId(userId, begin, end);
             //取得个人的总计信息
-            beteInfo.UserInfo = new ReportData_Json();
+            groupReport.UserInfo = new ReportData_Json();
 
             foreach (DataRow r in dtInfo.Rows)
             {
-                beteInfo.UserInfo.UserName = userId;
-                beteInfo.UserInfo.Recharge = Convert.ToString(r["chongzhi"]) == "" ? "0" : Convert.ToString(r["chongzhi"]);
-                beteInfo.UserInfo.Withdraw = Convert.ToString(r["tixian"]) == "" ? "0" : Convert.ToString(r["tixian"]);
-                beteInfo.UserInfo.Betmoney = Convert.ToString(r["bet"]) == "" ? "0" : Convert.ToString(r["bet"]);
-                beteInfo.UserInfo.Givingmoney = Convert.ToString(r["caijin"]) == "" ? "0" : Convert.ToString(r["caijin"]);
-                beteInfo.UserInfo.Moneyaction = Convert.ToString(r["acount"]) == "" ? "0" : Convert.ToString(r["acount"]);
-                beteInfo.UserInfo.Returnpoint = Convert.ToString(r["return_point"]) == "" ? "0" : Convert.ToString(r["return_point"]);
-                beteInfo.UserInfo.GroupReturnpoint = Convert.ToString(r["return_point_tuandui"]) == "" ? "0" : Convert.ToString(r["return_point_tuandui"]);
+                groupReport.UserInfo.UserName = userId;
+                groupReport.UserInfo.Recharge = Convert.ToString(r["chongzhi"]) == "" ? "0" : Convert.ToString(r["chongzhi"]);
+                groupReport.UserInfo.Withdraw = Convert.ToString(r["tixian"]) == "" ? "0" : Convert.ToString(r["tixian"]);
+                groupReport.UserInfo.Betmoney = Convert.ToString(r["bet"]) == "" ? "0" : Convert.ToString(r["bet"]);
+                groupReport.UserInfo.Givingmoney = Convert.ToString(r["caijin"]) == "" ? "0" : Convert.ToString(r["caijin"]);
+                groupReport.UserInfo.Moneyaction = Convert.ToString(r["acount"]) == "" ? "0" : Convert.ToString(r["acount"]);
+                groupReport.UserInfo.Returnpoint = Convert.ToString(r["return_point"]) == "" ? "0" : Convert.ToString(r["return_point"]);
+                groupReport.UserInfo.GroupReturnpoint = Convert.ToString(r["return_point_tuandui"]) == "" ? "0" : Convert.ToString(r["return_point_tuandui"]);
 
             }
-            var listBeet = new List<ReportData_Json>();
+            var memberReports = new List<ReportData_Json>();
             //查询该注册用户名下的直属会员（包括自己）
             DataTable dtUserInfo = new ClsDatabase.CDBUser().GetSelfUserByUserup(userId);
             int total = 0;
@@ -81,32 +81,32 @@ namespace SSCMobile.Controllers
             {
                 foreach (DataRow rUserInfo in dtUserInfo.Rows)
                 {
-                    Moudle = new ReportData_Json();
-                    string downloaduserid = Convert.ToString(rUserInfo["user_id"]);
-                    Moudle.UserName = downloaduserid;
-                    var dtbetInfo = Report.loadUserReportByUserId(downloaduserid, begin, end);
+                    memberReport = new ReportData_Json();
+                    string memberId = Convert.ToString(rUserInfo["user_id"]);
+                    memberReport.UserName = memberId;
+                    var dtbetInfo = reportDb.loadUserReportByUserId(memberId, begin, end);
                     foreach (DataRow r in dtbetInfo.Rows)
                     {
-                        Moudle.Recharge = Convert.ToString(r["chongzhi"]) == "" ? "0" : Convert.ToString(r["chongzhi"]);
-                        Moudle.Withdraw = Convert.ToString(r["tixian"]) == "" ? "0" : Convert.ToString(r["tixian"]);
-                        Moudle.Betmoney = Convert.ToString(r["bet"]) == "" ? "0" : Convert.ToString(r["bet"]);
-                        Moudle.Givingmoney = Convert.ToString(r["caijin"]) == "" ? "0" : Convert.ToString(r["caijin"]);
-                        Moudle.Moneyaction = Convert.ToString(r["acount"]) == "" ? "0" : Convert.ToString(r["acount"]);
-                        Moudle.Returnpoint = Convert.ToString(r["return_point"]) == "" ? "0" : Convert.ToString(r["return_point"]);
-                        Moudle.GroupReturnpoint = Convert.ToString(r["return_point_tuandui"]) == "" ? "0" : Convert.ToString(r["return_point_tuandui"]);
+                        memberReport.Recharge = Convert.ToString(r["chongzhi"]) == "" ? "0" : Convert.ToString(r["chongzhi"]);
+                        memberReport.Withdraw = Convert.ToString(r["tixian"]) == "" ? "0" : Convert.ToString(r["tixian"]);
+                        memberReport.Betmoney = Convert.ToString(r["bet"]) == "" ? "0" : Convert.ToString(r["bet"]);
+                        memberReport.Givingmoney = Convert.ToString(r["caijin"]) == "" ? "0" : Convert.ToString(r["caijin"]);
+                        memberReport.Moneyaction = Convert.ToString(r["acount"]) == "" ? "0" : Convert.ToString(r["acount"]);
+                        memberReport.Returnpoint = Convert.ToString(r["return_point"]) == "" ? "0" : Convert.ToString(r["return_point"]);
+                        memberReport.GroupReturnpoint = Convert.ToString(r["return_point_tuandui"]) == "" ? "0" : Convert.ToString(r["return_point_tuandui"]);
 
                     }
-                    listBeet.Add(Moudle);
+                    memberReports.Add(memberReport);
                     total++;
 
                 }
-                beteInfo.List_UserInfo = listBeet.ToPagedList(page, Pagecount);
+                groupReport.List_UserInfo = memberReports.ToPagedList(page, Pagecount);
             }
            
             ViewBag.totalPage = (total % Pagecount) != 0 ? total / Pagecount + 1 : total / Pagecount;
             ViewBag.currPage = page;
           
-            return View("_GroupUserReport", beteInfo);
+            return View("_GroupUserReport", groupReport);
         }
         public ActionResult GroupBettingLog(string userId, int page = 1)
         {
@@ -116,7 +116,7 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = ss.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
@@ -143,7 +143,7 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = ss.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
@@ -178,13 +178,13 @@ namespace SSCMobile.Controllers
             #region 查找父级代理信息
 
             List<string> uplist = new List<string>();
-            var users = ss.GetUser().user_id;
-            if (!users.Equals(upUserId))
+            var loginUserId = ss.GetUser().user_id;
+            if (!loginUserId.Equals(upUserId))
             {
-                uplist = new CDBUser().GetUpUserByUserID(uplist, users, upUserId);
+                uplist = new CDBUser().GetUpUserByUserID(uplist, loginUserId, upUserId);
             }
 
-            uplist.Add(users);
+            uplist.Add(loginUserId);
             uplist.Reverse();//顺序反转
 
             model.List_Up_User = uplist;
@@ -200,7 +200,7 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = ss.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
@@ -224,7 +224,7 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = ss.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
@@ -241,11 +241,11 @@ namespace SSCMobile.Controllers
 
             DateTime beginDate, endDate;
             GetDatePeriodByDateType(dateType, out beginDate, out endDate);
-            string moreNameInDB = string.Empty;
-            string morxeNameInDB_2 = string.Empty;
-            GetTableNameByDate("money_order_", beginDate, endDate, out moreNameInDB, out morxeNameInDB_2);
+            string firstTable = string.Empty;
+            string secondTable = string.Empty;
+            GetTableNameByDate("money_order_", beginDate, endDate, out firstTable, out secondTable);
 
-            var recordPager = GetMoneyOrder(userId, moreNameInDB, morxeNameInDB_2, beginDate, endDate, pageIndex);
+            var recordPager = GetMoneyOrder(userId, firstTable, secondTable, beginDate, endDate, pageIndex);
 
 
             return View("_GroupBalanceLogDetail", recordPager);
@@ -347,7 +347,7 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = ss.GetUser();
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 //记录可疑行为
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
