@@ -29,46 +29,46 @@ namespace SSCMobile.Controllers
                 return Redirect("/home/login");
             }
             userClass user = sub.GetUser(); //获取用户
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {                
                 CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
                 return null;
             }
             if (page <= 0) page = 1;
             CDBUser dbUser = new CDBUser();
-            TalviDor.Models.ViewModel.VM_GroupUser _VM_GroupUser = new TalviDor.Models.ViewModel.VM_GroupUser();
+            TalviDor.Models.ViewModel.VM_GroupUser vm = new TalviDor.Models.ViewModel.VM_GroupUser();
             if (!string.IsNullOrWhiteSpace(UpUserID) && user.user_id != UpUserID)
             {
-                _VM_GroupUser.Current_UpUserID = UpUserID;
+                vm.Current_UpUserID = UpUserID;
                 if (!string.IsNullOrWhiteSpace(userId))
                 {
-                    _VM_GroupUser.Current_UserID = userId;
+                    vm.Current_UserID = userId;
                 }
             }
             else
             {
-                _VM_GroupUser.Current_UpUserID = user.user_id;
+                vm.Current_UpUserID = user.user_id;
                 UpUserID = user.user_id;
                 if (!string.IsNullOrWhiteSpace(userId))
                 {
-                    _VM_GroupUser.Current_UserID = userId;
+                    vm.Current_UserID = userId;
                 }
             }
 
-            RecordPager _Users = GetUsers(token, Pagecount, page, userId, UpUserID);            
-            _VM_GroupUser._Groupuser = _Users;
+            RecordPager recordPager = GetUsers(token, Pagecount, page, userId, UpUserID);            
+            vm._Groupuser = recordPager;
 
 
             List<string> userList = new List<string>();
-            string LoginID=sub.GetUser().user_id;
-            if (!LoginID.Equals(UpUserID))
+            string loginId=sub.GetUser().user_id;
+            if (!loginId.Equals(UpUserID))
             {
-               userList= dbUser.GetUpUserByUserID(userList, LoginID, UpUserID);               
+               userList= dbUser.GetUpUserByUserID(userList, loginId, UpUserID);               
             }
-            userList.Add(LoginID);
+            userList.Add(loginId);
             userList.Reverse();
-            _VM_GroupUser.List_Up_User = userList;
-            return View("_GroupGameRecord", _VM_GroupUser);
+            vm.List_Up_User = userList;
+            return View("_GroupGameRecord", vm);
         }
 
 
@@ -81,14 +81,14 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool bOnline_Offline = false;
-            sub.Login(token, out bOnline_Offline);
-            if (!bOnline_Offline)
+            bool isLogin = false;
+            sub.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Redirect("/home/login");
             }
             userClass user = sub.GetUser(); //获取用户
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 ClsDatabase.CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
                 ViewBag.Message = "抱歉，您无法访问此页面！";
@@ -106,8 +106,7 @@ namespace SSCMobile.Controllers
             lotteryInfo.Add(new SelectListItem() { Text = "所有彩种", Value = "" });
             for (int i = 1; i <= iLen; i++)
             {
-                string vi = i.ToString();
-                lotteryInfo.Add(new SelectListItem() { Text = st_SettingClass.lotteryNamerray[i - 1], Value = i.ToString(), Selected = vi.Equals(lotteryId) });
+                lotteryInfo.Add(new SelectListItem() { Text = st_SettingClass.lotteryNamerray[i - 1], Value = i.ToString(), Selected = i.ToString().Equals(lotteryId) });
             }
 
 
@@ -124,14 +123,14 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool bOnline_Offline = false;
-            sub.Login(token, out bOnline_Offline);
-            if (!bOnline_Offline)
+            bool isLogin = false;
+            sub.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return null;
             }
             userClass user = sub.GetUser(); //获取用户
-            if (user.user_type == 3)
+            if (user.user_type == userClass.UserType.NormalMember)
             {
                 ClsDatabase.CDBSystemLog.addlog(user.user_id, "行为可疑", "尝试访问代理页面" + Request.Url, Utity.Common.CIP.GetRealIp(Request));
                 return null;
@@ -139,15 +138,15 @@ namespace SSCMobile.Controllers
             if (page <= 0) page = 1;
             ViewBag.Current_UserID = userId;
            
-            List<BetWinnerData_Json> bt_Json = new List<BetWinnerData_Json>();
-            BetWinnerData_Json lp = null;
+            List<BetWinnerData_Json> records = new List<BetWinnerData_Json>();
+            BetWinnerData_Json record = null;
 
             ssc.system.manageDB db = new ssc.system.manageDB();
 
             DateTime dtStart, dtEnd; //时间范围
             GetDatePeriodByDateType(dateType, out dtStart, out dtEnd);
             DataTable dt = new ClsDatabase.CDBUser().GetUserByUserID(userId, user.user_id);            
-            int i = 0;
+            int total = 0;
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow item in dt.Rows)
@@ -171,7 +170,7 @@ namespace SSCMobile.Controllers
                     {
                         sql += "and lottery_type=@lottery_type ";
                     }
-                    DataTable dt_1 = db.getDataTable(sql);
+                    DataTable dtBets = db.getDataTable(sql);
 
                     if (!string.IsNullOrWhiteSpace(tablename_his))
                     {
@@ -184,16 +183,16 @@ namespace SSCMobile.Controllers
                         {
                             sql += "and lottery_type=@lottery_type ";
                         }
-                        dt_1.Merge(db.getDataTable(sql));
+                        dtBets.Merge(db.getDataTable(sql));
                     }
-                    if (dt_1 != null && dt_1.Rows.Count > 0)
+                    if (dtBets != null && dtBets.Rows.Count > 0)
                     {
-                        foreach (DataRow row in dt_1.Rows)
+                        foreach (DataRow row in dtBets.Rows)
                         {
-                            lp = new BetWinnerData_Json();
-                            lp.UserName = Convert.ToString(row["user_id"]);
-                            lp.LotteryType = Convert.ToString(CMobileUtil.GetLotteryName(Convert.ToInt32(row["lottery_type"])));
-                            lp.OrderID = Convert.ToString(row["order_id"]);
+                            record = new BetWinnerData_Json();
+                            record.UserName = Convert.ToString(row["user_id"]);
+                            record.LotteryType = CMobileUtil.GetLotteryName(Convert.ToInt32(row["lottery_type"]));
+                            record.OrderID = Convert.ToString(row["order_id"]);
 
                             string[] itemContent = Convert.ToString(row["bet_record_bz"]).Split(',');
                             string srcContent = Convert.ToString(row["bet_content"]);
@@ -201,47 +200,47 @@ namespace SSCMobile.Controllers
                             {
                                 if (itemContent[0].IndexOf("撤单") >= 0)
                                 {
-                                    lp.BetContent = itemContent[0].Split(')')[1];
+                                    record.BetContent = itemContent[0].Split(')')[1];
                                 }
                                 else if (!itemContent[0].Equals(srcContent))
-                                    lp.BetContent = string.Format("{0} - {1}", srcContent, itemContent[0]);
+                                    record.BetContent = string.Format("{0} - {1}", srcContent, itemContent[0]);
                                 else
-                                    lp.BetContent = srcContent;
+                                    record.BetContent = srcContent;
                             }
                             else
                             {
-                                lp.BetContent = srcContent;
+                                record.BetContent = srcContent;
                             }
-                            lp.ExpectNumber = Convert.ToString(row["expect_number"]);
-                            lp.date_time = Convert.ToString(row["date_time"]);
-                            lp.BetTime = Convert.ToDateTime(row["date_time"]).ToString("MM-dd HH:mm:ss");
+                            record.ExpectNumber = Convert.ToString(row["expect_number"]);
+                            record.date_time = Convert.ToString(row["date_time"]);
+                            record.BetTime = Convert.ToDateTime(row["date_time"]).ToString("MM-dd HH:mm:ss");
 
                             string[] result = Convert.ToString(row["bet_record"]).Split('|');
 
                             decimal reward = string.IsNullOrEmpty(row["reward"].ToString()) ? 0 : Convert.ToDecimal(row["reward"]); 
-                            lp.WinningMoney = reward;
+                            record.WinningMoney = reward;
                             
-                            lp.Content = result.Length > 5 ? result[5] : "";
-                            lp.BetMoney = result[4];
-                            lp.BetCount = Convert.ToString(Convert.ToDecimal(result[4]) / Convert.ToDecimal(result[3]));//，花费总额/单价=注数。
+                            record.Content = result.Length > 5 ? result[5] : "";
+                            record.BetMoney = result[4];
+                            record.BetCount = Convert.ToString(Convert.ToDecimal(result[4]) / Convert.ToDecimal(result[3]));//，花费总额/单价=注数。
 
                             if ("是".Equals(Convert.ToString(row["status"])))
                             {
-                                lp.WinStatus = string.IsNullOrEmpty(row["open_number"].ToString()) ? "已撤单" : (reward > 0 ? "已中奖" : "未中奖");
+                                record.WinStatus = string.IsNullOrEmpty(row["open_number"].ToString()) ? "已撤单" : (reward > 0 ? "已中奖" : "未中奖");
                             }
                             else
                             {
-                                lp.WinStatus = "未结算";
+                                record.WinStatus = "未结算";
                             }
-                            bt_Json.Add(lp);
-                            i++;
+                            records.Add(record);
+                            total++;
                         }
                     }
                 }
             }
-            ViewBag.totalPage = i % Pagecount == 0 ? i / Pagecount : i / Pagecount + 1;
+            ViewBag.totalPage = total % Pagecount == 0 ? total / Pagecount : total / Pagecount + 1;
             ViewBag.currPage = page;
-            return View("_GroupUserGameRecord", bt_Json.ToPagedList(page, Pagecount));
+            return View("_GroupUserGameRecord", records.ToPagedList(page, Pagecount));
         }
 
         public bool GetDatePeriodByDateType(string dateType, out DateTime beginDate, out DateTime endDate)
@@ -259,9 +258,9 @@ namespace SSCMobile.Controllers
             else if (dateType == "4") //本周
             {
                 System.DateTime now = System.DateTime.Now;
-                int s = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
-                beginDate = Convert.ToDateTime(now.AddDays(-s + 1).ToShortDateString() + " 00:00:00");
-                endDate = Convert.ToDateTime(now.AddDays(6 - s + 1).ToShortDateString() + " 23:59:59");
+                int dayOfWeek = now.DayOfWeek == DayOfWeek.Sunday ? 7 : (int)now.DayOfWeek;
+                beginDate = Convert.ToDateTime(now.AddDays(-dayOfWeek + 1).ToShortDateString() + " 00:00:00");
+                endDate = Convert.ToDateTime(now.AddDays(6 - dayOfWeek + 1).ToShortDateString() + " 23:59:59");
             }
             else if (dateType == "5")//本月
             {
@@ -297,9 +296,9 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool bOnline_Offline = false;
-            sub.Login(token, out bOnline_Offline);
-            if (!bOnline_Offline)
+            bool isLogin = false;
+            sub.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return View("login");
             }

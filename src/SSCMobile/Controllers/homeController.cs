@@ -209,7 +209,7 @@ namespace SSCMobile.Controllers
                     {
                         model.BetWinner.Add(new BetWinnerData_Json
                    {
-                       LotteryType = Convert.ToString(CMobileUtil.GetLotteryName(Convert.ToInt32(dr["lottery_type"]))),
+                       LotteryType = CMobileUtil.GetLotteryName(Convert.ToInt32(dr["lottery_type"])),
                        ExpectNumber = Convert.ToString(dr["expect_number"]),
                        UserName = CStaticUtitl.FormatUserId(dr["user_id"].ToString()),
                        BetContent = Convert.ToString(dr["bet_content"]),
