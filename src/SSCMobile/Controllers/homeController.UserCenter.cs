@@ -52,14 +52,13 @@ namespace SSCMobile.Controllers
                  dateList.Add(DateTime.Now.AddDays(-i).ToString("yyyy-MM-dd"));
              }
 
-             string json = JsonConvert.SerializeObject(dateList);
-             ViewBag.Before_15_Days = json;
+             ViewBag.Before_15_Days = JsonConvert.SerializeObject(dateList);
 
              // The range starts 15 days back, one day before the first chart date. Rows for that
              // extra day are fetched but never matched, so they do not appear on the chart.
-             string beginDate = Convert.ToDateTime(DateTime.Now.AddDays(-15)).ToString("yyyy-MM-dd 00:00:00");
+             string beginDate = DateTime.Now.AddDays(-15).ToString("yyyy-MM-dd 00:00:00");
              // 23:59:59 makes the inclusive BETWEEN cover all of today.
-             string endDate = Convert.ToDateTime(DateTime.Now).ToString("yyyy-MM-dd 23:59:59");
+             string endDate = DateTime.Now.ToString("yyyy-MM-dd 23:59:59");
 
              paul.user.userClass user = new userClass(token, true);
 
@@ -91,15 +90,15 @@ namespace SSCMobile.Controllers
              {
                  // The date is formatted by the server, not taken from the request, so it goes
                  // straight into the filter expression.
-                 DataRow[] drstatic = dt.Select("date_time='" + date + "'");
-                 if (drstatic.Count() > 0)
+                 DataRow[] dayRows = dt.Select("date_time='" + date + "'");
+                 if (dayRows.Count() > 0)
                  {
-                     List_ChongZhi.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["chongzhi"].ToString()));
-                     List_TiXian.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["tixian"].ToString()));
-                     List_TouZhu.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["bet"].ToString()));
-                     List_FanDian.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["return_point"].ToString()));
-                     List_YongJin.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["caijin"].ToString()));
-                     List_YingKui.Add(Utity.Common.CUtil.string2decimal(drstatic[0]["acount"].ToString()));
+                     List_ChongZhi.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["chongzhi"].ToString()));
+                     List_TiXian.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["tixian"].ToString()));
+                     List_TouZhu.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["bet"].ToString()));
+                     List_FanDian.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["return_point"].ToString()));
+                     List_YongJin.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["caijin"].ToString()));
+                     List_YingKui.Add(Utity.Common.CUtil.string2decimal(dayRows[0]["acount"].ToString()));
                  }
                  else
                  {
@@ -111,10 +110,10 @@ namespace SSCMobile.Controllers
                      List_YingKui.Add(decimal.Zero);
                  }
 
-                 DataRow[] drwin = dtwin.Select("date_time='" + date + "'");
-                 if (drwin.Count() > 0)
+                 DataRow[] winRows = dtwin.Select("date_time='" + date + "'");
+                 if (winRows.Count() > 0)
                  {
-                     Listwin.Add(Utity.Common.CUtil.string2decimal(drwin[0]["order_money"].ToString()));
+                     Listwin.Add(Utity.Common.CUtil.string2decimal(winRows[0]["order_money"].ToString()));
                  }
                  else
                  {
@@ -172,7 +171,7 @@ namespace SSCMobile.Controllers
         {
             // The user id comes from the session token, so a player can read and write only their
             // own delivery address.
-            string userId = (((servermain) new serverUser(CSession.GetToken(this))).GetUser()).user_id;
+            string userId = new serverUser(CSession.GetToken(this)).GetUser().user_id;
             ClsDatabase.CDBRegister_record record = new ClsDatabase.CDBRegister_record();
 
             // A non-empty "username" marks the request as a form submit that returns JSON.
@@ -221,7 +220,7 @@ namespace SSCMobile.Controllers
         [CheckTokenFilter]
         public ActionResult Message(int page = 1)
         {
-            string userId = (((servermain) new serverUser(CSession.GetToken(this))).GetUser()).user_id;
+            string userId = new serverUser(CSession.GetToken(this)).GetUser().user_id;
             return View("Message", new CDBMessage().getUserMessages(userId, 15, page));
         }
 
@@ -237,11 +236,11 @@ namespace SSCMobile.Controllers
             // cast below.
             servermain main = new serverUser_sub();
 
-            bool bool_login;
+            bool isLogin;
             // The token filter has already run, but Login is checked again here. A failed login
             // renders the login view instead of the page.
-            main.Login(token, out bool_login);
-            if (!bool_login)
+            main.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return View("login");
             }
@@ -259,7 +258,7 @@ namespace SSCMobile.Controllers
             string reUrl = "";
             // Only user_type 3 gets an empty message. Any other type gets the agent notice, and a
             // type-3 user with no monthly record (info null) gets the no-deposit notice.
-            if (3 == type)
+            if (userClass.UserType.NormalMember == type)
             {
                 string[] info = ((serverUser_sub)main).getCountAndMoneyByMonth(main.GetUser().user_number);
                 if (info != null)
@@ -551,8 +550,8 @@ namespace SSCMobile.Controllers
             model.List_Bet1_Record = new List<Bet1_Record>();
             CDBLottery_info dbLotteryInfo = new CDBLottery_info();
             System.Data.DataTable dbLotteryDt = null;
-            Bet1_Record bt = null;
-            char str = ',';
+            Bet1_Record drawRecord = null;
+            char separator = ',';
             // NumberMethod is built with 5, matching the five positions of an SSC draw.
             NumberMethod numMethod = new NumberMethod(5);
 
@@ -565,7 +564,7 @@ namespace SSCMobile.Controllers
             else
             {
                 DateTime stime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime etime = Convert.ToDateTime(stime).AddDays(1);
+                DateTime etime = stime.AddDays(1);
                 // The next day is rebuilt from its short date string, so this parse depends on the
                 // current culture's date format round-tripping.
                 DateTime realetime = Convert.ToDateTime(string.Format("{0} 00:00:00", etime.ToShortDateString()));
@@ -574,40 +573,40 @@ namespace SSCMobile.Controllers
 
             foreach (DataRow row in dbLotteryDt.Rows)
             {
-                bt = new Bet1_Record();
-                bt.Periods_num = Convert.ToString(row["expect_number"]);
+                drawRecord = new Bet1_Record();
+                drawRecord.Periods_num = Convert.ToString(row["expect_number"]);
                 // open_number must hold at least five comma-separated integers. Fewer parts make
-                // num[4] throw, and non-digits make Convert.ToInt32 throw.
-                string[] num = Convert.ToString(row["open_number"]).Split(str);
-                bt.Fst_num = num[0];//万
-                bt.Sec_num = num[1];//千
-                bt.Thr_num = num[2];//百
-                bt.Four_num = num[3];//十
-                bt.Five_num = num[4];//个
-                bt.Bettype = new List<BetType>();
-                bt.Digit = new List<DigitInfo>();
-                bt.Digit = CMobileUtil.GetSSCNumberstatuds(Convert.ToInt32(num[0]), Convert.ToInt32(num[1]), Convert.ToInt32(num[2]), Convert.ToInt32(num[3]), Convert.ToInt32(num[4]));
+                // openNums[4] throw, and non-digits make Convert.ToInt32 throw.
+                string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                drawRecord.Fst_num = openNums[0];//万
+                drawRecord.Sec_num = openNums[1];//千
+                drawRecord.Thr_num = openNums[2];//百
+                drawRecord.Four_num = openNums[3];//十
+                drawRecord.Five_num = openNums[4];//个
+                drawRecord.Bettype = new List<BetType>();
+                drawRecord.Digit = new List<DigitInfo>();
+                drawRecord.Digit = CMobileUtil.GetSSCNumberstatuds(Convert.ToInt32(openNums[0]), Convert.ToInt32(openNums[1]), Convert.ToInt32(openNums[2]), Convert.ToInt32(openNums[3]), Convert.ToInt32(openNums[4]));
                 //三星和值
-                BetType b1 = new BetType();
+                BetType betType = new BetType();
                 // Type "0" pairs these sums with the BetTitle of Type "0" (前三, 中三, 后三). Type "1"
                 // below pairs with 五星和值, 二星前二 and 二星后二, so the Type values and title order must
                 // stay in step.
-                b1.Type = "0";
-                b1.Fst_Num = Convert.ToString(numMethod.GetNum_plus(num, 3));
-                b1.Sec_Num = Convert.ToString(numMethod.GetMid_plus(num));
-                b1.Thd_Num = Convert.ToString(numMethod.GetBack_plus(num, 3));
-                bt.Bettype.Add(b1);
+                betType.Type = "0";
+                betType.Fst_Num = Convert.ToString(numMethod.GetNum_plus(openNums, 3));
+                betType.Sec_Num = Convert.ToString(numMethod.GetMid_plus(openNums));
+                betType.Thd_Num = Convert.ToString(numMethod.GetBack_plus(openNums, 3));
+                drawRecord.Bettype.Add(betType);
 
                 //五星和值
-                b1 = new BetType();
-                b1.Type = "1";
-                b1.Fst_Num = Convert.ToString(numMethod.GetTotal(num));
-                b1.Sec_Num = Convert.ToString(numMethod.GetNum_plus(num, 2));
-                b1.Thd_Num = Convert.ToString(numMethod.GetBack_plus(num, 2));
-                bt.Bettype.Add(b1);
+                betType = new BetType();
+                betType.Type = "1";
+                betType.Fst_Num = Convert.ToString(numMethod.GetTotal(openNums));
+                betType.Sec_Num = Convert.ToString(numMethod.GetNum_plus(openNums, 2));
+                betType.Thd_Num = Convert.ToString(numMethod.GetBack_plus(openNums, 2));
+                drawRecord.Bettype.Add(betType);
 
 
-                model.List_Bet1_Record.Add(bt);
+                model.List_Bet1_Record.Add(drawRecord);
             }
 
             model.Arr_BetType = new string[] { "三星和值", "其他和值" };
@@ -653,14 +652,14 @@ namespace SSCMobile.Controllers
             else
             {
                 DateTime stime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime etime = Convert.ToDateTime(stime).AddDays(1);
+                DateTime etime = stime.AddDays(1);
                 DateTime realetime = Convert.ToDateTime(string.Format("{0} 00:00:00", etime.ToShortDateString()));
                 dbLotteryDt = dbLotteryInfo.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), stime, realetime);
             }
 
             NumberMethod numMethod = new NumberMethod(5);
 
-            char str = ',';
+            char separator = ',';
             // A null or empty table leaves List_Bet2_Record empty, and the view still renders.
             if (dbLotteryDt != null && dbLotteryDt.Rows.Count > 0)
             {
@@ -668,17 +667,17 @@ namespace SSCMobile.Controllers
                 {
                     // Each draw must have at least five comma-separated numbers. Total is computed
                     // from the whole split array.
-                    string[] num = Convert.ToString(row["open_number"]).Split(str);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
 
                     model.List_Bet2_Record.Add(new Bet2_Record()
                     {
                         Periods_num = Convert.ToString(row["expect_number"]),
-                        Fst_num = Convert.ToString(num[0]),//万
-                        Sec_num = Convert.ToString(num[1]),//千
-                        Thr_num = Convert.ToString(num[2]),//百
-                        Four_num = Convert.ToString(num[3]),//十
-                        Five_num = Convert.ToString(num[4]),//个
-                        Total = Convert.ToString(numMethod.GetTotal(num))
+                        Fst_num = openNums[0],//万
+                        Sec_num = openNums[1],//千
+                        Thr_num = openNums[2],//百
+                        Four_num = openNums[3],//十
+                        Five_num = openNums[4],//个
+                        Total = Convert.ToString(numMethod.GetTotal(openNums))
                     });
                 }
             }
