@@ -35,16 +35,16 @@ namespace SSCMobile.Controllers
                 // 2024-05-02 00:00, one calendar day. The end is rebuilt from ToShortDateString,
                 // so the current culture's date format must round-trip through Convert.ToDateTime;
                 // an unparseable opentime throws before any query runs.
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
 
             Bet3_Record item = null;
-            NumberMethod NM = new NumberMethod((int)LotteryClass.SSC3D);
-            string[] arr = null;
-            char CharSplit = ',';
+            NumberMethod numMethod = new NumberMethod((int)LotteryClass.SSC3D);
+            string[] openNums = null;
+            char separator = ',';
             if (dt != null && dt.Rows.Count > 0)
             {
                 int total = 0;
@@ -57,19 +57,19 @@ namespace SSCMobile.Controllers
                     // open_number is read as a comma-separated list with at least three entries. A
                     // shorter value throws IndexOutOfRange, and a non-numeric entry throws in
                     // Convert.ToInt32 on the next lines.
-                    arr = Convert.ToString(row["open_number"]).Split(CharSplit);
-                    item.Fst_num = Convert.ToString(arr[0]);
-                    item.Sec_num = Convert.ToString(arr[1]);
-                    item.Thr_num = Convert.ToString(arr[2]);
-                    item.Total = Convert.ToString(NM.GetTotal(arr));
-                    // This sum is worked out again here, separately from NM.GetTotal, and it is
+                    openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    item.Fst_num = openNums[0];
+                    item.Sec_num = openNums[1];
+                    item.Thr_num = openNums[2];
+                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
+                    // This sum is worked out again here, separately from numMethod.GetTotal, and it is
                     // the value passed on to GetNumstatus. For "3,5,9" it is 17, checked against a
                     // ceiling of 27, which is the largest sum of three digits 0–9.
-                    total = Convert.ToInt32(arr[0]) + Convert.ToInt32(arr[1]) + Convert.ToInt32(arr[2]);
+                    total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]) + Convert.ToInt32(openNums[2]);
                     // The big/small and odd/even status of the sum is judged against 27, the top
                     // of the three-digit sum range.
-                    item.Total_BSandOE = NM.GetNumstatus(total, 27);
-                    item.GroupStatus = NM.GetGroupStatus(arr);
+                    item.Total_BSandOE = numMethod.GetNumstatus(total, 27);
+                    item.GroupStatus = numMethod.GetGroupStatus(openNums);
                 }
             }
 
@@ -89,17 +89,17 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
 
-            char CharSplit = ',';
+            char separator = ',';
             Bet4_Record item = null;
             // The HK6 helper is built from the literal 7, not a LotteryClass value. The
             // seven-number split below relies on the same count.
-            NumberMethod NM = new NumberMethod(7);
+            NumberMethod numMethod = new NumberMethod(7);
 
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -112,25 +112,25 @@ namespace SSCMobile.Controllers
                     model.List_Bet4_Record.Add(item);
                     // Each HK6 draw needs seven comma-separated numbers. Index 6 is treated as the
                     // special number.
-                    string[] arr = Convert.ToString(row["open_number"]).Split(CharSplit);
-                    item.Fst_num = Convert.ToString(arr[0]);
-                    item.Sec_num = Convert.ToString(arr[1]);
-                    item.Thr_num = Convert.ToString(arr[2]);
-                    item.Four_num = Convert.ToString(arr[3]);
-                    item.Five_num = Convert.ToString(arr[4]);
-                    item.Six_num = Convert.ToString(arr[5]);
-                    item.Seven_num = Convert.ToString(arr[6]);
-                    total = NM.GetTotal(arr);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    item.Fst_num = openNums[0];
+                    item.Sec_num = openNums[1];
+                    item.Thr_num = openNums[2];
+                    item.Four_num = openNums[3];
+                    item.Five_num = openNums[4];
+                    item.Six_num = openNums[5];
+                    item.Seven_num = openNums[6];
+                    total = numMethod.GetTotal(openNums);
                     item.Total = Convert.ToString(total);
-                    item.Total_OddorEven = NM.GetTotal_OddorEven(arr);
+                    item.Total_OddorEven = numMethod.GetTotal_OddorEven(openNums);
                     // The sum of the seven balls is big from 175 up, as homeController.SettingsLhc grades it:
                     // GetBigorSmall puts half of 348 (174) and below in small. The special number
                     // alone is graded against 49, the highest ball value.
-                    item.Total_BigorSmall = NM.GetBigorSmall(total, 348);
-                    // The special number is arr[6], the last of the seven. Its odd/even and
+                    item.Total_BigorSmall = numMethod.GetBigorSmall(total, 348);
+                    // The special number is openNums[6], the last of the seven. Its odd/even and
                     // big/small status is shown apart from the totals.
-                    item.Spec_OddorEven = NM.GetOddorEven(Convert.ToInt32(arr[6]));
-                    item.Spec_BigorSmall = NM.GetBigorSmall(Convert.ToInt32(arr[6]), 49);
+                    item.Spec_OddorEven = numMethod.GetOddorEven(Convert.ToInt32(openNums[6]));
+                    item.Spec_BigorSmall = numMethod.GetBigorSmall(Convert.ToInt32(openNums[6]), 49);
                 }
             }
 
@@ -150,15 +150,15 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryID), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryID), dayStart, dayEnd);
             }
-            char CharSplit = ',';
+            char separator = ',';
             Bet5_Record item = null;
             // K3 reuses the 3D helper for its three-number sums and statuses.
-            NumberMethod NM = new NumberMethod((int)LotteryClass.SSC3D);
+            NumberMethod numMethod = new NumberMethod((int)LotteryClass.SSC3D);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -167,20 +167,20 @@ namespace SSCMobile.Controllers
                     item.Periods_num = Convert.ToString(row["expect_number"]);
                     item.Open_time = Convert.ToString(row["open_time"]);
                     model.List_Bet5_Record.Add(item);
-                    string[] arr = Convert.ToString(row["open_number"]).Split(CharSplit);
-                    item.Fst_num = Convert.ToString(arr[0]);
-                    item.Sec_num = Convert.ToString(arr[1]);
-                    item.Thr_num = Convert.ToString(arr[2]);
-                    item.Total = Convert.ToString(NM.GetTotal(arr));
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    item.Fst_num = openNums[0];
+                    item.Sec_num = openNums[1];
+                    item.Thr_num = openNums[2];
+                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
                     // This value is overwritten by GetNumstatus two lines below, so the later
                     // assignment is the one the view sees. This one uses 6 as the per-die maximum.
-                    item.Total_BigorSmall = NM.GetNumBigorSmall(Convert.ToInt32(item.Total), 6);
-                    item.NumberStatus = NM.GetNumberStatus(arr);
+                    item.Total_BigorSmall = numMethod.GetNumBigorSmall(Convert.ToInt32(item.Total), 6);
+                    item.NumberStatus = numMethod.GetNumberStatus(openNums);
                     // This is the final Total_BigorSmall for the K3 row, and it replaces the
                     // GetNumBigorSmall result above. The order of these two lines decides what is
                     // displayed. The dice sum (3 to 18) is big from 11 up: GetNumstatus puts
                     // (21 - 1) / 2 = 10 and below in small.
-                    item.Total_BigorSmall = NM.GetNumstatus(Convert.ToInt32(item.Total), 21);
+                    item.Total_BigorSmall = numMethod.GetNumstatus(Convert.ToInt32(item.Total), 21);
                 }
             }
             return View("Betting_K3_Record", model);
@@ -199,14 +199,14 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
-            char CharSplit = ',';
+            char separator = ',';
             Bet6_Record item = null;
-            NumberMethod NM = new NumberMethod((int)LotteryClass.KLSF);
+            NumberMethod numMethod = new NumberMethod((int)LotteryClass.KLSF);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -217,31 +217,31 @@ namespace SSCMobile.Controllers
 
                     // A KL8 draw needs twenty comma-separated numbers. Indexes 0–19 are all read,
                     // and fewer throw.
-                    string[] id = Convert.ToString(row["open_number"]).Split(CharSplit);
-                    item.Fst_num = id[0];
-                    item.Sec_num = id[1];
-                    item.Thr_num = Convert.ToString(id[2]);
-                    item.Four_num = Convert.ToString(id[3]);
-                    item.Five_num = Convert.ToString(id[4]);
-                    item.Six_num = Convert.ToString(id[5]);
-                    item.Seven_num = Convert.ToString(id[6]);
-                    item.Eight_num = Convert.ToString(id[7]);
-                    item.Nine_num = Convert.ToString(id[8]);
-                    item.Ten_num = Convert.ToString(id[9]);
-                    item.Eleven_num = Convert.ToString(id[10]);
-                    item.Twelve_num = Convert.ToString(id[11]);
-                    item.Thirdteen_num = Convert.ToString(id[12]);
-                    item.Fourteen_num = Convert.ToString(id[13]);
-                    item.Fiveteen_num = Convert.ToString(id[14]);
-                    item.Sixteen_num = Convert.ToString(id[15]);
-                    item.Seventeen_num = Convert.ToString(id[16]);
-                    item.Eighteen_num = Convert.ToString(id[17]);
-                    item.Nineteen_num = Convert.ToString(id[18]);
-                    item.Twenty_num = Convert.ToString(id[19]);
-                    item.Total = Convert.ToString(NM.GetTotal(id));
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    item.Fst_num = openNums[0];
+                    item.Sec_num = openNums[1];
+                    item.Thr_num = openNums[2];
+                    item.Four_num = openNums[3];
+                    item.Five_num = openNums[4];
+                    item.Six_num = openNums[5];
+                    item.Seven_num = openNums[6];
+                    item.Eight_num = openNums[7];
+                    item.Nine_num = openNums[8];
+                    item.Ten_num = openNums[9];
+                    item.Eleven_num = openNums[10];
+                    item.Twelve_num = openNums[11];
+                    item.Thirdteen_num = openNums[12];
+                    item.Fourteen_num = openNums[13];
+                    item.Fiveteen_num = openNums[14];
+                    item.Sixteen_num = openNums[15];
+                    item.Seventeen_num = openNums[16];
+                    item.Eighteen_num = openNums[17];
+                    item.Nineteen_num = openNums[18];
+                    item.Twenty_num = openNums[19];
+                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
                     // Only the sum of all twenty numbers feeds GetHappy8Status. The individual
                     // numbers are not graded.
-                    item.Total_BSandOE = NM.GetHappy8Status(Convert.ToInt32(item.Total));
+                    item.Total_BSandOE = numMethod.GetHappy8Status(Convert.ToInt32(item.Total));
                     // Unlike the other record lists, this row is added only after every field is
                     // filled. An exception partway through therefore leaves no half-built row in
                     // the list.
@@ -264,28 +264,28 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
             PCEGG_Record item = null;
-            char CharSplit = ',';
-            NumberMethod NM = new NumberMethod((int)LotteryClass.PCEGG);
+            char separator = ',';
+            NumberMethod numMethod = new NumberMethod((int)LotteryClass.PCEGG);
             // There is no null or empty check here, unlike the other record actions. An empty
             // table simply yields an empty list.
             foreach (DataRow row in dt.Rows)
             {
                 item = new PCEGG_Record();
                 item.Periods_num = Convert.ToString(row["expect_number"]);
-                string[] arr = Convert.ToString(row["open_number"]).Split(CharSplit);
-                item.Fst_num = arr[0];
-                item.Sec_num = arr[1];
-                item.Thr_num = arr[2];
-                item.Total = Convert.ToString(NM.GetTotal(arr));
-                int total = Convert.ToInt32(arr[0]) + Convert.ToInt32(arr[1]) + Convert.ToInt32(arr[2]);
-                item.Total_BSandOE = NM.GetNumstatus(total, 27);
-                item.GroupStatus = NM.GetGroupStatus(arr);
+                string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                item.Fst_num = openNums[0];
+                item.Sec_num = openNums[1];
+                item.Thr_num = openNums[2];
+                item.Total = Convert.ToString(numMethod.GetTotal(openNums));
+                int total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]) + Convert.ToInt32(openNums[2]);
+                item.Total_BSandOE = numMethod.GetNumstatus(total, 27);
+                item.GroupStatus = numMethod.GetGroupStatus(openNums);
                 model.List_PCEGG_Record.Add(item);
             }
             return View("PCEGG_Record", model);
@@ -304,17 +304,17 @@ namespace SSCMobile.Controllers
             }
             else
             {
-                DateTime dtime = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
-                DateTime dtime2 = Convert.ToDateTime(dtime).AddDays(1);
-                DateTime dtime3 = Convert.ToDateTime(string.Format("{0} 00:00:00", dtime2.ToShortDateString()));
-                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dtime, dtime3);
+                DateTime dayStart = Convert.ToDateTime(string.Format("{0} 00:00:00", opentime));
+                DateTime nextDay = dayStart.AddDays(1);
+                DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
+                dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
             // These are the column captions for the first five PK10 positions, which the view uses
             // for the per-position figures.
             model.Arr_DigitType = new String[] { "冠", "亚", "季", "四", "五" };
-            char CharSplit = ',';
+            char separator = ',';
             Bet10_Record item = null;
-            NumberMethod NM = new NumberMethod((int)LotteryClass.PK10);
+            NumberMethod numMethod = new NumberMethod((int)LotteryClass.PK10);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -322,32 +322,32 @@ namespace SSCMobile.Controllers
                     item = new Bet10_Record();
                     item.Periods_num = Convert.ToString(row["expect_number"]);
                     item.Open_time = Convert.ToString(row["open_time"]);
-                    string[] arr = Convert.ToString(row["open_number"]).Split(CharSplit);
-                    item.Fst_num = Convert.ToString(arr[0]);
-                    item.Sec_num = Convert.ToString(arr[1]);
-                    item.Thr_num = Convert.ToString(arr[2]);
-                    item.Four_num = Convert.ToString(arr[3]);
-                    item.Five_num = Convert.ToString(arr[4]);
-                    item.Six_num = Convert.ToString(arr[5]);
-                    item.Seven_num = Convert.ToString(arr[6]);
-                    item.Eight_num = Convert.ToString(arr[7]);
-                    item.Nine_num = Convert.ToString(arr[8]);
-                    item.Ten_num = Convert.ToString(arr[9]);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    item.Fst_num = openNums[0];
+                    item.Sec_num = openNums[1];
+                    item.Thr_num = openNums[2];
+                    item.Four_num = openNums[3];
+                    item.Five_num = openNums[4];
+                    item.Six_num = openNums[5];
+                    item.Seven_num = openNums[6];
+                    item.Eight_num = openNums[7];
+                    item.Nine_num = openNums[8];
+                    item.Ten_num = openNums[9];
                     // Only the first two positions are summed here, not all ten. For "3,7,..." the
                     // total is 10, graded big or small against 20.
-                    int total = Convert.ToInt32(arr[0]) + Convert.ToInt32(arr[1]);
+                    int total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]);
                     item.Total = Convert.ToString(total);
-                    item.Total_BigorSmall = NM.GetBigorSmall(total, 20);
+                    item.Total_BigorSmall = numMethod.GetBigorSmall(total, 20);
                     // These empty lists are replaced by the helper results on the following lines.
                     item.Digit_BSandOE = new List<BaseInfo>();
                     item.Digit_DragonorTigar = new List<BaseInfo>();
                     List<BaseInfo> arrayT;
-                    // arr is passed by ref. Any reordering or rewriting GetDigit_BSandOE does to
+                    // openNums is passed by ref. Any reordering or rewriting GetDigit_BSandOE does to
                     // it is seen by the dragon/tiger call below, so these two calls must keep this
                     // order. The out lists are not used after the calls.
-                    item.Digit_BSandOE = NM.GetDigit_BSandOE(ref arr, out arrayT);
+                    item.Digit_BSandOE = numMethod.GetDigit_BSandOE(ref openNums, out arrayT);
                     List<BaseInfo> arrayL;
-                    item.Digit_DragonorTigar = NM.GetDigit_DragonorTigar(ref arr, out arrayL);
+                    item.Digit_DragonorTigar = numMethod.GetDigit_DragonorTigar(ref openNums, out arrayL);
                     model.List_Bet10_Record.Add(item);
                 }
             }
@@ -369,12 +369,11 @@ namespace SSCMobile.Controllers
             
             for (int i = 1; i <=count; i++)
             {
-                string value = i.ToString();
                 data.Add(new SelectListItem
                 {
                     Text = setClass.lotteryNamerray[i-1],
                     Value = i.ToString(),
-                    Selected = value.Equals(lottery_type)
+                    Selected = i.ToString().Equals(lottery_type)
                 });
             }
 
@@ -449,14 +448,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow _row in dt.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(_row["expect_number"]),
-                            IssueNumber = Convert.ToString(_row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(row["expect_number"]),
+                            IssueNumber = Convert.ToString(row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -476,14 +475,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow _row in dt.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(_row["expect_number"]),
-                            IssueNumber = Convert.ToString(_row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(row["expect_number"]),
+                            IssueNumber = Convert.ToString(row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -504,14 +503,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow _row in dt.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(_row["expect_number"]),
-                            IssueNumber = Convert.ToString(_row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(row["expect_number"]),
+                            IssueNumber = Convert.ToString(row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -534,14 +533,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow _row in dt.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(_row["expect_number"]),
-                            IssueNumber = Convert.ToString(_row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(row["expect_number"]),
+                            IssueNumber = Convert.ToString(row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -561,14 +560,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow _row in dt.Rows)
+                foreach (DataRow row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(_row["expect_number"]),
-                            IssueNumber = Convert.ToString(_row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(row["expect_number"]),
+                            IssueNumber = Convert.ToString(row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
