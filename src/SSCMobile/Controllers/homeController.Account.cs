@@ -158,7 +158,7 @@ namespace SSCMobile.Controllers
 
             int startRowId = pageSize * (pageIndex - 1);
             int recordCount = 0;
-            RecommendUserReportPage pm = new RecommendUserReportPage();
+            RecommendUserReportPage reportPage = new RecommendUserReportPage();
 
             serverLottery su = new serverLottery();
             bool isLogin;
@@ -166,20 +166,20 @@ namespace SSCMobile.Controllers
 
             if (!isLogin)
             {
-                recordCount = 0; ;
-                pm.total = recordCount;
-                return pm;
+                recordCount = 0;
+                reportPage.total = recordCount;
+                return reportPage;
             }
             else
             {
-                ssc.system.manageDB Manage = new ssc.system.manageDB();
-                Manage.comm.Parameters.AddWithValue("@user_id", su.GetUser().user_id);
+                ssc.system.manageDB mdb = new ssc.system.manageDB();
+                mdb.comm.Parameters.AddWithValue("@user_id", su.GetUser().user_id);
 
                 string sql = @"SELECT COUNT(*) AS cnt FROM (SELECT a.user_id,a.date_time,a.chongzhi_times,chongzhi,bet,acount FROM [user] AS a 
                             LEFT JOIN (SELECT user_id,SUM(bet) AS bet,SUM(chongzhi) AS chongzhi,SUM(acount) AS acount FROM [report] GROUP BY user_id) AS b 
                             ON a.user_id=b.user_id WHERE recommend_user_id=@user_id) AS d ";
 
-                recordCount = Convert.ToInt32(Manage.GetScalar(sql));
+                recordCount = Convert.ToInt32(mdb.GetScalar(sql));
 
                 int endRowId = startRowId + pageSize;
                 sql = @"SELECT * FROM (SELECT ROW_NUMBER() OVER (ORDER BY date_time DESC) AS rowId,* FROM 
@@ -187,14 +187,14 @@ namespace SSCMobile.Controllers
                           LEFT JOIN (SELECT user_id,SUM(bet) AS bet,SUM(chongzhi) AS chongzhi,SUM(acount) AS acount FROM [report] GROUP BY user_id) AS b 
                           ON a.user_id=b.user_id WHERE recommend_user_id=@user_id) AS d) AS c WHERE rowId BETWEEN " + (startRowId + 1) + " AND " + endRowId + "";
 
-                DataTable recodeTable = Manage.getDataTable(sql);
+                DataTable recodeTable = mdb.getDataTable(sql);
 
                 List<RecommendUserReport> list = new List<RecommendUserReport>();
                 int i = 0;
                 foreach (DataRow dr in recodeTable.Rows)
                 {
                     i++;
-                    RecommendUserReport rur = new RecommendUserReport()
+                    RecommendUserReport userReport = new RecommendUserReport()
                     {
                         Uid = i.ToString(),
                         user_id = dr["user_id"].ToString(),
@@ -204,15 +204,15 @@ namespace SSCMobile.Controllers
                         bet = dr["bet"].ToString(),
                         acount = dr["acount"].ToString()
                     };
-                    list.Add(rur);
+                    list.Add(userReport);
                 }
 
-                Manage.closeDB();
+                mdb.closeDB();
 
-                pm.total = recordCount;
-                pm.rows = list;
+                reportPage.total = recordCount;
+                reportPage.rows = list;
 
-                return pm;
+                return reportPage;
             }
         }
 
@@ -274,7 +274,7 @@ namespace SSCMobile.Controllers
                 else
                 {
                     decimal recharge_amount = 0;
-                    decimal.TryParse((string)(Request["recharge_amount"]), out recharge_amount);
+                    decimal.TryParse(Request["recharge_amount"], out recharge_amount);
                     string recharge_banktype = Request["recharge_banktype"];
                     string recharge_accountname = Request["recharge_accountname"];
                     string recharge_accountno = Request["recharge_accountno"];
@@ -316,10 +316,10 @@ namespace SSCMobile.Controllers
                 {
                     string FundPassword = "";
                     if (Request["FundPassword"] != null)
-                        FundPassword = (string)Request["FundPassword"];
+                        FundPassword = Request["FundPassword"];
 
                     decimal RechargeAmount = 0;
-                    decimal.TryParse((string)(Request["Money"]), out RechargeAmount);
+                    decimal.TryParse(Request["Money"], out RechargeAmount);
 
                     RechargeSubmit_Json_home json = new RechargeSubmit_Json_home();
 
@@ -338,13 +338,13 @@ namespace SSCMobile.Controllers
                     if (bankTable.Rows.Count > 0)
                     {
                         int cnt = bankTable.Rows.Count;
-                        int a = new Random(DateTime.Now.Millisecond).Next(0, cnt);
+                        int bankIndex = new Random(DateTime.Now.Millisecond).Next(0, cnt);
                         json.OrderNo = sm.GetUser().user_number;
                         json.RechargeAmount = RechargeAmount.ToString();
-                        json.AccName = bankTable.Rows[a]["bank_user"].ToString();
-                        json.AccNo = bankTable.Rows[a]["bank_number"].ToString();
+                        json.AccName = bankTable.Rows[bankIndex]["bank_user"].ToString();
+                        json.AccNo = bankTable.Rows[bankIndex]["bank_number"].ToString();
 
-                        json.pay_url = bankTable.Rows[a]["pay_url"].ToString();
+                        json.pay_url = bankTable.Rows[bankIndex]["pay_url"].ToString();
                         json.IsSuccess = 1;
                     }
                     return Json(json, JsonRequestBehavior.AllowGet);
@@ -417,8 +417,7 @@ namespace SSCMobile.Controllers
         public ActionResult Relogin()
         {
             CSession.ClearToken(this);
-            string str = "<script>alert(\"您的账号已经退出,请重新登录！\"); window.location.href = \"/login/outlogin/\";</script>";
-            return Content(str);
+            return Content("<script>alert(\"您的账号已经退出,请重新登录！\"); window.location.href = \"/login/outlogin/\";</script>");
         }
 
         /// <summary>
@@ -532,17 +531,17 @@ namespace SSCMobile.Controllers
                 return null;
             }
 
-            string bankInfoPayType = (string)Request["bankInfoPayType"];
-            string bankInfoNum = (string)Request["bankInfoNum"];
-            string bankInfoUserName = (string)Request["bankInfoUserName"];
-            string bankPassword = (string)Request["bankPassword"];
+            string bankInfoPayType = Request["bankInfoPayType"];
+            string bankInfoNum = Request["bankInfoNum"];
+            string bankInfoUserName = Request["bankInfoUserName"];
+            string bankPassword = Request["bankPassword"];
 
             if (string.IsNullOrEmpty(bankPassword))
             {
                 return Content("\"请填写新密码！\"");
             }
 
-            string zhifu = CMobileUtil.GetBankName(bankInfoPayType);
+            string bankName = CMobileUtil.GetBankName(bankInfoPayType);
             try
             {
                 dbserverUser su = new dbserverUser();
@@ -555,28 +554,28 @@ namespace SSCMobile.Controllers
                 else
                 {
                     bankPassword = paul.validator.md5.getMd5(bankPassword);
-                    string str = su.userBank("", "", "", zhifu, bankInfoNum, bankInfoUserName, bankPassword);
+                    string bankResult = su.userBank("", "", "", bankName, bankInfoNum, bankInfoUserName, bankPassword);
 
                     XmlDocument doc = new XmlDocument();
-                    doc.LoadXml(str);
+                    doc.LoadXml(bankResult);
 
                     if (doc.GetElementsByTagName("result").Item(0).InnerText == "no")
                     {
                         if (doc.GetElementsByTagName("message").Item(0).InnerText != "")
                         {
-                            if (str.IndexOf("请输入正确的银行资料") > 0)
+                            if (bankResult.IndexOf("请输入正确的银行资料") > 0)
                             {
                                 return Content("\"hasMutiCard\"");
                             }
-                            else if (str.IndexOf("此银行卡号已经被使用") > 0)
+                            else if (bankResult.IndexOf("此银行卡号已经被使用") > 0)
                             {
                                 return Content("\"hasbind\"");
                             }
-                            else if (str.IndexOf("此银行卡号已经被使用") > 0)
+                            else if (bankResult.IndexOf("此银行卡号已经被使用") > 0)
                             {
                                 return Content("\"hasMutiCard\"");
                             }
-                            else if (str.IndexOf("修改账户信息成功") > 0)
+                            else if (bankResult.IndexOf("修改账户信息成功") > 0)
                             {
                                 return Content("\"suc\"");
                             }
@@ -608,35 +607,35 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult GetTraceOrders(int lotteryId, int total = 0)
         {
-            paul.Plan.LotteryPlan LP = new paul.Plan.LotteryPlan(lotteryId);
+            paul.Plan.LotteryPlan plan = new paul.Plan.LotteryPlan(lotteryId);
 
-            BraveNo.Entity.LotterySchedule ls = LP.getCurrentLotterySchedule();
-            List<BraveNo.Entity.LotterySchedule> lsList = LP.LotterySchedules;
+            BraveNo.Entity.LotterySchedule current = plan.getCurrentLotterySchedule();
+            List<BraveNo.Entity.LotterySchedule> schedules = plan.LotterySchedules;
 
-            paul.json.JSONObject js = new JSONObject();
+            paul.json.JSONObject scheduleData = new JSONObject();
             paul.json.JSONArray jarray = new JSONArray();
             paul.json.JSONObject jo = null;
 
             int count = 0;
-            for (int i = 0; i < lsList.Count; i++)
+            for (int i = 0; i < schedules.Count; i++)
             {
-                if (lsList[i].StartTime >= ls.StartTime)
+                if (schedules[i].StartTime >= current.StartTime)
                 {
                     count++;
-                    lsList[i].Expect_number = LP.getNextExpect_number(lsList[i]);
+                    schedules[i].Expect_number = plan.getNextExpect_number(schedules[i]);
 
                     jo = new JSONObject();
-                    jo.Add("AnnounceTime", lsList[i].AnnounceTime);
-                    jo.Add("EndTime", lsList[i].EndTime);
-                    jo.Add("Expect_number", lsList[i].Expect_number);
-                    jo.Add("Id", lsList[i].Id);
-                    jo.Add("Ignored", lsList[i].Ignored);
-                    jo.Add("IssueOrder", lsList[i].IssueOrder);
-                    jo.Add("LotteryID", lsList[i].LotteryID);
-                    jo.Add("NextLotterySchedule", lsList[i].NextLotterySchedule);
-                    jo.Add("PreviousLotterySchedule", lsList[i].PreviousLotterySchedule);
-                    jo.Add("StartTime", lsList[i].StartTime);
-                    jo.Add("isEmptySchedule", lsList[i].isEmptySchedule);
+                    jo.Add("AnnounceTime", schedules[i].AnnounceTime);
+                    jo.Add("EndTime", schedules[i].EndTime);
+                    jo.Add("Expect_number", schedules[i].Expect_number);
+                    jo.Add("Id", schedules[i].Id);
+                    jo.Add("Ignored", schedules[i].Ignored);
+                    jo.Add("IssueOrder", schedules[i].IssueOrder);
+                    jo.Add("LotteryID", schedules[i].LotteryID);
+                    jo.Add("NextLotterySchedule", schedules[i].NextLotterySchedule);
+                    jo.Add("PreviousLotterySchedule", schedules[i].PreviousLotterySchedule);
+                    jo.Add("StartTime", schedules[i].StartTime);
+                    jo.Add("isEmptySchedule", schedules[i].isEmptySchedule);
 
                     jarray.Add(jo);
                 }
@@ -645,9 +644,8 @@ namespace SSCMobile.Controllers
                     break;
                 }
             }
-            js.Add("Schedule", jarray);
-            string result = JSONConvert.SerializeObject(js);
-            return Content(result);
+            scheduleData.Add("Schedule", jarray);
+            return Content(JSONConvert.SerializeObject(scheduleData));
         }
     }
 
