@@ -33,27 +33,27 @@ namespace SSCMobile.Controllers
                 {
                     // This placeholder has the same keys as a real result so the page script can
                     // read it, but the value types differ from the success case.
-                    object dataTdata = new
+                    object emptyData = new
                     {
                         totalPages = new string[] { },
                         totalRecords = new string[] { },
                         rows = 0,
                         lotteryNumberDict = 0
                     };
-                    return Json(new { code = 1, data = dataTdata, msg = "未登录" }, JsonRequestBehavior.AllowGet);
+                    return Json(new { code = 1, data = emptyData, msg = "未登录" }, JsonRequestBehavior.AllowGet);
                 }
 
                 userClass user = new userClass(token, true);
                 if (!user.isExist)
                 {
-                    object dataTdata = new
+                    object emptyData = new
                     {
                         totalPages = new string[] { },
                         totalRecords = new string[] { },
                         rows = 0,
                         lotteryNumberDict = 0
                     };
-                    return Json(new { code = 1, data = dataTdata, msg = "登录过期" }, JsonRequestBehavior.AllowGet);
+                    return Json(new { code = 1, data = emptyData, msg = "登录过期" }, JsonRequestBehavior.AllowGet);
                 }
 
                 JSONObject response = new JSONObject();
@@ -83,7 +83,7 @@ namespace SSCMobile.Controllers
                 // Keyed by "lotteryId,issueNumber", so each draw appears once in lotteryNumberDict
                 // even when several bets on this page share it. The first row seen sets the open
                 // number.
-                Hashtable myhasttable = new Hashtable();
+                Hashtable openNumbers = new Hashtable();
                 int rownumber = 0;
                 foreach (System.Data.DataRow dr in dt.Rows)
                 {
@@ -93,14 +93,14 @@ namespace SSCMobile.Controllers
                     string openNumber = dr["open_number"].ToString();
                     item.LotteryId = int.Parse(dr["lottery_type"].ToString());
                     string strKey = string.Format("{0},{1}", item.LotteryId, item.IssueNumber);
-                    if (!myhasttable.ContainsKey(strKey))
+                    if (!openNumbers.ContainsKey(strKey))
                     {
-                        myhasttable.Add(strKey, openNumber);
+                        openNumbers.Add(strKey, openNumber);
                     }
 
                     item.BetMode = int.Parse(dr["bet_mode"].ToString());
-                    DateTime _odate = DateTime.Parse(dr["date_time"].ToString());
-                    item.OrderDate = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(_odate));
+                    DateTime orderDate = DateTime.Parse(dr["date_time"].ToString());
+                    item.OrderDate = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(orderDate));
                     item.OrderStatus = dr["status"].ToString() == "是" ? 1 : 0;
                     item.ReturnPoint = string.IsNullOrEmpty(dr["return_point"].ToString()) ? 0.0M : CUtil.string2decimal(dr["return_point"].ToString());
                     // bet_record is split on '|'. Fields 2 to 5 are read below only when at least
@@ -114,9 +114,9 @@ namespace SSCMobile.Controllers
                         // Field 2 holds two values joined by '-'. The first one halved is the unit
                         // payment price, and the second replaces the return_point column read
                         // above.
-                        string[] zzz = openData[2].Split("-".ToCharArray());
-                        item.UnitPaymentPrice = CUtil.string2decimal(zzz[0]) / 2;
-                        item.ReturnPoint = CUtil.string2decimal(zzz[1]);
+                        string[] bonusParts = openData[2].Split("-".ToCharArray());
+                        item.UnitPaymentPrice = CUtil.string2decimal(bonusParts[0]) / 2;
+                        item.ReturnPoint = CUtil.string2decimal(bonusParts[1]);
                         // The total bet count is the amount in field 4 divided by the unit price
                         // in field 3. For example, 20 / 2 gives 10 bets. A unit price of zero
                         // makes the decimal division throw, and that error falls to the catch,
@@ -124,7 +124,7 @@ namespace SSCMobile.Controllers
                         item.TotalBet = Convert.ToInt32(CUtil.string2decimal(openData[4]) / item.BetUnitPrice);
                         if (item.BetMode == 1)
                         {
-                            if (item.LotteryId == 12 || item.LotteryId == 14)
+                            if (item.LotteryId == CDBLottery_info.LHC_LOTTERY_TYPE || item.LotteryId == 14)
                             {
                                 // Lotteries 12 and 14 keep the content as stored, and the others
                                 // drop spaces and turn '-' into ';'.
@@ -147,8 +147,7 @@ namespace SSCMobile.Controllers
                             item.BetContent = item.BetContent.Substring(0, 10) + "...";
                         }
                         
-                        decimal allyingli = CUtil.string2decimal(dr["reward"].ToString());
-                        item.BonusMoney = allyingli;
+                        item.BonusMoney = CUtil.string2decimal(dr["reward"].ToString());
                     }
                     
                     item.LotteryName = CMobileUtil.GetLotteryName(item.LotteryId);
@@ -164,7 +163,7 @@ namespace SSCMobile.Controllers
                         // Other lotteries look the name up by lottery class, by the user's
                         // lottery_pan and by the numeric bet_id, and a bet_id that is not a number
                         // throws.
-                        if (item.LotteryId == 12 || item.LotteryId == 19)
+                        if (item.LotteryId == CDBLottery_info.LHC_LOTTERY_TYPE || item.LotteryId == 19)
                         {
                             item.RuleName = dr["bet_content"].ToString();
                         }
@@ -192,46 +191,46 @@ namespace SSCMobile.Controllers
                     item.Uid = 0;
                     item.RowNumber = rownumber;
                     JSONObject jo = new JSONObject();
-                    jo.Add("RowNumber", (object)item.RowNumber);
-                    jo.Add("BetContent", (object)item.BetContent);
-                    jo.Add("InsertDate", (object)item.InsertDate);
-                    jo.Add("UserName", (object)item.UserName);
-                    jo.Add("UserType", (object)item.UserType);
-                    jo.Add("RuleName", (object)item.RuleName);
-                    jo.Add("LotteryName", (object)item.LotteryName);
-                    jo.Add("Id", (object)item.Id);
-                    jo.Add("Uid", (object)item.Uid);
-                    jo.Add("LotteryId", (object)item.LotteryId);
-                    jo.Add("IssueNumber", (object)item.IssueNumber);
-                    jo.Add("BetRuleId", (object)item.BetRuleId);
-                    jo.Add("BetUnitPrice", (object)item.BetUnitPrice);
-                    jo.Add("UnitPaymentPrice", (object)item.UnitPaymentPrice);
-                    jo.Add("ReturnPoint", (object)item.ReturnPoint);
-                    jo.Add("OrderDate", (object)item.OrderDate);
-                    jo.Add("OrderStatus", (object)item.OrderStatus);
-                    jo.Add("TotalBet", (object)item.TotalBet);
-                    jo.Add("OrderGuid", (object)item.OrderGuid);
-                    jo.Add("BonusTotalNumber", (object)item.BonusTotalNumber);
+                    jo.Add("RowNumber", item.RowNumber);
+                    jo.Add("BetContent", item.BetContent);
+                    jo.Add("InsertDate", item.InsertDate);
+                    jo.Add("UserName", item.UserName);
+                    jo.Add("UserType", item.UserType);
+                    jo.Add("RuleName", item.RuleName);
+                    jo.Add("LotteryName", item.LotteryName);
+                    jo.Add("Id", item.Id);
+                    jo.Add("Uid", item.Uid);
+                    jo.Add("LotteryId", item.LotteryId);
+                    jo.Add("IssueNumber", item.IssueNumber);
+                    jo.Add("BetRuleId", item.BetRuleId);
+                    jo.Add("BetUnitPrice", item.BetUnitPrice);
+                    jo.Add("UnitPaymentPrice", item.UnitPaymentPrice);
+                    jo.Add("ReturnPoint", item.ReturnPoint);
+                    jo.Add("OrderDate", item.OrderDate);
+                    jo.Add("OrderStatus", item.OrderStatus);
+                    jo.Add("TotalBet", item.TotalBet);
+                    jo.Add("OrderGuid", item.OrderGuid);
+                    jo.Add("BonusTotalNumber", item.BonusTotalNumber);
                     jo.Add("Description", hRemark);
-                    jo.Add("profit", (object)item.profit);
+                    jo.Add("profit", item.profit);
                     jo.Add("hasRunLottery", item.hasRunLottery);
-                    jo.Add("BonusMoney", (object)item.BonusMoney);
-                    jo.Add("EncodeId", (object)item.EncodeId);
+                    jo.Add("BonusMoney", item.BonusMoney);
+                    jo.Add("EncodeId", item.EncodeId);
                     jsonarray.Add(jo);
                 }
 
-                string sql2 = "SELECT COUNT(1) total FROM " + ClsDatabase.CTableName.GetlotteryBetTableName() + " WHERE [user_id]=@user_id ";
+                string countSql = "SELECT COUNT(1) total FROM " + ClsDatabase.CTableName.GetlotteryBetTableName() + " WHERE [user_id]=@user_id ";
                 // The same command object is reused, so the page parameters are cleared before the
                 // count query adds only @user_id.
                 sd.comm.Parameters.Clear();
                 sd.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = user.user_id;
-                int totalRecords = Convert.ToInt32(sd.GetScalar(sql2));
+                int totalRecords = Convert.ToInt32(sd.GetScalar(countSql));
                 // The page count rounds up with a page size of 5, so 11 records give 3 pages and 0
-                // records give 0 pages. This 5 has to change together with pageSize above.
-                int totalPages = int.Parse(Math.Ceiling(totalRecords / (double)5).ToString());
-                foreach (string akey in myhasttable.Keys)
+                // records give 0 pages.
+                int totalPages = int.Parse(Math.Ceiling(totalRecords / (double)pageSize).ToString());
+                foreach (string akey in openNumbers.Keys)
                 {
-                    jsonObject.Add(akey, myhasttable[akey]);
+                    jsonObject.Add(akey, openNumbers[akey]);
                 }
                 allList.Add("totalPages", totalPages);
                 allList.Add("totalRecords", totalRecords);
@@ -269,12 +268,12 @@ namespace SSCMobile.Controllers
                     return Content(null);
                 }
                 CDBUser dUser = new CDBUser();
-                System.Data.DataView dt = dUser.GetDataViewBytoken(token);
-                if (dt.Table.Rows.Count > 0)
+                System.Data.DataView userView = dUser.GetDataViewBytoken(token);
+                if (userView.Table.Rows.Count > 0)
                 {
-                    string user_id = dt.Table.Rows[0]["user_id"].ToString();
-                    decimal user_money = CUtil.string2decimal(dt.Table.Rows[0]["user_money"].ToString());
-                    decimal bet_money = CUtil.string2decimal(dt.Table.Rows[0]["bet_money"].ToString());
+                    string user_id = userView.Table.Rows[0]["user_id"].ToString();
+                    decimal user_money = CUtil.string2decimal(userView.Table.Rows[0]["user_money"].ToString());
+                    decimal bet_money = CUtil.string2decimal(userView.Table.Rows[0]["bet_money"].ToString());
                     // Available money is the balance minus the bet money, for example 100 - 30 =
                     // 70. Nothing here keeps the result from going negative.
                     decimal available_money = user_money - bet_money;
@@ -318,22 +317,22 @@ namespace SSCMobile.Controllers
                     return null;
                 }
                 UseInfo_Json_home user = new UseInfo_Json_home();
-                userClass _User = new userClass(token, true);
-                user.Id = _User.id;
-                user.username = _User.user_id;
+                userClass currentUser = new userClass(token, true);
+                user.Id = currentUser.id;
+                user.username = currentUser.user_id;
                 user.uermoney = 0.0;
                 user.allmoney = 0.0;
-                if (_User.user_type == 1)
+                if (currentUser.user_type == userClass.UserType.ZongDaiLi)
                 {
                     user.UserType = "总代";
                 }
-                else if (_User.user_type == 2)
+                else if (currentUser.user_type == userClass.UserType.DaiLi)
                 {
                     user.UserType = "代理";
                 }
                 // This is a separate if and not part of the else-if chain. A user_type outside 1–3
                 // leaves UserType unset.
-                if (_User.user_type == 3)
+                if (currentUser.user_type == userClass.UserType.NormalMember)
                 {
                     user.UserType = "会员";
                 }
@@ -343,7 +342,7 @@ namespace SSCMobile.Controllers
 
 
 
-                System.Data.DataTable data = _User.getUserTable();
+                System.Data.DataTable data = currentUser.getUserTable();
 
                 // With no user row, only the header fields above are filled and the rest keep
                 // their defaults.
@@ -351,7 +350,7 @@ namespace SSCMobile.Controllers
                 {
                     System.Data.DataRow dr = data.Rows[0];
                     decimal d_user_money = CUtil.string2decimal(dr["user_money"].ToString());
-                    decimal d_user_money_dongjie = Convert.ToDecimal(_User.mone_dongjie());
+                    decimal d_user_money_dongjie = Convert.ToDecimal(currentUser.mone_dongjie());
                     // The frozen amount comes from mone_dongjie and not from the row, so available
                     // = balance - frozen. A null or unparsable date_time or update_time throws
                     // below and the action returns null.
@@ -360,8 +359,8 @@ namespace SSCMobile.Controllers
                     user.GamePoint = d_user_money;
                     user.AvailablePoint = d_user_money_available;
                     user.FreezePoint = d_user_money_dongjie;
-                    user.NickName = _User.user_id;
-                    user.Pid = _User.id;
+                    user.NickName = currentUser.user_id;
+                    user.Pid = currentUser.id;
                     user.ReturnPoint = 0.035;
                     user.Activated = 1;
                     user.Email = dr["user_email"].ToString();
@@ -371,13 +370,13 @@ namespace SSCMobile.Controllers
                     user.Token = "";
                     user.Hierarchy = "";
                     user.RegistedDateTime = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["date_time"].ToString())));
-                    user.UserLevel = _User.user_level;
-                    user.MD5UserName = md5.getMd5(_User.user_id);
+                    user.UserLevel = currentUser.user_level;
+                    user.MD5UserName = md5.getMd5(currentUser.user_id);
                     user.DateInserted = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["date_time"].ToString())));
                     user.DateModified = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["update_time"].ToString())));
                     user.VerifyCode = 0;
                     LotteryDB lotterydb = new LotteryDB();
-                    System.Data.DataTable logininforDT = lotterydb.GetLastLogin_info(_User.user_id);
+                    System.Data.DataTable logininforDT = lotterydb.GetLastLogin_info(currentUser.user_id);
                     if (logininforDT.Rows.Count > 0)
                     {
                         user.LastLogonTime = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(logininforDT.Rows[0]["add_time"].ToString())));
@@ -428,9 +427,9 @@ namespace SSCMobile.Controllers
 
             try
             {
-                serverMoney token_fw = new serverMoney();
+                serverMoney server = new serverMoney();
                 bool isExist = false;
-                token_fw.Login(token, out isExist);
+                server.Login(token, out isExist);
                 if (!isExist)
                 {
                     return Content("请重新登录");
@@ -441,7 +440,7 @@ namespace SSCMobile.Controllers
                 // The time string passed is five seconds in the past, in the server's local
                 // format. The reply is XML carrying a result of "no" or another value, plus a
                 // message.
-                string resultString = token_fw.moneyGet(DateTime.Now.AddSeconds(-5).ToString(), money, fPwd);
+                string resultString = server.moneyGet(DateTime.Now.AddSeconds(-5).ToString(), money, fPwd);
                 XmlDocument docRoot = new XmlDocument();
                 docRoot.LoadXml(resultString);
                 // This assumes the reply always contains a result element. If it does not, Item(0)
@@ -476,15 +475,15 @@ namespace SSCMobile.Controllers
                 {
                     return Relogin();
                 }
-                serverLottery token_fw = new serverLottery();
-                bool istoken = false;
-                token_fw.Login(token, out istoken);
-                if (!istoken)
+                serverLottery server = new serverLottery();
+                bool isLogin = false;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     Response.Redirect("/");
                     return null;
                 }
-                userClass user = token_fw.GetUser();
+                userClass user = server.GetUser();
 
                 Dictionary<string, object> userInfos = user.GetUserInfos("user_money,bank_user,bank_name,bank_number,tixian");
                 usermodel umodel = new usermodel();
@@ -499,8 +498,8 @@ namespace SSCMobile.Controllers
                 // 2 the maximum, and index 3 the daily count that resets each day. A setting with
                 // fewer than four parts throws.
                 string mSetting = CSettting.getSetting("money_chongzhi");
-                umodel.withdraw_MinWithdrawAmount = CUtil.string2double(Convert.ToString(mSetting.Split("|".ToArray())[1]));
-                umodel.withdraw_MaxWithdrawAmount = CUtil.string2double(Convert.ToString(mSetting.Split("|".ToArray())[2]));
+                umodel.withdraw_MinWithdrawAmount = CUtil.string2double(mSetting.Split("|".ToArray())[1]);
+                umodel.withdraw_MaxWithdrawAmount = CUtil.string2double(mSetting.Split("|".ToArray())[2]);
 
                 string tixian = userInfos["tixian"].ToString();
                 manageDB dbm = new manageDB();
@@ -519,17 +518,17 @@ namespace SSCMobile.Controllers
                     dbm.comm.Parameters.Add("@user_id", System.Data.SqlDbType.NVarChar).Value = user.user_id;
                     dbm.excuteSQL(sql);
                 }
-                int num = 0;
+                int remainCount = 0;
                 // A negative remaining count is shown as 0.
                 if (tixian.Split("|".ToArray()).Count() > 1)
                 {
-                    num = int.Parse(tixian.Split("|".ToArray())[1]);
-                    if (num < 0)
+                    remainCount = int.Parse(tixian.Split("|".ToArray())[1]);
+                    if (remainCount < 0)
                     {
-                        num = 0;
+                        remainCount = 0;
                     }
                 }
-                umodel.withdraw_RemainWithdrawCount = num;
+                umodel.withdraw_RemainWithdrawCount = remainCount;
 
                 // Without both a bank holder and a bank number the player is sent to the no-bank
                 // page. The daily count has already been reset by that point.
@@ -563,10 +562,10 @@ namespace SSCMobile.Controllers
                 {
                     return Relogin();
                 }
-                serverLottery token_fw = new serverLottery();
-                bool istoken = false;
-                token_fw.Login(token, out istoken);
-                if (!istoken)
+                serverLottery server = new serverLottery();
+                bool isLogin = false;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return null;
                 }
@@ -583,42 +582,42 @@ namespace SSCMobile.Controllers
                 {
                     end = Request.Params["end"];
                 }
-                userClass userInfo = token_fw.GetUser();
+                userClass userInfo = server.GetUser();
                 manageDB dm = new manageDB() { connString = ClsDatabase.CConnString.connString_money };
                 string type = Request["type"];
                 // Any type other than "withdraw", including a missing type, lists recharge orders
                 // (6), so the "recharge" branch only repeats the default.
-                int type2 = 6;
+                int orderType = 6;
                 if (type == "withdraw")
                 {
-                    type2 = 1;
+                    orderType = 1;
                 }
                 if (type == "recharge")
                 {
-                    type2 = 6;
+                    orderType = 6;
                 }
-                string sql2 = "SELECT * FROM " + ClsDatabase.CTableName.money_order() + " where order_type=@order_type and [user_id]=@user_id and date_time between @startDate and @endDate ";
+                string sql = "SELECT * FROM " + ClsDatabase.CTableName.money_order() + " where order_type=@order_type and [user_id]=@user_id and date_time between @startDate and @endDate ";
 
-                dm.comm.Parameters.Add("@order_type", System.Data.SqlDbType.VarChar).Value = type2;
+                dm.comm.Parameters.Add("@order_type", System.Data.SqlDbType.VarChar).Value = orderType;
                 dm.comm.Parameters.Add("@user_id", System.Data.SqlDbType.VarChar).Value = userInfo.user_id;
                 dm.comm.Parameters.AddWithValue("@startDate", start);
                 dm.comm.Parameters.AddWithValue("@endDate", end);
-                System.Data.DataTable dt = dm.getDataTable(sql2);
+                System.Data.DataTable dt = dm.getDataTable(sql);
                 int sortorder = 0;
                 BraveNo.Entity.RecordPager recordPager = new BraveNo.Entity.RecordPager();
                 recordPager.UserProfitLossDetails = new List<BraveNo.Entity.UserProfitLossDetail>();
                 foreach (System.Data.DataRow dr in dt.Rows)
                 {
 
-                    BraveNo.Entity.UserProfitLossDetail uld = new BraveNo.Entity.UserProfitLossDetail();
+                    BraveNo.Entity.UserProfitLossDetail detail = new BraveNo.Entity.UserProfitLossDetail();
                     sortorder++;
-                    uld.SortOrder = sortorder;
-                    uld.Source_Type = CMobileUtil.GetSourceTypeString(dr["order_type"].ToString());
-                    uld.Amount = CUtil.string2decimal(dr["order_money"].ToString());
-                    uld.DateInserted = DateTime.Parse(dr["date_time"].ToString());
+                    detail.SortOrder = sortorder;
+                    detail.Source_Type = CMobileUtil.GetSourceTypeString(dr["order_type"].ToString());
+                    detail.Amount = CUtil.string2decimal(dr["order_money"].ToString());
+                    detail.DateInserted = DateTime.Parse(dr["date_time"].ToString());
                     string statusString = dr["Status"].ToString();
-                    uld.Status = statusString == "是" ? "已结算" : "未结算";
-                    recordPager.UserProfitLossDetails.Add(uld);
+                    detail.Status = statusString == "是" ? "已结算" : "未结算";
+                    recordPager.UserProfitLossDetails.Add(detail);
                 }
                 // The total is the number of rows returned, since this list is not paged.
                 recordPager.TotalRecords = sortorder;
