@@ -35,21 +35,21 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             //验证token
-            serverLottery slv = new serverLottery();
-            bool ret;
-            slv.Login(token, out ret);
-            if (!ret)
+            serverLottery server = new serverLottery();
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return null;
             }
             manageDB mdb = new manageDB();
-            mdb.connString = CUser_lottery_pan.GetConnectionString(((paul.services.servermain)slv).GetUser().server_zone);
+            mdb.connString = CUser_lottery_pan.GetConnectionString(server.GetUser().server_zone);
 
             string sql = "";
 
             bool isSingleOrderQuery = false;
             int page = 1;
-            int totalRecoreds = 5;
+            int totalRecords = 5;
 
             if (Request["orderId"] != null)
             {
@@ -58,7 +58,7 @@ namespace SSCMobile.Controllers
                 isSingleOrderQuery = true;
 
                 mdb.comm.Parameters.Add("@order_id", SqlDbType.VarChar).Value = Request["orderId"];
-                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = ((paul.services.servermain)slv).GetUser().user_id;
+                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = server.GetUser().user_id;
                 sql = "select top 1 * from " + CTableName.GetlotteryBetTableName() + " where order_id=@order_id and [user_id]=@user_id ";
             }
             else
@@ -67,10 +67,9 @@ namespace SSCMobile.Controllers
                 int pagesize = 5;
                 sql = "SELECT COUNT(*) totalRecord FROM " + CTableName.GetlotteryBetTableName() + " WHERE [user_id]=@user_id ";
                 mdb.comm.Parameters.Clear();
-                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = ((paul.services.servermain)slv).GetUser().user_id;
-                object ss = mdb.GetScalar(sql);
-                totalRecoreds = Convert.ToInt32(ss);
-                int totalPages = Convert.ToInt32(Math.Ceiling((decimal)totalRecoreds / pagesize));
+                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = server.GetUser().user_id;
+                totalRecords = Convert.ToInt32(mdb.GetScalar(sql));
+                int totalPages = Convert.ToInt32(Math.Ceiling((decimal)totalRecords / pagesize));
 
                 if (!string.IsNullOrEmpty(Request["page"]))
                 {
@@ -89,130 +88,128 @@ namespace SSCMobile.Controllers
                 mdb.comm.Parameters.Clear();
                 mdb.comm.Parameters.Add("@start", SqlDbType.Int).Value = startnum;
                 mdb.comm.Parameters.Add("@end", SqlDbType.Int).Value = endnum;
-                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = ((paul.services.servermain)slv).GetUser().user_id;
+                mdb.comm.Parameters.Add("@user_id", SqlDbType.VarChar).Value = server.GetUser().user_id;
             }
-            JSONObject tsll = new JSONObject();
-            JSONArray arr = new JSONArray();
+            JSONObject result = new JSONObject();
+            JSONArray orderRows = new JSONArray();
             Hashtable htLotteryNumber = new Hashtable();
             //查询
             int rindex = 0;
             foreach (DataRow dr in mdb.getDataTable(sql).Rows)
             {
-                BetOrderRecord_Json_home tlm = new BetOrderRecord_Json_home();
-                tlm.Id = dr["order_id"].ToString();
-                tlm.IssueNumber = dr["expect_number"].ToString();
-                string kj = dr["open_number"].ToString();//投注后面的那个开奖结果
-                tlm.LotteryId = int.Parse(dr["lottery_type"].ToString());
+                BetOrderRecord_Json_home item = new BetOrderRecord_Json_home();
+                item.Id = dr["order_id"].ToString();
+                item.IssueNumber = dr["expect_number"].ToString();
+                string openNumber = dr["open_number"].ToString();//投注后面的那个开奖结果
+                item.LotteryId = int.Parse(dr["lottery_type"].ToString());
 
-                string key = string.Format("{0},{1}", tlm.LotteryId, tlm.IssueNumber);
+                string key = string.Format("{0},{1}", item.LotteryId, item.IssueNumber);
                 if (!htLotteryNumber.ContainsKey(key))
                 {
-                    htLotteryNumber.Add(key, kj);
+                    htLotteryNumber.Add(key, openNumber);
                 }
 
-                tlm.BetMode = int.Parse(dr["bet_mode"].ToString());
-                DateTime jt = DateTime.Parse(dr["date_time"].ToString());
-                tlm.OrderDate = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(jt));
-                tlm.OrderStatus = dr["status"].ToString() == "是" ? 1 : 0;
+                item.BetMode = int.Parse(dr["bet_mode"].ToString());
+                DateTime orderDate = DateTime.Parse(dr["date_time"].ToString());
+                item.OrderDate = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(orderDate));
+                item.OrderStatus = dr["status"].ToString() == "是" ? 1 : 0;
                 if (string.IsNullOrEmpty(dr["return_point"].ToString()))
                 {
-                    tlm.ReturnPoint = 0;
+                    item.ReturnPoint = 0;
                 }
                 else
                 {
-                    tlm.ReturnPoint = CUtil.string2decimal(dr["return_point"].ToString());
+                    item.ReturnPoint = CUtil.string2decimal(dr["return_point"].ToString());
                 }
-                string[] jm = dr["bet_record"].ToString().Split("|".ToArray());
-                string HrfgId = dr["bet_record_bz"].ToString();
-                if (jm.Length >= 6)
+                string[] betRecord = dr["bet_record"].ToString().Split("|".ToArray());
+                string remark = dr["bet_record_bz"].ToString();
+                if (betRecord.Length >= 6)
                 {
-                    tlm.BetUnitPrice = CUtil.string2decimal(jm[3]);
-                    string[] jp = jm[2].Split("-".ToCharArray());
-                    tlm.UnitPaymentPrice = CUtil.string2decimal(jp[0]) / 2;
-                    tlm.ReturnPoint = CUtil.string2decimal(jp[1]);
-                    tlm.TotalBet = Convert.ToInt32(CUtil.string2decimal(jm[4]) / tlm.BetUnitPrice);
+                    item.BetUnitPrice = CUtil.string2decimal(betRecord[3]);
+                    string[] bonusParts = betRecord[2].Split("-".ToCharArray());
+                    item.UnitPaymentPrice = CUtil.string2decimal(bonusParts[0]) / 2;
+                    item.ReturnPoint = CUtil.string2decimal(bonusParts[1]);
+                    item.TotalBet = Convert.ToInt32(CUtil.string2decimal(betRecord[4]) / item.BetUnitPrice);
                     //投注内容
-                    if (tlm.BetMode == 1)
+                    if (item.BetMode == 1)
                     {
-                        if (tlm.LotteryId == 12 || tlm.LotteryId == 14)
+                        if (item.LotteryId == CDBLottery_info.LHC_LOTTERY_TYPE || item.LotteryId == 14)
                         {
-                            tlm.BetContent = jm[5];
+                            item.BetContent = betRecord[5];
                         }
                         else
                         {
-                            tlm.BetContent = jm[5].Replace(" ", "").Replace("-", ";");
+                            item.BetContent = betRecord[5].Replace(" ", "").Replace("-", ";");
                         }
                     }
                     else
                     {
-                        tlm.BetContent = HrfgId;
+                        item.BetContent = remark;
                     }
-                    if (!isSingleOrderQuery && tlm.BetContent.Length > 10)
+                    if (!isSingleOrderQuery && item.BetContent.Length > 10)
                     {
-                        tlm.BetContent = tlm.BetContent.Substring(0, 10) + "...";
+                        item.BetContent = item.BetContent.Substring(0, 10) + "...";
                     }
-                    decimal jq = CUtil.string2decimal(dr["reward"].ToString());
-                    tlm.BonusMoney = jq;
+                    item.BonusMoney = CUtil.string2decimal(dr["reward"].ToString());
                 }
-                tlm.LotteryName = CMobileUtil.GetLotteryName(tlm.LotteryId);
-                tlm.InsertDate = DateTime.Parse(dr["date_time"].ToString()).ToString();
-                tlm.UserName = dr["user_id"].ToString();
-                tlm.UserType = "会员";
-                if (tlm.BetMode == 1)
+                item.LotteryName = CMobileUtil.GetLotteryName(item.LotteryId);
+                item.InsertDate = DateTime.Parse(dr["date_time"].ToString()).ToString();
+                item.UserName = dr["user_id"].ToString();
+                item.UserType = "会员";
+                if (item.BetMode == 1)
                 {
-                    tlm.BetRuleId = dr["bet_id"].ToString();
-                    if (tlm.LotteryId == 12 || tlm.LotteryId == 19)
+                    item.BetRuleId = dr["bet_id"].ToString();
+                    if (item.LotteryId == CDBLottery_info.LHC_LOTTERY_TYPE || item.LotteryId == 19)
                     {
-                        tlm.RuleName = dr["bet_content"].ToString();
+                        item.RuleName = dr["bet_content"].ToString();
                     }
                     else
                     {
-                        int dz = settingClass.toLotteryClass(tlm.LotteryId);
-                        tlm.RuleName = CMobileUtil.GetHomeRuleName(dz, ((paul.services.servermain)slv).GetUser().lottery_pan, Convert.ToInt32(tlm.BetRuleId));
+                        int classId = settingClass.toLotteryClass(item.LotteryId);
+                        item.RuleName = CMobileUtil.GetHomeRuleName(classId, server.GetUser().lottery_pan, Convert.ToInt32(item.BetRuleId));
                     }
                 }
                 else
                 {
-                    tlm.BetRuleId = dr["bet_id"].ToString();
-                    tlm.RuleName = dr["bet_record_bz"].ToString();
+                    item.BetRuleId = dr["bet_id"].ToString();
+                    item.RuleName = dr["bet_record_bz"].ToString();
                 }
-                tlm.OrderGuid = dr["bet_record_number"].ToString();
-                String oidstr = dr["order_id"].ToString();
-                tlm.EncodeId = oidstr;
-                tlm.profit = CUtil.string2decimal(dr["account"].ToString());
-                tlm.hasRunLottery = dr["status"].ToString() == "是" ? "是" : "否";
+                item.OrderGuid = dr["bet_record_number"].ToString();
+                item.EncodeId = dr["order_id"].ToString();
+                item.profit = CUtil.string2decimal(dr["account"].ToString());
+                item.hasRunLottery = dr["status"].ToString() == "是" ? "是" : "否";
 
                 rindex = rindex + 1;
-                tlm.Uid = 0;
-                tlm.RowNumber = rindex;
+                item.Uid = 0;
+                item.RowNumber = rindex;
 
-                JSONObject jsmaster = new JSONObject();
-                jsmaster.Add("RowNumber", tlm.RowNumber);
-                jsmaster.Add("BetContent", tlm.BetContent);
-                jsmaster.Add("InsertDate", tlm.InsertDate);
-                jsmaster.Add("UserName", tlm.UserName);
-                jsmaster.Add("UserType", tlm.UserType);
-                jsmaster.Add("RuleName", tlm.RuleName);
-                jsmaster.Add("LotteryName", tlm.LotteryName);
-                jsmaster.Add("Id", tlm.Id);
-                jsmaster.Add("Uid", tlm.Uid);
-                jsmaster.Add("LotteryId", tlm.LotteryId);
-                jsmaster.Add("IssueNumber", tlm.IssueNumber);
-                jsmaster.Add("BetRuleId", tlm.BetRuleId);
-                jsmaster.Add("BetUnitPrice", tlm.BetUnitPrice);
-                jsmaster.Add("UnitPaymentPrice", tlm.UnitPaymentPrice);
-                jsmaster.Add("ReturnPoint", tlm.ReturnPoint);
-                jsmaster.Add("OrderDate", tlm.OrderDate);
-                jsmaster.Add("OrderStatus", tlm.OrderStatus);
-                jsmaster.Add("TotalBet", tlm.TotalBet);
-                jsmaster.Add("OrderGuid", tlm.OrderGuid);
-                jsmaster.Add("BonusTotalNumber", tlm.BonusTotalNumber);
-                jsmaster.Add("Description", HrfgId);
-                jsmaster.Add("profit", tlm.profit);
-                jsmaster.Add("hasRunLottery", tlm.hasRunLottery);
-                jsmaster.Add("BonusMoney", tlm.BonusMoney);
-                jsmaster.Add("EncodeId", tlm.EncodeId);
-                arr.Add(jsmaster); // 在这填充数据
+                JSONObject orderJson = new JSONObject();
+                orderJson.Add("RowNumber", item.RowNumber);
+                orderJson.Add("BetContent", item.BetContent);
+                orderJson.Add("InsertDate", item.InsertDate);
+                orderJson.Add("UserName", item.UserName);
+                orderJson.Add("UserType", item.UserType);
+                orderJson.Add("RuleName", item.RuleName);
+                orderJson.Add("LotteryName", item.LotteryName);
+                orderJson.Add("Id", item.Id);
+                orderJson.Add("Uid", item.Uid);
+                orderJson.Add("LotteryId", item.LotteryId);
+                orderJson.Add("IssueNumber", item.IssueNumber);
+                orderJson.Add("BetRuleId", item.BetRuleId);
+                orderJson.Add("BetUnitPrice", item.BetUnitPrice);
+                orderJson.Add("UnitPaymentPrice", item.UnitPaymentPrice);
+                orderJson.Add("ReturnPoint", item.ReturnPoint);
+                orderJson.Add("OrderDate", item.OrderDate);
+                orderJson.Add("OrderStatus", item.OrderStatus);
+                orderJson.Add("TotalBet", item.TotalBet);
+                orderJson.Add("OrderGuid", item.OrderGuid);
+                orderJson.Add("BonusTotalNumber", item.BonusTotalNumber);
+                orderJson.Add("Description", remark);
+                orderJson.Add("profit", item.profit);
+                orderJson.Add("hasRunLottery", item.hasRunLottery);
+                orderJson.Add("BonusMoney", item.BonusMoney);
+                orderJson.Add("EncodeId", item.EncodeId);
+                orderRows.Add(orderJson); // 在这填充数据
             }
 
             JSONObject lotteryNumberDict = new JSONObject();
@@ -221,11 +218,11 @@ namespace SSCMobile.Controllers
                 lotteryNumberDict.Add(lkey, htLotteryNumber[lkey]);
             }
 
-            tsll.Add("totalPages", Convert.ToInt32(Math.Ceiling((decimal)totalRecoreds / 5)));
-            tsll.Add("totalRecords", totalRecoreds);
-            tsll.Add("rows", arr);
-            tsll.Add("lotteryNumberDict", lotteryNumberDict);
-            return Json(tsll, JsonRequestBehavior.AllowGet);
+            result.Add("totalPages", Convert.ToInt32(Math.Ceiling((decimal)totalRecords / 5)));
+            result.Add("totalRecords", totalRecords);
+            result.Add("rows", orderRows);
+            result.Add("lotteryNumberDict", lotteryNumberDict);
+            return Json(result, JsonRequestBehavior.AllowGet);
         }
         public ActionResult MemberDetail()
         {
@@ -281,10 +278,10 @@ namespace SSCMobile.Controllers
                     return Relogin();
                 }
                 //验证token
-                serverLottery slv = new serverLottery();
-                bool ret;
-                slv.Login(token, out ret);
-                if (!ret)
+                serverLottery server = new serverLottery();
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return null;
                 }
@@ -302,7 +299,7 @@ namespace SSCMobile.Controllers
                 }
                 string query = Request["QueryName"] ?? "";
 
-                string user_id = ((paul.services.servermain)slv).GetUser().user_id;
+                string user_id = server.GetUser().user_id;
                 RecordPager myRecordPager = new RecordPager();
 
                 List<User> myUsers = new List<User>();
@@ -313,22 +310,22 @@ namespace SSCMobile.Controllers
                 int count = db.GetUserCount(user_id, query);
                 myRecordPager.TotalRecords = count;
                 DataTable dt = db.GetDataViewByUser_up(pageIndex, pageSize, user_id, query);
-                int fianlRowNum = 0;
+                int rowNum = 0;
                 foreach (DataRow dr in dt.Rows)
                 {
-                    fianlRowNum = fianlRowNum + 1;
-                    String user_id1 = dr["user_id"].ToString();
+                    rowNum = rowNum + 1;
+                    String memberId = dr["user_id"].ToString();
                     string userType = dr["user_type"].ToString();
 
                     string money = dr["user_money"].ToString();
                     string onlineFlag = dr["online"].ToString();
                     string onlineTime = dr["onlineLastTime"].ToString();
                     string dateTime = dr["date_time"].ToString();
-                    string onlyPoint = dr["level_value"].ToString();
+                    string levelValue = dr["level_value"].ToString();
 
                     User itemUser = new User();
-                    itemUser.NickName = user_id1;
-                    itemUser.Username = user_id1;
+                    itemUser.NickName = memberId;
+                    itemUser.Username = memberId;
                     itemUser.UserType = CMobileUtil.GetUserTypeString(userType);
                     itemUser.GamePoint = CUtil.string2decimal(money);
                     itemUser.Activated = (onlineFlag == "是") ? 2 : -1;
@@ -339,8 +336,8 @@ namespace SSCMobile.Controllers
                     DateTime.TryParse(dateTime, out registerTime);
                     itemUser.LastLogonTime = registerTime;
                     itemUser.LastOnlineTime = lastLogonTime;
-                    itemUser.ReturnPoint = CUtil.string2decimal(onlyPoint);
-                    itemUser.SortOrder = fianlRowNum;
+                    itemUser.ReturnPoint = CUtil.string2decimal(levelValue);
+                    itemUser.SortOrder = rowNum;
 
                     myUsers.Add(itemUser);
                 }
@@ -366,10 +363,10 @@ namespace SSCMobile.Controllers
                     return Relogin();
                 }
                 //验证token
-                serverLottery slv = new serverLottery();
-                bool ret;
-                slv.Login(token, out ret);
-                if (!ret)
+                serverLottery server = new serverLottery();
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return null;
                 }
@@ -397,39 +394,39 @@ namespace SSCMobile.Controllers
                 myRecordPager.PageSize = pageSize;
                 myRecordPager.PageIndex = pageIndex;
                 myRecordPager.UserHierarchy = ("&" + query) + "&";
-                userClass curentUserClass = ((paul.services.servermain)slv).GetUser();
+                userClass currentUser = server.GetUser();
                 if (string.IsNullOrEmpty(query))
                 {
-                    query = ((paul.services.servermain)slv).GetUser().user_id;
+                    query = server.GetUser().user_id;
                 }
-                userClass queryUserClass = new userClass(query);
-                if (curentUserClass.user_id != query && !queryUserClass.isMyUserUp(curentUserClass.user_id))
+                userClass queryUser = new userClass(query);
+                if (currentUser.user_id != query && !queryUser.isMyUserUp(currentUser.user_id))
                 {
                     logger.Error("UserProfitLoss 无效" + query);
                     return null;
                 }
                 if (string.IsNullOrEmpty(query))
                 {
-                    query = ((paul.services.servermain)slv).GetUser().user_id;
+                    query = server.GetUser().user_id;
                 }
                 CReport report = new CReport();
                 myRecordPager.TotalRecords = report.getUserReportCount(query, fromDate, toDate);
                 DataTable dt = report.getUserReport(pageIndex, pageSize, query, fromDate, toDate);
-                DataTable dt2 = report.getUserReportSum(query, fromDate, toDate);
+                DataTable dtSum = report.getUserReportSum(query, fromDate, toDate);
 
                 List<UserLotterySummary> myUserLotterySummarys = new List<UserLotterySummary>();
                 int rindex = 0;
 
                 decimal allbet_current = 0;
-                decimal accaoumt_current = 0;
+                decimal acount_current = 0;
 
                 foreach (DataRow dr in dt.Rows)
                 {
                     rindex = rindex + 1;
                     String user_id = dr["user_id"].ToString();
                     string userType = dr["user_type"].ToString();
-                    decimal acount_ = CUtil.string2decimal(dr["acount_tuandui"].ToString());
-                    decimal bet_ = CUtil.string2decimal(dr["bet_tuandui"].ToString());
+                    decimal teamAcount = CUtil.string2decimal(dr["acount_tuandui"].ToString());
+                    decimal teamBet = CUtil.string2decimal(dr["bet_tuandui"].ToString());
 
                     UserLotterySummary item = new UserLotterySummary();
                     item.NickName = user_id;
@@ -437,57 +434,57 @@ namespace SSCMobile.Controllers
                     item.UserType = CMobileUtil.GetUserTypeString(userType);
                     item.isVisible = true;
 
-                    item.BetMoney = bet_;
-                    item.BetProfitLoss = acount_;
+                    item.BetMoney = teamBet;
+                    item.BetProfitLoss = teamAcount;
 
                     item.SortOrder = rindex;
 
                     myUserLotterySummarys.Add(item);
 
-                    allbet_current += bet_;
-                    accaoumt_current += acount_;
+                    allbet_current += teamBet;
+                    acount_current += teamAcount;
                 }
                 // 当前页小计
-                UserLotterySummary itemR = new UserLotterySummary();
-                itemR.NickName = "本页小计";
-                itemR.Username = "";
-                itemR.UserType = "";
-                itemR.isVisible = false;
+                UserLotterySummary pageSubtotal = new UserLotterySummary();
+                pageSubtotal.NickName = "本页小计";
+                pageSubtotal.Username = "";
+                pageSubtotal.UserType = "";
+                pageSubtotal.isVisible = false;
 
-                itemR.BetMoney = allbet_current;
-                itemR.BetProfitLoss = accaoumt_current;
+                pageSubtotal.BetMoney = allbet_current;
+                pageSubtotal.BetProfitLoss = acount_current;
 
                 decimal allbet_total = 0;
-                decimal accaoumt_total = 0;
+                decimal acount_total = 0;
 
                 //全部合计
-                foreach (DataRow dr in dt2.Rows)
+                foreach (DataRow dr in dtSum.Rows)
                 {
-                    string accaoumt = dr["acount_tuandui"].ToString();
+                    string acount = dr["acount_tuandui"].ToString();
                     string bet = dr["bet_tuandui"].ToString();
 
                     allbet_total += CUtil.string2decimal(bet);
-                    accaoumt_total += CUtil.string2decimal(accaoumt);
+                    acount_total += CUtil.string2decimal(acount);
                 }
                 // 总合计
 
-                UserLotterySummary itemT = new UserLotterySummary();
-                itemT.NickName = "总合计";
-                itemT.Username = "";
-                itemT.UserType = "";
-                itemT.isVisible = false;
+                UserLotterySummary grandTotal = new UserLotterySummary();
+                grandTotal.NickName = "总合计";
+                grandTotal.Username = "";
+                grandTotal.UserType = "";
+                grandTotal.isVisible = false;
 
-                itemT.BetMoney = allbet_total;
-                itemT.BetProfitLoss = accaoumt_total;
+                grandTotal.BetMoney = allbet_total;
+                grandTotal.BetProfitLoss = acount_total;
 
                 myRecordPager.UserLotterySummarys = myUserLotterySummarys;
-                ViewData["myUserLotterySummary_xiaoji"] = itemR;
-                ViewData["myUserLotterySummary_total"] = itemT;
+                ViewData["myUserLotterySummary_xiaoji"] = pageSubtotal;
+                ViewData["myUserLotterySummary_total"] = grandTotal;
                 ViewData["myRecordPager"] = myRecordPager;
                 ViewData["gamerecord_BeginDate"] = fromDate;
                 ViewData["gamerecord_EndDate"] = toDate;
-                ViewData["gamerecord_username"] = ((paul.services.servermain)slv).GetUser().user_id;
-                ViewData["gamerecord_Hierarchy"] = string.Format("&lt;a user_name=&#39;{0}&#39; page_index =&#39;{1}&#39; class =&#39;GetDataByPage&#39; href=&#39;javascript:&#39;&gt;本级&lt;/a&gt; &gt; 统计报表", ((paul.services.servermain)slv).GetUser().user_id, pageIndex);
+                ViewData["gamerecord_username"] = server.GetUser().user_id;
+                ViewData["gamerecord_Hierarchy"] = string.Format("&lt;a user_name=&#39;{0}&#39; page_index =&#39;{1}&#39; class =&#39;GetDataByPage&#39; href=&#39;javascript:&#39;&gt;本级&lt;/a&gt; &gt; 统计报表", server.GetUser().user_id, pageIndex);
 
                 return View();
             }
@@ -509,10 +506,10 @@ namespace SSCMobile.Controllers
                     return Relogin();
                 }
                 //验证token
-                serverMoney slv = new serverMoney();
-                bool ret;
-                slv.Login(token, out ret);
-                if (!ret)
+                serverMoney server = new serverMoney();
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return null;
                 }
@@ -539,13 +536,13 @@ namespace SSCMobile.Controllers
                 myRecordPager.PageSize = pageSize;
                 myRecordPager.PageIndex = pageIndex;
                 myRecordPager.UserHierarchy = ("&" + query) + "&";
-                userClass curentUserClass = ((paul.services.servermain)slv).GetUser();
+                userClass currentUser = server.GetUser();
                 if (string.IsNullOrEmpty(query))
                 {
-                    query = ((paul.services.servermain)slv).GetUser().user_id;
+                    query = server.GetUser().user_id;
                 }
-                userClass queryUserClass = new userClass(query);
-                if (curentUserClass.user_id != query && !queryUserClass.isMyUserUp(curentUserClass.user_id))
+                userClass queryUser = new userClass(query);
+                if (currentUser.user_id != query && !queryUser.isMyUserUp(currentUser.user_id))
                 {
                     logger.Error("UserProfitLoss 无效" + query);
                     return null;
@@ -553,20 +550,20 @@ namespace SSCMobile.Controllers
                 kw = kw.Replace("%", "");
                 if (string.IsNullOrEmpty(kw))
                 {
-                    kw = ((paul.services.servermain)slv).GetUser().user_id;
+                    kw = server.GetUser().user_id;
                 }
 
                 CReport report = new CReport();
                 myRecordPager.TotalRecords = report.getUserReportCount(query, fromDate, toDate);
                 DataTable dt = report.getUserReport(pageIndex, pageSize, query, fromDate, toDate);
 
-                List<UserProfitLossSummary> myUserProfitLossSummarys = new List<UserProfitLossSummary>(); ;
+                List<UserProfitLossSummary> myUserProfitLossSummarys = new List<UserProfitLossSummary>();
                 int rindex = 0;
 
                 decimal allbets_current = 0;
                 decimal allpayouts_current = 0;
 
-                decimal accaoumt_current = 0;
+                decimal acount_current = 0;
                 decimal chongzhi_current = 0;
                 decimal guquan_current = 0;
                 decimal tixian_current = 0;
@@ -601,7 +598,7 @@ namespace SSCMobile.Controllers
                     allbets_current += bet;
                     allpayouts_current += acount;
 
-                    accaoumt_current += acount;
+                    acount_current += acount;
                     chongzhi_current += chongzhi;
                     guquan_current += return_point;
                     tixian_current += tixian;
@@ -610,7 +607,7 @@ namespace SSCMobile.Controllers
                 decimal allbets_total = 0;
                 decimal allpayouts_total = 0;
 
-                decimal accaoumt_total = 0;
+                decimal acount_total = 0;
                 decimal chongzhi_total = 0;
                 decimal guquan_total = 0;
                 decimal tixian_total = 0;
@@ -626,40 +623,40 @@ namespace SSCMobile.Controllers
                     allbets_total += CUtil.string2decimal(bet);
                     allpayouts_total += CUtil.string2decimal(acount);
 
-                    accaoumt_total += CUtil.string2decimal(acount);
+                    acount_total += CUtil.string2decimal(acount);
                     chongzhi_total += CUtil.string2decimal(chongzhi);
                     guquan_total += CUtil.string2decimal(return_point);
                     tixian_total += CUtil.string2decimal(tixian);
                 }
 
-                UserProfitLossSummary itemR = new UserProfitLossSummary();
-                itemR.BetOrderAmount = allbets_current;
-                itemR.BonusAmount = allpayouts_current;
-                itemR.NickName = "本页小计";
-                itemR.PayoffAmount = accaoumt_current;
-                itemR.RechargeAmount = chongzhi_current;
-                itemR.ReturnPointAmount = guquan_current;
-                itemR.RORAmount = accaoumt_current;
-                itemR.WithdrawAmount = tixian_current;
+                UserProfitLossSummary pageSubtotal = new UserProfitLossSummary();
+                pageSubtotal.BetOrderAmount = allbets_current;
+                pageSubtotal.BonusAmount = allpayouts_current;
+                pageSubtotal.NickName = "本页小计";
+                pageSubtotal.PayoffAmount = acount_current;
+                pageSubtotal.RechargeAmount = chongzhi_current;
+                pageSubtotal.ReturnPointAmount = guquan_current;
+                pageSubtotal.RORAmount = acount_current;
+                pageSubtotal.WithdrawAmount = tixian_current;
 
-                UserProfitLossSummary itemT = new UserProfitLossSummary();
-                itemT.BetOrderAmount = allbets_total;
-                itemT.BonusAmount = allpayouts_total;
-                itemT.NickName = "总合计";
-                itemT.PayoffAmount = accaoumt_total;
-                itemT.RechargeAmount = chongzhi_total;
-                itemT.ReturnPointAmount = guquan_total;
-                itemT.RORAmount = accaoumt_total;
-                itemT.WithdrawAmount = tixian_total;
+                UserProfitLossSummary grandTotal = new UserProfitLossSummary();
+                grandTotal.BetOrderAmount = allbets_total;
+                grandTotal.BonusAmount = allpayouts_total;
+                grandTotal.NickName = "总合计";
+                grandTotal.PayoffAmount = acount_total;
+                grandTotal.RechargeAmount = chongzhi_total;
+                grandTotal.ReturnPointAmount = guquan_total;
+                grandTotal.RORAmount = acount_total;
+                grandTotal.WithdrawAmount = tixian_total;
 
                 myRecordPager.UserProfitLossSummarys = myUserProfitLossSummarys;
-                ViewData["myUserProfitLossSummary_current_page"] = itemR;
-                ViewData["myUserProfitLossSummary_total"] = itemT;
+                ViewData["myUserProfitLossSummary_current_page"] = pageSubtotal;
+                ViewData["myUserProfitLossSummary_total"] = grandTotal;
                 ViewData["myRecordPager"] = myRecordPager;
                 ViewData["gamerecord_BeginDate"] = fromDate;
                 ViewData["gamerecord_EndDate"] = toDate;
-                ViewData["gamerecord_Hierarchy"] = string.Format("&lt;a user_name=&#39;{0}&#39; page_index =&#39;{1}&#39; class =&#39;GetDataByPage&#39; href=&#39;javascript:&#39;&gt;本级&lt;/a&gt; &gt; 盈亏报表", ((paul.services.servermain)slv).GetUser().user_id, pageIndex);
-                ViewData["gamerecord_username"] = ((paul.services.servermain)slv).GetUser().user_id;
+                ViewData["gamerecord_Hierarchy"] = string.Format("&lt;a user_name=&#39;{0}&#39; page_index =&#39;{1}&#39; class =&#39;GetDataByPage&#39; href=&#39;javascript:&#39;&gt;本级&lt;/a&gt; &gt; 盈亏报表", server.GetUser().user_id, pageIndex);
+                ViewData["gamerecord_username"] = server.GetUser().user_id;
 
                 return View();
             }
