@@ -28,15 +28,15 @@ namespace SSCMobile.Controllers
         {
             try
             {
-                string uid = CSession.GetToken(this);
-                if (string.IsNullOrEmpty(uid))
+                string token = CSession.GetToken(this);
+                if (string.IsNullOrEmpty(token))
                 {
                     return Relogin();
                 }
                 serverLottery server = new serverLottery();
-                bool islog;
-                server.Login(uid, out islog);
-                if (!islog)
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return null;
                 }
@@ -47,7 +47,7 @@ namespace SSCMobile.Controllers
                 {
                     pageIndex = 1;
                 }
-                int Starter = RECORD_PER_PAGE * (pageIndex - 1);
+                int startRow = RECORD_PER_PAGE * (pageIndex - 1);
                 string MyHierarchy = "";
                 string beginTime = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd");
                 string endTime = DateTime.Today.AddDays(1).ToString("yyyy-MM-dd");
@@ -72,31 +72,31 @@ namespace SSCMobile.Controllers
                 db.connString = CConnString.connString_money;
                 db.comm.Parameters.Add("@user_id", System.Data.SqlDbType.VarChar).Value = server.GetUser().user_id;
 
-                db.comm.Parameters.AddWithValue("@startDate", beginTime.ToString());
-                db.comm.Parameters.AddWithValue("@endDate", endTime.ToString());
+                db.comm.Parameters.AddWithValue("@startDate", beginTime);
+                db.comm.Parameters.AddWithValue("@endDate", endTime);
                 string wherestr = "a.user_id=@user_id and a.date_time between @startDate and @endDate";
-                string cont_sql = "SELECT COUNT(a.id) AS cnt FROM " + CTableName.money_order() + " as a where " + wherestr;
+                string countSql = "SELECT COUNT(a.id) AS cnt FROM " + CTableName.money_order() + " as a where " + wherestr;
 
-                pager.TotalRecords = Convert.ToInt32(db.GetScalar(cont_sql));
+                pager.TotalRecords = Convert.ToInt32(db.GetScalar(countSql));
                 List<BraveNo.Entity.UserProfitLossDetail> detailsList = new List<BraveNo.Entity.UserProfitLossDetail>();
-                int limitEnd = Starter + RECORD_PER_PAGE;
-                string sql = @"SELECT * FROM (SELECT ROW_NUMBER() over (order by date_time desc) as rowId, a.* from " + @CTableName.money_order() + @" as a  
-                               where a.date_time BETWEEN @startDate and @endDate and a.user_id=@user_id) as c where rowid between " + (Starter + 1) + " and " + limitEnd;
+                int limitEnd = startRow + RECORD_PER_PAGE;
+                string sql = @"SELECT * FROM (SELECT ROW_NUMBER() over (order by date_time desc) as rowId, a.* from " + CTableName.money_order() + @" as a  
+                               where a.date_time BETWEEN @startDate and @endDate and a.user_id=@user_id) as c where rowid between " + (startRow + 1) + " and " + limitEnd;
 
                 DataTable dt = db.getDataTable(sql);
-                int SortOrder = 0;
+                int sortOrder = 0;
                 decimal totalPrice = 0;
                 decimal totalKzPrice = 0;
                 foreach (DataRow row in dt.Rows)
                 {
-                    SortOrder++;
+                    sortOrder++;
                     BraveNo.Entity.UserProfitLossDetail detail = new BraveNo.Entity.UserProfitLossDetail();
                     detail.id = CUtil.string2int(row["id"].ToString());
                     detail.order_id = row["order_id"].ToString();
                     detail.Uid = 0;
                     detail.NickName = row["user_id"].ToString();
                     detail.Source_Type = CMobileUtil.GetSourceTypeString(row["order_type"].ToString());
-                    detail.SortOrder = SortOrder;
+                    detail.SortOrder = sortOrder;
                     detail.binding_id = row["bet_order_id"].ToString();
                     detail.Amount = CUtil.string2decimal(row["order_money"].ToString());
                     detail.RORAmount = decimal.Zero;
@@ -111,18 +111,18 @@ namespace SSCMobile.Controllers
                 }
                 pager.UserProfitLossDetails = detailsList;
 
-                BraveNo.Entity.UserProfitLossDetail total_detail = new BraveNo.Entity.UserProfitLossDetail();
-                total_detail.NickName = "本页小计";
-                total_detail.Amount = totalPrice;
-                total_detail.RestPoint = totalKzPrice;
+                BraveNo.Entity.UserProfitLossDetail pageSubtotal = new BraveNo.Entity.UserProfitLossDetail();
+                pageSubtotal.NickName = "本页小计";
+                pageSubtotal.Amount = totalPrice;
+                pageSubtotal.RestPoint = totalKzPrice;
 
-                BraveNo.Entity.UserProfitLossDetail total_detail2 = new BraveNo.Entity.UserProfitLossDetail();
-                total_detail2.NickName = "总合计";
+                BraveNo.Entity.UserProfitLossDetail grandTotal = new BraveNo.Entity.UserProfitLossDetail();
+                grandTotal.NickName = "总合计";
                 DataTable dtTotal = db.getDataTable("SELECT SUM(a.order_money) AS order_money, SUM(a.user_money) AS user_money FROM " + CTableName.money_order() + " as a where " + wherestr);
-                total_detail2.Amount = CUtil.string2decimal(dtTotal.Rows[0]["order_money"].ToString());
-                total_detail2.RestPoint = CUtil.string2decimal(dtTotal.Rows[0]["user_money"].ToString());
-                ViewData["myUserProfitLossDetail_current_page"] = total_detail;
-                this.ViewData["myUserProfitLossDetail_total"] = total_detail2;
+                grandTotal.Amount = CUtil.string2decimal(dtTotal.Rows[0]["order_money"].ToString());
+                grandTotal.RestPoint = CUtil.string2decimal(dtTotal.Rows[0]["user_money"].ToString());
+                ViewData["myUserProfitLossDetail_current_page"] = pageSubtotal;
+                this.ViewData["myUserProfitLossDetail_total"] = grandTotal;
 
                 ViewData["myRecordPager"] = pager;
                 //网页参数
@@ -145,8 +145,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult ChangePassword()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Content("\"请重新登录！\"");
             }
@@ -168,9 +168,9 @@ namespace SSCMobile.Controllers
             try
             {
                 dbserverUser server = new dbserverUser();
-                bool islog;
-                server.Login(uid, out islog);
-                if (!islog)
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return Content("\"请重新登录！\"");
                 }
@@ -202,8 +202,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult ChangeFundPassword()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Content("\"请重新登录！\"");
             }
@@ -225,9 +225,9 @@ namespace SSCMobile.Controllers
             try
             {
                 dbserverUser server = new dbserverUser();
-                bool islog;
-                server.Login(uid, out islog);
-                if (!islog)
+                bool isLogin;
+                server.Login(token, out isLogin);
+                if (!isLogin)
                 {
                     return Content("\"请重新登录！\"");
                 }
@@ -258,15 +258,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult SetUserLeftSideSetting(string id)
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return null;
             }
             serverUser_sub server = new serverUser_sub();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -285,15 +285,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult SetUserReturnPoint(string id)
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return null;
             }
             serverUser_sub server = new serverUser_sub();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -311,32 +311,32 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult Genlink()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return null;
             }
             CDBSystem_config config = new CDBSystem_config();
-            string g_url = config.GetInfo("tuiguang_url");
+            string defaultUrl = config.GetInfo("tuiguang_url");
             userClass user = server.GetUser();
             string url = user.getUserInfo("tuiguang_url");
             if (string.IsNullOrEmpty(url))
             {
-                string head_url = new userClass(user.getUserInfo("user_up")).getUserInfo("tuiguang_url");
-                if (string.IsNullOrEmpty(head_url))
+                string upUserUrl = new userClass(user.getUserInfo("user_up")).getUserInfo("tuiguang_url");
+                if (string.IsNullOrEmpty(upUserUrl))
                 {
-                    url = g_url;
+                    url = defaultUrl;
                 }
                 else
                 {
-                    url = head_url;
+                    url = upUserUrl;
                 }
             }
             string genlink = url + "/home/regiest?intr=" + user.user_number;
@@ -358,8 +358,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult AddUserMember()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
@@ -374,7 +374,7 @@ namespace SSCMobile.Controllers
             SubmitRegiestResult result = new SubmitRegiestResult();
             try
             {
-                paul.services.serverUser_sub server = new paul.services.serverUser_sub(uid);
+                paul.services.serverUser_sub server = new paul.services.serverUser_sub(token);
                 if (!server.isExist)
                 {
                     return Content("\"intrfail\"");
@@ -416,8 +416,7 @@ namespace SSCMobile.Controllers
                 result.ErrNum = -1;
                 result.ReturnContent = "内部错误！";
             }
-            string ret_json = JsonHelper.JsonSerializer<SubmitRegiestResult>(result);
-            return Content(ret_json);
+            return Content(JsonHelper.JsonSerializer<SubmitRegiestResult>(result));
         }
 
         /// <summary>
@@ -426,15 +425,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult HistoryBonusNums()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return null;
             }
@@ -488,19 +487,19 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult CancelOrder()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Json(new { result = 0, msg = "请先登录！" }, JsonRequestBehavior.AllowGet);
             }
             string orderId = Request["orderId"];
             string lotteryId = Request["lotteryId"];
             serverLottery server = new serverLottery();
-            bool islog;
-            string isLogin = server.Login(uid, lotteryId, out islog);
-            if (!islog)
+            bool isLogin;
+            string loginMessage = server.Login(token, lotteryId, out isLogin);
+            if (!isLogin)
             {
-                return Json(new { result = 0, msg = isLogin }, JsonRequestBehavior.AllowGet);
+                return Json(new { result = 0, msg = loginMessage }, JsonRequestBehavior.AllowGet);
             }
             try
             {
@@ -526,15 +525,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult LoadLHCNo()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -557,8 +556,7 @@ namespace SSCMobile.Controllers
                 no.nos = nos[item];
                 list.Add(no);
             }
-            string json = JsonHelper.JsonSerializer<List<LHCNos>>(list);
-            return Content(json);
+            return Content(JsonHelper.JsonSerializer<List<LHCNos>>(list));
         }
 
         /// <summary>
@@ -567,15 +565,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult LoadBetRate()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -595,15 +593,15 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult LoadBetRates()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -652,20 +650,20 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult LoadLHCHistoryRecord()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return Content("\"请重新登录！\"");
             }
             CDBlottery_setting db = new CDBlottery_setting();
-            DataTable codeDt = codeDt = db.getLHCNos(server.GetUser().lottery_pan);
+            DataTable codeDt = db.getLHCNos(server.GetUser().lottery_pan);
             var zodiacs = LHCUtil.getZodiacNo();
             foreach (DataRow row in codeDt.Rows)
             {
@@ -827,8 +825,7 @@ namespace SSCMobile.Controllers
             }
             pageView.rows = list;
             pageView.total = total;
-            string json = JsonHelper.JsonSerializer<LHCPage>(pageView);
-            return Content(json);
+            return Content(JsonHelper.JsonSerializer<LHCPage>(pageView));
         }
 
         public ActionResult LhcRecord()
@@ -861,8 +858,8 @@ namespace SSCMobile.Controllers
         /// <returns></returns>
         public ActionResult PTIndex()
         {
-            string uid = CSession.GetToken(this);
-            if (string.IsNullOrEmpty(uid))
+            string token = CSession.GetToken(this);
+            if (string.IsNullOrEmpty(token))
             {
                 return View("login");
             }
@@ -872,9 +869,9 @@ namespace SSCMobile.Controllers
                 return View("GameIndex");
             }
             serverUser_sub server = new serverUser_sub();
-            bool islog;
-            server.Login(uid, out islog);
-            if (!islog)
+            bool isLogin;
+            server.Login(token, out isLogin);
+            if (!isLogin)
             {
                 return View("login");
             }
@@ -883,7 +880,7 @@ namespace SSCMobile.Controllers
             model.user_id = user.user_id;
             model.user_type = user.user_type;
             model.FreezePoint = user.mone_dongjie();
-            model.GamePoint = CUtil.string2double(Convert.ToString(user.getUserInfo("user_money")));
+            model.GamePoint = CUtil.string2double(user.getUserInfo("user_money"));
             model.AvailablePoint = model.GamePoint - model.FreezePoint;
             model.bank_name = user.getUserInfo("bank_name");
             model.bank_user = CStaticUtitl.FormatBank_user(user.getUserInfo("bank_user"));
