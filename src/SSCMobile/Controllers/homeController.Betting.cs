@@ -154,7 +154,7 @@ namespace SSCMobile.Controllers
                     string[] sellist = item.selNums.Split("|".ToCharArray());
                     if (bet_id >= 100)
                     {
-                        foreach (string item1 in sellist)
+                        foreach (string selection in sellist)
                         {
                             if (mlottery_type == 2)
                             {
@@ -162,36 +162,36 @@ namespace SSCMobile.Controllers
                                 {
                                     sb_bet_record
                                             .Append(CMobileUtil
-                                            .bet_record_format3(item1))
+                                            .bet_record_format3(selection))
                                             .Append("-");
 
                                     continue;
                                 }
                             }
                             sb_bet_record.Append(CMobileUtil
-                                    .bet_record_format2(item1)).Append("-");
+                                    .bet_record_format2(selection)).Append("-");
                         }
                         str_bets = sb_bet_record.ToString().Trim("-".ToCharArray());
                         bet_id = bet_id - 100;
                     }
                     else
                     {
-                        foreach (string item1 in sellist)
+                        foreach (string selection in sellist)
                         {
                             if (bet_id == 79)
                             {
                                 sb_bet_record.Append(",,,,")
                                         .Append(CMobileUtil
-                                        .bet_record_format(mlottery_type, item1)).Append("-");
+                                        .bet_record_format(mlottery_type, selection)).Append("-");
                             }
                             else if (bet_id == 80 || bet_id == 81)
                             {
-                                sb_bet_record.Append(item1).Append(",");
+                                sb_bet_record.Append(selection).Append(",");
                             }
                             else
                             {
                                 sb_bet_record.Append(CMobileUtil
-                                        .bet_record_format(mlottery_type, item1)).Append("-");
+                                        .bet_record_format(mlottery_type, selection)).Append("-");
                             }
                         }
                         str_bets = sb_bet_record.ToString().Trim("-".ToCharArray());
@@ -566,14 +566,14 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery sser = new serverLottery();
+            serverLottery serv = new serverLottery();
             bool is_logined = false;
-            sser.Login(token, lotteryid.ToString(), out is_logined);
+            serv.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            sser.GetUser().onlineLast();
+            serv.GetUser().onlineLast();
 
             LotteryPlan plan = new paul.Plan.LotteryPlan(lotteryid);
             LotterySchedule schedule = plan.getCurrentLotterySchedule();
@@ -599,14 +599,14 @@ namespace SSCMobile.Controllers
                 return Error("投注失败,下注的格式有误!");
             }
             string mselNums = betting.selNums;
-            int totalBetting = sser.getBetLottery5Count(mbetTypeId, mselNums);
+            int totalBetting = serv.getBetLottery5Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
             }
             double amount = unitPrice * totalBetting;
             //计算赔付金额
-            string bonus = sser.getUnitPaymentPrice(mbetTypeId, mselNums);
+            string bonus = serv.getUnitPaymentPrice(mbetTypeId, mselNums);
             if (mbetTypeId != 0)
             {
                 bonus = (double.Parse(bonus) / 2) + "";
@@ -615,7 +615,7 @@ namespace SSCMobile.Controllers
                     "{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryid, mbetTypeId, bonus, 0,
                     unitPrice, amount, mselNums);
 
-            ResultObj resultObj = sser.saveBet5(mexpectNumber, docStr_bet);
+            ResultObj resultObj = serv.saveBet5(mexpectNumber, docStr_bet);
             if ("no".Equals(resultObj.result))
             { // 投注失败返回数据。
                 return Error(resultObj.message);
@@ -742,16 +742,16 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery sser = new serverLottery();
+            serverLottery serv = new serverLottery();
             bool is_logined = false;
-            sser.Login(token, lotteryid.ToString(), out is_logined);
+            serv.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            sser.GetUser().onlineLast();
-            sser.getSetting();
-            userClass user = sser.GetUser();
+            serv.GetUser().onlineLast();
+            serv.getSetting();
+            userClass user = serv.GetUser();
             // 取得指定彩种的会员层级赔率值。
             Double level_value = user.level_value();
 
@@ -782,7 +782,7 @@ namespace SSCMobile.Controllers
             }
             string mselNums = betting.selNums;
             //总注数
-            int totalBetting = sser.getBetLottery10Count(mbetTypeId, mselNums);
+            int totalBetting = serv.getBetLottery10Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
@@ -791,7 +791,7 @@ namespace SSCMobile.Controllers
             double amount = unitPrice * totalBetting;
 
             //多个赔率时，一个投注时奖金设置0
-            Dictionary<string, PeilvObj> hz_bet = sser.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
+            Dictionary<string, PeilvObj> hz_bet = serv.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
                                 );
             string bonus = "0";
             if (hz_bet.Count > 0)
@@ -805,7 +805,7 @@ namespace SSCMobile.Controllers
             string docStr_bet = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
                         , lotteryid, mbetTypeId, bonus, 0, unitPrice, amount, mselNums);
 
-            ResultObj resultObj = sser.saveBet10(mexpectNumber, docStr_bet,
+            ResultObj resultObj = serv.saveBet10(mexpectNumber, docStr_bet,
                             hz_bet);
 
             if ("no".Equals(resultObj.result))

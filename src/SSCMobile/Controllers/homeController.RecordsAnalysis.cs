@@ -341,13 +341,13 @@ namespace SSCMobile.Controllers
                     // These empty lists are replaced by the helper results on the following lines.
                     item.Digit_BSandOE = new List<BaseInfo>();
                     item.Digit_DragonorTigar = new List<BaseInfo>();
-                    List<BaseInfo> arrayT;
+                    List<BaseInfo> digitBSandOE;
                     // openNums is passed by ref. Any reordering or rewriting GetDigit_BSandOE does to
                     // it is seen by the dragon/tiger call below, so these two calls must keep this
                     // order. The out lists are not used after the calls.
-                    item.Digit_BSandOE = numMethod.GetDigit_BSandOE(ref openNums, out arrayT);
-                    List<BaseInfo> arrayL;
-                    item.Digit_DragonorTigar = numMethod.GetDigit_DragonorTigar(ref openNums, out arrayL);
+                    item.Digit_BSandOE = numMethod.GetDigit_BSandOE(ref openNums, out digitBSandOE);
+                    List<BaseInfo> digitDragonorTigar;
+                    item.Digit_DragonorTigar = numMethod.GetDigit_DragonorTigar(ref openNums, out digitDragonorTigar);
                     model.List_Bet10_Record.Add(item);
                 }
             }

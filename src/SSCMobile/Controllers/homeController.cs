@@ -293,25 +293,25 @@ namespace SSCMobile.Controllers
             page.SiteNews = new List<SiteNew>();
             manageDB msql = new manageDB();
             string t_sql = "SELECT TOP 10 * FROM [news] WHERE [status]=N'是' ORDER BY [date_time] DESC";
-            var sqlcs = msql.getDataReader(t_sql);
-            while (sqlcs.Read())
+            var reader = msql.getDataReader(t_sql);
+            while (reader.Read())
             {
                 SiteNew sn = new SiteNew();
-                sn.id = int.Parse(sqlcs["id"].ToString());
-                sn.Content = sqlcs["news_content"].ToString();
-                sn.Title = sqlcs["news_title"].ToString();
+                sn.id = int.Parse(reader["id"].ToString());
+                sn.Content = reader["news_content"].ToString();
+                sn.Title = reader["news_title"].ToString();
                 sn.Priority = 0;
                 // Both dates come from the single date_time column; the row id doubles as the sort
                 // order.
-                sn.DateModified = DateTime.Parse(sqlcs["date_time"].ToString());
+                sn.DateModified = DateTime.Parse(reader["date_time"].ToString());
                 sn.LastModifiedID = 10001;
-                sn.DateInserted = DateTime.Parse(sqlcs["date_time"].ToString());
-                sn.SortOrder = int.Parse(sqlcs["id"].ToString());
+                sn.DateInserted = DateTime.Parse(reader["date_time"].ToString());
+                sn.SortOrder = int.Parse(reader["id"].ToString());
                 sn.Enabled = true;
 
                 page.SiteNews.Add(sn);
             }
-            sqlcs.Close();
+            reader.Close();
             return page;
         }
         /// <summary>
