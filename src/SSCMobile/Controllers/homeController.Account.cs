@@ -187,11 +187,11 @@ namespace SSCMobile.Controllers
                           LEFT JOIN (SELECT user_id,SUM(bet) AS bet,SUM(chongzhi) AS chongzhi,SUM(acount) AS acount FROM [report] GROUP BY user_id) AS b 
                           ON a.user_id=b.user_id WHERE recommend_user_id=@user_id) AS d) AS c WHERE rowId BETWEEN " + (startRowId + 1) + " AND " + endRowId + "";
 
-                DataTable recodeTable = mdb.getDataTable(sql);
+                DataTable recordTable = mdb.getDataTable(sql);
 
                 List<RecommendUserReport> list = new List<RecommendUserReport>();
                 int i = 0;
-                foreach (DataRow dr in recodeTable.Rows)
+                foreach (DataRow dr in recordTable.Rows)
                 {
                     i++;
                     RecommendUserReport userReport = new RecommendUserReport()
@@ -494,10 +494,10 @@ namespace SSCMobile.Controllers
                 string default_down_user_level = new CDBSystem_config().GetDefault_down_user_level().ToString();
 
                 UserPassword = paul.validator.md5.getMd5(UserPassword);
-                string addRe = su.addUser(user_level, Username, UserPassword, default_down_user_level, UserPassword, "", "", Email);
+                string addResult = su.addUser(user_level, Username, UserPassword, default_down_user_level, UserPassword, "", "", Email);
 
                 XmlDocument doc = new XmlDocument();
-                doc.LoadXml(addRe);
+                doc.LoadXml(addResult);
                 if (doc.GetElementsByTagName("result").Item(0).InnerText == "no")
                 {
                     model.ErrNum = -1;

@@ -116,8 +116,8 @@ namespace SSCMobile.Controllers
                     }
                     else
                     {
-                        DateTime dt1 = DateTime.Parse(ht_bet_last_time[token].ToString());
-                        TimeSpan ts = DateTime.Now - dt1;
+                        DateTime lastBetTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                        TimeSpan ts = DateTime.Now - lastBetTime;
                         if (ts.TotalSeconds < 3)
                         {
                             return Error("您下注速度太快,请稍等下注,请返回");
@@ -366,8 +366,7 @@ namespace SSCMobile.Controllers
 
                     returnJson.infoList.Add(keyJson);
                 }
-                string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-                return Content(returnStr);
+                return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
             }
             //--投注下注结束
             //--提示信息si
@@ -537,8 +536,7 @@ namespace SSCMobile.Controllers
             returnJson.useInfo.GamePoint = CUtil.string2decimal(resultObj.userMoney);
             returnJson.useInfo.AvailablePoint = returnJson.useInfo.GamePoint - returnJson.useInfo.FreezePoint;
             returnJson.infoList.Add(keyJson);
-            string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-            return Content(returnStr);
+            return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
         }
 
         /*
@@ -713,8 +711,7 @@ namespace SSCMobile.Controllers
             returnJson.useInfo.GamePoint = CUtil.string2decimal(resultObj.userMoney);
             returnJson.useInfo.AvailablePoint = returnJson.useInfo.GamePoint - returnJson.useInfo.FreezePoint;
             returnJson.infoList.Add(keyJson);
-            string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-            return Content(returnStr);
+            return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
         }
 
         /*
