@@ -448,14 +448,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow _row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(row["expect_number"]),
-                            IssueNumber = Convert.ToString(row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(_row["expect_number"]),
+                            IssueNumber = Convert.ToString(_row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -475,14 +475,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow _row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(row["expect_number"]),
-                            IssueNumber = Convert.ToString(row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(_row["expect_number"]),
+                            IssueNumber = Convert.ToString(_row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -503,14 +503,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow _row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(row["expect_number"]),
-                            IssueNumber = Convert.ToString(row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(_row["expect_number"]),
+                            IssueNumber = Convert.ToString(_row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -533,14 +533,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow _row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(row["expect_number"]),
-                            IssueNumber = Convert.ToString(row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(_row["expect_number"]),
+                            IssueNumber = Convert.ToString(_row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
@@ -560,14 +560,14 @@ namespace SSCMobile.Controllers
             if (dt.Rows.Count > 0)
             {
 
-                foreach (DataRow row in dt.Rows)
+                foreach (DataRow _row in dt.Rows)
                 {
                     recordpager.LotteryHistorys.Add(
                         new LotteryHistory
                         {
-                            expectNumber = Convert.ToString(row["expect_number"]),
-                            IssueNumber = Convert.ToString(row["open_number"]),
-                            arr_IssueNumber = Convert.ToString(row["open_number"]).Split(new char[] { ',' })
+                            expectNumber = Convert.ToString(_row["expect_number"]),
+                            IssueNumber = Convert.ToString(_row["open_number"]),
+                            arr_IssueNumber = Convert.ToString(_row["open_number"]).Split(new char[] { ',' })
                         }
                     );
                 }
