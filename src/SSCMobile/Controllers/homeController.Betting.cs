@@ -99,7 +99,7 @@ namespace SSCMobile.Controllers
                 String mexpectNumber = plan.getNextExpectNumber();
 
                 // 判断是否在下注期限内。
-                if (!"18".Equals(mlotteryid))
+                if (!serverLottery.INSTANT_LOTTERY.ToString().Equals(mlotteryid))
                 {
                     if (DateTime.Now <= schedule.StartTime
                         || DateTime.Now >= schedule.EndTime)
@@ -116,8 +116,8 @@ namespace SSCMobile.Controllers
                     }
                     else
                     {
-                        DateTime dt1 = DateTime.Parse(ht_bet_last_time[token].ToString());
-                        TimeSpan ts = DateTime.Now - dt1;
+                        DateTime lastBetTime = DateTime.Parse(ht_bet_last_time[token].ToString());
+                        TimeSpan ts = DateTime.Now - lastBetTime;
                         if (ts.TotalSeconds < 3)
                         {
                             return Error("您下注速度太快,请稍等下注,请返回");
@@ -154,7 +154,7 @@ namespace SSCMobile.Controllers
                     string[] sellist = item.selNums.Split("|".ToCharArray());
                     if (bet_id >= 100)
                     {
-                        foreach (string item1 in sellist)
+                        foreach (string selection in sellist)
                         {
                             if (mlottery_type == 2)
                             {
@@ -162,36 +162,36 @@ namespace SSCMobile.Controllers
                                 {
                                     sb_bet_record
                                             .Append(CMobileUtil
-                                            .bet_record_format3(item1))
+                                            .bet_record_format3(selection))
                                             .Append("-");
 
                                     continue;
                                 }
                             }
                             sb_bet_record.Append(CMobileUtil
-                                    .bet_record_format2(item1)).Append("-");
+                                    .bet_record_format2(selection)).Append("-");
                         }
                         str_bets = sb_bet_record.ToString().Trim("-".ToCharArray());
                         bet_id = bet_id - 100;
                     }
                     else
                     {
-                        foreach (string item1 in sellist)
+                        foreach (string selection in sellist)
                         {
                             if (bet_id == 79)
                             {
                                 sb_bet_record.Append(",,,,")
                                         .Append(CMobileUtil
-                                        .bet_record_format(mlottery_type, item1)).Append("-");
+                                        .bet_record_format(mlottery_type, selection)).Append("-");
                             }
                             else if (bet_id == 80 || bet_id == 81)
                             {
-                                sb_bet_record.Append(item1).Append(",");
+                                sb_bet_record.Append(selection).Append(",");
                             }
                             else
                             {
                                 sb_bet_record.Append(CMobileUtil
-                                        .bet_record_format(mlottery_type, item1)).Append("-");
+                                        .bet_record_format(mlottery_type, selection)).Append("-");
                             }
                         }
                         str_bets = sb_bet_record.ToString().Trim("-".ToCharArray());
@@ -201,7 +201,7 @@ namespace SSCMobile.Controllers
                     {
                         if (bet_id == 79)
                         {
-                            bet_id = 22;
+                            bet_id = config.CEnumsscLottery_BetType.str定位胆;
                         }
                     }
                     else if (mlottery_type == 2)
@@ -251,8 +251,8 @@ namespace SSCMobile.Controllers
                         }
                         DataRowView drv = dv[0];
                         double base_bonus = double.Parse(drv["begin_bonus"].ToString());//下限奖金
-                        double bd = double.Parse(drv["bonus_distance"].ToString());
-                        double new_bonus_value = (base_bonus + (value / 0.005 * bd));
+                        double bonusDistance = double.Parse(drv["bonus_distance"].ToString());
+                        double new_bonus_value = (base_bonus + (value / 0.005 * bonusDistance));
                         new_bonus = new_bonus_value.ToString("f3");
                     }
                     XmlDocument xmldoc = new XmlDocument();
@@ -290,8 +290,7 @@ namespace SSCMobile.Controllers
                             CDBLotteryChaseTask task = new CDBLotteryChaseTask();
                             string startIssue = traceList[0].issueNumber;
                             string stopIssue = traceList[traceList.Count - 1].issueNumber;
-                            Guid gu = Guid.NewGuid();
-                            string taskId = gu.ToString();
+                            string taskId = Guid.NewGuid().ToString();
                             int savedCount = 0;
                             decimal savedMoney = 0;
                             foreach (traceItem trace in traceList)
@@ -347,7 +346,7 @@ namespace SSCMobile.Controllers
                     {
                         keyJson.Key = "0,";
                         string resultInfo = "您的投注订单已经提交成功，请注意系统通知，祝您游戏愉快！";
-                        if ("18".Equals(mlotteryid))
+                        if (serverLottery.INSTANT_LOTTERY.ToString().Equals(mlotteryid))
                         {
                             DataRow dr = new CDBMessage().getUserNewMessage(user.user_id, true);
                             if (dr != null)
@@ -367,8 +366,7 @@ namespace SSCMobile.Controllers
 
                     returnJson.infoList.Add(keyJson);
                 }
-                string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-                return Content(returnStr);
+                return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
             }
             //--投注下注结束
             //--提示信息si
@@ -381,7 +379,7 @@ namespace SSCMobile.Controllers
             }
             var db = new CDBHelper();
             var level_value = user.level_value();
-            var ble = db.GetBetTypePanels(user.user_level, level_value,
+            db.GetBetTypePanels(user.user_level, level_value,
                         user.lottery_pan, mlottery_type
             );
             ViewData["BetType_list"] = db.GetBetTypePanels(
@@ -396,7 +394,7 @@ namespace SSCMobile.Controllers
             ViewBag.isBetAlert = string.IsNullOrWhiteSpace(user.is_bet_alert) ? "0" : user.is_bet_alert;
 
             //统一获取服务端赔率参数
-            List<TalviDor.Models.BetSettingSub> ls = new List<TalviDor.Models.BetSettingSub>();
+            List<TalviDor.Models.BetSettingSub> betSettings = new List<TalviDor.Models.BetSettingSub>();
 
             if (mlottery_type == 1)
             {
@@ -414,7 +412,7 @@ namespace SSCMobile.Controllers
                         double bonus_distance = CUtil.string2double(Convert.ToString(dr["bonus_distance"]));
                         double bet_peilv = Math.Round(begin_bonus + (level_value / 0.005 * bonus_distance), 2);
                         model.bet_peilv = bet_peilv.ToString();
-                        ls.Add(model);
+                        betSettings.Add(model);
                     }
                 }
             }
@@ -437,21 +435,21 @@ namespace SSCMobile.Controllers
                         double bonus_distance = CUtil.string2double(Convert.ToString(dr["bonus_distance"]));
                         double bet_peilv = Math.Round(begin_bonus + (level_value / 0.005 * bonus_distance), 3);
                         model.bet_peilv = bet_peilv.ToString();
-                        ls.Add(model);
+                        betSettings.Add(model);
                     }
                 }
             }
 
             //--提示信息
-            if (lotteryid == 18)
+            if (lotteryid == serverLottery.INSTANT_LOTTERY)
             {
-                return View("betting6", ls);
+                return View("betting6", betSettings);
             }
             else if (lotteryid == 19)
             {
                 return View("betting7");
             }
-            return View("betting" + mlottery_type, ls);
+            return View("betting" + mlottery_type, betSettings);
         }
 
         // 六合彩下注
@@ -538,8 +536,7 @@ namespace SSCMobile.Controllers
             returnJson.useInfo.GamePoint = CUtil.string2decimal(resultObj.userMoney);
             returnJson.useInfo.AvailablePoint = returnJson.useInfo.GamePoint - returnJson.useInfo.FreezePoint;
             returnJson.infoList.Add(keyJson);
-            string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-            return Content(returnStr);
+            return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
         }
 
         /*
@@ -567,14 +564,14 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery sser = new serverLottery();
+            serverLottery serv = new serverLottery();
             bool is_logined = false;
-            sser.Login(token, lotteryid.ToString(), out is_logined);
+            serv.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            sser.GetUser().onlineLast();
+            serv.GetUser().onlineLast();
 
             LotteryPlan plan = new paul.Plan.LotteryPlan(lotteryid);
             LotterySchedule schedule = plan.getCurrentLotterySchedule();
@@ -600,14 +597,14 @@ namespace SSCMobile.Controllers
                 return Error("投注失败,下注的格式有误!");
             }
             string mselNums = betting.selNums;
-            int totalBetting = sser.getBetLottery5Count(mbetTypeId, mselNums);
+            int totalBetting = serv.getBetLottery5Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
             }
             double amount = unitPrice * totalBetting;
             //计算赔付金额
-            string bonus = sser.getUnitPaymentPrice(mbetTypeId, mselNums);
+            string bonus = serv.getUnitPaymentPrice(mbetTypeId, mselNums);
             if (mbetTypeId != 0)
             {
                 bonus = (double.Parse(bonus) / 2) + "";
@@ -616,7 +613,7 @@ namespace SSCMobile.Controllers
                     "{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryid, mbetTypeId, bonus, 0,
                     unitPrice, amount, mselNums);
 
-            ResultObj resultObj = sser.saveBet5(mexpectNumber, docStr_bet);
+            ResultObj resultObj = serv.saveBet5(mexpectNumber, docStr_bet);
             if ("no".Equals(resultObj.result))
             { // 投注失败返回数据。
                 return Error(resultObj.message);
@@ -665,9 +662,9 @@ namespace SSCMobile.Controllers
             }
             try
             {
-                int c = int.Parse(mbetCount);
-                int t = int.Parse(mbetTotal);
-                if (c < 1 || t < 1)
+                int betCount = int.Parse(mbetCount);
+                int betTotal = int.Parse(mbetTotal);
+                if (betCount < 1 || betTotal < 1)
                 {
                     return Error("投注失败.请刷新页面,重新投注.");
                 }
@@ -714,8 +711,7 @@ namespace SSCMobile.Controllers
             returnJson.useInfo.GamePoint = CUtil.string2decimal(resultObj.userMoney);
             returnJson.useInfo.AvailablePoint = returnJson.useInfo.GamePoint - returnJson.useInfo.FreezePoint;
             returnJson.infoList.Add(keyJson);
-            string returnStr = JsonHelper.JsonSerializer<InfoList_Json>(returnJson);
-            return Content(returnStr);
+            return Content(JsonHelper.JsonSerializer<InfoList_Json>(returnJson));
         }
 
         /*
@@ -743,16 +739,16 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery sser = new serverLottery();
+            serverLottery serv = new serverLottery();
             bool is_logined = false;
-            sser.Login(token, lotteryid.ToString(), out is_logined);
+            serv.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            sser.GetUser().onlineLast();
-            sser.getSetting();
-            userClass user = sser.GetUser();
+            serv.GetUser().onlineLast();
+            serv.getSetting();
+            userClass user = serv.GetUser();
             // 取得指定彩种的会员层级赔率值。
             Double level_value = user.level_value();
 
@@ -783,7 +779,7 @@ namespace SSCMobile.Controllers
             }
             string mselNums = betting.selNums;
             //总注数
-            int totalBetting = sser.getBetLottery10Count(mbetTypeId, mselNums);
+            int totalBetting = serv.getBetLottery10Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
@@ -792,7 +788,7 @@ namespace SSCMobile.Controllers
             double amount = unitPrice * totalBetting;
 
             //多个赔率时，一个投注时奖金设置0
-            Dictionary<string, PeilvObj> hz_bet = sser.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
+            Dictionary<string, PeilvObj> hz_bet = serv.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
                                 );
             string bonus = "0";
             if (hz_bet.Count > 0)
@@ -806,7 +802,7 @@ namespace SSCMobile.Controllers
             string docStr_bet = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
                         , lotteryid, mbetTypeId, bonus, 0, unitPrice, amount, mselNums);
 
-            ResultObj resultObj = sser.saveBet10(mexpectNumber, docStr_bet,
+            ResultObj resultObj = serv.saveBet10(mexpectNumber, docStr_bet,
                             hz_bet);
 
             if ("no".Equals(resultObj.result))
