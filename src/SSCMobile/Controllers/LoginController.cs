@@ -220,8 +220,8 @@ namespace SSCMobile.Controllers
                 };
                 return Json(result);
             }
-            Regex pattern = new Regex("^[\\d\\w]{4,20}$");
-            if (!pattern.IsMatch(username))
+            Regex r = new Regex("^[\\d\\w]{4,20}$");
+            if (!r.IsMatch(username))
             {
                 var result = new
                 {
@@ -253,8 +253,8 @@ namespace SSCMobile.Controllers
                 };
                 return Json(result);
             }
-            pattern = new Regex("^[0-9a-zA-Z]{6,20}$");
-            if (!pattern.IsMatch(pwd))
+            r = new Regex("^[0-9a-zA-Z]{6,20}$");
+            if (!r.IsMatch(pwd))
             {
                 var result = new
                 {
@@ -285,7 +285,7 @@ namespace SSCMobile.Controllers
             }
 
             string mobile_code = Request["mobile_code"];
-            pattern = new Regex("^[0-9]{11}$");
+            r = new Regex("^[0-9]{11}$");
             if (String.IsNullOrEmpty(mobile_code))
             {
                 var result = new
@@ -295,7 +295,7 @@ namespace SSCMobile.Controllers
                 };
                 return Json(result);
             }
-            if (!pattern.IsMatch(mobile_code))
+            if (!r.IsMatch(mobile_code))
             {
                 var result = new
                 {
@@ -333,8 +333,8 @@ namespace SSCMobile.Controllers
             if (!String.IsNullOrEmpty(email))
             {
                 //验证输入数据
-                pattern = new Regex(@"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+");
-                if (!pattern.IsMatch(email))
+                r = new Regex(@"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+");
+                if (!r.IsMatch(email))
                 {
                     var result = new
                     {
@@ -665,8 +665,8 @@ namespace SSCMobile.Controllers
                 Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
-            Regex pattern = new Regex("^[\\w]+$");
-            if (!pattern.IsMatch(username))
+            Regex r = new Regex("^[\\w]+$");
+            if (!r.IsMatch(username))
             {
                 reply.Key = "no";
                 reply.Code = "userId";
@@ -709,8 +709,8 @@ namespace SSCMobile.Controllers
                 Response.Write(paul.json.JsonHelper.JsonSerializer(reply));
                 return;
             }
-            pattern = new Regex(@"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+");
-            if (!pattern.IsMatch(email))
+            r = new Regex(@"([a-zA-Z0-9_\.\-])+\@(([a-zA-Z0-9\-])+\.)+([a-zA-Z0-9]{2,5})+");
+            if (!r.IsMatch(email))
             {
                 reply.Key = "no";
                 reply.Code = "email";

@@ -564,14 +564,14 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery serv = new serverLottery();
+            serverLottery sser = new serverLottery();
             bool is_logined = false;
-            serv.Login(token, lotteryid.ToString(), out is_logined);
+            sser.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            serv.GetUser().onlineLast();
+            sser.GetUser().onlineLast();
 
             LotteryPlan plan = new paul.Plan.LotteryPlan(lotteryid);
             LotterySchedule schedule = plan.getCurrentLotterySchedule();
@@ -597,14 +597,14 @@ namespace SSCMobile.Controllers
                 return Error("投注失败,下注的格式有误!");
             }
             string mselNums = betting.selNums;
-            int totalBetting = serv.getBetLottery5Count(mbetTypeId, mselNums);
+            int totalBetting = sser.getBetLottery5Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
             }
             double amount = unitPrice * totalBetting;
             //计算赔付金额
-            string bonus = serv.getUnitPaymentPrice(mbetTypeId, mselNums);
+            string bonus = sser.getUnitPaymentPrice(mbetTypeId, mselNums);
             if (mbetTypeId != 0)
             {
                 bonus = (double.Parse(bonus) / 2) + "";
@@ -613,7 +613,7 @@ namespace SSCMobile.Controllers
                     "{0}|{1}|{2}-{3}|{4}|{5}|{6}", lotteryid, mbetTypeId, bonus, 0,
                     unitPrice, amount, mselNums);
 
-            ResultObj resultObj = serv.saveBet5(mexpectNumber, docStr_bet);
+            ResultObj resultObj = sser.saveBet5(mexpectNumber, docStr_bet);
             if ("no".Equals(resultObj.result))
             { // 投注失败返回数据。
                 return Error(resultObj.message);
@@ -739,16 +739,16 @@ namespace SSCMobile.Controllers
             {
                 return Error("投注失败.请刷新页面,重新投注.");
             }
-            serverLottery serv = new serverLottery();
+            serverLottery sser = new serverLottery();
             bool is_logined = false;
-            serv.Login(token, lotteryid.ToString(), out is_logined);
+            sser.Login(token, lotteryid.ToString(), out is_logined);
             if (!is_logined)
             {
                 return Relogin();
             }
-            serv.GetUser().onlineLast();
-            serv.getSetting();
-            userClass user = serv.GetUser();
+            sser.GetUser().onlineLast();
+            sser.getSetting();
+            userClass user = sser.GetUser();
             // 取得指定彩种的会员层级赔率值。
             Double level_value = user.level_value();
 
@@ -779,7 +779,7 @@ namespace SSCMobile.Controllers
             }
             string mselNums = betting.selNums;
             //总注数
-            int totalBetting = serv.getBetLottery10Count(mbetTypeId, mselNums);
+            int totalBetting = sser.getBetLottery10Count(mbetTypeId, mselNums);
             if (totalBetting <= 0)
             {
                 return Error("投注失败,下注的格式有误!");
@@ -788,7 +788,7 @@ namespace SSCMobile.Controllers
             double amount = unitPrice * totalBetting;
 
             //多个赔率时，一个投注时奖金设置0
-            Dictionary<string, PeilvObj> hz_bet = serv.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
+            Dictionary<string, PeilvObj> hz_bet = sser.getHzBetRate10(mbetTypeId, level_value, user.lottery_pan
                                 );
             string bonus = "0";
             if (hz_bet.Count > 0)
@@ -802,7 +802,7 @@ namespace SSCMobile.Controllers
             string docStr_bet = string.Format("{0}|{1}|{2}-{3}|{4}|{5}|{6}"
                         , lotteryid, mbetTypeId, bonus, 0, unitPrice, amount, mselNums);
 
-            ResultObj resultObj = serv.saveBet10(mexpectNumber, docStr_bet,
+            ResultObj resultObj = sser.saveBet10(mexpectNumber, docStr_bet,
                             hz_bet);
 
             if ("no".Equals(resultObj.result))

@@ -42,9 +42,9 @@ namespace SSCMobile.Controllers
             }
 
             Bet3_Record item = null;
-            NumberMethod numMethod = new NumberMethod((int)LotteryClass.SSC3D);
+            NumberMethod NM = new NumberMethod((int)LotteryClass.SSC3D);
             string[] openNums = null;
-            char separator = ',';
+            char CharSplit = ',';
             if (dt != null && dt.Rows.Count > 0)
             {
                 int total = 0;
@@ -57,19 +57,19 @@ namespace SSCMobile.Controllers
                     // open_number is read as a comma-separated list with at least three entries. A
                     // shorter value throws IndexOutOfRange, and a non-numeric entry throws in
                     // Convert.ToInt32 on the next lines.
-                    openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                     item.Fst_num = openNums[0];
                     item.Sec_num = openNums[1];
                     item.Thr_num = openNums[2];
-                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
-                    // This sum is worked out again here, separately from numMethod.GetTotal, and it is
+                    item.Total = Convert.ToString(NM.GetTotal(openNums));
+                    // This sum is worked out again here, separately from NM.GetTotal, and it is
                     // the value passed on to GetNumstatus. For "3,5,9" it is 17, checked against a
                     // ceiling of 27, which is the largest sum of three digits 0–9.
                     total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]) + Convert.ToInt32(openNums[2]);
                     // The big/small and odd/even status of the sum is judged against 27, the top
                     // of the three-digit sum range.
-                    item.Total_BSandOE = numMethod.GetNumstatus(total, 27);
-                    item.GroupStatus = numMethod.GetGroupStatus(openNums);
+                    item.Total_BSandOE = NM.GetNumstatus(total, 27);
+                    item.GroupStatus = NM.GetGroupStatus(openNums);
                 }
             }
 
@@ -95,11 +95,11 @@ namespace SSCMobile.Controllers
                 dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
 
-            char separator = ',';
+            char CharSplit = ',';
             Bet4_Record item = null;
             // The HK6 helper is built from the literal 7, not a LotteryClass value. The
             // seven-number split below relies on the same count.
-            NumberMethod numMethod = new NumberMethod(7);
+            NumberMethod NM = new NumberMethod(7);
 
             if (dt != null && dt.Rows.Count > 0)
             {
@@ -112,7 +112,7 @@ namespace SSCMobile.Controllers
                     model.List_Bet4_Record.Add(item);
                     // Each HK6 draw needs seven comma-separated numbers. Index 6 is treated as the
                     // special number.
-                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                     item.Fst_num = openNums[0];
                     item.Sec_num = openNums[1];
                     item.Thr_num = openNums[2];
@@ -120,17 +120,17 @@ namespace SSCMobile.Controllers
                     item.Five_num = openNums[4];
                     item.Six_num = openNums[5];
                     item.Seven_num = openNums[6];
-                    total = numMethod.GetTotal(openNums);
+                    total = NM.GetTotal(openNums);
                     item.Total = Convert.ToString(total);
-                    item.Total_OddorEven = numMethod.GetTotal_OddorEven(openNums);
+                    item.Total_OddorEven = NM.GetTotal_OddorEven(openNums);
                     // The sum of the seven balls is big from 175 up, as homeController.SettingsLhc grades it:
                     // GetBigorSmall puts half of 348 (174) and below in small. The special number
                     // alone is graded against 49, the highest ball value.
-                    item.Total_BigorSmall = numMethod.GetBigorSmall(total, 348);
+                    item.Total_BigorSmall = NM.GetBigorSmall(total, 348);
                     // The special number is openNums[6], the last of the seven. Its odd/even and
                     // big/small status is shown apart from the totals.
-                    item.Spec_OddorEven = numMethod.GetOddorEven(Convert.ToInt32(openNums[6]));
-                    item.Spec_BigorSmall = numMethod.GetBigorSmall(Convert.ToInt32(openNums[6]), 49);
+                    item.Spec_OddorEven = NM.GetOddorEven(Convert.ToInt32(openNums[6]));
+                    item.Spec_BigorSmall = NM.GetBigorSmall(Convert.ToInt32(openNums[6]), 49);
                 }
             }
 
@@ -155,10 +155,10 @@ namespace SSCMobile.Controllers
                 DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
                 dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryID), dayStart, dayEnd);
             }
-            char separator = ',';
+            char CharSplit = ',';
             Bet5_Record item = null;
             // K3 reuses the 3D helper for its three-number sums and statuses.
-            NumberMethod numMethod = new NumberMethod((int)LotteryClass.SSC3D);
+            NumberMethod NM = new NumberMethod((int)LotteryClass.SSC3D);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -167,20 +167,20 @@ namespace SSCMobile.Controllers
                     item.Periods_num = Convert.ToString(row["expect_number"]);
                     item.Open_time = Convert.ToString(row["open_time"]);
                     model.List_Bet5_Record.Add(item);
-                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                     item.Fst_num = openNums[0];
                     item.Sec_num = openNums[1];
                     item.Thr_num = openNums[2];
-                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
+                    item.Total = Convert.ToString(NM.GetTotal(openNums));
                     // This value is overwritten by GetNumstatus two lines below, so the later
                     // assignment is the one the view sees. This one uses 6 as the per-die maximum.
-                    item.Total_BigorSmall = numMethod.GetNumBigorSmall(Convert.ToInt32(item.Total), 6);
-                    item.NumberStatus = numMethod.GetNumberStatus(openNums);
+                    item.Total_BigorSmall = NM.GetNumBigorSmall(Convert.ToInt32(item.Total), 6);
+                    item.NumberStatus = NM.GetNumberStatus(openNums);
                     // This is the final Total_BigorSmall for the K3 row, and it replaces the
                     // GetNumBigorSmall result above. The order of these two lines decides what is
                     // displayed. The dice sum (3 to 18) is big from 11 up: GetNumstatus puts
                     // (21 - 1) / 2 = 10 and below in small.
-                    item.Total_BigorSmall = numMethod.GetNumstatus(Convert.ToInt32(item.Total), 21);
+                    item.Total_BigorSmall = NM.GetNumstatus(Convert.ToInt32(item.Total), 21);
                 }
             }
             return View("Betting_K3_Record", model);
@@ -204,9 +204,9 @@ namespace SSCMobile.Controllers
                 DateTime dayEnd = Convert.ToDateTime(string.Format("{0} 00:00:00", nextDay.ToShortDateString()));
                 dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
-            char separator = ',';
+            char CharSplit = ',';
             Bet6_Record item = null;
-            NumberMethod numMethod = new NumberMethod((int)LotteryClass.KLSF);
+            NumberMethod NM = new NumberMethod((int)LotteryClass.KLSF);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -217,7 +217,7 @@ namespace SSCMobile.Controllers
 
                     // A KL8 draw needs twenty comma-separated numbers. Indexes 0–19 are all read,
                     // and fewer throw.
-                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                     item.Fst_num = openNums[0];
                     item.Sec_num = openNums[1];
                     item.Thr_num = openNums[2];
@@ -238,10 +238,10 @@ namespace SSCMobile.Controllers
                     item.Eighteen_num = openNums[17];
                     item.Nineteen_num = openNums[18];
                     item.Twenty_num = openNums[19];
-                    item.Total = Convert.ToString(numMethod.GetTotal(openNums));
+                    item.Total = Convert.ToString(NM.GetTotal(openNums));
                     // Only the sum of all twenty numbers feeds GetHappy8Status. The individual
                     // numbers are not graded.
-                    item.Total_BSandOE = numMethod.GetHappy8Status(Convert.ToInt32(item.Total));
+                    item.Total_BSandOE = NM.GetHappy8Status(Convert.ToInt32(item.Total));
                     // Unlike the other record lists, this row is added only after every field is
                     // filled. An exception partway through therefore leaves no half-built row in
                     // the list.
@@ -270,22 +270,22 @@ namespace SSCMobile.Controllers
                 dt = lottery_info.GetDataBylottery_opentime(Convert.ToInt32(lotteryId), dayStart, dayEnd);
             }
             PCEGG_Record item = null;
-            char separator = ',';
-            NumberMethod numMethod = new NumberMethod((int)LotteryClass.PCEGG);
+            char CharSplit = ',';
+            NumberMethod NM = new NumberMethod((int)LotteryClass.PCEGG);
             // There is no null or empty check here, unlike the other record actions. An empty
             // table simply yields an empty list.
             foreach (DataRow row in dt.Rows)
             {
                 item = new PCEGG_Record();
                 item.Periods_num = Convert.ToString(row["expect_number"]);
-                string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                string[] openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                 item.Fst_num = openNums[0];
                 item.Sec_num = openNums[1];
                 item.Thr_num = openNums[2];
-                item.Total = Convert.ToString(numMethod.GetTotal(openNums));
+                item.Total = Convert.ToString(NM.GetTotal(openNums));
                 int total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]) + Convert.ToInt32(openNums[2]);
-                item.Total_BSandOE = numMethod.GetNumstatus(total, 27);
-                item.GroupStatus = numMethod.GetGroupStatus(openNums);
+                item.Total_BSandOE = NM.GetNumstatus(total, 27);
+                item.GroupStatus = NM.GetGroupStatus(openNums);
                 model.List_PCEGG_Record.Add(item);
             }
             return View("PCEGG_Record", model);
@@ -312,9 +312,9 @@ namespace SSCMobile.Controllers
             // These are the column captions for the first five PK10 positions, which the view uses
             // for the per-position figures.
             model.Arr_DigitType = new String[] { "冠", "亚", "季", "四", "五" };
-            char separator = ',';
+            char CharSplit = ',';
             Bet10_Record item = null;
-            NumberMethod numMethod = new NumberMethod((int)LotteryClass.PK10);
+            NumberMethod NM = new NumberMethod((int)LotteryClass.PK10);
             if (dt != null && dt.Rows.Count > 0)
             {
                 foreach (DataRow row in dt.Rows)
@@ -322,7 +322,7 @@ namespace SSCMobile.Controllers
                     item = new Bet10_Record();
                     item.Periods_num = Convert.ToString(row["expect_number"]);
                     item.Open_time = Convert.ToString(row["open_time"]);
-                    string[] openNums = Convert.ToString(row["open_number"]).Split(separator);
+                    string[] openNums = Convert.ToString(row["open_number"]).Split(CharSplit);
                     item.Fst_num = openNums[0];
                     item.Sec_num = openNums[1];
                     item.Thr_num = openNums[2];
@@ -337,7 +337,7 @@ namespace SSCMobile.Controllers
                     // total is 10, graded big or small against 20.
                     int total = Convert.ToInt32(openNums[0]) + Convert.ToInt32(openNums[1]);
                     item.Total = Convert.ToString(total);
-                    item.Total_BigorSmall = numMethod.GetBigorSmall(total, 20);
+                    item.Total_BigorSmall = NM.GetBigorSmall(total, 20);
                     // These empty lists are replaced by the helper results on the following lines.
                     item.Digit_BSandOE = new List<BaseInfo>();
                     item.Digit_DragonorTigar = new List<BaseInfo>();
@@ -345,9 +345,9 @@ namespace SSCMobile.Controllers
                     // openNums is passed by ref. Any reordering or rewriting GetDigit_BSandOE does to
                     // it is seen by the dragon/tiger call below, so these two calls must keep this
                     // order. The out lists are not used after the calls.
-                    item.Digit_BSandOE = numMethod.GetDigit_BSandOE(ref openNums, out digitBSandOE);
+                    item.Digit_BSandOE = NM.GetDigit_BSandOE(ref openNums, out digitBSandOE);
                     List<BaseInfo> digitDragonorTigar;
-                    item.Digit_DragonorTigar = numMethod.GetDigit_DragonorTigar(ref openNums, out digitDragonorTigar);
+                    item.Digit_DragonorTigar = NM.GetDigit_DragonorTigar(ref openNums, out digitDragonorTigar);
                     model.List_Bet10_Record.Add(item);
                 }
             }

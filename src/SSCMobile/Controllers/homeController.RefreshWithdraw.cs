@@ -317,22 +317,22 @@ namespace SSCMobile.Controllers
                     return null;
                 }
                 UseInfo_Json_home user = new UseInfo_Json_home();
-                userClass currentUser = new userClass(token, true);
-                user.Id = currentUser.id;
-                user.username = currentUser.user_id;
+                userClass _User = new userClass(token, true);
+                user.Id = _User.id;
+                user.username = _User.user_id;
                 user.uermoney = 0.0;
                 user.allmoney = 0.0;
-                if (currentUser.user_type == userClass.UserType.ZongDaiLi)
+                if (_User.user_type == userClass.UserType.ZongDaiLi)
                 {
                     user.UserType = "总代";
                 }
-                else if (currentUser.user_type == userClass.UserType.DaiLi)
+                else if (_User.user_type == userClass.UserType.DaiLi)
                 {
                     user.UserType = "代理";
                 }
                 // This is a separate if and not part of the else-if chain. A user_type outside 1–3
                 // leaves UserType unset.
-                if (currentUser.user_type == userClass.UserType.NormalMember)
+                if (_User.user_type == userClass.UserType.NormalMember)
                 {
                     user.UserType = "会员";
                 }
@@ -342,7 +342,7 @@ namespace SSCMobile.Controllers
 
 
 
-                System.Data.DataTable data = currentUser.getUserTable();
+                System.Data.DataTable data = _User.getUserTable();
 
                 // With no user row, only the header fields above are filled and the rest keep
                 // their defaults.
@@ -350,7 +350,7 @@ namespace SSCMobile.Controllers
                 {
                     System.Data.DataRow dr = data.Rows[0];
                     decimal d_user_money = CUtil.string2decimal(dr["user_money"].ToString());
-                    decimal d_user_money_dongjie = Convert.ToDecimal(currentUser.mone_dongjie());
+                    decimal d_user_money_dongjie = Convert.ToDecimal(_User.mone_dongjie());
                     // The frozen amount comes from mone_dongjie and not from the row, so available
                     // = balance - frozen. A null or unparsable date_time or update_time throws
                     // below and the action returns null.
@@ -359,8 +359,8 @@ namespace SSCMobile.Controllers
                     user.GamePoint = d_user_money;
                     user.AvailablePoint = d_user_money_available;
                     user.FreezePoint = d_user_money_dongjie;
-                    user.NickName = currentUser.user_id;
-                    user.Pid = currentUser.id;
+                    user.NickName = _User.user_id;
+                    user.Pid = _User.id;
                     user.ReturnPoint = 0.035;
                     user.Activated = 1;
                     user.Email = dr["user_email"].ToString();
@@ -370,13 +370,13 @@ namespace SSCMobile.Controllers
                     user.Token = "";
                     user.Hierarchy = "";
                     user.RegistedDateTime = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["date_time"].ToString())));
-                    user.UserLevel = currentUser.user_level;
-                    user.MD5UserName = md5.getMd5(currentUser.user_id);
+                    user.UserLevel = _User.user_level;
+                    user.MD5UserName = md5.getMd5(_User.user_id);
                     user.DateInserted = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["date_time"].ToString())));
                     user.DateModified = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(dr["update_time"].ToString())));
                     user.VerifyCode = 0;
                     LotteryDB lotterydb = new LotteryDB();
-                    System.Data.DataTable logininforDT = lotterydb.GetLastLogin_info(currentUser.user_id);
+                    System.Data.DataTable logininforDT = lotterydb.GetLastLogin_info(_User.user_id);
                     if (logininforDT.Rows.Count > 0)
                     {
                         user.LastLogonTime = string.Format("/Date({0})/", CMobileUtil.GetPhpTime(DateTime.Parse(logininforDT.Rows[0]["add_time"].ToString())));

@@ -34,9 +34,9 @@ namespace SSCMobile.Controllers
                     return Relogin();
                 }
                 serverLottery server = new serverLottery();
-                bool isLogin;
-                server.Login(token, out isLogin);
-                if (!isLogin)
+                bool islog;
+                server.Login(token, out islog);
+                if (!islog)
                 {
                     return null;
                 }
@@ -168,9 +168,9 @@ namespace SSCMobile.Controllers
             try
             {
                 dbserverUser server = new dbserverUser();
-                bool isLogin;
-                server.Login(token, out isLogin);
-                if (!isLogin)
+                bool islog;
+                server.Login(token, out islog);
+                if (!islog)
                 {
                     return Content("\"请重新登录！\"");
                 }
@@ -225,9 +225,9 @@ namespace SSCMobile.Controllers
             try
             {
                 dbserverUser server = new dbserverUser();
-                bool isLogin;
-                server.Login(token, out isLogin);
-                if (!isLogin)
+                bool islog;
+                server.Login(token, out islog);
+                if (!islog)
                 {
                     return Content("\"请重新登录！\"");
                 }
@@ -264,9 +264,9 @@ namespace SSCMobile.Controllers
                 return null;
             }
             serverUser_sub server = new serverUser_sub();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -291,9 +291,9 @@ namespace SSCMobile.Controllers
                 return null;
             }
             serverUser_sub server = new serverUser_sub();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -317,9 +317,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return null;
             }
@@ -431,9 +431,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return null;
             }
@@ -495,9 +495,9 @@ namespace SSCMobile.Controllers
             string orderId = Request["orderId"];
             string lotteryId = Request["lotteryId"];
             serverLottery server = new serverLottery();
-            bool isLogin;
-            string loginMessage = server.Login(token, lotteryId, out isLogin);
-            if (!isLogin)
+            bool islog;
+            string loginMessage = server.Login(token, lotteryId, out islog);
+            if (!islog)
             {
                 return Json(new { result = 0, msg = loginMessage }, JsonRequestBehavior.AllowGet);
             }
@@ -531,9 +531,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -571,9 +571,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -599,9 +599,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -656,9 +656,9 @@ namespace SSCMobile.Controllers
                 return Relogin();
             }
             serverLottery server = new serverLottery();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return Content("\"请重新登录！\"");
             }
@@ -869,9 +869,9 @@ namespace SSCMobile.Controllers
                 return View("GameIndex");
             }
             serverUser_sub server = new serverUser_sub();
-            bool isLogin;
-            server.Login(token, out isLogin);
-            if (!isLogin)
+            bool islog;
+            server.Login(token, out islog);
+            if (!islog)
             {
                 return View("login");
             }

@@ -36,27 +36,27 @@ namespace SSCMobile.Controllers
             }
             if (page <= 0) page = 1;
             CDBUser dbUser = new CDBUser();
-            TalviDor.Models.ViewModel.VM_GroupUser vm = new TalviDor.Models.ViewModel.VM_GroupUser();
+            TalviDor.Models.ViewModel.VM_GroupUser _VM_GroupUser = new TalviDor.Models.ViewModel.VM_GroupUser();
             if (!string.IsNullOrWhiteSpace(UpUserID) && user.user_id != UpUserID)
             {
-                vm.Current_UpUserID = UpUserID;
+                _VM_GroupUser.Current_UpUserID = UpUserID;
                 if (!string.IsNullOrWhiteSpace(userId))
                 {
-                    vm.Current_UserID = userId;
+                    _VM_GroupUser.Current_UserID = userId;
                 }
             }
             else
             {
-                vm.Current_UpUserID = user.user_id;
+                _VM_GroupUser.Current_UpUserID = user.user_id;
                 UpUserID = user.user_id;
                 if (!string.IsNullOrWhiteSpace(userId))
                 {
-                    vm.Current_UserID = userId;
+                    _VM_GroupUser.Current_UserID = userId;
                 }
             }
 
             RecordPager recordPager = GetUsers(token, Pagecount, page, userId, UpUserID);            
-            vm._Groupuser = recordPager;
+            _VM_GroupUser._Groupuser = recordPager;
 
 
             List<string> userList = new List<string>();
@@ -67,8 +67,8 @@ namespace SSCMobile.Controllers
             }
             userList.Add(loginId);
             userList.Reverse();
-            vm.List_Up_User = userList;
-            return View("_GroupGameRecord", vm);
+            _VM_GroupUser.List_Up_User = userList;
+            return View("_GroupGameRecord", _VM_GroupUser);
         }
 
 
@@ -81,9 +81,9 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool isLogin = false;
-            sub.Login(token, out isLogin);
-            if (!isLogin)
+            bool bOnline_Offline = false;
+            sub.Login(token, out bOnline_Offline);
+            if (!bOnline_Offline)
             {
                 return Redirect("/home/login");
             }
@@ -123,9 +123,9 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool isLogin = false;
-            sub.Login(token, out isLogin);
-            if (!isLogin)
+            bool bOnline_Offline = false;
+            sub.Login(token, out bOnline_Offline);
+            if (!bOnline_Offline)
             {
                 return null;
             }
@@ -296,9 +296,9 @@ namespace SSCMobile.Controllers
         {
             string token = CSession.GetToken(this);
             serverUser_sub sub = new serverUser_sub();
-            bool isLogin = false;
-            sub.Login(token, out isLogin);
-            if (!isLogin)
+            bool bOnline_Offline = false;
+            sub.Login(token, out bOnline_Offline);
+            if (!bOnline_Offline)
             {
                 return View("login");
             }

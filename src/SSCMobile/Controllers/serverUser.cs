@@ -167,53 +167,53 @@ namespace SSCMobile.Controllers
                 // Same derivation as GetUserMoney: available equals balance minus frozen, with no
                 // lower bound.
                 decimal AvailablePoint = GamePoint - FreezePoint;
-                BraveNo.Entity.User profile = new BraveNo.Entity.User();
+                BraveNo.Entity.User user = new BraveNo.Entity.User();
                 // The numeric id is parsed from user_number, so a non-numeric value throws.
-                profile.Id = int.Parse(this.user.user_number);
-                profile.Username = this.user.user_id;
-                profile.UserMoney = 0;
-                profile.AllMoney = 0;
+                user.Id = int.Parse(this.user.user_number);
+                user.Username = this.user.user_id;
+                user.UserMoney = 0;
+                user.AllMoney = 0;
                 // A user type that matches none of these cases leaves UserType at its default
                 // value.
                 switch (this.user.user_type)
                 {
-                    case paul.user.userClass.UserType.Admin: profile.UserType = "管理员"; break;
-                    case paul.user.userClass.UserType.ZongDaiLi: profile.UserType = "总代理"; break;
-                    case paul.user.userClass.UserType.DaiLi: profile.UserType = "代理商"; break;
+                    case paul.user.userClass.UserType.Admin: user.UserType = "管理员"; break;
+                    case paul.user.userClass.UserType.ZongDaiLi: user.UserType = "总代理"; break;
+                    case paul.user.userClass.UserType.DaiLi: user.UserType = "代理商"; break;
                     case paul.user.userClass.UserType.NormalMember:
-                        profile.UserType = "会员"; break;
+                        user.UserType = "会员"; break;
                 };
                 // A user with no matching level row gets the text of a null level_value here. The
                 // string2decimal helper then decides the rebate.
                 decimal LevelReturnPoint = Utity.Common.CUtil.string2decimal(row["level_value"].ToString());
-                profile.GamePoint = GamePoint;
-                profile.AvailablePoint = AvailablePoint;
-                profile.FreezePoint = FreezePoint;
-                profile.NickName = this.user.user_id;
-                profile.Pid = 0;
-                profile.ReturnPoint = LevelReturnPoint;
-                profile.LevelReturnPoint = LevelReturnPoint;
-                profile.Activated = 0;
-                profile.Email = "";
+                user.GamePoint = GamePoint;
+                user.AvailablePoint = AvailablePoint;
+                user.FreezePoint = FreezePoint;
+                user.NickName = this.user.user_id;
+                user.Pid = 0;
+                user.ReturnPoint = LevelReturnPoint;
+                user.LevelReturnPoint = LevelReturnPoint;
+                user.Activated = 0;
+                user.Email = "";
                 // onlineLastTime must hold text that DateTime.Parse accepts, or loading the
                 // profile throws. Both login and online times take this one column.
-                profile.LastLogonTime = DateTime.Parse(row["onlineLastTime"].ToString());
-                profile.LastOnlineTime = DateTime.Parse(row["onlineLastTime"].ToString());
-                profile.ChildCount = 0;
-                profile.SocketPort = 0;
-                profile.SocketIP = "";
+                user.LastLogonTime = DateTime.Parse(row["onlineLastTime"].ToString());
+                user.LastOnlineTime = DateTime.Parse(row["onlineLastTime"].ToString());
+                user.ChildCount = 0;
+                user.SocketPort = 0;
+                user.SocketIP = "";
                 // This list is created here so that GetUserInfo can append settings to it.
-                profile.UserSettings = new List<BraveNo.Entity.UserSetting>();
+                user.UserSettings = new List<BraveNo.Entity.UserSetting>();
                 var accName = row["bank_user"].ToString();
-                profile.BankInfo = new BraveNo.Entity.UserBankInfo();
+                user.BankInfo = new BraveNo.Entity.UserBankInfo();
 
                 // An empty account holder name leaves BankInfo as a blank object, so callers
                 // always receive a non-null BankInfo.
                 if (!string.IsNullOrEmpty(accName))
                 {
-                    profile.BankInfo.Id = 0;
-                    profile.BankInfo.AccName = paul.user.CStaticUtitl.FormatBank_Name(accName);
-                    profile.BankInfo.AccNo = paul.user.CStaticUtitl.FormatBank_Name(row["bank_number"].ToString());
+                    user.BankInfo.Id = 0;
+                    user.BankInfo.AccName = paul.user.CStaticUtitl.FormatBank_Name(accName);
+                    user.BankInfo.AccNo = paul.user.CStaticUtitl.FormatBank_Name(row["bank_number"].ToString());
                     var bankName = row["bank_name"].ToString();
                     
                     // Matching is exact on the stored bank name. A name missing from this list
@@ -221,65 +221,65 @@ namespace SSCMobile.Controllers
                     switch (bankName)
                     {
                         case "中国工商银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankICBC;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankICBC;
                             break;
                         case "支付宝":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineAlipay;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineAlipay;
                             break;
                         case "中国建设银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCCB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCCB;
                             break;
                         case "财付通":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineTenpay;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.OnlineTenpay;
                             break;
                         case "中国农业银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankABC;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankABC;
                             break;
                         case "福建农村信用社":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankFJNX;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankFJNX;
                             break;
                         case "邮政储蓄银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankYZCX;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankYZCX;
                             break;
                         case "交通银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOCOM;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOCOM;
                             break;
                         case "招商银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMB;
                             break;
                         case "中信银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCNCB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCNCB;
                             break;
                         case "中国民生银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMBC;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCMBC;
                             break;
                         case "光大银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCEBBANK;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCEBBANK;
                             break;
                         case "华夏银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankHXB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankHXB;
                             break;
                         case "中国银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOC;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBOC;
                             break;
                         case "兴业银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCIB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankCIB;
                             break;
                         case "深圳平安银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSPDB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSPDB;
                             break;
                         case "上海浦东发展银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSDB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankSDB;
                             break;
                         case "北京银行":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBCCB;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankBCCB;
                             break;
                         case "农村信用合作社":
-                            profile.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankRCC;
+                            user.BankInfo.PaymentType = BraveNo.Entity.PaymentType.BankRCC;
                             break;
                     }
                 }
-                return profile;
+                return user;
             }
             // Returns null when no user row matches the current user id.
             return null;
