@@ -480,7 +480,7 @@ namespace SSCMobile.Controllers
             }
         }
 
-        public static List<DigitInfo> GetSSCNumberstatuds(int fstNum, int secNum, int trdNum, int thuNum, int friNum)
+        public static List<DigitInfo> GetSSCNumberStatus(int fstNum, int secNum, int trdNum, int thuNum, int friNum)
         {
             List<DigitInfo> digits = new List<DigitInfo> { GetNumstatus(fstNum, "0"), GetNumstatus(secNum, "1"), GetNumstatus(trdNum, "2"), GetNumstatus(thuNum, "3"), GetNumstatus(friNum, "4") };
 

@@ -585,7 +585,7 @@ namespace SSCMobile.Controllers
                 drawRecord.Five_num = openNums[4];//个
                 drawRecord.Bettype = new List<BetType>();
                 drawRecord.Digit = new List<DigitInfo>();
-                drawRecord.Digit = CMobileUtil.GetSSCNumberstatuds(Convert.ToInt32(openNums[0]), Convert.ToInt32(openNums[1]), Convert.ToInt32(openNums[2]), Convert.ToInt32(openNums[3]), Convert.ToInt32(openNums[4]));
+                drawRecord.Digit = CMobileUtil.GetSSCNumberStatus(Convert.ToInt32(openNums[0]), Convert.ToInt32(openNums[1]), Convert.ToInt32(openNums[2]), Convert.ToInt32(openNums[3]), Convert.ToInt32(openNums[4]));
                 //三星和值
                 BetType betType = new BetType();
                 // Type "0" pairs these sums with the BetTitle of Type "0" (前三, 中三, 后三). Type "1"
